@@ -1,0 +1,6 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ArLayoutElement : MonoBehaviour {
+  public string prefabPath;
+}

@@ -1,0 +1,66 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class MatchInfoEntry : MonoBehaviour
+{
+	[SerializeField]
+	private Transform visualTransform;
+
+	[SerializeField]
+	private Text nameText;
+
+	[SerializeField]
+	private Text killsText;
+
+	[SerializeField]
+	private Text deathsText;
+
+	[SerializeField]
+	private Text aiText;
+
+	[SerializeField]
+	private Text pingText;
+
+	public PhotonPlayer player;
+
+	public int aiPhotonViewId;
+
+	/// <summary>
+	/// Clones this row under the same parent and position, then binds it to the scoreboard entry's
+	/// player and AI view id.
+	/// </summary>
+	public MatchInfoEntry MakeCopy(ScoreboardEntry se)
+	{
+		MatchInfoEntry matchInfoEntry = Instantiate(gameObject).GetComponent<MatchInfoEntry>();
+		matchInfoEntry.transform.SetParent(transform.parent);
+		matchInfoEntry.transform.localPosition = transform.localPosition;
+		matchInfoEntry.transform.localScale = transform.localScale;
+		// The template row may be inactive, so the copy is switched on explicitly.
+		matchInfoEntry.gameObject.SetActive(true);
+		matchInfoEntry.player = se.player;
+		matchInfoEntry.aiPhotonViewId = se.aiPhotonViewId;
+		matchInfoEntry.RefreshVisuals();
+		return matchInfoEntry;
+	}
+
+	public void RefreshVisuals()
+	{
+	}
+
+	private void SetLayerRecursively(GameObject obj, int newLayer)
+	{
+		if (null == obj)
+		{
+			return;
+		}
+		obj.layer = newLayer;
+		foreach (Transform item in obj.transform)
+		{
+			// Unity's == also treats a destroyed child as null, so such children are skipped.
+			if (!(null == item))
+			{
+				SetLayerRecursively(item.gameObject, newLayer);
+			}
+		}
+	}
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SharesCount : MonoBehaviour {
+
+    Text _text;
+    Text text {
+        get {
+            if (_text == null) {
+                _text = GetComponent<Text>();
+            }
+            return _text;
+        }
+    }
+
+    /// <summary>
+    /// Refreshes whenever shown, so the count matches preferences saved while hidden.
+    /// </summary>
+    void OnEnable() {
+        UpdateText();
+    }
+
+    public void UpdateText() {
+        // Shows the stored share count against a fixed target of five; a missing value reads as
+        // zero.
+        text.text = $"{Localizer.String ("gr_391")} {PlayerPrefs.GetInt("numShares", 0)}/5";
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds no members and behaves exactly as Arena.
+/// </summary>
+public class TutorialArena : Arena {
+	
+	
+}
