@@ -9,7 +9,7 @@ public class Clothing : MonoBehaviour
 {
     public enum UnlockType
     {
-        LOOTBOX, FACEBOOK_LIKE, TWITTER_FOLLOW, YOUTUBE_SUBSCRIBE, SHARE_SOCIAL, RATE_US, NONE
+        LOOTBOX, FACEBOOK_LIKE, TWITTER_FOLLOW, YOUTUBE_SUBSCRIBE, SHARE_SOCIAL, RATE_US, NONE, IN_GAME
     }
     
     

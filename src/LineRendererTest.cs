@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using Photon;
 
-public class LineRendererTest : MonoBehaviour {
+public class LineRendererTest : UnityEngine.MonoBehaviour {
     [SerializeField]
     private LineRenderer lineRenderer;
 

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Photon;
 using ExitGames.Client.Photon;
 
-public class MatchManager : Photon.PunBehaviour {
+public partial class MatchManager : Photon.PunBehaviour {
   public GameType gameType;
   [SerializeField]
   protected GameObject inputManager;
@@ -1884,8 +1884,8 @@ public class MatchManager : Photon.PunBehaviour {
       foreach (AIController ac in aiControllers) {
         ac.KillAllJobs(); 
       }
-      MonoBehaviour[] controlScripts = np.GetComponentsInChildren<MonoBehaviour>();
-      foreach (MonoBehaviour mb in controlScripts) {
+      UnityEngine.MonoBehaviour[] controlScripts = np.GetComponentsInChildren<UnityEngine.MonoBehaviour>();
+      foreach (UnityEngine.MonoBehaviour mb in controlScripts) {
         mb.enabled = false;
       }
     }
@@ -1909,8 +1909,8 @@ public class MatchManager : Photon.PunBehaviour {
     
         Body b = np.GetBody();
         if (b != null) {
-          MonoBehaviour[] scripts = b.GetComponentsInChildren<MonoBehaviour>();
-          foreach(MonoBehaviour bScript in scripts) {
+          UnityEngine.MonoBehaviour[] scripts = b.GetComponentsInChildren<UnityEngine.MonoBehaviour>();
+          foreach(UnityEngine.MonoBehaviour bScript in scripts) {
             if (bScript != null) {
               bScript.enabled = false;
             }

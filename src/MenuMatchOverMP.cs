@@ -5,8 +5,8 @@ using System;
 using UnityEngine.UI;
 using UnityEngine.Analytics;
 
-using Clothing;
-using Weapon;
+using static Clothing;
+using static Weapon;
 
 public class MenuMatchOverMP : Menu {
 
@@ -143,7 +143,7 @@ public class MenuMatchOverMP : Menu {
 						myTotalPoints += 3 * pointsPerKill;
 						break;
 				}
-				if (wd.type == WeaponDescriptor.Type.GUN)
+				if (wd.type != Weapon.Type.MELEE)
 					myTotalPoints -= pointsPerKill;
 			}
 			totalPoints += 3 * pointsPerKill;
@@ -448,7 +448,7 @@ public class MenuMatchOverMP : Menu {
 		pictureButton.Play ("pictureButton_appear");
 	}
 
-	public void PlayAgain (string name, bool friendGame = false) {
+	public void PlayAgain (string name = null, bool friendGame = false) {
 		// Cleared so Populate scores the next match.
 		donePopulate = false;
 		dmAnimator.SetTrigger("static");

@@ -51,7 +51,9 @@ public class Weapon : MonoBehaviour
 		MELEE,
 		LIGHT,
 		HEAVY,
-        MEDIUM
+        MEDIUM,
+        NONE,
+        HEROIC
 	}
 
     [SerializeField]

@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using VoxelBusters.NativePlugins;
+
+namespace Host
+{
+    // The player's typed input: wait, press, answer, touch, drag, release, pause, resume, screen.
+    public class Commands
+    {
+        private readonly TextWriter output;
+        private int urlsShown;
+
+        public Commands(TextWriter output)
+        {
+            this.output = output;
+        }
+
+        public void Execute(string line)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                return;
+            }
+            string rest = words.Length > 1 ? words[1].Trim() : "";
+            switch (words[0])
+            {
+                case "wait":
+                    Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture));
+                    break;
+                case "press":
+                    Press(rest);
+                    Engine.Step();
+                    break;
+                case "answer":
+                    if (!NPBinding.UI.Answer(rest))
+                    {
+                        output.WriteLine("no dialog has the button " + rest);
+                    }
+                    Engine.Step();
+                    break;
+                case "touch":
+                case "drag":
+                    float[] xy = rest.Split(' ').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+                    if (words[0] == "touch")
+                    {
+                        EasyTouch.Touch(xy[0], xy[1]);
+                    }
+                    else
+                    {
+                        EasyTouch.Drag(xy[0], xy[1]);
+                    }
+                    Engine.Step();
+                    break;
+                case "release":
+                    EasyTouch.Release();
+                    Engine.Step();
+                    break;
+                case "pause":
+                    Engine.SendApplicationFocus(false);
+                    Engine.SendApplicationPause(true);
+                    Engine.Step();
+                    break;
+                case "resume":
+                    Engine.SendApplicationPause(false);
+                    Engine.SendApplicationFocus(true);
+                    Engine.Step();
+                    break;
+                case "screen":
+                    Screen();
+                    break;
+                default:
+                    output.WriteLine("unknown command: " + words[0]);
+                    break;
+            }
+            ShowNews();
+        }
+
+        // "Type.Method [arg]" or "Type@objectName.Method [arg]": what a tap on a button wired to that method does.
+        private void Press(string text)
+        {
+            string[] parts = text.Split(new[] { ' ' }, 2);
+            int dot = parts[0].LastIndexOf('.');
+            string target = parts[0].Substring(0, dot);
+            string method = parts[0].Substring(dot + 1);
+            string objectName = null;
+            int at = target.IndexOf('@');
+            if (at >= 0)
+            {
+                objectName = target.Substring(at + 1);
+                target = target.Substring(0, at);
+            }
+            Type type = typeof(MenusManager).Assembly.GetType(target);
+            if (type == null)
+            {
+                output.WriteLine("no type " + target);
+                return;
+            }
+            Component component = Live(type).FirstOrDefault(c => objectName == null || c.gameObject.name == objectName);
+            if (component == null)
+            {
+                output.WriteLine("no live " + target + (objectName != null ? " on " + objectName : ""));
+                return;
+            }
+            MethodInfo info = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                .FirstOrDefault(m => m.Name == method && m.GetParameters().Length == (parts.Length > 1 ? 1 : 0));
+            if (info == null)
+            {
+                output.WriteLine("no public method " + target + "." + method);
+                return;
+            }
+            object[] args = parts.Length > 1 ? new[] { Convert(parts[1], info.GetParameters()[0].ParameterType) } : new object[0];
+            info.Invoke(component, args);
+        }
+
+        private static object Convert(string value, Type type)
+        {
+            if (type.IsEnum)
+            {
+                return Enum.Parse(type, value);
+            }
+            return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+        }
+
+        // Live components of a type, those on active objects first.
+        public static IEnumerable<Component> Live(Type type)
+        {
+            MethodInfo find = typeof(UnityEngine.Object).GetMethod("FindObjectsOfType", Type.EmptyTypes).MakeGenericMethod(type);
+            return ((Component[])find.Invoke(null, null)).OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1);
+        }
+
+        // What the screen shows: the open menu, an open native dialog and every active text.
+        private void Screen()
+        {
+            MenusManager menus = MenusManager.Instance();
+            output.WriteLine("menu: " + (menus != null ? menus.GetCurMenuType().ToString() : "none"));
+            foreach (UnityEngine.UI.Text text in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>())
+            {
+                if (text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text))
+                {
+                    output.WriteLine("  " + Path(text.transform) + ": " + text.text);
+                }
+            }
+            foreach (TMPro.TMP_Text text in UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>())
+            {
+                if (text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text))
+                {
+                    output.WriteLine("  " + Path(text.transform) + ": " + text.text);
+                }
+            }
+        }
+
+        // Shows a native dialog while it is open and each URL the game opened since the last command.
+        private void ShowNews()
+        {
+            UI.AlertDialog dialog = NPBinding.UI.OpenDialog;
+            if (dialog != null)
+            {
+                output.WriteLine("dialog: " + dialog.Title + " | " + dialog.Message + " | buttons: " + string.Join(", ", dialog.Buttons));
+            }
+            while (urlsShown < Application.OpenedURLs.Count)
+            {
+                output.WriteLine("opened URL: " + Application.OpenedURLs[urlsShown++]);
+            }
+        }
+
+        private static string Path(Transform t)
+        {
+            return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+    // Does the Unity player's part: registers the scenes and prefabs, then loads the boot scene.
+    public static class Game
+    {
+        public const string BootScene = "Boot";
+
+        public static void Boot(string dataPath)
+        {
+            Engine.Reset();
+            Application.persistentDataPath = dataPath;
+            SceneManager.RegisterScene(BootScene, Scenes.Boot.Build);
+            SceneManager.RegisterScene("Empty", () => { });
+            Prefabs.Register();
+            SceneManager.LoadScene(BootScene);
+            Engine.Step();
+        }
+
+        public static void Quit()
+        {
+            Engine.Quit();
+        }
+    }
+}

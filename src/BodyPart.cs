@@ -1,0 +1,9 @@
+// SKELETON: members only; behaviour still to be written
+using UnityEngine;
+
+/// <summary>
+/// Marks a character part (head or body) prefab.
+/// </summary>
+public class BodyPart : MonoBehaviour
+{
+}

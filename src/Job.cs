@@ -1,0 +1,75 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// A coroutine that runs on a hidden, persistent runner instead of on the object that made it,
+/// so it keeps going across scene loads until it finishes or is killed.
+/// </summary>
+public class Job
+{
+    private readonly IEnumerator coroutine;
+    private bool started;
+
+    /// <summary>
+    /// True from the start until the coroutine finishes or is killed.
+    /// </summary>
+    public bool running { get; private set; }
+
+    public Job(IEnumerator coroutine, bool start = true)
+    {
+        this.coroutine = coroutine;
+        if (start)
+        {
+            Start();
+        }
+    }
+
+    public void Start()
+    {
+        if (started)
+        {
+            return;
+        }
+        started = true;
+        running = true;
+        JobRunner.Get().StartCoroutine(Run());
+    }
+
+    /// <summary>
+    /// Stops the job; the coroutine is not resumed again.
+    /// </summary>
+    public void Kill()
+    {
+        running = false;
+    }
+
+    private IEnumerator Run()
+    {
+        while (running)
+        {
+            if (!coroutine.MoveNext())
+            {
+                running = false;
+                yield break;
+            }
+            yield return coroutine.Current;
+        }
+    }
+
+    // The persistent object that drives every job.
+    private class JobRunner : MonoBehaviour
+    {
+        private static JobRunner runner;
+
+        public static JobRunner Get()
+        {
+            if (runner == null)
+            {
+                GameObject go = new GameObject("JobRunner");
+                DontDestroyOnLoad(go);
+                runner = go.AddComponent<JobRunner>();
+            }
+            return runner;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// GLOBAL progress carries over between matches; MATCH progress restarts each match.
+/// </summary>
+public enum MissionScope
+{
+    GLOBAL,
+    MATCH
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Effect of a spinning Pickup, sent as an int in the ApplyPickup RPC.
+/// </summary>
+public enum PickupType
+{
+    HEALTH,
+    AMMO
+}

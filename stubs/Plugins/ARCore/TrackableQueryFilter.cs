@@ -1,0 +1,10 @@
+// Stand-in for GoogleARCore: TrackableQueryFilter.
+namespace GoogleARCore
+{
+    public enum TrackableQueryFilter
+    {
+        All,
+        New,
+        Updated
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the Unity ARKit plugin: ARTrackingState.
+namespace UnityEngine.XR.iOS
+{
+    public enum ARTrackingState
+    {
+        ARTrackingStateNotAvailable,
+        ARTrackingStateLimited,
+        ARTrackingStateNormal
+    }
+}

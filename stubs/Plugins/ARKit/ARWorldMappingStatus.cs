@@ -1,0 +1,11 @@
+// Stand-in for the Unity ARKit plugin: ARWorldMappingStatus.
+namespace UnityEngine.XR.iOS
+{
+    public enum ARWorldMappingStatus
+    {
+        ARWorldMappingStatusNotAvailable,
+        ARWorldMappingStatusLimited,
+        ARWorldMappingStatusExtending,
+        ARWorldMappingStatusMapped
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for Crosstales BadWord: ManagerMask (which filters to run).
+using System;
+
+namespace Crosstales.BadWord
+{
+    [Flags]
+    public enum ManagerMask
+    {
+        None = 0,
+        BadWord = 1
+    }
+}

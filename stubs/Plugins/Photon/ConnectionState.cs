@@ -1,0 +1,9 @@
+// Stand-in for Photon PUN classic: ConnectionState (PhotonNetwork.connectionState).
+public enum ConnectionState
+{
+    Disconnected,
+    Connecting,
+    Connected,
+    Disconnecting,
+    InitializingApplication
+}

@@ -1,0 +1,7 @@
+// Stand-in for Photon PUN classic: LobbyType.
+public enum LobbyType
+{
+    Default,
+    SqlLobby,
+    AsyncRandomLobby
+}

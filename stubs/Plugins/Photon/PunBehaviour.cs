@@ -1,0 +1,76 @@
+// Stand-in for Photon PUN classic: Photon.PunBehaviour (the callbacks as empty virtuals; PhotonNetwork sends them by name).
+using ExitGames.Client.Photon;
+
+namespace Photon
+{
+    public class PunBehaviour : MonoBehaviour
+    {
+        public virtual void OnConnectedToMaster()
+        {
+        }
+
+        public virtual void OnJoinedLobby()
+        {
+        }
+
+        public virtual void OnReceivedRoomListUpdate()
+        {
+        }
+
+        public virtual void OnCreatedRoom()
+        {
+        }
+
+        public virtual void OnJoinedRoom()
+        {
+        }
+
+        public virtual void OnLeftRoom()
+        {
+        }
+
+        public virtual void OnPhotonCreateRoomFailed(object[] codeAndMsg)
+        {
+        }
+
+        public virtual void OnPhotonJoinRoomFailed(object[] codeAndMsg)
+        {
+        }
+
+        public virtual void OnPhotonRandomJoinFailed(object[] codeAndMsg)
+        {
+        }
+
+        public virtual void OnDisconnectedFromPhoton()
+        {
+        }
+
+        public virtual void OnUpdatedFriendList()
+        {
+        }
+
+        public virtual void OnPhotonPlayerConnected(PhotonPlayer newPlayer)
+        {
+        }
+
+        public virtual void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer)
+        {
+        }
+
+        public virtual void OnMasterClientSwitched(PhotonPlayer newMasterClient)
+        {
+        }
+
+        public virtual void OnPhotonCustomRoomPropertiesChanged(Hashtable propertiesThatChanged)
+        {
+        }
+
+        public virtual void OnPhotonPlayerPropertiesChanged(object[] playerAndUpdatedProps)
+        {
+        }
+
+        public virtual void OnPhotonInstantiate(PhotonMessageInfo info)
+        {
+        }
+    }
+}

@@ -1,0 +1,24 @@
+// Stand-in for Photon PUN classic: TypedLobby (a named lobby; rooms are listed per lobby).
+public class TypedLobby
+{
+    public static readonly TypedLobby Default = new TypedLobby();
+
+    public string Name;
+    public LobbyType Type;
+
+    public TypedLobby()
+    {
+        Name = string.Empty;
+    }
+
+    public TypedLobby(string name, LobbyType type)
+    {
+        Name = name;
+        Type = type;
+    }
+
+    public bool IsDefault
+    {
+        get { return string.IsNullOrEmpty(Name); }
+    }
+}

@@ -1,0 +1,39 @@
+// Stand-in for Unity: AndroidJavaObject, AndroidJavaClass, AndroidJavaRunnable (inert: there is no Java VM).
+using System;
+
+namespace UnityEngine
+{
+    public delegate void AndroidJavaRunnable();
+
+    public class AndroidJavaObject : IDisposable
+    {
+        public AndroidJavaObject(string className, params object[] args)
+        {
+        }
+
+        public void Call(string methodName, params object[] args)
+        {
+        }
+
+        public T GetStatic<T>(string fieldName)
+        {
+            return default(T);
+        }
+
+        public T CallStatic<T>(string methodName, params object[] args)
+        {
+            return default(T);
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className)
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for Unity IAP: UnityEngine.Purchasing.InitializationFailureReason (the stand-in store never fails).
+namespace UnityEngine.Purchasing
+{
+    public enum InitializationFailureReason
+    {
+        PurchasingUnavailable,
+        NoProductsAvailable,
+        AppNotKnown,
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for Unity IAP: UnityEngine.Purchasing.PurchaseProcessingResult.
+namespace UnityEngine.Purchasing
+{
+    public enum PurchaseProcessingResult
+    {
+        Complete,
+        Pending,
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for Unity: UnityEngine.AI.NavMeshPathStatus.
+namespace UnityEngine.AI
+{
+    public enum NavMeshPathStatus
+    {
+        PathComplete = 0,
+        PathPartial = 1,
+        PathInvalid = 2
+    }
+}
