@@ -14,6 +14,7 @@ namespace Host
             Application.persistentDataPath = dataPath;
             SceneManager.RegisterScene(BootScene, Scenes.Boot.Build);
             SceneManager.RegisterScene("Empty", () => { });
+            Scenes.Levels.Register();
             Prefabs.Register();
             SceneManager.LoadScene(BootScene);
             Engine.Step();
