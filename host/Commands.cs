@@ -13,7 +13,7 @@ namespace Host
     public class Commands
     {
         private readonly TextWriter output;
-        private int urlsShown;
+        private int urlsShown, eventsShown;
 
         public Commands(TextWriter output)
         {
@@ -81,7 +81,8 @@ namespace Host
             ShowNews();
         }
 
-        // "Type.Method [arg]" or "Type@objectName.Method [arg]": what a tap on a button wired to that method does.
+        // "Type.Method [arg]" or "Type@objectName.Method [arg]": what a tap on a button wired to that method does;
+        // "Button@objectName.onClick" taps a button that the scene wired to other objects.
         private void Press(string text)
         {
             string[] parts = text.Split(new[] { ' ' }, 2);
@@ -95,7 +96,7 @@ namespace Host
                 objectName = target.Substring(at + 1);
                 target = target.Substring(0, at);
             }
-            Type type = typeof(MenusManager).Assembly.GetType(target);
+            Type type = typeof(MenusManager).Assembly.GetType(target) ?? typeof(UnityEngine.UI.Button).Assembly.GetType("UnityEngine.UI." + target);
             if (type == null)
             {
                 output.WriteLine("no type " + target);
@@ -109,13 +110,27 @@ namespace Host
             }
             MethodInfo info = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
                 .FirstOrDefault(m => m.Name == method && m.GetParameters().Length == (parts.Length > 1 ? 1 : 0));
+            // A button that the scene wired to other objects (e.g. Button@InfoButton.onClick) is tapped through its event.
+            if (info == null && type.GetField(method)?.GetValue(component) is UnityEngine.Events.UnityEvent tap)
+            {
+                tap.Invoke();
+                return;
+            }
             if (info == null)
             {
                 output.WriteLine("no public method " + target + "." + method);
                 return;
             }
             object[] args = parts.Length > 1 ? new[] { Convert(parts[1], info.GetParameters()[0].ParameterType) } : new object[0];
-            info.Invoke(component, args);
+            try
+            {
+                info.Invoke(component, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                // As in Unity, an exception in a button's handler is logged and the game goes on.
+                Debug.LogException(e.InnerException);
+            }
         }
 
         private static object Convert(string value, Type type)
@@ -155,7 +170,8 @@ namespace Host
             }
         }
 
-        // Shows a native dialog while it is open and each URL the game opened since the last command.
+        // Shows a native dialog while it is open, and each URL the game opened and analytics event it sent since the
+        // last command.
         private void ShowNews()
         {
             UI.AlertDialog dialog = NPBinding.UI.OpenDialog;
@@ -166,6 +182,12 @@ namespace Host
             while (urlsShown < Application.OpenedURLs.Count)
             {
                 output.WriteLine("opened URL: " + Application.OpenedURLs[urlsShown++]);
+            }
+            while (eventsShown < UnityEngine.Analytics.Analytics.events.Count)
+            {
+                var e = UnityEngine.Analytics.Analytics.events[eventsShown++];
+                string data = e.data == null ? "" : " " + string.Join(", ", e.data.Select(d => d.Key + "=" + d.Value));
+                output.WriteLine("analytics: " + e.name + data);
             }
         }
 

@@ -1,10 +1,16 @@
-// SKELETON: members only; behaviour still to be written
 using UnityEngine;
 
 /// <summary>
-/// Turns AR mode on and off.
+/// The AR mode toggle; turning AR mode on opens the AR setup.
 /// </summary>
 public class ArModeButton : MonoBehaviour
 {
-    public void OnPressed() { throw new System.NotImplementedException("SKELETON"); }
+    public void OnPressed()
+    {
+        GameController.arMode = !GameController.arMode;
+        if (GameController.arMode)
+        {
+            MenusManager.Instance().OpenMenu(MenuType.AR_SETUP);
+        }
+    }
 }

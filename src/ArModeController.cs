@@ -1,15 +1,37 @@
-// SKELETON: members only; behaviour still to be written
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Leaves AR mode.
+/// Leaves AR mode: the room and the AR scene go, and the start menu opens.
 /// </summary>
-public class ArModeController : MonoBehaviour
+public class ArModeController : Singleton<ArModeController>
 {
-    public static ArModeController Instance
+    /// <summary>
+    /// Unloading the scene ends AR mode and the session (ArMatchManager); START opens a frame later.
+    /// </summary>
+    public void QuitArMode()
     {
-        get { throw new System.NotImplementedException("SKELETON"); }
+        Util.LogFormat("Quit AR mode");
+
+        if (PhotonNetwork.inRoom)
+        {
+            PhotonNetwork.LeaveRoom();
+        }
+
+        MatchManager matchManager = MatchManager.Instance();
+        if (matchManager != null)
+        {
+            matchManager.CleanUp();
+        }
+
+        Application.LoadLevel("Empty");
+        MenusManager.Instance().StartCoroutine(WaitThenOpenStart());
     }
 
-    public void QuitArMode() { throw new System.NotImplementedException("SKELETON"); }
+    private static IEnumerator WaitThenOpenStart()
+    {
+        // Waits one frame so the menu opens after the level load.
+        yield return null;
+        MenusManager.Instance().OpenMenu(MenuType.START);
+    }
 }

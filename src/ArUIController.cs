@@ -1,17 +1,39 @@
-// SKELETON: members only; behaviour still to be written
 using UnityEngine;
 
 /// <summary>
-/// The AR match UI: placement prompt and quit.
+/// The AR match UI: the tap-to-place prompt while the play surface is aimed, and quitting.
 /// </summary>
-public class ArUIController : MonoBehaviour
+public class ArUIController : Singleton<ArUIController>
 {
-    public static ArUIController Instance
+    [SerializeField]
+    private ArPlaySurface playSurface;
+    [SerializeField]
+    private GameObject placementPrompt;
+
+    private void Update()
     {
-        get { throw new System.NotImplementedException("SKELETON"); }
+        // Placement made here or by the surface's owner elsewhere takes the prompt down.
+        if (playSurface.finalized && placementPrompt.activeSelf)
+        {
+            placementPrompt.SetActive(false);
+        }
     }
 
-    public bool IsWaitingForPlacement() { throw new System.NotImplementedException("SKELETON"); }
+    public bool IsWaitingForPlacement()
+    {
+        return placementPrompt.activeSelf;
+    }
 
-    public void OnQuitPressed() { throw new System.NotImplementedException("SKELETON"); }
+    /// <summary>
+    /// The tap on the prompt; the surface ignores it while it is hidden (no surface is aimed at).
+    /// </summary>
+    public void OnPlacePressed()
+    {
+        playSurface.FinalizePlacement();
+    }
+
+    public void OnQuitPressed()
+    {
+        ArModeController.Instance.QuitArMode();
+    }
 }

@@ -1,10 +1,12 @@
-// SKELETON: members only; behaviour still to be written
 using UnityEngine;
 
 /// <summary>
-/// What the device back key does on a screen.
+/// What the device back key does on a screen. This build has no back key, so only the screen's
+/// own button calls Press.
 /// </summary>
 public class BackButton : MonoBehaviour
 {
-    public virtual void Press() { throw new System.NotImplementedException("SKELETON"); }
+    public virtual void Press()
+    {
+    }
 }

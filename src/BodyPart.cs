@@ -1,4 +1,3 @@
-// SKELETON: members only; behaviour still to be written
 using UnityEngine;
 
 /// <summary>

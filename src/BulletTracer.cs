@@ -1,10 +1,9 @@
-// SKELETON: members only; behaviour still to be written
 using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// A pooled hitscan shot: casts along its forward, damages the first player hit and draws the
-/// tracer.
+/// A pooled hitscan shot: casts along its forward up to the weapon's range, damages the first
+/// player hit and draws the tracer to where the shot stopped.
 /// </summary>
 public class BulletTracer : MonoBehaviour
 {
@@ -13,7 +12,72 @@ public class BulletTracer : MonoBehaviour
     public bool silenced;
     public Weapon.WeaponDescriptor gunDescriptor;
 
-    public void Init() { throw new System.NotImplementedException("SKELETON"); }
+    [SerializeField] private LineRenderer line;
+    [SerializeField] private LayerMask hitMask = Physics.DefaultRaycastLayers;
+    [SerializeField] private float lifetime = 0.1f;
 
-    public void Cast(bool isAuthority, RaycastHit[] hitBuffer, List<RaycastHit> sortedHits, Collider[] ignoreColliders = null) { throw new System.NotImplementedException("SKELETON"); }
+    /// <summary>
+    /// A silenced shot draws no tracer.
+    /// </summary>
+    public void Init()
+    {
+        line.enabled = !silenced;
+    }
+
+    /// <summary>
+    /// Hits are taken nearest first. The shooter, dead players and the ignored colliders are shot
+    /// through, as are other triggers; the first other player or solid collider stops the shot.
+    /// Only the authority sends the hit, and teammates take no damage.
+    /// </summary>
+    public void Cast(bool isAuthority, RaycastHit[] hitBuffer, List<RaycastHit> sortedHits, Collider[] ignoreColliders = null)
+    {
+        Vector3 origin = transform.position;
+        Vector3 direction = transform.forward;
+        float range = gunDescriptor != null ? gunDescriptor._actualRange * GameController.GlobalWeaponRangeMultiplier : 0f;
+        Vector3 end = origin + direction * range;
+
+        sortedHits.Clear();
+        if (range > 0f)
+        {
+            int count = Mathf.Min(Physics.RaycastNonAlloc(new Ray(origin, direction), hitBuffer, range, hitMask), hitBuffer.Length);
+            for (int i = 0; i < count; i++)
+            {
+                sortedHits.Add(hitBuffer[i]);
+            }
+            sortedHits.Sort((RaycastHit x, RaycastHit y) => x.distance.CompareTo(y.distance));
+        }
+
+        foreach (RaycastHit hit in sortedHits)
+        {
+            if (ignoreColliders != null && System.Array.IndexOf(ignoreColliders, hit.collider) >= 0)
+            {
+                continue;
+            }
+            NetworkedPlayer hitPlayer;
+            if (ColliderDictionaryManager.Instance.TryGet(hit.collider, out hitPlayer))
+            {
+                if (hitPlayer == shooter || !hitPlayer.IsAlive())
+                {
+                    continue;
+                }
+                end = hit.point;
+                if (isAuthority && shooter != null && damage > 0f && !shooter.IsTeammate(hitPlayer))
+                {
+                    // Sent in the target's local space, as melee hits are.
+                    hitPlayer.photonView.RPC("HitCheck", PhotonTargets.All, damage, hitPlayer.transform.InverseTransformPoint(hit.point), direction,
+                        shooter.photonView.viewID, shooter.AiPhotonViewId(), gunDescriptor.effect);
+                }
+                break;
+            }
+            if (!hit.collider.isTrigger)
+            {
+                end = hit.point;
+                break;
+            }
+        }
+
+        line.SetPosition(0, origin);
+        line.SetPosition(1, end);
+        ObjectPoolManager.DestroyPooled(gameObject, lifetime);
+    }
 }

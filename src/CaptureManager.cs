@@ -41,6 +41,10 @@ public class CaptureManager : MonoBehaviour {
 		return hasGoodCapture;
 	}
 
+	public static Texture2D LastCapture() {
+		return cm != null ? cm.lastCapture : null;
+	}
+
 	public static void SaveCapture(RenderTexture target) {
 		if (cm == null || target == null) {
 			return;

@@ -50,7 +50,35 @@ public class ClothingPanel : MonoBehaviour
 
     private IEnumerator Populate()
     {
-        yield break;
+        loadingCover.SetActive(true);
+        loadingBar.fillAmount = 0f;
+        dismissButton.enabled = false;
+
+        var ids = PrefabFactory.Instance.AllClothingIds(clothingType);
+        totalIndices = ids.Count;
+        for (int i = 0; i < ids.Count; i++)
+        {
+            var entry = Instantiate(entryProto, entryParent);
+            entry.gameObject.SetActive(true);
+            entry.Populate(ids[i], i);
+
+            loadingBar.fillAmount = (float)(i + 1) / ids.Count;
+
+            // Every second entry waits a frame, spreading the model building over frames.
+            if (i % 2 == 0)
+            {
+                yield return null;
+            }
+        }
+
+        // A frame for the layout before scrolling to the top.
+        yield return null;
+        ScrollToIndex(0);
+        yield return null;
+
+        loadingCover.SetActive(false);
+        dismissButton.enabled = true;
+        populated = true;
     }
     
     // There are 3 entries per row. So, for example, index 0, 1, and 2

@@ -269,6 +269,20 @@ public class ClothingPanelEntry : MonoBehaviour {
     }
 
     public void OnButtonPressed() {
+        // Locked entries blink their lock instead of being selected.
+        if(!this.locked && !string.IsNullOrEmpty(this.id)) {
+            SoundManager.PlaySound2D(GameSound.Menu_Switch, 1f);
+            foreach(ClothingPanelEntry entry in this.clothingPanel.GetComponentsInChildren<ClothingPanelEntry>()) {
+                entry.Deselect();
+            }
+            this.Select();
+        } else {
+            SoundManager.PlaySound2D(GameSound.Menu_Error, 1f);
+            StartCoroutine(BlinkLockIcon());
+            if(this.unlockType == Clothing.UnlockType.LOOTBOX) {
+                InfoAnimController.Instance().ShowInfo("Open Costume Boxes to unlock");
+            }
+        }
     }
 
     IEnumerator BlinkLockIcon() {

@@ -1,12 +1,37 @@
-// SKELETON: members only; behaviour still to be written
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// A one-button message window.
 /// </summary>
 public class ConfirmationWindow : MonoBehaviour
 {
-    public static ConfirmationWindow Instance() { throw new System.NotImplementedException("SKELETON"); }
+    [SerializeField]
+    private GameObject window;
+    [SerializeField]
+    private Text text;
 
-    public void Open(string message) { throw new System.NotImplementedException("SKELETON"); }
+    private static ConfirmationWindow instance;
+
+    private void Awake()
+    {
+        instance = this;
+    }
+
+    public static ConfirmationWindow Instance()
+    {
+        return instance;
+    }
+
+    public void Open(string message)
+    {
+        text.text = message;
+        window.SetActive(true);
+    }
+
+    // The window's OK button.
+    public void Close()
+    {
+        window.SetActive(false);
+    }
 }

@@ -1,4 +1,3 @@
-// SKELETON: members only; behaviour still to be written
 using UnityEngine;
 
 /// <summary>
@@ -6,7 +5,26 @@ using UnityEngine;
 /// </summary>
 public class ConnectionOverlay : MonoBehaviour
 {
-    public static ConnectionOverlay Instance() { throw new System.NotImplementedException("SKELETON"); }
+    [SerializeField]
+    private GameObject[] panels;
 
-    public void HideAll() { throw new System.NotImplementedException("SKELETON"); }
+    private static ConnectionOverlay instance;
+
+    private void Awake()
+    {
+        instance = this;
+    }
+
+    public static ConnectionOverlay Instance()
+    {
+        return instance;
+    }
+
+    public void HideAll()
+    {
+        foreach (GameObject panel in panels)
+        {
+            panel.SetActive(false);
+        }
+    }
 }

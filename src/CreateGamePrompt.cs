@@ -88,5 +88,6 @@ public class CreateGamePrompt : MonoBehaviour {
 
 
 	public void Launch() {
+		NetworkManagerTorrinex.Instance().CreateGame(gameName, isPublic);
 	}
 }

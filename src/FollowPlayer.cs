@@ -1,10 +1,37 @@
-// SKELETON: members only; behaviour still to be written
 using UnityEngine;
 
 /// <summary>
-/// Follows the observed player; Instance is null while no player is followed.
+/// The match's camera rig: it moves to the observed player (else the local player) each frame.
+/// Instance is null outside a match.
 /// </summary>
 public class FollowPlayer : MonoBehaviour
 {
-    public static FollowPlayer Instance() { throw new System.NotImplementedException("SKELETON"); }
+    private static FollowPlayer instance;
+
+    public static FollowPlayer Instance()
+    {
+        return instance;
+    }
+
+    private void Awake()
+    {
+        instance = this;
+    }
+
+    private void OnDestroy()
+    {
+        if (instance == this)
+        {
+            instance = null;
+        }
+    }
+
+    private void LateUpdate()
+    {
+        NetworkedPlayer target = NetworkedPlayer.observerPlayer != null ? NetworkedPlayer.observerPlayer : NetworkedPlayer.myPlayer;
+        if (target != null)
+        {
+            transform.position = target.transform.position;
+        }
+    }
 }

@@ -1,8 +1,7 @@
-// SKELETON: members only; behaviour still to be written
 using UnityEngine;
 
 /// <summary>
-/// A trigger area that sets the footstep surface; outside every zone the map's default applies.
+/// The loaded map's footstep data: its level and its default surface (set by Arena).
 /// </summary>
 public class FootstepZone : MonoBehaviour
 {

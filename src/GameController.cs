@@ -50,7 +50,7 @@ public static class GameController
         numCoins = PlayerPrefs.GetInt("numCoins", 0);
         numGems = PlayerPrefs.GetInt("numGems", 0);
         matchesRun = PlayerPrefs.GetInt("matchesRun", 0);
-        menuTutorialStatus = PlayerPrefs.GetInt("menuTutorialStatus", 0);
+        menuTutorialStatus = PlayerPrefs.GetInt("menuTutorialStatus", 1);
         difficulty = (Difficulty)PlayerPrefs.GetInt("difficulty", (int)Difficulty.EASY);
         enabledHaptics = PlayerPrefs.GetInt("enabledHaptics", 1) != 0;
         aimAssist = PlayerPrefs.GetInt("aimAssist", 1) != 0;

@@ -1,12 +1,38 @@
-// SKELETON: members only; behaviour still to be written
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Chooses the game mode and starts matchmaking.
+/// Chooses the game mode and starts matchmaking: offline, the difficulty choice comes next.
 /// </summary>
 public class GameModeSelect : MonoBehaviour
 {
-    public static GameModeSelect Instance() { throw new System.NotImplementedException("SKELETON"); }
+    private static GameModeSelect instance;
 
-    public void SelectGameMode(int mode) { throw new System.NotImplementedException("SKELETON"); }
+    private void Awake()
+    {
+        instance = this;
+    }
+
+    public static GameModeSelect Instance()
+    {
+        return instance;
+    }
+
+    /// <summary>
+    /// mode is a GameType value: 0 plays solo.
+    /// </summary>
+    public void SelectGameMode(int mode)
+    {
+        GameController.SelectedGameType = (GameType)mode;
+        if (NetworkManagerTorrinex.IsInOfflineMode())
+        {
+            DifficultySelect.Instance().Show(false);
+            return;
+        }
+        SoundManager.PlaySound2D(GameSound.Menu_TitleSound, 1f);
+        var data = new Dictionary<string, object>();
+        data.Add("matchNum", GameController.matchesRun);
+        AnalyticsManager.CustomEvent("InitiatedJoinMatch", data);
+        NetworkManagerTorrinex.Instance().JoinRandomGame(false);
+    }
 }

@@ -1,11 +1,7 @@
-// SKELETON: members only; behaviour still to be written
-using UnityEngine;
-
 /// <summary>
-/// A grenade lying in the world.
+/// A grenade lying in the world. The game never creates one and the grenade slot never takes one
+/// (GrenadeSlot.SelectComparedGrenadePickup does nothing), so it adds nothing to WorldPickup.
 /// </summary>
 public class GrenadePickup : WorldPickup
 {
-    [PunRPC]
-    public void PickUp(int pickerViewId) { throw new System.NotImplementedException("SKELETON"); }
 }

@@ -1,25 +1,92 @@
-// SKELETON: members only; behaviour still to be written
 using UnityEngine;
 
 /// <summary>
-/// A character head; its id is the character's id.
+/// A character head; its id is the character's id. A head is unlocked when its id's PlayerPrefs
+/// flag is 1 (crate, purchase or prize), or from the start when it is a starter head.
 /// </summary>
 public class Head : BodyPart
 {
+    [SerializeField]
+    private string id;
+    // Chooses the male or female body.
+    [SerializeField]
+    private bool male = true;
+    [SerializeField]
+    private bool unlockedAtStart;
+    // The store products that unlock this character (its own product and the packs holding it).
+    public string[] productIds = new string[0];
+    [SerializeField]
+    private GameObject normalLook;
+    [SerializeField]
+    private GameObject shootingLook;
+
     /// <summary>
     /// Null for an unknown id.
     /// </summary>
-    public static Head Create(string headId) { throw new System.NotImplementedException("SKELETON"); }
+    public static Head Create(string headId)
+    {
+        if (!IsKnownId(headId))
+        {
+            return null;
+        }
+        return PrefabFactory.Instance.CreateHeadPrefab(headId).GetComponent<Head>();
+    }
 
-    public static string SelectedHeadId() { throw new System.NotImplementedException("SKELETON"); }
+    /// <summary>
+    /// The saved choice; the first head of the catalogue when none (or an unknown one) is saved.
+    /// </summary>
+    public static string SelectedHeadId()
+    {
+        string id = PlayerPrefs.GetString("selectedHead", string.Empty);
+        return IsKnownId(id) ? id : PrefabFactory.Instance.headEntries[0].id;
+    }
 
-    public string Id() { throw new System.NotImplementedException("SKELETON"); }
+    private static bool IsKnownId(string headId)
+    {
+        foreach (PrefabFactory.PrefabEntry e in PrefabFactory.Instance.headEntries)
+        {
+            if (string.Equals(e.id, headId))
+            {
+                return true;
+            }
+        }
+        return false;
+    }
 
-    public bool IsUnlocked() { throw new System.NotImplementedException("SKELETON"); }
+    public string Id()
+    {
+        return id;
+    }
 
-    public Body CreateBody() { throw new System.NotImplementedException("SKELETON"); }
+    public bool IsUnlocked()
+    {
+        return unlockedAtStart || Clothing.IsIdUnlocked(id);
+    }
 
-    public void ShowShootingHead() { throw new System.NotImplementedException("SKELETON"); }
+    public Body CreateBody()
+    {
+        return PrefabFactory.Instance.CreateBodyPrefab(male).GetComponent<Body>();
+    }
 
-    public void ShowNormalHead() { throw new System.NotImplementedException("SKELETON"); }
+    public void ShowShootingHead()
+    {
+        ShowLook(true);
+    }
+
+    public void ShowNormalHead()
+    {
+        ShowLook(false);
+    }
+
+    private void ShowLook(bool shooting)
+    {
+        if (normalLook != null)
+        {
+            normalLook.SetActive(!shooting);
+        }
+        if (shootingLook != null)
+        {
+            shootingLook.SetActive(shooting);
+        }
+    }
 }

@@ -43,8 +43,11 @@ public class Job
         running = false;
     }
 
+    // The first step waits for the next frame, so a job started while a state machine enters a
+    // state cannot change that state before its other jobs are added.
     private IEnumerator Run()
     {
+        yield return null;
         while (running)
         {
             if (!coroutine.MoveNext())

@@ -6,8 +6,8 @@ public class LevelManager {
     private static Level hostLevel = Level.COUNT;
 
     public static AsyncOperation LoadLevel(Level level) {
-		// Every level except AR is forced to MAP1, so the other cases never run.
-		if (level != Level.AR) {
+		// Every level except AR and the tutorial is forced to MAP1, so the other map cases never run.
+		if (level != Level.AR && level != Level.TUTORIAL) {
 			level = Level.MAP1;
 		}
 

@@ -38,8 +38,8 @@ public class LootArea : MonoBehaviour
 		if (Random.Range(0, 5) == 0)
 		{
 			var dinoType = WorldDinosaur.GetDinosaurTypeForSpawn(reachesSmall, reachesMedium, reachesLarge);
-			// OLD is handled as "no dinosaur available", which falls through to normal loot.
-			if (dinoType != E_DINO_TYPE.OLD)
+			// NONE means "no dinosaur available", which falls through to normal loot.
+			if (dinoType != E_DINO_TYPE.NONE)
 			{
 				var navGroup = E_NAV_GROUP.LARGE;
 				if (dinoType == E_DINO_TYPE.RAPTOR)

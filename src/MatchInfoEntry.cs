@@ -43,8 +43,23 @@ public class MatchInfoEntry : MonoBehaviour
 		return matchInfoEntry;
 	}
 
+	/// <summary>
+	/// Shows this row's scoreboard entry; the AI label shows on bots' rows.
+	/// </summary>
 	public void RefreshVisuals()
 	{
+		foreach (ScoreboardEntry se in MatchManager.Instance().ScoresList())
+		{
+			if (se.player == player && se.aiPhotonViewId == aiPhotonViewId)
+			{
+				nameText.text = se.name;
+				killsText.text = se.kills.ToString();
+				deathsText.text = se.deaths.ToString();
+				pingText.text = se.ping.ToString();
+				aiText.gameObject.SetActive(se.aiPhotonViewId >= 0);
+				return;
+			}
+		}
 	}
 
 	private void SetLayerRecursively(GameObject obj, int newLayer)

@@ -596,6 +596,7 @@ public partial class MatchManager : Photon.PunBehaviour {
 
     int teamCapacity = 1;
     switch(gameType) {
+      case GameType.AR:
       case GameType.SOLO:
         teams = new TeamDefinition[PhotonNetwork.room.MaxPlayers];
       break;
@@ -1236,7 +1237,7 @@ public partial class MatchManager : Photon.PunBehaviour {
   public int RemainingTeams() {
     List<int> teamIds = new List<int>();
     foreach (NetworkedPlayer np in networkedPlayers) {
-      if (np != null && np.HasTeam() && !teamIds.Contains(np.teamId)) {
+      if (np != null && np.HasTeam() && np.IsAlive() && !teamIds.Contains(np.teamId)) {
         teamIds.Add(np.teamId);
       }
     }

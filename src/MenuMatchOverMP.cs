@@ -383,6 +383,15 @@ public class MenuMatchOverMP : Menu {
 		DoResultsMenu ();
 		ResultsSound ();
 	}
+	// Every way off this screen closes it (START, or the next match's CloseAllMenus), so the
+	// prize coins added up here fly to the coin counter then, as MenuCharacter's do.
+	public override void CloseMenu () {
+		base.CloseMenu ();
+		if (numPrizeCoins > 0) {
+			CurrencyUI.Instance().GiveRewardedCoins (numPrizeCoins);
+			numPrizeCoins = 0;
+		}
+	}
 	public static bool noThanksPressed = false;
 
 	public void ResultsSound () {

@@ -1,4 +1,3 @@
-// SKELETON: members only; behaviour still to be written
 using UnityEngine;
 
 /// <summary>
@@ -6,10 +5,47 @@ using UnityEngine;
 /// </summary>
 public class MenuStart : Menu
 {
-    /// <summary>
-    /// Called by the title animation once the title is shown.
-    /// </summary>
-    public void DoStartStuff() { throw new System.NotImplementedException("SKELETON"); }
+    // Badge telling the player there is enough currency to spend (a costume crate costs 100 coins).
+    [SerializeField]
+    private GameObject spendNotification;
 
-    public void CheckSpendNotification() { throw new System.NotImplementedException("SKELETON"); }
+    private const int CRATE_PRICE = 100;
+
+    // The current timed event: its panel, shown once the event arrives, and the time it has left.
+    [SerializeField]
+    private GameObject eventPanel;
+    [SerializeField]
+    private UnityEngine.UI.Text eventTimeText;
+
+    public override void OpenMenu()
+    {
+        base.OpenMenu();
+        CurrencyUI.Instance().UpdateUI();
+        JoinGamePromptController.Instance().SwitchDisplayMode(JoinGamePromptController.DisplayMode.START);
+        // Without a reply from the events server no event arrives, and the panel stays hidden.
+        if (EventManager.Instance != null)
+        {
+            EventManager.Instance.FetchCurrentEventInfo(ShowEvent);
+        }
+    }
+
+    private void ShowEvent(EventManager.EventInfo info)
+    {
+        eventPanel.SetActive(true);
+        eventTimeText.text = Util.TimeToString((float)info.timeRemaining.TotalSeconds, false);
+    }
+
+    /// <summary>
+    /// Called by the title animation once the title is shown. The first call also lets friend
+    /// invites through, which Menu ignores until one call passes first as true.
+    /// </summary>
+    public void DoStartStuff()
+    {
+        StartCoroutine(ProcessDeepLink(true));
+    }
+
+    public void CheckSpendNotification()
+    {
+        spendNotification.SetActive(GameController.numCoins >= CRATE_PRICE);
+    }
 }

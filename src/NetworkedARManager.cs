@@ -448,6 +448,12 @@ public class NetworkedARManager : Photon.PunBehaviour
         action();
     }
 
+    [PunRPC]
+    private void ReceiveSerializedARWorldMap(byte[] worldMapBytes)
+    {
+        HandleSerializedWorldMapping(worldMapBytes);
+    }
+
     void HandleSerializedWorldMapping(byte[] byteArray)
     {
         if (byteArray != null && byteArray.Length > 0)

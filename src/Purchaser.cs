@@ -195,6 +195,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
 	}
 
     public void BuySubscription() {
+        this.BuyProductID(Purchaser.kProductID_diamond_membership);
     }
     
 	public void BuyProductID(string productId)

@@ -11,6 +11,7 @@ public class ShareButton : MonoBehaviour {
     /// </summary>
     public void Share () {
         isSharing = true;
+        ShareSnapshot.Instance().Share();
         StartCoroutine(WaitThenSetNotSharing());
     }
 

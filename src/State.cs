@@ -1,4 +1,5 @@
-// SKELETON: members only; behaviour still to be written
+using System.Collections.Generic;
+
 /// <summary>
 /// A named state of a SimpleFSM holding the jobs that run while it is current.
 /// </summary>
@@ -6,9 +7,28 @@ public class State
 {
     public string name;
 
-    public State(string name) { throw new System.NotImplementedException("SKELETON"); }
+    private readonly List<Job> jobs = new List<Job>();
 
-    public void AddJob(Job job) { throw new System.NotImplementedException("SKELETON"); }
+    public State(string name)
+    {
+        this.name = name;
+    }
 
-    public void ClearJobs() { throw new System.NotImplementedException("SKELETON"); }
+    public void AddJob(Job job)
+    {
+        jobs.Add(job);
+    }
+
+    /// <summary>
+    /// Kills every job of this state and forgets them.
+    /// </summary>
+    public void ClearJobs()
+    {
+        List<Job> killed = new List<Job>(jobs);
+        jobs.Clear();
+        foreach (Job job in killed)
+        {
+            job.Kill();
+        }
+    }
 }

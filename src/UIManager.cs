@@ -1,31 +1,122 @@
-// SKELETON: members only; behaviour still to be written
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The in-match HUD: player list, countdown, kill feed, ping warning and ammo flashes.
 /// </summary>
 public class UIManager : Photon.MonoBehaviour
 {
-    public static UIManager Instance() { throw new System.NotImplementedException("SKELETON"); }
+    // Pings above this many milliseconds show the bad-connection icon.
+    private const int pingWarningThreshold = 300;
 
-    public void HideGameplayUI() { throw new System.NotImplementedException("SKELETON"); }
+    [SerializeField] private GameObject gameplayUI;
+    [SerializeField] private GameObject countdownPanel;
+    [SerializeField] private Text countdownText;
+    [SerializeField] private Image countdownFill;
+    [SerializeField] private Text playersLeftText;
+    [SerializeField] private MatchInfoEntry scoreboardEntry;
+    [SerializeField] private DeathMessageQueue deathMessageQueue;
+    [SerializeField] private GameObject pingWarning;
+    [SerializeField] private Text levelText;
+    // One flash per Weapon.Type, each hiding itself again (ObjectiveMessage).
+    [SerializeField] private GameObject[] dryFireFlashes;
 
-    public void ShowGameplayUI() { throw new System.NotImplementedException("SKELETON"); }
+    private readonly List<MatchInfoEntry> scoreboardRows = new List<MatchInfoEntry>();
 
-    public void RefreshPlayerList(List<ScoreboardEntry> entries) { throw new System.NotImplementedException("SKELETON"); }
+    private static UIManager instance;
 
-    public void UpdateCountdownTimer(float timeLeft, float totalTime) { throw new System.NotImplementedException("SKELETON"); }
+    public static UIManager Instance()
+    {
+        return instance;
+    }
 
-    public void ShowHidePingWarning(int ping) { throw new System.NotImplementedException("SKELETON"); }
+    private void Awake()
+    {
+        instance = this;
+    }
 
-    public void ChangeLevelText() { throw new System.NotImplementedException("SKELETON"); }
+    private void OnDestroy()
+    {
+        if (instance == this)
+        {
+            instance = null;
+        }
+    }
 
-    public void DidDryFire(Weapon.Type type) { throw new System.NotImplementedException("SKELETON"); }
+    public void HideGameplayUI()
+    {
+        gameplayUI.SetActive(false);
+    }
+
+    public void ShowGameplayUI()
+    {
+        gameplayUI.SetActive(true);
+    }
+
+    /// <summary>
+    /// Rebuilds the scoreboard rows from the template row, in the list's order, and shows how
+    /// many players are left.
+    /// </summary>
+    public void RefreshPlayerList(List<ScoreboardEntry> entries)
+    {
+        foreach (MatchInfoEntry row in scoreboardRows)
+        {
+            if (row != null)
+            {
+                Destroy(row.gameObject);
+            }
+        }
+        scoreboardRows.Clear();
+        foreach (ScoreboardEntry se in entries)
+        {
+            scoreboardRows.Add(scoreboardEntry.MakeCopy(se));
+        }
+        playersLeftText.text = entries.Count.ToString();
+    }
+
+    /// <summary>
+    /// Shows whole seconds left and a fill of the time left; the panel hides at zero.
+    /// </summary>
+    public void UpdateCountdownTimer(float timeLeft, float totalTime)
+    {
+        countdownPanel.SetActive(timeLeft > 0f);
+        countdownText.text = Mathf.CeilToInt(Mathf.Max(0f, timeLeft)).ToString();
+        countdownFill.fillAmount = totalTime > 0f ? Mathf.Clamp01(timeLeft / totalTime) : 0f;
+    }
+
+    public void ShowHidePingWarning(int ping)
+    {
+        pingWarning.SetActive(ping > pingWarningThreshold);
+    }
+
+    /// <summary>
+    /// The player's level is the trophy tier reached plus one.
+    /// </summary>
+    public void ChangeLevelText()
+    {
+        levelText.text = (TrophiesManager.trophyUnlocked + 1).ToString();
+    }
+
+    public void DidDryFire(Weapon.Type type)
+    {
+        int index = (int)type;
+        if (index < dryFireFlashes.Length)
+        {
+            dryFireFlashes[index].SetActive(false);
+            dryFireFlashes[index].SetActive(true);
+        }
+    }
 
     [PunRPC]
-    protected void ReportKill(string killerName, string killeeName) { throw new System.NotImplementedException("SKELETON"); }
+    protected void ReportKill(string killerName, string killeeName)
+    {
+        deathMessageQueue.Enqueue(killerName, killeeName);
+    }
 
     [PunRPC]
-    protected void ReportBoundsDeath(string playerName) { throw new System.NotImplementedException("SKELETON"); }
+    protected void ReportBoundsDeath(string playerName)
+    {
+        deathMessageQueue.EnqueueBoundsDeath(playerName);
+    }
 }

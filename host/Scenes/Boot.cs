@@ -4,6 +4,14 @@ using UnityEngine;
 namespace Host.Scenes
 {
     // The boot scene: the game's managers and menus. Its parts are built in the Boot.*.cs files.
+    // BuildCore (Boot.Core.cs) fills the shared fields below before the other parts run. Left to the other parts:
+    // CurrencyUI.startMenuUI (= StartMenu) and Purchaser.settingsMenu (= Settings): BuildEconomy;
+    // TutBut.matchmakingPanel (= MatchmakingPanel), NetworkManagerTorrinex's wiring (= NetworkManager) and the
+    // ConnectionOverlay panels NET shows (= ConnectionOverlay): BuildNetworking;
+    // ArSupportWrapper's AR managers and button (= ArSupport): BuildAr; EffectsManager.effectPrefabs (= Effects):
+    // whoever builds the effect prefabs.
+    // Inside Boot the name Build is the Build() method: write Host.Build.Object(...) or alias it
+    // (Boot.Core.cs has `using Make = Host.Build;`).
     public static partial class Boot
     {
         // Each menu's menuObj by menu type, for the parts that the other Boot files add into the menus.
@@ -11,6 +19,21 @@ namespace Host.Scenes
 
         // Each Menu component by menu type, so the other Boot files can set the fields of the menus they fill.
         public static readonly Dictionary<MenuType, Menu> MenuComponents = new Dictionary<MenuType, Menu>();
+
+        // Parent for boot objects that must survive scene loads but don't call DontDestroyOnLoad themselves
+        // (TrophiesManager, TorrinexTimer, SocialPrize, PerkPrompt, ...): a child of the MenusManager object, which does.
+        public static Transform Persistent;
+
+        // Parent for the menus' shared UI (windows, prompts, overlays); also under the persistent root.
+        public static Transform UI;
+
+        public static MenuStart StartMenu;
+        public static SettingsMenu Settings;
+        public static GameObject MatchmakingPanel;
+        public static NetworkManagerTorrinex NetworkManager;
+        public static ConnectionOverlay ConnectionOverlay;
+        public static ArSupportWrapper ArSupport;
+        public static EffectsManager Effects;
 
         public static void Build()
         {

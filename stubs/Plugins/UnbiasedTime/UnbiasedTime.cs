@@ -5,6 +5,14 @@ public class UnbiasedTime
 {
     private static readonly UnbiasedTime instance = new UnbiasedTime();
 
+    // Stand-in extra, for tests only: added to the clock so that timers of hours can pass; cleared by Engine.Reset.
+    public static TimeSpan TestOffset;
+
+    static UnbiasedTime()
+    {
+        UnityEngine.Engine.OnReset += () => TestOffset = TimeSpan.Zero;
+    }
+
     public static UnbiasedTime Instance
     {
         get { return instance; }
@@ -12,6 +20,6 @@ public class UnbiasedTime
 
     public DateTime Now()
     {
-        return DateTime.UtcNow;
+        return DateTime.UtcNow + TestOffset;
     }
 }

@@ -18,10 +18,8 @@ namespace UnityEngine
             get { return true; }
         }
 
-        public static RuntimePlatform platform
-        {
-            get { return RuntimePlatform.Android; }
-        }
+        // Android by default; settable (extra) so a test can run as another build of the game.
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 
         public static SystemLanguage systemLanguage
         {

@@ -27,7 +27,7 @@ namespace UnityEngine
         // Other parts of the stand-in clear their static state here.
         public static event Action OnReset;
 
-        // One frame: time, Start, physics, Update, coroutines, LateUpdate, scene load, destroys.
+        // One frame: time, Start, physics, Update, coroutines, LateUpdate, OnPostRender, scene load, destroys.
         public static void Step()
         {
             if (s_InStep)
@@ -49,6 +49,7 @@ namespace UnityEngine
                 RunList(s_Updaters, false);
                 RunCoroutines();
                 RunList(s_LateUpdaters, true);
+                RenderCameras();
                 if (s_PendingScene != null)
                     LoadPendingScene();
                 RunDestroys();
@@ -60,6 +61,24 @@ namespace UnityEngine
             finally
             {
                 s_InStep = false;
+            }
+        }
+
+        // Nothing is drawn, but after each enabled camera "renders" its scripts get OnPostRender, as in Unity.
+        static void RenderCameras()
+        {
+            int n = s_Objects.Count;
+            for (int i = 0; i < n; i++)
+            {
+                GameObject go = s_Objects[i];
+                Camera cam = go.m_Destroyed ? null : go.GetComponent<Camera>();
+                if (cam == null || !cam.isActiveAndEnabled)
+                    continue;
+                foreach (Component c in go.m_Components.ToArray())
+                {
+                    if (c is MonoBehaviour && c.m_Notified && !c.m_Destroyed)
+                        Call(c, FindMessage(c.GetType(), "OnPostRender", false), null);
+                }
             }
         }
 
@@ -102,6 +121,7 @@ namespace UnityEngine
             s_InStep = false;
             Application.OpenedURLs.Clear();
             Screen.ResetDefaults();
+            Application.platform = RuntimePlatform.Android;
             PlayerPrefs.s_Data = null;
             OnReset?.Invoke();
         }

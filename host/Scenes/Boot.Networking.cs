@@ -1,0 +1,72 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host.Scenes
+{
+    // The boot scene's networking parts: the network manager's wiring and the lobby manager, the join prompts, the
+    // connection retry, the create-game prompt, the online/offline markers, the tutorial prompt and the solos button.
+    public static partial class Boot
+    {
+        static partial void BuildNetworking()
+        {
+            NetworkManager.gameObject.AddComponent<LobbyManager>();
+            Host.Build.Set(NetworkManager, "connectingPanel", Host.Build.Get<GameObject[]>(ConnectionOverlay, "panels")[0]);
+
+            // The prompts find their controller with GetComponentInParent, so they are its children.
+            GameObject prompts = Host.Build.Object("JoinGamePromptController");
+            Host.Build.Add<JoinGamePromptController>(prompts,
+                ("startPrompt", JoinPrompt(prompts, "StartPrompt", "SideMessage", null)),
+                ("deathPrompt", JoinPrompt(prompts, "DeathPrompt", "SideMessage", (MenuMatchOverMP)MenuComponents[MenuType.MP_MATCH_OVER])),
+                ("bottomPrompt", JoinPrompt(prompts, "BottomPrompt", "BottomMessage", null)));
+
+            // The retry button stays up; the no-connection prompt shows until the first connection.
+            GameObject retry = Host.Build.Object("PhotonConnectButton", UI);
+            Host.Build.Add<PhotonConnectButton>(retry, ("connectivityPrompt", Host.Build.Object("ConnectivityPrompt", retry)),
+                ("connectingPrompt", Host.Build.Object("ConnectingPrompt", retry, false)));
+
+            // Single-player play is offline; the start, join and online menus go back online.
+            Menus[MenuType.SP_LEVEL_SELECT].AddComponent<OfflineMode>();
+            foreach (MenuType type in new[] { MenuType.START, MenuType.FRIENDS, MenuType.MP_JOIN })
+            {
+                Menus[type].AddComponent<OnlineMode>();
+            }
+            Host.Build.Object("OnlineOnly", Menus[MenuType.MP_MATCH_OVER]).AddComponent<DestroyInOfflineMode>();
+
+            GameObject create = Host.Build.Object("CreateGamePrompt", Menus[MenuType.FRIENDS]);
+            Host.Build.Add<CreateGamePrompt>(create, ("promptText", Label(create, "Prompt")),
+                ("publicPrivateToggle", Host.Build.Object("PublicToggle", create).AddComponent<Toggle>()),
+                ("privateGameMessage", Host.Build.Object("PrivateGameMessage", create, false)),
+                ("capacityDropDown", Host.Build.Object("Capacity", create).AddComponent<Dropdown>()),
+                ("killsDropDown", Host.Build.Object("Kills", create).AddComponent<Dropdown>()));
+
+            GameObject tutorial = Host.Build.Object("TutorialPrompt", Menus[MenuType.START]);
+            Host.Build.Add<DestroyIfDoneTutorial>(tutorial);
+            Host.Build.Add<TutBut>(tutorial, ("perkPrompt", Persistent.parent.GetComponentInChildren<PerkPrompt>(true)),
+                ("matchmakingPanel", MatchmakingPanel));
+
+            GameObject solos = Host.Build.Object("SolosButton", MatchmakingPanel);
+            solos.AddComponent<Button>().onClick.AddListener(() => GameModeSelect.Instance().SelectGameMode(0));
+            solos.AddComponent<SolosButton>();
+        }
+
+        // A join prompt whose animator slides it on with "NewGame" and off with "Reset" (the slide-off ends in End).
+        static JoinGamePrompt JoinPrompt(GameObject parent, string name, string style, MenuMatchOverMP deathMenu)
+        {
+            GameObject go = Host.Build.Object(name, parent);
+            RuntimeAnimatorController controller = new RuntimeAnimatorController();
+            controller.State(style + "_Idle", 0f);
+            controller.State(style + "_SlideOn", 0.5f);
+            controller.State(style + "_SlideOff", 0.5f, style + "_Idle").Event(0.5f, "End");
+            controller.OnTrigger(null, "QuickClear", style + "_Idle").OnTrigger(null, "NewGame", style + "_SlideOn")
+                .OnTrigger(style + "_SlideOn", "Reset", style + "_SlideOff");
+            Animator animator = go.AddComponent<Animator>();
+            animator.runtimeAnimatorController = controller;
+            Text message = Label(go, "Message");
+            message.gameObject.AddComponent<Outline>();
+            return Host.Build.Add<JoinGamePrompt>(go, ("deathMenu", deathMenu), ("animator", animator),
+                ("playerName", Label(go, "PlayerName")), ("messageText", message), ("hideObjs", new GameObject[0]),
+                ("buttonImage", Host.Build.Object("JoinButton", go).AddComponent<Image>()),
+                ("iconImage", Host.Build.Object("Icon", go).AddComponent<Image>()));
+        }
+    }
+}

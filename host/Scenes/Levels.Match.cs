@@ -1,0 +1,220 @@
+using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host.Scenes
+{
+    // The match scene "DinoMap1": a flat 100 x 100 map centred on the origin, with the match's managers,
+    // HUD, touch input, camera rig and shrinking zone.
+    public static partial class Levels
+    {
+        public const string MatchScene = "DinoMap1";
+
+        // Scene PhotonView ids of this scene.
+        public const int MatchManagerViewId = 1, ArenaViewId = 2, UIManagerViewId = 3, PlayAreaWallViewId = 4;
+
+        static partial void RegisterMatch()
+        {
+            SceneManager.RegisterScene(MatchScene, BuildMatch);
+        }
+
+        private static void BuildMatch()
+        {
+            Camera camera = BuildCameraRig();
+            Arena arena = BuildArena();
+            Build.Add<NavMeshHandler>(Build.Object("NavMeshHandler"), ("navMeshData", new NavMeshData()));
+            GameObject inputManager = BuildInput(camera);
+            BuildHud(inputManager);
+            BuildZone();
+
+            GameObject templates = Build.Object("Templates", (Transform)null, false);
+            Build.Add<VisibilityController>(Build.Object("VisibilityController"), ("flashMarker", Build.Object("FlashMarker", templates)));
+
+            // The match's own canvas: player and bot counts, room code, join lines.
+            GameObject canvas = MatchCanvas("GameplayCanvas", null);
+            GameObject joinLeavePanel = Build.Object("JoinLeavePanel", canvas);
+            Text joinLeaveEntry = MatchText("JoinLeaveEntry", Build.Object("JoinLeaveTemplates", joinLeavePanel, false));
+            GameObject matchManager = Build.Object("MatchManager");
+            MatchView(matchManager, MatchManagerViewId);
+            Build.Add<MatchManager>(matchManager,
+                ("inputManager", inputManager), ("gameplayCanvas", canvas),
+                ("playersText", MatchText("PlayersText", canvas)), ("numPlayersText", MatchText("NumPlayersText", canvas)),
+                ("botsText", MatchText("BotsText", canvas)), ("numBotsText", MatchText("NumBotsText", canvas)),
+                ("gameText", MatchText("GameText", canvas)),
+                ("joinLeavePanel", joinLeavePanel.transform), ("joinLeaveEntry", joinLeaveEntry),
+                ("joinColor", new Color(0.6f, 1f, 0.6f)), ("leaveColor", new Color(1f, 0.5f, 0.5f)),
+                ("arena", arena));
+        }
+
+        // FollowPlayer rig > arm (CameraShake) > match camera (GameCamera, tagged MainCamera); the zone arrow rides the rig.
+        private static Camera BuildCameraRig()
+        {
+            GameObject rig = Build.Object("FollowPlayer");
+            Build.Add<FollowPlayer>(rig);
+            GameObject arm = Build.Object("CameraArm", rig);
+            arm.transform.localPosition = new Vector3(0f, 16f, -10f);
+            arm.transform.localRotation = Quaternion.Euler(58f, 0f, 0f);
+            GameObject cameraObject = Build.Object("MatchCamera", arm);
+            cameraObject.tag = "MainCamera";
+            Camera camera = Build.Add<Camera>(cameraObject);
+            Build.Add<GameCamera>(cameraObject);
+            Build.Add<CameraShake>(arm, ("cameraTransform", cameraObject.transform), ("maxLocalTranslation", 0.5f), ("maxLocalRotation", 2f),
+                ("settleCurve", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f))));
+
+            GameObject arrow = Build.Object("Arrow", rig);
+            arrow.transform.localPosition = new Vector3(0f, 1.5f, 0f);
+            Build.Add<Arrow>(arrow, ("visual", Build.Object("Pointer", arrow)), ("arrowMessageText", MatchText("ArrowMessage", arrow)),
+                ("pointerMat", new Material(Shader.Find("Standard"))));
+            return camera;
+        }
+
+        // The map corners, twelve loot areas on a grid (rare in the middle), and a wander loop of eight nodes.
+        private static Arena BuildArena()
+        {
+            GameObject arenaObject = Build.Object("Arena");
+            MatchView(arenaObject, ArenaViewId);
+            LootArea[] lootAreas = new LootArea[12];
+            for (int i = 0; i < lootAreas.Length; i++)
+            {
+                GameObject area = Build.Object("LootArea" + i, arenaObject);
+                area.transform.position = new Vector3(-36f + 24f * (i % 4), 0f, -30f + 30f * (i / 4));
+                lootAreas[i] = Build.Add<LootArea>(area, ("rarity", i == 5 || i == 6 ? Rarity.RARE : i % 3 == 0 ? Rarity.UNCOMMON : Rarity.COMMON),
+                    ("radius", 6f), ("reachableBasis", area.transform), ("reachesSmall", true), ("reachesMedium", i % 2 == 0), ("reachesLarge", i == 5));
+            }
+            GameObject loop = Build.Object("AIWanderLoop", arenaObject);
+            Transform[] nodes = new Transform[8];
+            for (int i = 0; i < nodes.Length; i++)
+            {
+                nodes[i] = Build.Object("Node" + i, loop).transform;
+                nodes[i].position = Quaternion.Euler(0f, 45f * i, 0f) * Vector3.forward * 30f;
+            }
+            return Build.Add<Arena>(arenaObject,
+                ("origin", MatchPoint("Origin", arenaObject, -50f, -50f)), ("right", MatchPoint("Right", arenaObject, 50f, -50f)),
+                ("forward", MatchPoint("Forward", arenaObject, -50f, 50f)), ("lootAreas", lootAreas),
+                ("aiWanderLoop", Build.Add<AIWanderLoop>(loop, ("nodes", nodes))),
+                ("defaultSurface", SurfaceType.GRASS), ("clearColor", new Color(0.45f, 0.7f, 0.9f)));
+        }
+
+        // The twin touch sticks on a screen-sized canvas; this object is MatchManager's inputManager.
+        private static GameObject BuildInput(Camera camera)
+        {
+            GameObject canvas = MatchCanvas("InputManager", camera);
+            Transform Mark(string name, float x, float y)
+            {
+                Transform t = Build.Object(name, canvas).transform;
+                t.localPosition = new Vector3(x, y, 0f);
+                return t;
+            }
+            Build.Add<InputManager>(canvas,
+                ("leftThumb", Mark("LeftThumb", 240f, 240f).gameObject), ("leftOrigin", Mark("LeftOrigin", 240f, 240f).gameObject),
+                ("rightThumb", Mark("RightThumb", 1680f, 240f).gameObject), ("rightOrigin", Mark("RightOrigin", 1680f, 240f).gameObject),
+                ("canvasOrigin", Mark("CanvasOrigin", 0f, 0f)), ("canvasRight", Mark("CanvasRight", 1920f, 0f)), ("canvasTop", Mark("CanvasTop", 0f, 1080f)));
+            return canvas;
+        }
+
+        // The HUD (UIManager): countdown, players left, kill feed, messages, scoreboard, ping warning, level, edge markers.
+        private static void BuildHud(GameObject inputManager)
+        {
+            GameObject hud = MatchCanvas("UIManager", null);
+            MatchView(hud, UIManagerViewId);
+            GameObject ui = Build.Object("GameplayUI", hud);
+
+            GameObject countdown = Build.Object("Countdown", ui, false);
+            Image fill = Build.Add<Image>(Build.Object("CountdownFill", countdown));
+
+            GameObject feed = Build.Object("DeathMessage", ui);
+            RuntimeAnimatorController feedStates = new RuntimeAnimatorController();
+            feedStates.State("DeathMessage_Idle", 0.1f);
+            feedStates.State("DeathMessage_On", 2.5f, "DeathMessage_Idle");
+            feedStates.OnTrigger("DeathMessage_Idle", "On", "DeathMessage_On");
+            DeathMessageQueue deathMessages = Build.Add<DeathMessageQueue>(feed, ("animator", MatchAnimator(feed, feedStates)),
+                ("killerText", MatchText("Killer", feed)), ("killeeText", MatchText("Killee", feed)), ("killedText", MatchText("Killed", feed)));
+
+            GameObject messages = Build.Object("MessageQueue", ui);
+            RuntimeAnimatorController messageStates = new RuntimeAnimatorController();
+            messageStates.State("MessageIdle", 0.1f);
+            messageStates.State("MessageOn", 0.5f);
+            messageStates.State("MessageOff", 0.5f, "MessageIdle");
+            messageStates.OnTrigger("MessageIdle", "On", "MessageOn").OnTrigger("MessageOn", "Off", "MessageOff");
+            Build.Add<MessageQueue>(messages, ("animator", MatchAnimator(messages, messageStates)), ("text", MatchText("Message", messages)));
+
+            // The scoreboard list (toggled by its button) holds the template row that RefreshPlayerList copies.
+            GameObject scores = Build.Object("ScoresList", ui, false);
+            GameObject row = Build.Object("ScoreRow", scores, false);
+            Text ai = MatchText("AI", row);
+            ai.text = "AI";
+            MatchInfoEntry scoreRow = Build.Add<MatchInfoEntry>(row, ("visualTransform", row.transform), ("nameText", MatchText("Name", row)),
+                ("killsText", MatchText("Kills", row)), ("deathsText", MatchText("Deaths", row)), ("aiText", ai), ("pingText", MatchText("Ping", row)));
+            Build.Add<ScoresButton>(Build.Object("ScoresButton", ui), ("scoresList", scores), ("inputManager", inputManager));
+
+            GameObject markers = Build.Object("EdgeMarkers", ui);
+            EdgeMarker[] edgeMarkers = new EdgeMarker[3];
+            for (int i = 0; i < edgeMarkers.Length; i++)
+            {
+                GameObject marker = Build.Object("EdgeMarker" + i, markers, false);
+                Build.Add<Image>(marker);
+                edgeMarkers[i] = Build.Add<EdgeMarker>(marker);
+            }
+            Build.Add<EdgeMarkerController>(markers, ("markers", edgeMarkers));
+            Build.Add<XpBar>(Build.Object("XpBar", ui));
+            BuildLootSlots(ui);
+
+            // One out-of-ammo flash per weapon type (MELEE, LIGHT, HEAVY, MEDIUM); each hides itself.
+            GameObject[] flashes = new GameObject[4];
+            for (int i = 0; i < flashes.Length; i++)
+            {
+                flashes[i] = Build.Object("DryFire" + (Weapon.Type)i, ui, false);
+                Build.Add<ObjectiveMessage>(flashes[i], ("text", MatchText("Text", flashes[i])));
+            }
+
+            Build.Add<UIManager>(hud, ("gameplayUI", ui), ("countdownPanel", countdown), ("countdownText", MatchText("CountdownText", countdown)),
+                ("countdownFill", fill), ("playersLeftText", MatchText("PlayersLeft", ui)), ("scoreboardEntry", scoreRow),
+                ("deathMessageQueue", deathMessages), ("pingWarning", Build.Object("PingWarning", ui, false)),
+                ("levelText", MatchText("Level", ui)), ("dryFireFlashes", flashes));
+        }
+
+        // The shrinking zone at the map centre: its wall and the line round the next safe zone.
+        private static void BuildZone()
+        {
+            GameObject zone = Build.Object("PlayAreaWall");
+            MatchView(zone, PlayAreaWallViewId);
+            GameObject line = Build.Object("SafeAreaLine", zone);
+            LineRenderer renderer = Build.Add<LineRenderer>(Build.Object("Line", line));
+            renderer.sharedMaterial = new Material(Shader.Find("Standard"));
+            Build.Add<PlayAreaWall>(zone, ("wall", Build.Object("Wall", zone).transform), ("safeAreaLine", Build.Add<SafeAreaLine>(line)));
+        }
+
+        private static void MatchView(GameObject go, int viewId)
+        {
+            Build.Add<PhotonView>(go).viewID = viewId;
+        }
+
+        private static Transform MatchPoint(string name, GameObject parent, float x, float z)
+        {
+            Transform t = Build.Object(name, parent).transform;
+            t.position = new Vector3(x, 0f, z);
+            return t;
+        }
+
+        private static GameObject MatchCanvas(string name, Camera worldCamera)
+        {
+            GameObject go = Build.Object(name);
+            go.AddComponent<RectTransform>().rect = new Rect(0f, 0f, 1920f, 1080f);
+            Build.Add<Canvas>(go).worldCamera = worldCamera;
+            return go;
+        }
+
+        private static Text MatchText(string name, GameObject parent)
+        {
+            return Build.Add<Text>(Build.Object(name, parent));
+        }
+
+        private static Animator MatchAnimator(GameObject go, RuntimeAnimatorController controller)
+        {
+            Animator animator = Build.Add<Animator>(go);
+            animator.runtimeAnimatorController = controller;
+            return animator;
+        }
+    }
+}

@@ -1,0 +1,249 @@
+using System.Linq;
+using Host;
+using Host.Scenes;
+using UnityEngine;
+using UnityEngine.Analytics;
+using VoxelBusters.NativePlugins;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class BootTests
+    {
+        // First launch up to the start menu: agree to the terms, then run through the intro panels.
+        static TestGame AtStart(string dataPath = null)
+        {
+            var game = new TestGame(dataPath);
+            game.Run("wait 1", "answer gr_428", "wait 1", "press TutorialPanels.NextPanel", "press TutorialPanels.NextPanel",
+                "press TutorialPanels.NextPanel");
+            Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
+            return game;
+        }
+
+        static MenuType[] OpenMenus()
+        {
+            return Boot.Menus.Where(m => m.Value.activeSelf).Select(m => m.Key).ToArray();
+        }
+
+        [Fact]
+        public void J01_TermsDialogShowsLinksComesBackAndAgreeingGoesOn()
+        {
+            using (var game = new TestGame())
+            {
+                game.Run("wait 1");
+                Assert.Equal(new[] { "gr_337", "gr_338", "gr_428" }, NPBinding.UI.OpenDialog.Buttons);
+                game.Run("answer gr_337", "answer gr_338");
+                Assert.Null(NPBinding.UI.OpenDialog);
+                Assert.Equal(new[] { "https://www.studio.example/about/termsofservice" }, Application.OpenedURLs);
+                game.Run("pause", "resume", "wait 1", "answer gr_338");
+                Assert.Equal("https://www.studio.example/about/privacy", Application.OpenedURLs.Last());
+                Assert.False(PlayerPrefs.HasKey("agreedToTOS"));
+
+                game.Run("pause", "resume", "wait 1", "answer gr_428");
+                Assert.Equal(1, PlayerPrefs.GetInt("agreedToTOS"));
+                Assert.Contains(Analytics.events, e => e.name == "AgreedToTOS");
+                Assert.True(Host.Build.Get<GameObject[]>(TutorialPanels.Instance(), "tutorialPanels")[0].activeSelf);
+                game.Run("pause", "resume", "wait 1");
+                Assert.Null(NPBinding.UI.OpenDialog);
+            }
+        }
+
+        [Fact]
+        public void J02_IntroPanelsLeadToStartOnceAndPrefsCarryOver()
+        {
+            string dataPath;
+            using (var game = new TestGame())
+            {
+                dataPath = game.DataPath;
+                game.Run("wait 1", "answer gr_428", "wait 1", "press TutorialPanels.DismissPanel", "wait 1");
+                GameObject[] panels = Host.Build.Get<GameObject[]>(TutorialPanels.Instance(), "tutorialPanels");
+                Assert.True(panels[1].activeSelf);
+                Assert.Equal(MenuType.COUNT, MenusManager.Instance().GetCurMenuType());
+                game.Run("press TutorialPanels.NextPanel", "press TutorialPanels.NextPanel");
+                Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
+                Assert.Equal(1, PlayerPrefs.GetInt("SawTutorialPanels"));
+                Assert.Equal(new[] { "StartedPanelTutorial", "TutorialPanel1", "TutorialPanel2", "FinishedPanelTutorial" },
+                    Analytics.events.Select(e => e.name).Where(n => n.Contains("PanelTutorial") || n.StartsWith("TutorialPanel")));
+            }
+            using (var game = new TestGame(dataPath))
+            {
+                game.Run("wait 1");
+                Assert.Null(NPBinding.UI.OpenDialog);
+                Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
+                Assert.Equal(2, PlayerPrefs.GetInt("numOpens"));
+            }
+        }
+
+        [Fact]
+        public void J03_MenuButtonsAndTransitionKeepOneMenuOpen()
+        {
+            using (var game = AtStart())
+            {
+                foreach (var target in new[] { MenuType.CHARACTER, MenuType.FRIENDS, MenuType.SP_LEVEL_SELECT })
+                {
+                    game.Run("press MenuSwitchButton@" + target + ".OnClick");
+                    Assert.Equal(new[] { target }, OpenMenus());
+                    game.Run("press MenuSwitchButton@START.OnClick");
+                    Assert.Equal(new[] { MenuType.START }, OpenMenus());
+                }
+
+                game.Run("press MenusManager.OpenMenu CHARACTER", "press MenuTransition.DoTransition START");
+                Assert.True(MenuTransition.Instance().IsTransitioning());
+                Assert.Equal(MenuType.CHARACTER, MenusManager.Instance().GetCurMenuType());
+                game.Run("wait 1");
+                Assert.False(MenuTransition.Instance().IsTransitioning());
+                Assert.Equal(new[] { MenuType.START }, OpenMenus());
+                Assert.Equal(MenuType.CHARACTER, MenusManager.lastMenu);
+            }
+        }
+
+        [Theory]
+        [InlineData(MenuType.CHARACTER)]
+        [InlineData(MenuType.FRIENDS)]
+        [InlineData(MenuType.SP_LEVEL_SELECT)]
+        [InlineData(MenuType.MP_JOIN)]
+        public void OpenMenuShowsOnlyThatMenuAndCloseAllHidesTheMenuWorld(MenuType type)
+        {
+            using (var game = AtStart())
+            {
+                game.Run("press MenusManager.OpenMenu " + type);
+                Assert.Equal(new[] { type }, OpenMenus());
+                Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
+                game.Run("press MenusManager.CloseAllMenus");
+                Assert.Empty(OpenMenus());
+                Assert.False(MenuArena.Instance().gameObject.activeSelf);
+                Assert.False(Camera.main.enabled);
+                game.Run("press MenusManager.OpenMenu " + type);
+                Assert.True(Camera.main.enabled);
+                Assert.Equal(new[] { type }, OpenMenus());
+            }
+        }
+
+        [Fact]
+        public void StartMenuLetsAFriendInviteThroughOnceTheTitleHasPlayed()
+        {
+            using (var game = AtStart())
+            {
+                GameController.pendingDeepLink = "app://invite?friendId=F1&name=Ann";
+                game.Run("wait 5");
+                Assert.True(Boot.MatchmakingPanel.activeSelf);
+                Assert.True(NetworkManagerTorrinex.Instance().IsFriend("F1"));
+            }
+        }
+
+        [Fact]
+        public void J32_SettingsCloseOneLevelAtATimeAndKeepPurchasesUnpaid()
+        {
+            using (var game = AtStart())
+            {
+                GameObject bg = Host.Build.Get<GameObject>(Boot.Settings, "settingsBG");
+                GameObject info = Host.Build.Get<GameObject>(Boot.Settings, "info");
+                game.Run("press SettingsMenu.Toggle", "press Button@InfoButton.onClick");
+                Assert.True(info.activeSelf);
+                Assert.False(Host.Build.Get<GameObject>(Boot.Settings, "mainFrame").activeSelf);
+                game.Run("press SettingsMenu.Dismiss");
+                Assert.False(info.activeSelf);
+                Assert.True(bg.activeSelf);
+                game.Run("press SettingsMenu.Dismiss");
+                Assert.False(bg.activeSelf);
+
+                game.Run("press SettingsMenu.ShowPrivacyPolicy", "press SettingsMenu.ShowTOS");
+                Assert.Equal(new[] { "https://www.studio.example/privacy", "https://www.studio.example/termsofservice" },
+                    Application.OpenedURLs.Skip(Application.OpenedURLs.Count - 2));
+                int coins = GameController.numCoins;
+                game.Run("press SettingsMenu.RestorePurchases", "wait 1");
+                Assert.Equal(0, AdController.noAds);
+                Assert.Equal(coins, GameController.numCoins);
+                game.Run("press SettingsMenu.CheckNoAds");
+                Assert.True(Host.Build.Get<GameObject>(Boot.Settings, "noAdButton").activeSelf);
+            }
+        }
+
+        [Fact]
+        public void NoAdsIsKeptAcrossLaunchesAndHidesTheSettingsButton()
+        {
+            string dataPath;
+            using (var game = AtStart())
+            {
+                dataPath = game.DataPath;
+                AdController.Instance().NoAdsPurchased();
+            }
+            using (var game = new TestGame(dataPath))
+            {
+                game.Run("wait 1", "press SettingsMenu.CheckNoAds");
+                Assert.Equal(1, AdController.noAds);
+                Assert.False(Host.Build.Get<GameObject>(Boot.Settings, "noAdButton").activeSelf);
+            }
+        }
+
+        [Fact]
+        public void RewardedVideoIsNeverAvailableUnlessATestSaysSo()
+        {
+            using (var game = AtStart())
+            {
+                game.Run("press MenuSwitchButton@CHARACTER.OnClick", "press AdController.ShowRewardedVideo", "wait 2");
+                Assert.False(AdController.Instance().IsRewardedVideoAvailable());
+                Assert.Equal(0, GameController.numCoins);
+
+                AdController.Instance().testVideoAvailable = true;
+                game.Run("press AdController.ShowRewardedVideo", "wait 5");
+                Assert.Equal(20, GameController.numCoins);
+                Assert.True(Host.Build.Get<GameObject>(ConfirmationWindow.Instance(), "window").activeSelf);
+                Assert.False(AdController.Instance().IsRewardedVideoAvailable());
+            }
+        }
+
+        [Fact]
+        public void J33_SupportMailCarriesTheDeviceInfo()
+        {
+            using (var game = AtStart())
+            {
+                game.Run("press SettingsMenu.Toggle", "press Emailer.SendEmail");
+                string url = Application.OpenedURLs.Last();
+                Assert.StartsWith("mailto:support@studio.example?subject=Support&body=", url);
+                Assert.Contains(System.Uri.EscapeDataString(SystemInfo.deviceModel), url);
+                Assert.DoesNotContain("+", url);
+            }
+        }
+
+        [Theory]
+        [InlineData(1, false)]
+        [InlineData(2, false)]
+        [InlineData(3, true)]
+        [InlineData(7, false)]
+        [InlineData(8, true)]
+        public void J34_RatePromptShowsOnLaunchesThreeEightThirteen(int launch, bool shown)
+        {
+            using (var game = AtStart())
+            {
+                if (launch > 1)
+                {
+                    PlayerPrefs.SetInt("gameLaunchesRateUs", launch - 1);
+                }
+                game.Run("wait 3");
+                Assert.Equal(launch, PlayerPrefs.GetInt("gameLaunchesRateUs"));
+                RateUsPrompt rate = Object.FindObjectOfType<RateUsPrompt>();
+                Assert.Equal(shown, Host.Build.Get<GameObject>(rate, "prompt").activeSelf);
+                if (shown)
+                {
+                    game.Run("press RateUsPrompt.PressedYes");
+                    Assert.Equal(1, PlayerPrefs.GetInt("DidRateUs"));
+                    Assert.Equal("https://store.example/app", Application.OpenedURLs.Last());
+                    Assert.Contains(Analytics.events, e => e.name == "RateUsResponse_Yes");
+                }
+            }
+        }
+
+        [Fact]
+        public void J41_EveryAnalyticsEventCarriesTheGameVersion()
+        {
+            using (var game = AtStart())
+            {
+                var opened = Analytics.events.First(e => e.name == "OpenedApplication");
+                Assert.Equal(0, opened.data["numOpens"]);
+                string version = NetworkManagerTorrinex.Instance().GameVersion();
+                Assert.All(Analytics.events, e => Assert.Equal(version, e.data["gameVersion"]));
+            }
+        }
+    }
+}

@@ -1,0 +1,301 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class LootTests
+    {
+        // A returning player's solo match, run until everyone has spawned and the loot is out.
+        static TestGame InMatch()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(path);
+            File.WriteAllLines(Path.Combine(path, "PlayerPrefs.txt"), new[] { "i\tagreedToTOS\t1", "i\tSawTutorialPanels\t1", "i\tdidTutorial\t1" });
+            var game = new TestGame(path);
+            game.Run("wait 2", "press MenuSwitchButton@SP_LEVEL_SELECT.OnClick", "press DifficultySelect.SelectDifficulty 0", "wait 11");
+            Assert.True(NetworkedPlayer.myPlayer.IsAlive());
+            return game;
+        }
+
+        static NetworkedPlayer Me
+        {
+            get { return NetworkedPlayer.myPlayer; }
+        }
+
+        // Lays a pickup 3 units to the right of the local player.
+        static T Beside<T>(T pickup) where T : WorldPickup
+        {
+            pickup.Drop(Me.transform.position + Vector3.right * 3f, Quaternion.identity);
+            return pickup;
+        }
+
+        // The local player walks right for half a second (into what lies beside it) and stops.
+        static void WalkRight(TestGame game)
+        {
+            game.Run("touch 240 240", "drag 340 240", "wait 0.5", "release", "wait 0.1");
+        }
+
+        static int Ammo(Weapon.Type type)
+        {
+            return Build.Get<int>(Me, type.ToString().ToLower() + "Ammo");
+        }
+
+        // Replaces the three missions with started ones of these goals and returns them.
+        static MissionsManager.Mission[] Missions(params MissionGoal[] goals)
+        {
+            MissionsManager.Mission[] missions = Build.Get<MissionsManager.Mission[]>(MissionsManager.Instance(), "activeMissions");
+            for (int i = 0; i < goals.Length; i++)
+            {
+                missions[i] = new MissionsManager.Mission(i, goals[i], MissionScope.GLOBAL, 5) { started = true };
+            }
+            return missions;
+        }
+
+        static bool[] Arrows(Component slot, string stat)
+        {
+            return Build.Get<Image[]>(slot, stat).Select(i => i.enabled).ToArray();
+        }
+
+        [Fact]
+        public void J13_WalkingOntoLootComparesItAndTheButtonTakesItWhileBotsLootToo()
+        {
+            using (var game = InMatch())
+            {
+                MissionsManager.Mission[] missions = Missions(MissionGoal.EQUIP_SHOTGUN, MissionGoal.EQUIP_CHEST, MissionGoal.HEALS);
+                WeaponSlot weaponSlot = Object.FindObjectOfType<WeaponSlot>();
+                WeaponPickup gun = Beside(WeaponPickup.CreateRandom(Rarity.RARE, Weapon.Type.MEDIUM));
+                WalkRight(game);
+                Assert.Same(gun, weaponSlot.currentComparisonPickup);
+                Assert.Equal(new[] { true, false, false }, Arrows(weaponSlot, "damageStatImages"));
+                Assert.True(Object.FindObjectOfType<WeaponComparisonButton>().GetComponentInChildren<Image>() != null);
+
+                game.Run("press WeaponComparisonButton.OnPress", "wait 1");
+                Assert.True(gun.IsHidden());
+                Assert.Same(gun.gunDescriptor, Me.GunDescriptors()[2]);
+                Assert.Equal(gun.gunDescriptor.capacity, Ammo(Weapon.Type.MEDIUM));
+                Assert.Null(weaponSlot.currentComparisonPickup);
+                Assert.Equal(1, missions[0].goalProgress);
+
+                // Armour: compared with nothing worn, then worn.
+                ClothingSlot clothingSlot = Object.FindObjectOfType<ClothingSlot>();
+                ClothingPickup vest = Beside(ClothingPickup.CreateRandom(Rarity.COMMON, Clothing.Type.BODY_ARMOR));
+                WalkRight(game);
+                Assert.Same(vest, clothingSlot.currentComparisonPickup);
+                Assert.Equal(vest.descriptor.armorStat > 0f, Arrows(clothingSlot, "armorStatImages")[0]);
+                game.Run("press ClothingComparisonButton.OnPress", "wait 1");
+                Assert.True(vest.IsHidden());
+                Assert.Same(vest.descriptor, Me.ClothingDescriptors()[1]);
+                Assert.Equal(1, missions[1].goalProgress);
+
+                // Ammo and health are taken on contact.
+                int light = Ammo(Weapon.Type.LIGHT);
+                AmmoPickup ammo = Beside(AmmoPickup.Create(Weapon.Type.LIGHT, false));
+                WalkRight(game);
+                Assert.Equal(light + ammo.amount, Ammo(Weapon.Type.LIGHT));
+                Assert.True(ammo.IsHidden());
+                HealthPickup health = Beside(HealthPickup.Create());
+                WalkRight(game);
+                Assert.True(health.IsHidden());
+                Assert.Equal(1, missions[2].goalProgress);
+
+                game.Run("wait 20");
+                Assert.Contains(Object.FindObjectsOfType<AIPlayer>(), b => b.GunDescriptors().Any(d => d != null && d.type != Weapon.Type.MELEE));
+            }
+        }
+
+        [Fact]
+        public void ACrateHandsOutEachKindOfAmmoOnce()
+        {
+            using (var game = InMatch())
+            {
+                CratePickup crate = CratePickup.Create();
+                crate.photonView.RPC("SetAmmo", PhotonTargets.All, true, false, true);
+                Beside(crate);
+                int[] before = { Ammo(Weapon.Type.LIGHT), Ammo(Weapon.Type.MEDIUM), Ammo(Weapon.Type.HEAVY) };
+                WalkRight(game);
+                Assert.Equal(new[] { before[0] + 18, before[1], before[2] + 5 }, new[] { Ammo(Weapon.Type.LIGHT), Ammo(Weapon.Type.MEDIUM), Ammo(Weapon.Type.HEAVY) });
+                Assert.False(crate.lightAmmo || crate.heavyAmmo);
+
+                game.Run("touch 240 240", "drag 140 240", "wait 1", "release");
+                WalkRight(game);
+                Assert.Equal(before[0] + 18, Ammo(Weapon.Type.LIGHT));
+            }
+        }
+
+        [Theory]
+        [InlineData(Weapon.Type.LIGHT, 18)]
+        [InlineData(Weapon.Type.MEDIUM, 8)]
+        [InlineData(Weapon.Type.HEAVY, 5)]
+        public void AnAmmoPileGivesItsRoundsOnce(Weapon.Type type, int amount)
+        {
+            using (var game = InMatch())
+            {
+                int before = Ammo(type);
+                AmmoPickup pile = AmmoPickup.Create(type, false);
+                pile.PickUp(Me.photonView.viewID);
+                pile.PickUp(Me.photonView.viewID);
+                Assert.Equal(before + amount, Ammo(type));
+            }
+        }
+
+        [Fact]
+        public void ATakenPickupCanOnlyBeTakenAgainOutOfACrate()
+        {
+            using (var game = InMatch())
+            {
+                WeaponPickup gun = WeaponPickup.CreateRandom(Rarity.COMMON, Weapon.Type.HEAVY);
+                gun.PickUp(Me.photonView.viewID);
+                int heavy = Ammo(Weapon.Type.HEAVY);
+                gun.PickUp(Me.photonView.viewID);
+                Assert.Equal(heavy, Ammo(Weapon.Type.HEAVY));
+
+                CratePickup crate = CratePickup.Create();
+                crate.AddPickup(gun.photonView.viewID);
+                gun.PickUp(Me.photonView.viewID);
+                Assert.Equal(heavy + gun.gunDescriptor.capacity, Ammo(Weapon.Type.HEAVY));
+                Assert.Empty(crate.contents);
+                Assert.Equal(-1, gun.crateId);
+            }
+        }
+
+        [Fact]
+        public void RandomLootRespectsTheBlacklistAndAnyMeansOneOfTheArmourKinds()
+        {
+            using (var game = InMatch())
+            {
+                ClothingPickup any = ClothingPickup.CreateRandom(Rarity.COUNT, Clothing.Type.COUNT);
+                Assert.Contains(any.descriptor.type, new[] { Clothing.Type.SHOES, Clothing.Type.LEG_ARMOR, Clothing.Type.HEAD_ARMOR, Clothing.Type.BODY_ARMOR });
+
+                ServerSideSettings settings = ServerSideSettings.CurrentSettings();
+                string[] blacklist = settings.itemBlacklist;
+                settings.itemBlacklist = PrefabFactory.Instance.clothingEntries.Concat(PrefabFactory.Instance.weaponEntries).Select(e => e.id).ToArray();
+                try
+                {
+                    Assert.Null(ClothingPickup.CreateRandom(Rarity.RARE, Clothing.Type.SHOES));
+                    Assert.Null(WeaponPickup.CreateRandom(Rarity.RARE));
+                }
+                finally
+                {
+                    settings.itemBlacklist = blacklist;
+                }
+            }
+        }
+
+        [Theory]
+        [InlineData(0.5f, 0.5f, 0f, 0f, 0.5f, 0.5f)]
+        [InlineData(-0.3f, 1.4f, -50f, 50f, 0f, 1f)]
+        [InlineData(0.25f, 0f, -25f, -50f, 0.25f, 0f)]
+        public void NormalizedMapPointsBecomeWalkableWorldPointsInsideTheMap(float x, float y, float worldX, float worldZ, float outX, float outY)
+        {
+            using (var game = InMatch())
+            {
+                Vector2 walkable;
+                Vector3 world = Arena.Current().NormalizedPositionToWalkablePosition(new Vector2(x, y), out walkable, E_NAV_GROUP.HUMAN);
+                Assert.Equal(new Vector3(worldX, 0f, worldZ), world);
+                Assert.Equal(new Vector2(outX, outY), walkable);
+            }
+        }
+
+        [Fact]
+        public void J14_APlayerMountsADinoItWalksIntoAndRidesItUntilItIsSpent()
+        {
+            using (var game = InMatch())
+            {
+                WorldDinosaur raptor = WorldDinosaur.Create(E_DINO_TYPE.RAPTOR);
+                raptor.Drop(Me.transform.position + Vector3.right * 3f, Quaternion.identity, raptor.basePrefab.startingHealth);
+                WalkRight(game);
+                Assert.Same(raptor, Me.currentDino);
+                Assert.Equal(E_NAV_GROUP.SMALL, Me.navGroup);
+                game.Run("wait 1");
+                Assert.True(raptor.IsHidden());
+
+                Vector3 from = Me.transform.position;
+                game.Run("touch 240 240", "drag 240 340", "wait 1", "release");
+                Assert.True(Me.transform.position.z > from.z + 2f);
+
+                // Hits wear the dino down first; when it is spent the rider is put down where it is.
+                int shooter = Object.FindObjectOfType<AIPlayer>().photonView.viewID;
+                for (int i = 0; i < 2; i++)
+                {
+                    Me.photonView.RPC("HitCheck", PhotonTargets.All, 1f, Vector3.zero, Vector3.forward, shooter, shooter, Weapon.Effect.NONE);
+                }
+                game.Run("wait 0.1");
+                Assert.False(Me.IsOnDino());
+                Assert.Equal(1f, Me.health);
+                Assert.True(raptor.IsHidden());
+                Assert.Equal(new Vector3(Me.transform.position.x, 0f, Me.transform.position.z), raptor.transform.position);
+            }
+        }
+
+        [Fact]
+        public void LootAreasSpawnNoDinoBeyondTheLimitAndBotsRideTheOnesThereAre()
+        {
+            using (var game = InMatch())
+            {
+                // Area 1 reaches only small ground: with all eight raptors out, its rolls give loot, never a ninth.
+                while (Object.FindObjectsOfType<WorldDinosaur>().Count(d => d.dinoType == E_DINO_TYPE.RAPTOR) < 8)
+                {
+                    WorldDinosaur.Create(E_DINO_TYPE.RAPTOR).Drop(new Vector3(0f, 0f, 20f), Quaternion.identity, 1f);
+                }
+                Assert.Equal(E_DINO_TYPE.NONE, WorldDinosaur.GetDinosaurTypeForSpawn(true, false, false));
+                int loot = Object.FindObjectsOfType<WorldPickup>().Length;
+                for (int i = 0; i < 40; i++)
+                {
+                    Arena.Current().lootAreas[1].SpawnLoot(LootArea.LootType.WEAPONS);
+                }
+                Assert.Equal(8, Object.FindObjectsOfType<WorldDinosaur>().Count(d => d.dinoType == E_DINO_TYPE.RAPTOR));
+                Assert.True(Object.FindObjectsOfType<WorldPickup>().Length > loot + 20);
+
+                for (int i = 0; i < 60 && !Object.FindObjectsOfType<AIPlayer>().Any(b => b.IsOnDino()); i++)
+                {
+                    game.Run("wait 1");
+                }
+                AIPlayer rider = Object.FindObjectsOfType<AIPlayer>().First(b => b.IsOnDino());
+                Assert.True(rider.currentDino.IsHidden());
+            }
+        }
+
+        [Fact]
+        public void ARiddenDinoAttacksOnlyWhileItsModelIsOut()
+        {
+            using (var game = InMatch())
+            {
+                BaseDinosaur model = Object.Instantiate(WorldDinosaur.Create(E_DINO_TYPE.REX).basePrefab);
+                Assert.True(model.CanAttack());
+                model.gameObject.SetActive(false);
+                Assert.False(model.CanAttack());
+            }
+        }
+    }
+}
+namespace Game.Tests
+{
+    public class LootScratch
+    {
+        private readonly Xunit.Abstractions.ITestOutputHelper log;
+        public LootScratch(Xunit.Abstractions.ITestOutputHelper log) { this.log = log; }
+        [Theory]
+        [InlineData(1)][InlineData(2)][InlineData(3)][InlineData(4)][InlineData(5)][InlineData(6)]
+        public void Dbg(int run)
+        {
+            var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(path);
+            System.IO.File.WriteAllLines(System.IO.Path.Combine(path, "PlayerPrefs.txt"), new[] { "i\tagreedToTOS\t1", "i\tSawTutorialPanels\t1", "i\tdidTutorial\t1" });
+            using (var game = new TestGame(path))
+            {
+                game.Run("wait 2", "press MenuSwitchButton@SP_LEVEL_SELECT.OnClick", "press DifficultySelect.SelectDifficulty 0", "wait 11");
+                foreach (var b in Object.FindObjectsOfType<AIPlayer>())
+                    WorldDinosaur.Create(E_DINO_TYPE.RAPTOR).Drop(b.transform.position + Vector3.forward * 4f, Quaternion.identity, 1f);
+                int i = 0;
+                for (; i < 60 && !Object.FindObjectsOfType<AIPlayer>().Any(b => b.IsOnDino()); i++) game.Run("wait 1");
+                log.WriteLine($"run {run}: {i} needgun={Object.FindObjectsOfType<AIPlayer>().Count(b => b.NeedsGun())} me={(NetworkedPlayer.myPlayer != null)}");
+            }
+        }
+    }
+}

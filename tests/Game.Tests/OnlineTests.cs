@@ -1,0 +1,289 @@
+using System.Linq;
+using ExitGames.Client.Photon;
+using Host.Scenes;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class OnlineTests
+    {
+        // A returning player (terms agreed, intro seen) on the start menu, online in the lobby.
+        static TestGame AtStart(string dataPath = null)
+        {
+            var game = new TestGame(dataPath);
+            PlayerPrefs.SetInt("agreedToTOS", 1);
+            PlayerPrefs.SetInt("SawTutorialPanels", 1);
+            game.Run("wait 4");
+            Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
+            Assert.True(PhotonNetwork.insideLobby);
+            return game;
+        }
+
+        static Hashtable Props(int gameType, string creator, string creatorFriendId = null)
+        {
+            return new Hashtable { { "map", 0 }, { "gameType", gameType }, { "creator", creator }, { "creatorFriendId", creatorFriendId } };
+        }
+
+        static JoinGamePrompt Prompt(string name)
+        {
+            return Object.FindObjectsOfType<JoinGamePrompt>().Single(p => p.name == name);
+        }
+
+        static string Shown(JoinGamePrompt prompt, string text)
+        {
+            Animator animator = Host.Build.Get<Animator>(prompt, "animator");
+            return animator.GetCurrentAnimatorStateInfo(0).IsName("SideMessage_SlideOn") ? Host.Build.Get<UnityEngine.UI.Text>(prompt, text).text : null;
+        }
+
+        static void AssertMatchRoom(int gameType)
+        {
+            Room room = PhotonNetwork.room;
+            Assert.Equal(12, room.MaxPlayers);
+            Assert.Contains((int)room.CustomProperties["map"], new[] { 0, 1, 2 });
+            Assert.Equal(gameType, room.CustomProperties["gameType"]);
+            Assert.Equal(PlayerPrefs.GetString("playerName"), room.CustomProperties["creator"]);
+            Assert.Equal(PhotonNetwork.player.UserId, room.CustomProperties["creatorFriendId"]);
+        }
+
+        [Fact]
+        public void J39_RetryReconnectsAndHidesPromptsAndMenusSwitchTheNetworkMode()
+        {
+            using (TestGame game = AtStart())
+            {
+                PhotonConnectButton retry = Object.FindObjectOfType<PhotonConnectButton>();
+                GameObject connectivity = Host.Build.Get<GameObject>(retry, "connectivityPrompt");
+                GameObject connecting = Host.Build.Get<GameObject>(retry, "connectingPrompt");
+                Assert.False(connectivity.activeSelf);
+
+                retry.OnClick();
+                Assert.True(connecting.activeSelf);
+                Assert.True(PhotonNetwork.connecting);
+                game.Run("wait 0.1");
+                Assert.False(connecting.activeSelf);
+                Assert.True(PhotonNetwork.insideLobby);
+
+                game.Run("press MenuSwitchButton@SP_LEVEL_SELECT.OnClick");
+                Assert.True(NetworkManagerTorrinex.IsInOfflineMode());
+                GameObject results = Boot.Menus[MenuType.MP_MATCH_OVER];
+                results.SetActive(true);
+                game.Run("wait 0.1");
+                Assert.DoesNotContain(results.GetComponentsInChildren<Transform>(true), t => t.name == "OnlineOnly");
+                results.SetActive(false);
+                game.Run("press MenuSwitchButton@START.OnClick", "wait 0.1");
+                Assert.False(NetworkManagerTorrinex.IsInOfflineMode());
+                Assert.True(PhotonNetwork.insideLobby);
+            }
+        }
+
+        // Quick play creates the online room, loads the match and plays it by the online rules.
+        [Theory]
+        [InlineData(false, Difficulty.EASY)]
+        [InlineData(true, Difficulty.HARD)]
+        public void J04_QuickPlayCreatesAndPlaysTheOnlineMatch(bool playedBefore, Difficulty difficulty)
+        {
+            using (TestGame game = AtStart())
+            {
+                if (playedBefore)
+                {
+                    PlayerPrefs.SetInt("hasPlayedFirstGame", 1);
+                }
+                game.Run("press MenuSwitchButton@MP_JOIN.OnClick", "wait 0.1");
+                AssertMatchRoom((int)GameType.SOLO);
+                Assert.Single(PhotonServer.Rooms);
+
+                game.Run("wait 1");
+                Assert.NotNull(MatchManager.Instance());
+                Assert.Equal(difficulty, GameController.difficulty);
+                game.Run("wait 32", "pause", "wait 1");
+                Assert.Equal(MenuType.MP_MATCH_OVER, MenusManager.Instance().GetCurMenuType());
+                Assert.Equal(1, GameController.playerStats.onlineMatches);
+                Assert.Equal(0, GameController.playerStats.offlineMatches);
+            }
+        }
+
+        // Duo and squad: the player's team is filled with AI teammates placed near the player; once it is out, the
+        // results rank it among the teams.
+        [Theory]
+        [InlineData(GameType.DUO, 2)]
+        [InlineData(GameType.SQUAD, 4)]
+        public void J06_TeamModesPutAiTeammatesNearThePlayer(GameType type, int teamSize)
+        {
+            using (TestGame game = AtStart())
+            {
+                try
+                {
+                    game.Run("press GameModeSelect.SelectGameMode " + (int)type, "wait 0.1");
+                    AssertMatchRoom((int)type);
+                    game.Run("wait 33");
+                    NetworkedPlayer me = NetworkedPlayer.myPlayer;
+                    NetworkedPlayer[] team = Object.FindObjectsOfType<NetworkedPlayer>().Where(p => p.IsTeammate(me)).ToArray();
+                    Assert.Equal(teamSize, team.Length);
+                    Vector2 mine = Arena.Current().WorldPositionToNormalizedPosition(me.nextSpawnPosition);
+                    Assert.All(team, p => Assert.True((Arena.Current().WorldPositionToNormalizedPosition(p.nextSpawnPosition) - mine).magnitude < 0.15f));
+
+                    int teamsLeft = MatchManager.Instance().RemainingTeams();
+                    foreach (NetworkedPlayer p in team)
+                    {
+                        p.photonView.RPC("Die", PhotonTargets.All, Vector3.down, 0f);
+                    }
+                    game.Run("wait 5");
+                    Assert.Equal(MenuType.MP_MATCH_OVER, MenusManager.Instance().GetCurMenuType());
+                    Assert.Equal(teamsLeft + "/" + MatchManager.Instance().Totalteams(), Object.FindObjectsOfType<UnityEngine.UI.Text>().Single(t => t.name == "rankValueText").text);
+                }
+                finally
+                {
+                    GameController.SelectedGameType = GameType.SOLO;
+                }
+            }
+        }
+
+        [Theory]
+        [InlineData(GameType.SOLO, "solo")]
+        [InlineData(GameType.DUO, "duo")]
+        [InlineData(GameType.SQUAD, null)]
+        public void J06_QuickPlayJoinsAnOpenRoomOfTheSelectedGameType(GameType type, string joined)
+        {
+            using (TestGame game = AtStart())
+            {
+                PhotonServer.AddRoom("full duo", 12, 12, Props((int)GameType.DUO, "A"));
+                PhotonServer.AddRoom("solo", 12, 3, Props((int)GameType.SOLO, "B"));
+                PhotonServer.AddRoom("duo", 12, 3, Props((int)GameType.DUO, "C"));
+                GameController.SelectedGameType = type;
+                try
+                {
+                    game.Run("press MenuSwitchButton@MP_JOIN.OnClick", "wait 0.1");
+                }
+                finally
+                {
+                    GameController.SelectedGameType = GameType.SOLO;
+                }
+                Assert.Equal((int)type, PhotonNetwork.room.CustomProperties["gameType"]);
+                if (joined != null)
+                {
+                    Assert.Equal(joined, PhotonNetwork.room.Name);
+                }
+                else
+                {
+                    AssertMatchRoom((int)type);
+                }
+            }
+        }
+
+        [Theory]
+        [InlineData(true, true, true)]
+        [InlineData(false, true, false)]
+        [InlineData(true, false, false)]
+        public void J07_ANewOpenRoomRaisesAJoinPromptWhoseJoinEntersIt(bool doJoinPrompts, bool invites, bool prompted)
+        {
+            using (TestGame game = AtStart())
+            {
+                ServerSideSettings.CurrentSettings().doJoinPrompts = doJoinPrompts;
+                GameController.gameInvites = invites;
+                try
+                {
+                    PhotonServer.AddRoom("RexRoom", 12, 3, Props(0, "Rex"));
+                    game.Run("wait 1");
+                }
+                finally
+                {
+                    ServerSideSettings.CurrentSettings().doJoinPrompts = true;
+                }
+                JoinGamePrompt prompt = Prompt("StartPrompt");
+                Assert.Equal(prompted ? "Rex" : null, Shown(prompt, "playerName"));
+                if (prompted)
+                {
+                    game.Run("press JoinGamePrompt@StartPrompt.Join", "wait 0.1");
+                    Assert.Equal("RexRoom", PhotonNetwork.room.Name);
+                }
+            }
+        }
+
+        // A friend's public room is prompted as the friend's game; a private one as a lobby invite, joined as a party.
+        [Theory]
+        [InlineData(true, "gr_162", null)]
+        [InlineData(false, "gr_287", "RexRoom")]
+        public void FriendInARoomRaisesAFriendPromptOrALobbyInvite(bool visible, string message, string partyId)
+        {
+            using (TestGame game = AtStart())
+            {
+                NetworkManagerTorrinex.Instance().AddFriend("F1", "Rex");
+                PhotonServer.AddRoom("RexRoom", 12, 3, Props(0, "Rex", "F1"), true, visible);
+                PhotonServer.SetFriendOnline("F1", "RexRoom");
+                game.Run("wait 2");
+                JoinGamePrompt prompt = Prompt("StartPrompt");
+                Assert.Equal("Rex", Shown(prompt, "playerName"));
+                Assert.Equal(message, Shown(prompt, "messageText"));
+
+                game.Run("press JoinGamePrompt@StartPrompt.Join", "wait 0.1");
+                Assert.Equal("RexRoom", PhotonNetwork.room.Name);
+                Assert.Equal(partyId, PhotonNetwork.player.CustomProperties["partyId"]);
+            }
+        }
+
+        [Fact]
+        public void J08_FriendInviteLinkAddsTheFriendAndOpensMatchmaking()
+        {
+            string dataPath;
+            using (TestGame game = AtStart())
+            {
+                dataPath = game.DataPath;
+                GameController.pendingDeepLink = "dinos://invite?friendId=F1&name=Rex%20T";
+                game.Run("resume", "wait 1.5");
+                Assert.True(NetworkManagerTorrinex.Instance().IsFriend("F1"));
+                Assert.True(Boot.MatchmakingPanel.activeSelf);
+            }
+            using (new TestGame(dataPath))
+            {
+                Assert.True(NetworkManagerTorrinex.Instance().IsFriend("F1"));
+                Assert.False(NetworkManagerTorrinex.Instance().IsFriend("F2"));
+            }
+        }
+
+        [Fact]
+        public void J09_NamedPrivateGameIsFilteredAndCreated()
+        {
+            using (TestGame game = AtStart())
+            {
+                game.Run("press MenuSwitchButton@FRIENDS.OnClick", "press CreateGamePrompt.SetGameName shit game",
+                    "press CreateGamePrompt.SetPublicPrivate False", "press CreateGamePrompt.Launch", "wait 0.1");
+                Assert.Matches(@"^\*{4}_game\d{3}$", PhotonNetwork.room.Name);
+                Assert.False(PhotonServer.Rooms.Single().IsVisible);
+                AssertMatchRoom((int)GameType.SOLO);
+            }
+        }
+
+        [Fact]
+        public void AJoinThatCannotBeMadeWaitsForTheConnectionOrFallsBackToQuickPlay()
+        {
+            using (TestGame game = AtStart())
+            {
+                NetworkManagerTorrinex.Instance().Disconnect();
+                NetworkManagerTorrinex.Instance().JoinGame("gone", false, false);
+                Assert.True(PhotonNetwork.connecting);
+                game.Run("wait 0.2");
+                AssertMatchRoom((int)GameType.SOLO);
+            }
+        }
+
+        // Offline, quick play and the tutorial are local rooms; the tutorial puts an online player back online after it.
+        [Fact]
+        public void OfflineGamesAndTheTutorialAreLocalRooms()
+        {
+            using (TestGame game = AtStart())
+            {
+                game.Run("press TutBut.OnPressed True");
+                Assert.True(PhotonNetwork.offlineMode);
+                Assert.Equal((int)Level.TUTORIAL, PhotonNetwork.room.CustomProperties["map"]);
+                PhotonNetwork.LeaveRoom();
+                game.Run("wait 0.1");
+                Assert.True(PhotonNetwork.insideLobby);
+
+                game.Run("press MenuSwitchButton@SP_LEVEL_SELECT.OnClick");
+                NetworkManagerTorrinex.Instance().JoinRandomGame(false);
+                Assert.True(PhotonNetwork.offlineMode);
+                AssertMatchRoom((int)GameType.SOLO);
+            }
+        }
+    }
+}

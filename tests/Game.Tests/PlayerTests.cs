@@ -1,0 +1,372 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class PlayerTests
+    {
+        // A returning player starts a solo match from the single-player menu; it runs until everyone has spawned.
+        static TestGame InMatch(int difficulty = 1)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(path);
+            File.WriteAllLines(Path.Combine(path, "PlayerPrefs.txt"), new[] { "i\tagreedToTOS\t1", "i\tSawTutorialPanels\t1" });
+            var game = new TestGame(path);
+            game.Run("wait 2", "press MenuSwitchButton@SP_LEVEL_SELECT.OnClick", "press DifficultySelect.SelectDifficulty " + difficulty, "wait 11");
+            Assert.True(MatchManager.InGame());
+            Assert.True(NetworkedPlayer.myPlayer.IsAlive());
+            return game;
+        }
+
+        static AIPlayer[] Bots()
+        {
+            return UnityEngine.Object.FindObjectsOfType<AIPlayer>().Where(b => b.IsAlive()).OrderBy(b => b.photonView.viewID).ToArray();
+        }
+
+        // Puts a player somewhere, moving a bot's agent with it.
+        static void Place(NetworkedPlayer player, Vector3 position)
+        {
+            AIPlayer bot = player as AIPlayer;
+            if (bot != null)
+            {
+                bot.navAgent.Warp(position);
+            }
+            player.transform.position = position;
+        }
+
+        static void Hit(NetworkedPlayer target, NetworkedPlayer shooter, float damage, Weapon.Effect effect = Weapon.Effect.NONE)
+        {
+            target.photonView.RPC("HitCheck", PhotonTargets.All, damage, Vector3.zero, Vector3.forward, shooter.photonView.viewID, shooter.AiPhotonViewId(), effect);
+        }
+
+        static void Arm(NetworkedPlayer player, Weapon.Type type)
+        {
+            WeaponPickup gun = WeaponPickup.CreateRandom(Rarity.COMMON, type);
+            gun.photonView.RPC("PickUp", PhotonTargets.MasterClient, player.photonView.viewID);
+        }
+
+        static T Field<T>(object target, string name)
+        {
+            return Build.Get<T>(target, name);
+        }
+
+        [Theory]
+        [InlineData(Difficulty.EASY, 0.9f, 0.3f, 2f)]
+        [InlineData(Difficulty.MEDIUM, 1f, 0.6f, 1f)]
+        [InlineData(Difficulty.HARD, 2f, 0.8f, 0.5f)]
+        [InlineData(Difficulty.PRO, 12f, 0.8f, 0f)]
+        public void J05_ASoloMatchAtEachDifficultyGivesTheBotsItsAimHealThresholdAndFireDelay(Difficulty difficulty, float aim, float heal, float fireDelay)
+        {
+            using (InMatch((int)difficulty))
+            {
+                Assert.True(PhotonNetwork.offlineMode);
+                Assert.Equal(difficulty, GameController.difficulty);
+                AIPlayer[] bots = Bots();
+                Assert.NotEmpty(bots);
+                foreach (AIPlayer bot in bots)
+                {
+                    Assert.Equal(new[] { aim, heal, fireDelay },
+                        new[] { Field<float>(bot, "aimStrength"), Field<float>(bot, "healThreshold"), Field<float>(bot, "fireDelay") });
+                }
+            }
+        }
+
+        [Fact]
+        public void J12_TouchMovesAimsFiresAndTapsAnAttack()
+        {
+            using (var game = InMatch())
+            {
+                NetworkedPlayer me = NetworkedPlayer.myPlayer;
+                foreach (AIPlayer bot in Bots())
+                {
+                    Place(bot, new Vector3(45f, 0f, 45f));
+                }
+                Place(me, Vector3.zero);
+
+                // The left half moves at run speed: a drag up the screen walks away from the camera (+z, a little
+                // to the left, where the finger is).
+                game.Run("touch 400 500", "drag 400 700", "wait 1", "release");
+                Vector3 moved = me.transform.position;
+                Assert.InRange(moved.magnitude, 3.5f, 4.5f);
+                Assert.InRange(Vector3.Angle(moved, Vector3.forward), 5f, 30f);
+
+                // The right half aims where it is dragged and fires while held.
+                game.Run("touch 1400 500", "drag 1600 500", "wait 0.2");
+                Assert.True(me.fireEffect.IsPlaying());
+                Assert.True(Vector3.Angle(me.fireEffect.transform.forward, Vector3.right) < 1f);
+                Assert.Equal(moved, me.transform.position);
+                game.Run("release", "wait 2");
+                Assert.False(me.fireEffect.IsPlaying());
+
+                // A tap attacks once, turning to an enemy within reach (aim assist): the bot is punched.
+                AIPlayer target = Bots()[0];
+                Place(target, me.transform.position + new Vector3(-1.2f, 0f, 0f));
+                game.Run("touch 1400 500", "release", "wait 0.5");
+                Assert.True(Vector3.Angle(me.fireEffect.transform.forward, Vector3.left) < 1f);
+                Assert.True(target.health < target.maxHealth);
+            }
+        }
+
+        [Fact]
+        public void J15_BotsFillTheMatchWanderFightHealAndDie()
+        {
+            using (var game = InMatch())
+            {
+                AIPlayer[] bots = Bots();
+                Assert.Equal(Math.Min(ServerSideSettings.CurrentSettings().MaxAiPlayers(0), PhotonNetwork.room.MaxPlayers - 1), bots.Length);
+                Vector3[] spawns = bots.Select(b => b.transform.position).ToArray();
+                game.Run("wait 3");
+                Assert.True(bots.Count(b => Vector3.Distance(b.transform.position, spawns[Array.IndexOf(bots, b)]) > 1f) >= bots.Length / 2);
+                Assert.DoesNotContain(bots, b => Field<string>(b, "state") == "idle" || Field<string>(b, "state") == "dead");
+
+                // Two armed bots meeting far from the rest shoot each other.
+                AIPlayer a = bots[0], b2 = bots[1];
+                foreach (AIPlayer bot in bots.Skip(2))
+                {
+                    Place(bot, new Vector3(-45f, 0f, -45f));
+                }
+                Place(NetworkedPlayer.myPlayer, new Vector3(-45f, 0f, 45f));
+                Place(a, new Vector3(20f, 0f, 0f));
+                Place(b2, new Vector3(26f, 0f, 0f));
+                foreach (AIPlayer bot in new[] { a, b2 })
+                {
+                    Arm(bot, Weapon.Type.LIGHT);
+                    Build.Set(bot, "violentOffScreen", true);
+                }
+                for (int i = 0; i < 20 && a.health == a.maxHealth && b2.health == b2.maxHealth; i++)
+                {
+                    game.Run("wait 0.5");
+                }
+                Assert.True(a.health < a.maxHealth || b2.health < b2.maxHealth);
+
+                // A hurt bot with a health pack stops to heal.
+                AIPlayer hurt = bots[2];
+                hurt.photonView.RPC("GiveHealthPickup", PhotonTargets.All, -1);
+                Build.Set(hurt, "health", 0.2f);
+                Build.Set(hurt, "healthTarget", 0.2f);
+                bool healed = false;
+                for (int i = 0; i < 30 && !healed; i++)
+                {
+                    game.Run("wait 0.5");
+                    healed = hurt.health > 0.2f && Field<int>(hurt, "healthPacks") == 0;
+                }
+                Assert.True(healed);
+
+                // A killed bot is out of the scoreboard and the feed, dead, and gone after a few seconds.
+                AIPlayer victim = bots[3];
+                int before = MatchManager.Instance().ScoresList().Count;
+                Hit(victim, a, 5f);
+                Assert.True(victim.isDead);
+                Assert.Equal("dead", Field<string>(victim, "state"));
+                Assert.Equal(before - 1, MatchManager.Instance().ScoresList().Count);
+                game.Run("wait 4");
+                Assert.True(victim == null);
+            }
+        }
+
+        [Fact]
+        public void ArmourCutsDamageAndAKillCountsForTheKiller()
+        {
+            using (var game = InMatch())
+            {
+                AIPlayer[] bots = Bots();
+                AIPlayer target = bots[0], shooter = bots[1];
+                Hit(target, shooter, 0.4f);
+                Assert.Equal(0.6f, target.health, 4);
+
+                // Full rare armour stops its share of the damage.
+                Clothing.ClothingComboDescriptor[] armour = Field<Clothing.ClothingComboDescriptor[]>(target, "clothing");
+                for (int i = 0; i < armour.Length; i++)
+                {
+                    armour[i] = new Clothing.ClothingComboDescriptor { rarity = Rarity.RARE, _actualArmor = 0.5f, _actualSpeed = 1f };
+                }
+                Hit(target, shooter, 0.4f);
+                Assert.Equal(0.4f, target.health, 4);
+
+                // A stun holds the player still for a moment.
+                Hit(target, shooter, 0.1f, Weapon.Effect.STUN);
+                Assert.True(target.MovementLocked());
+                game.Run("wait 1.1");
+                Assert.False(target.MovementLocked());
+
+                Hit(target, shooter, 1f);
+                Assert.True(target.isDead);
+                ScoreboardEntry killer = MatchManager.Instance().ScoresList().Single(s => s.aiPhotonViewId == shooter.AiPhotonViewId());
+                Assert.Equal(1, killer.kills);
+                Assert.DoesNotContain(MatchManager.Instance().ScoresList(), s => s.aiPhotonViewId == target.AiPhotonViewId());
+            }
+        }
+
+        [Fact]
+        public void TheLocalPlayersDeathRanksItAmongTheLivingAndEndsTheMatch()
+        {
+            using (var game = InMatch())
+            {
+                AIPlayer[] bots = Bots();
+                Hit(bots[0], bots[1], 5f);
+                Hit(NetworkedPlayer.myPlayer, bots[1], 5f);
+                Assert.True(NetworkedPlayer.myPlayer.isDead);
+                Assert.Same(bots[1], NetworkedPlayer.observerPlayer);
+                Assert.True(bots[1].spectated);
+                game.Run("wait 5");
+                Assert.Equal(MenuType.MP_MATCH_OVER, MenusManager.Instance().GetCurMenuType());
+                Assert.Equal(bots.Length + "/" + (bots.Length + 1), MenuMatchOverMP.Instance().GetComponentsInChildren<UnityEngine.UI.Text>(true).Single(t => t.name == "rankValueText").text);
+            }
+        }
+
+        [Fact]
+        public void TheLastPlayerStandingWins()
+        {
+            using (var game = InMatch())
+            {
+                foreach (AIPlayer bot in Bots())
+                {
+                    bot.photonView.RPC("Die", PhotonTargets.All, Vector3.down, 0f);
+                }
+                game.Run("wait 5");
+                Assert.Equal(MenuType.MP_MATCH_OVER, MenusManager.Instance().GetCurMenuType());
+                Assert.Equal("1/10", MenuMatchOverMP.Instance().GetComponentsInChildren<UnityEngine.UI.Text>(true).Single(t => t.name == "rankValueText").text);
+            }
+        }
+
+        [Fact]
+        public void OutsideTheZoneHealthDrainsToABoundsDeath()
+        {
+            using (var game = InMatch())
+            {
+                NetworkedPlayer me = NetworkedPlayer.myPlayer;
+                AIPlayer bot = Bots()[0];
+                PlayAreaWall.playZoneCenter = new Vector3(-40f, 0f, -40f);
+                PlayAreaWall.playZoneRadius = 2f;
+                Place(me, new Vector3(-40f, 0f, -40f));
+                Place(bot, new Vector3(40f, 0f, 40f));
+                game.Run("wait 1");
+                Assert.Equal(me.maxHealth, me.health);
+                Assert.True(bot.health < bot.maxHealth);
+                for (int i = 0; i < 30 && !bot.isDead; i++)
+                {
+                    Place(bot, new Vector3(40f, 0f, 40f));
+                    game.Run("wait 0.5");
+                }
+                Assert.True(bot.isDead);
+                Assert.Contains("gr_", UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Single(t => t.name == "Killed").text);
+            }
+        }
+
+        [Fact]
+        public void GunsBringTheirAmmoSpendItAndADryGunSwitchesBack()
+        {
+            using (InMatch())
+            {
+                NetworkedPlayer me = NetworkedPlayer.myPlayer;
+                Assert.True(me.CheckAmmo(Weapon.Type.MELEE) && me.SpendAmmo(Weapon.Type.MELEE));
+                Assert.False(me.CheckAmmo(Weapon.Type.LIGHT) || me.SpendAmmo(Weapon.Type.LIGHT));
+
+                Arm(me, Weapon.Type.LIGHT);
+                int capacity = Field<Weapon.WeaponDescriptor>(me, "lightDescriptor").capacity;
+                Assert.Equal(capacity, Field<int>(me, "lightAmmo"));
+                Assert.Equal(Weapon.Type.LIGHT, Field<Weapon.WeaponDescriptor>(me, "currentWeaponDescriptor").type);
+                Assert.Equal(Weapon.Type.LIGHT, NetworkedPlayer.myGunDescriptors[1].type);
+                for (int i = 0; i < capacity; i++)
+                {
+                    Assert.True(me.SpendAmmo(Weapon.Type.LIGHT));
+                }
+                Assert.False(me.SpendAmmo(Weapon.Type.LIGHT));
+                me.TrySwitchGun();
+                Assert.Equal(Weapon.Type.MELEE, Field<Weapon.WeaponDescriptor>(me, "currentWeaponDescriptor").type);
+
+                me.photonView.RPC("GiveAmmo", PhotonTargets.All, (int)Weapon.Type.LIGHT, 18, Vector3.zero, -1);
+                me.TrySwitchGun();
+                Assert.Equal(Weapon.Type.LIGHT, Field<Weapon.WeaponDescriptor>(me, "currentWeaponDescriptor").type);
+            }
+        }
+
+        [Fact]
+        public void ADeadPlayersGearDropsInItsCrateBesideItsHealthPack()
+        {
+            using (var game = InMatch())
+            {
+                AIPlayer bot = Bots()[0];
+                Place(bot, new Vector3(10f, 0f, 10f));
+                Arm(bot, Weapon.Type.HEAVY);
+                WeaponPickup gun = UnityEngine.Object.FindObjectsOfType<WeaponPickup>().Single(p => p.photonView.viewID == Field<int[]>(bot, "weaponPickupIds")[(int)Weapon.Type.HEAVY]);
+                Assert.True(gun.IsHidden());
+                CratePickup crate = PhotonView.Find(Field<int>(bot, "crateId")).GetComponent<CratePickup>();
+                HealthPickup drop = PhotonView.Find(Field<int>(bot, "healthDropId")).GetComponent<HealthPickup>();
+
+                Vector3 where = bot.transform.position;
+                bot.photonView.RPC("Die", PhotonTargets.All, Vector3.down, 0f);
+                game.Run("wait 0.1");
+                Assert.False(crate.IsHidden());
+                Assert.False(drop.IsHidden());
+                Assert.Contains(gun, crate.contents);
+                Assert.True(Vector3.Distance(new Vector3(where.x, 0f, where.z), crate.transform.position) < 0.1f);
+            }
+        }
+
+        // A machine whose entering state moves straight on, and whose states each run one counting job.
+        class Machine : SimpleFSM
+        {
+            public readonly State first = new State("first"), second = new State("second");
+            public int ticks;
+
+            public void Go(State s)
+            {
+                state = s;
+            }
+
+            public State Current()
+            {
+                return state;
+            }
+
+            protected override void EnterState(State stateEntered)
+            {
+                if (stateEntered == first)
+                {
+                    state = second;
+                    return;
+                }
+                state.AddJob(new Job(Count(), true));
+            }
+
+            IEnumerator Count()
+            {
+                while (true)
+                {
+                    ticks++;
+                    yield return null;
+                }
+            }
+        }
+
+        [Fact]
+        public void AStateMachineRunsOnlyTheCurrentStatesJobsAndStopsThemWhenDisabled()
+        {
+            using (var game = new TestGame())
+            {
+                Machine machine = new GameObject("Machine").AddComponent<Machine>();
+                machine.Go(machine.first);
+                Assert.Same(machine.second, machine.Current());
+                game.Run("wait 0.5");
+                int ticks = machine.ticks;
+                Assert.InRange(ticks, 10, 16);
+
+                // Entering the state again replaces its job instead of adding one.
+                machine.Go(machine.second);
+                game.Run("wait 0.5");
+                Assert.InRange(machine.ticks - ticks, 10, 16);
+
+                machine.enabled = false;
+                ticks = machine.ticks;
+                game.Run("wait 0.5");
+                Assert.Equal(ticks, machine.ticks);
+            }
+        }
+    }
+}

@@ -1,0 +1,247 @@
+using System;
+using System.Linq;
+using AppAdvisory.social;
+using Assets.SimpleAndroidNotifications;
+using EasyMobile;
+using Host.Scenes;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SharingTests
+    {
+        // First launch up to the start menu, with the events server setting given (null: the host's default address).
+        static TestGame AtStart(string eventsServer = null, string dataPath = null)
+        {
+            Environment.SetEnvironmentVariable(Boot.EventsServerSetting, eventsServer);
+            try
+            {
+                var game = new TestGame(dataPath);
+                if (dataPath == null)
+                {
+                    game.Run("wait 1", "answer gr_428", "wait 1", "press TutorialPanels.NextPanel", "press TutorialPanels.NextPanel",
+                        "press TutorialPanels.NextPanel");
+                }
+                game.Run("wait 1");
+                Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
+                return game;
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(Boot.EventsServerSetting, null);
+            }
+        }
+
+        static GameObject Find(MenuType menu, string path)
+        {
+            return Child(Boot.Menus[menu], path);
+        }
+
+        static GameObject Child(GameObject root, string path)
+        {
+            Transform t = root.transform;
+            foreach (string name in path.Split('/'))
+            {
+                t = t.Cast<Transform>().First(c => c.name == name);
+            }
+            return t.gameObject;
+        }
+
+        // A solo offline match ended by pausing the app once the player has spawned, then the results screen.
+        static TestGame AtResults()
+        {
+            var game = new TestGame();
+            game.Run("wait 1", "answer gr_428", "wait 1", "press TutorialPanels.NextPanel", "press TutorialPanels.NextPanel",
+                "press TutorialPanels.NextPanel", "press MenuSwitchButton@SP_LEVEL_SELECT.OnClick",
+                "press DifficultySelect.SelectDifficulty 0", "wait 12", "pause", "resume", "wait 1");
+            Assert.Equal(MenuType.MP_MATCH_OVER, MenusManager.Instance().GetCurMenuType());
+            return game;
+        }
+
+        [Fact]
+        public void J30_ResultsPictureIsSharedThenTheBestRankPictureBackAtStart()
+        {
+            using (var game = AtResults())
+            {
+                int rank = int.Parse(Find(MenuType.MP_MATCH_OVER, "ResultsPanel/rankValueText").GetComponent<Text>().text.Split('/')[0]);
+                Assert.Equal(rank, HighScoreSnapshot.highestRank);
+                // The results animation shows the picture button once the pictures are made.
+                game.Run("wait 4", "press MenuMatchOverMP.ShowPictureButton");
+                GameObject rig = ShareSnapshot.Instance().gameObject;
+                Assert.True(CaptureManager.HasGoodCapture());
+                Assert.False(Child(rig, "SnapshotCamera").activeSelf);
+                Assert.NotNull(rig.GetComponentInChildren<Body>(true));
+                Assert.Equal(Util.OrdinalSuffix(rank), Child(rig, "Rank").GetComponent<Text>().text);
+
+                game.Run("press ShareButton@PictureButton.Share");
+                Texture2D matchPicture = CaptureManager.LastCapture();
+                Assert.Same(matchPicture, Sharing.Shared.Single().Texture);
+                Assert.True(ShareButton.isSharing);
+                Assert.Equal(1, PlayerPrefs.GetInt("numShares"));
+
+                game.Run("wait 5.2");
+                Assert.False(ShareButton.isSharing);
+                game.Run("press MenuSwitchButton@HomeButton.OnClick", "wait 4", "press MenuSwitchButton@CHARACTER.OnClick", "wait 1");
+                Assert.Equal("gr_391 1/5", Find(MenuType.CHARACTER, "SharingUI/SharesCount").GetComponent<Text>().text);
+                game.Run("press ShareButton.Share");
+                Assert.NotSame(matchPicture, Sharing.Shared.Last().Texture);
+                Assert.Same(CaptureManager.LastCapture(), Sharing.Shared.Last().Texture);
+            }
+        }
+
+        [Fact]
+        public void SharesCountToFiveUnlocksTheSharePrizesAndNoPictureMeansNoShare()
+        {
+            using (var game = AtStart())
+            {
+                PrefabFactory.PrefabEntry prize = PrefabFactory.Instance.clothingEntries[0];
+                prize.gameObject.GetComponent<Clothing>().unlockType = Clothing.UnlockType.SHARE_SOCIAL;
+                game.Run("press MenuSwitchButton@CHARACTER.OnClick", "wait 1", "press ShareButton.Share");
+                Assert.Empty(Sharing.Shared);
+
+                ShareSnapshot.Instance().MakeSnapshot(Head.SelectedHeadId(), new Clothing.ClothingComboDescriptor[0], new[] { Weapon.defaultDescriptor }, 1);
+                game.Run("wait 0.1");
+                for (int i = 1; i <= 5; i++)
+                {
+                    Assert.False(Clothing.IsIdUnlocked(prize.id));
+                    game.Run("press ShareButton.Share");
+                }
+                Assert.True(Clothing.IsIdUnlocked(prize.id));
+                GameObject sharing = Find(MenuType.CHARACTER, "SharingUI");
+                sharing.SetActive(false);
+                sharing.SetActive(true);
+                Assert.Equal("gr_391 5/5", Child(sharing, "SharesCount").GetComponent<Text>().text);
+
+                CaptureManager.Reset();
+                game.Run("press ShareButton.Share");
+                Assert.Equal(5, Sharing.Shared.Count);
+            }
+        }
+
+        [Fact]
+        public void SharingUIHidesItselfUnlessTheServerAllowsSharing()
+        {
+            ServerSideSettings settings = ServerSideSettings.CurrentSettings();
+            try
+            {
+                using (var game = AtStart())
+                {
+                    game.Run("press MenuSwitchButton@CHARACTER.OnClick", "wait 1");
+                    Assert.True(Find(MenuType.CHARACTER, "SharingUI").activeSelf);
+                    settings.allowSharing = false;
+                    game.Run("press MenuSwitchButton@START.OnClick", "wait 1", "press MenuSwitchButton@CHARACTER.OnClick", "wait 1");
+                    Assert.False(Find(MenuType.CHARACTER, "SharingUI").activeSelf);
+                }
+            }
+            finally
+            {
+                settings.allowSharing = true;
+            }
+        }
+
+        [Fact]
+        public void J31_LeaderboardOpensAndGetsTheRunningTotalOfTheScores()
+        {
+            using (var game = AtResults())
+            {
+                int first = PlayerPrefs.GetInt("highScore");
+                Assert.Equal(new[] { first }, LeaderboardManager.ReportedScores);
+                game.Run("press Button@PlayAgainButton.onClick", "press DifficultySelect.SelectDifficulty 0", "wait 12", "pause", "resume", "wait 1");
+                string score = Find(MenuType.MP_MATCH_OVER, "ResultsPanel/scoreValueText").GetComponent<Text>().text;
+                int total = first + int.Parse(score.Substring(score.LastIndexOf(' ') + 1));
+                Assert.Equal(new[] { first, total }, LeaderboardManager.ReportedScores);
+                Assert.Equal(total, PlayerPrefs.GetInt("highScore"));
+
+                game.Run("press MenuSwitchButton@HomeButton.OnClick", "wait 4", "press LeaderboardsButton.OnClick");
+                Assert.Equal(1, LeaderboardManager.LeaderboardShown);
+            }
+        }
+
+        [Fact]
+        public void J35_AcceptedNotificationsAreScheduledAgainOnEachStartAndReplacedByTheEventReminder()
+        {
+            string dataPath;
+            using (var game = AtStart())
+            {
+                dataPath = game.DataPath;
+                Assert.Empty(NotificationManager.Scheduled);
+                game.Run("press MissionsManager.AcceptNotifications");
+                Assert.Equal(new[] { "gr_464", "gr_465", "gr_466", "You have a new mission available!" },
+                    NotificationManager.Scheduled.Select(n => n.Message));
+                Assert.Equal(new[] { 8 * 60 * 12, 60 * 24 * 7, 60 * 24 * 30 },
+                    NotificationManager.Scheduled.Take(3).Select(n => (int)n.Delay.TotalMinutes));
+
+                game.Run("press EventManager.DoNotifications");
+                Assert.Equal(new[] { "gr_464", "gr_465", "gr_466", "gr_463" }, NotificationManager.Scheduled.Select(n => n.Message));
+                Assert.InRange(NotificationManager.Scheduled[3].Delay.TotalMinutes, 1, 6 * 60);
+
+                Notifications.CancelAllNotifications();
+                Assert.Empty(NotificationManager.Scheduled);
+            }
+            using (var game = AtStart(null, dataPath))
+            {
+                Assert.Equal(4, NotificationManager.Scheduled.Count);
+            }
+        }
+
+        [Fact]
+        public void J36_StartMenuShowsTheEventTheServerHasForTheCurrentSlot()
+        {
+            using (var server = new EventsServer.Server(0))
+            using (var game = AtStart(server.Url))
+            {
+                Assert.Equal(server.Url, WWW.HostOverride);
+                EventManager.EventInfo info = EventManager.Instance.currentEventInfo;
+                int slot = (int)Math.Floor((DateTime.UtcNow - new DateTime(2018, 7, 19, 5, 0, 0, DateTimeKind.Utc)).TotalHours / 6);
+                Assert.Equal(slot, info.eventId);
+                Assert.EndsWith("/event" + slot + ".png", info.customImageUrl);
+                Assert.True(info.IsCustomEvent());
+                Assert.NotNull(info.GetImage());
+                Assert.Equal(Level.MAP1, info.map);
+                Assert.InRange(info.timeRemaining.TotalHours, 0, 6);
+                Assert.True(Find(MenuType.START, "EventPanel").activeSelf);
+                Assert.Equal(Util.TimeToString((float)info.timeRemaining.TotalSeconds, false),
+                    Find(MenuType.START, "EventPanel/TimeLeft").GetComponent<Text>().text);
+            }
+        }
+
+        [Fact]
+        public void WithoutTheEventsServerNoEventIsShown()
+        {
+            string closed;
+            using (var server = new EventsServer.Server(0))
+            {
+                closed = server.Url;
+            }
+            using (var game = AtStart(closed))
+            {
+                Assert.Null(EventManager.Instance.currentEventInfo);
+                Assert.False(Find(MenuType.START, "EventPanel").activeSelf);
+            }
+        }
+
+        [Fact]
+        public void HighestSnapshotPicturesTheSavedBestLoadoutOnlyOnceOneIsSaved()
+        {
+            using (var game = AtStart())
+            {
+                HighScoreSnapshot snapshot = HighScoreSnapshot.Instance();
+                Assert.Equal(0, HighScoreSnapshot.highestRank);
+                snapshot.MakeHighestSnapshot();
+                game.Run("wait 0.1");
+                Assert.False(CaptureManager.HasGoodCapture());
+
+                snapshot.SaveInfo(Head.SelectedHeadId(), new Clothing.ClothingComboDescriptor[0], new[] { Weapon.defaultDescriptor }, 3);
+                Assert.Equal(3, HighScoreSnapshot.highestRank);
+                snapshot.MakeHighestSnapshot();
+                game.Run("wait 0.1");
+                Assert.True(CaptureManager.HasGoodCapture());
+                Assert.Equal("3rd", Child(snapshot.gameObject, "Rank").GetComponent<Text>().text);
+                Assert.NotNull(snapshot.GetComponentInChildren<Weapon>(true));
+                Assert.False(Child(snapshot.gameObject, "SnapshotCamera").activeSelf);
+            }
+        }
+    }
+}
