@@ -9,7 +9,8 @@ using VoxelBusters.NativePlugins;
 
 namespace Host
 {
-    // The player's typed input: wait, press, answer, touch, drag, release, pause, resume, screen.
+    // The player's typed input (wait, press, answer, touch, drag, release, pause, resume, link, screen) and the other
+    // players on the game-server stand-in (room, friend).
     public class Commands
     {
         private readonly TextWriter output;
@@ -71,6 +72,23 @@ namespace Host
                     Engine.SendApplicationFocus(true);
                     Engine.Step();
                     break;
+                case "link":
+                    // The app is opened by a link (a friend invite): the platform hands it over, then the app resumes.
+                    GameController.pendingDeepLink = rest;
+                    Engine.SendApplicationPause(false);
+                    Engine.SendApplicationFocus(true);
+                    Engine.Step();
+                    break;
+                case "room":
+                    Room(rest.Split(' '));
+                    Engine.Step();
+                    break;
+                case "friend":
+                    // Another player on the game server: "friend ID [ROOM]" puts them online, in that room if given.
+                    string[] friend = rest.Split(' ');
+                    PhotonServer.SetFriendOnline(friend[0], friend.Length > 1 ? friend[1] : null);
+                    Engine.Step();
+                    break;
                 case "screen":
                     Screen();
                     break;
@@ -79,6 +97,18 @@ namespace Host
                     break;
             }
             ShowNews();
+        }
+
+        // Another player's room on the game server: "room NAME MAX COUNT [key=value ...]" (int values where they parse).
+        private static void Room(string[] words)
+        {
+            ExitGames.Client.Photon.Hashtable properties = new ExitGames.Client.Photon.Hashtable();
+            foreach (string pair in words.Skip(3))
+            {
+                string[] kv = pair.Split('=');
+                properties[kv[0]] = int.TryParse(kv[1], out int number) ? (object)number : kv[1];
+            }
+            PhotonServer.AddRoom(words[0], int.Parse(words[1]), int.Parse(words[2]), properties);
         }
 
         // "Type.Method [arg]" or "Type@objectName.Method [arg]": what a tap on a button wired to that method does;
@@ -142,11 +172,11 @@ namespace Host
             return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }
 
-        // Live components of a type, those on active objects first.
+        // Live components of a type, those on active objects first, then those of exactly that type (a player before a bot).
         public static IEnumerable<Component> Live(Type type)
         {
             MethodInfo find = typeof(UnityEngine.Object).GetMethod("FindObjectsOfType", Type.EmptyTypes).MakeGenericMethod(type);
-            return ((Component[])find.Invoke(null, null)).OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1);
+            return ((Component[])find.Invoke(null, null)).OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1).ThenBy(c => c.GetType() == type ? 0 : 1);
         }
 
         // What the screen shows: the open menu, an open native dialog and every active text.

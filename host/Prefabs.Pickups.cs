@@ -23,8 +23,8 @@ namespace Host
                 return pickup.gameObject;
             });
 
-            // Per kind: health, turn rate, reach, close and far breadth, damage, period, attack delay, lunge
-            // distance and speed (health and damage on the players' 0..1 scale).
+            // Per kind: health, body size, trigger margin, turn rate, reach, close and far breadth, damage, period,
+            // attack delay, lunge distance and speed (health and damage on the players' 0..1 scale).
             Resources.Register("Prefabs/Dinos/Raptor_World", () => Dino(E_DINO_TYPE.RAPTOR, "Raptor", 1.5f, 2f, 0.5f, 240f, 2f, 1f, 1.5f, 0.15f, 0.5f, 0.2f, 3f, 12f));
             Resources.Register("Prefabs/Dinos/Tric_World", () => Dino(E_DINO_TYPE.TRI, "Tric", 3f, 3f, 1f, 150f, 2.5f, 1.5f, 2f, 0.25f, 0.9f, 0.3f, 2f, 8f));
             Resources.Register("Prefabs/Dinos/Rex_World", () => Dino(E_DINO_TYPE.REX, "Rex", 4f, 4f, 1.5f, 120f, 3.5f, 1.5f, 3f, 0.4f, 1.2f, 0.4f, 2f, 8f));

@@ -33,6 +33,15 @@ public class BaseDinosaur : MonoBehaviour
         }
     }
 
+    // A live copy is the one a rider carries.
+    private void Start()
+    {
+        if (transform.parent != null)
+        {
+            Util.LogFormat("{0} rides {1}", transform.parent.name, name);
+        }
+    }
+
     /// <summary>
     /// An attack started before the rider got off (the model is then put away) is dropped.
     /// </summary>

@@ -89,6 +89,7 @@ public class ClothingPickup : WorldPickup
         NetworkedPlayer picker;
         if (pickerView != null && NetworkedPlayer.TryGetFromPhotonView(pickerView, out picker) && picker != null)
         {
+            Util.LogFormat("{0} takes {1}", picker.name, descriptor.type);
             picker.photonView.RPC("GiveClothingPickup", PhotonTargets.All, photonView.viewID);
             isHidden = true;
             Uncrate();

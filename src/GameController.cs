@@ -45,8 +45,13 @@ public static class GameController
         Load();
     }
 
+    // The app's start: saved values are read back and this session's state starts over.
     public static void Load()
     {
+        gamesPlayed = 0;
+        arMode = false;
+        SelectedGameType = GameType.SOLO;
+        pendingDeepLink = null;
         numCoins = PlayerPrefs.GetInt("numCoins", 0);
         numGems = PlayerPrefs.GetInt("numGems", 0);
         matchesRun = PlayerPrefs.GetInt("matchesRun", 0);

@@ -161,6 +161,12 @@ public class NetworkedPlayer : Photon.PunBehaviour
         hasPendingSpawn = true;
     }
 
+    // The tutorial that counts the local player's moves, shots and pickups, or null outside it.
+    private static TutorialManager Tutorial()
+    {
+        return MatchManager.isInTutorial ? TutorialManager.Current() : null;
+    }
+
     public static bool TryGetFromPhotonView(PhotonView view, out NetworkedPlayer player)
     {
         player = null;
@@ -385,6 +391,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
             UnityEngine.AI.NavMeshHit hit;
             if (NavMeshHandler.SamplePosition(next, out hit, 1f, navGroup))
             {
+                Tutorial()?.PlayerMoved(Vector3.Distance(transform.position, hit.position));
                 transform.position = hit.position;
             }
             if (!aiming)
@@ -398,6 +405,10 @@ public class NetworkedPlayer : Photon.PunBehaviour
             lastAim = Time.time;
         }
         bool firing = aiming && InputManager.HoldingAttackStrict();
+        if (firing)
+        {
+            Tutorial()?.PlayerShot(Time.deltaTime);
+        }
         if (firing != fireEffect.IsPlaying())
         {
             photonView.RPC(firing ? "StartFireEffect" : "StopFireEffect", PhotonTargets.All);
@@ -965,6 +976,10 @@ public class NetworkedPlayer : Photon.PunBehaviour
         {
             MissionGoal[] goals = { MissionGoal.EQUIP_PISTOL, MissionGoal.EQUIP_SMG, MissionGoal.EQUIP_RIFLE, MissionGoal.EQUIP_SHOTGUN };
             MissionsManager.Instance().EquippedItem(goals[slot], descriptor.rarity, pickupViewId);
+            if (descriptor.type == Weapon.Type.LIGHT)
+            {
+                Tutorial()?.PlayerPickedUpSMG();
+            }
             WeaponSlot hud = FindObjectOfType<WeaponSlot>();
             if (hud != null)
             {
@@ -998,6 +1013,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
         {
             MissionGoal[] goals = { MissionGoal.EQUIP_HEAD, MissionGoal.EQUIP_CHEST, MissionGoal.EQUIP_LEGS, MissionGoal.EQUIP_FEET };
             MissionsManager.Instance().EquippedItem(goals[slot], pickup.descriptor.rarity, pickupViewId);
+            Tutorial()?.PlayerPickedUpArmor();
             SoundManager.PlaySound2D(GameSound.Gameplay_Equip_Clothing);
         }
         RememberMyLoadout();
@@ -1163,6 +1179,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
         }
     }
 
+    // Nothing to take back: the pack was taken on contact.
     public void DeregisterHealthPickupForComparison(HealthPickup pickup)
     {
     }
@@ -1627,6 +1644,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
         }
     }
 
+    // Nothing to take back: no prompt was shown.
     public void DeregisterDinosaurForPrompt(WorldDinosaur dino)
     {
     }
@@ -1706,6 +1724,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
 
     #region Team help
 
+    // Only bots come to a teammate's help (AIPlayer).
     public virtual void InformOfAttackedTeammate(NetworkedPlayer attacker)
     {
     }

@@ -53,7 +53,7 @@ public class ObjectToBillboard : MonoBehaviour {
         // Waits one frame so the camera renders with the new settings before ReadPixels.
         yield return null;
 
-        Texture2D tex = new Texture2D(imageWidth, imageHeight, TextureFormat.RGB24, false);
+        Texture2D tex = new Texture2D(imageWidth, imageHeight, TextureFormat.ARGB32, false);
         tex.ReadPixels(new Rect(0, 0, imageWidth, imageHeight), 0, 0);
         tex.Apply();
 

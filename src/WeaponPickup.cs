@@ -146,6 +146,7 @@ public class WeaponPickup : WorldPickup
         NetworkedPlayer picker;
         if (pickerView != null && NetworkedPlayer.TryGetFromPhotonView(pickerView, out picker) && picker != null)
         {
+            Util.LogFormat("{0} takes {1}", picker.name, gunDescriptor.baseId);
             picker.photonView.RPC("GiveWeaponPickup", PhotonTargets.All, photonView.viewID);
             isHidden = true;
             Uncrate();

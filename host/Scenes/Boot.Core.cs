@@ -63,9 +63,6 @@ namespace Host.Scenes
             GameObject events = Make.Object("EventSystem", Persistent);
             Make.Add<EventSystem>(events);
             Make.Add<DragThreshholdSetter>(events);
-            MatchmakingPanel = Make.Object("MatchmakingPanel", UI, false);
-            Make.Add<TipsManager>(MatchmakingPanel, ("animator", Animated(MatchmakingPanel, "TipIdle", "Reset", "Fade")),
-                ("tipsText", Label(MatchmakingPanel, "Tip")));
 
             Menu[] menus =
             {
@@ -77,6 +74,10 @@ namespace Host.Scenes
                 AddMenu<MenuMatchOverMP>(MenuType.MP_MATCH_OVER, "MatchOverMenu"),
                 AddMenu<MenuArSetup>(MenuType.AR_SETUP, "ArSetupMenu"),
             };
+            // The matchmaking panel opens over the start menu and closes with it when a match starts.
+            MatchmakingPanel = Make.Object("MatchmakingPanel", Menus[MenuType.START], false);
+            Make.Add<TipsManager>(MatchmakingPanel, ("animator", Animated(MatchmakingPanel, "TipIdle", "Reset", "Fade")),
+                ("tipsText", Label(MatchmakingPanel, "Tip")));
             Make.Add<MenusManager>(root, ("menuCamera", camera), ("menus", menus), ("menuLight", light),
                 ("matchmakingPanelObj", MatchmakingPanel));
 

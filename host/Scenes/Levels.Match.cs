@@ -16,13 +16,14 @@ namespace Host.Scenes
 
         static partial void RegisterMatch()
         {
-            SceneManager.RegisterScene(MatchScene, BuildMatch);
+            SceneManager.RegisterScene(MatchScene, () => BuildMatch<MatchManager, Arena>());
         }
 
-        private static void BuildMatch()
+        // The tutorial scene (Levels.Tutorial.cs) builds this with its own manager and arena classes.
+        private static TManager BuildMatch<TManager, TArena>() where TManager : MatchManager where TArena : Arena
         {
             Camera camera = BuildCameraRig();
-            Arena arena = BuildArena();
+            Arena arena = BuildArena<TArena>();
             Build.Add<NavMeshHandler>(Build.Object("NavMeshHandler"), ("navMeshData", new NavMeshData()));
             GameObject inputManager = BuildInput(camera);
             BuildHud(inputManager);
@@ -37,7 +38,7 @@ namespace Host.Scenes
             Text joinLeaveEntry = MatchText("JoinLeaveEntry", Build.Object("JoinLeaveTemplates", joinLeavePanel, false));
             GameObject matchManager = Build.Object("MatchManager");
             MatchView(matchManager, MatchManagerViewId);
-            Build.Add<MatchManager>(matchManager,
+            return Build.Add<TManager>(matchManager,
                 ("inputManager", inputManager), ("gameplayCanvas", canvas),
                 ("playersText", MatchText("PlayersText", canvas)), ("numPlayersText", MatchText("NumPlayersText", canvas)),
                 ("botsText", MatchText("BotsText", canvas)), ("numBotsText", MatchText("NumBotsText", canvas)),
@@ -70,7 +71,7 @@ namespace Host.Scenes
         }
 
         // The map corners, twelve loot areas on a grid (rare in the middle), and a wander loop of eight nodes.
-        private static Arena BuildArena()
+        private static Arena BuildArena<T>() where T : Arena
         {
             GameObject arenaObject = Build.Object("Arena");
             MatchView(arenaObject, ArenaViewId);
@@ -89,7 +90,7 @@ namespace Host.Scenes
                 nodes[i] = Build.Object("Node" + i, loop).transform;
                 nodes[i].position = Quaternion.Euler(0f, 45f * i, 0f) * Vector3.forward * 30f;
             }
-            return Build.Add<Arena>(arenaObject,
+            return Build.Add<T>(arenaObject,
                 ("origin", MatchPoint("Origin", arenaObject, -50f, -50f)), ("right", MatchPoint("Right", arenaObject, 50f, -50f)),
                 ("forward", MatchPoint("Forward", arenaObject, -50f, 50f)), ("lootAreas", lootAreas),
                 ("aiWanderLoop", Build.Add<AIWanderLoop>(loop, ("nodes", nodes))),

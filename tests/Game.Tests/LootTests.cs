@@ -73,7 +73,7 @@ namespace Game.Tests
                 WalkRight(game);
                 Assert.Same(gun, weaponSlot.currentComparisonPickup);
                 Assert.Equal(new[] { true, false, false }, Arrows(weaponSlot, "damageStatImages"));
-                Assert.True(Object.FindObjectOfType<WeaponComparisonButton>().GetComponentInChildren<Image>() != null);
+                Assert.True(Object.FindObjectOfType<WeaponComparisonButton>().GetComponentsInChildren<Image>(true)[0].gameObject.activeSelf);
 
                 game.Run("press WeaponComparisonButton.OnPress", "wait 1");
                 Assert.True(gun.IsHidden());
@@ -234,30 +234,36 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LootAreasSpawnNoDinoBeyondTheLimitAndBotsRideTheOnesThereAre()
+        public void BotsRideDinosAndLootAreasSpawnNoneBeyondTheLimit()
         {
             using (var game = InMatch())
             {
-                // Area 1 reaches only small ground: with all eight raptors out, its rolls give loot, never a ninth.
-                while (Object.FindObjectsOfType<WorldDinosaur>().Count(d => d.dinoType == E_DINO_TYPE.RAPTOR) < 8)
+                // An unarmed bot that wants a dino goes for one in reach and mounts it.
+                foreach (AIPlayer bot in Object.FindObjectsOfType<AIPlayer>())
                 {
-                    WorldDinosaur.Create(E_DINO_TYPE.RAPTOR).Drop(new Vector3(0f, 0f, 20f), Quaternion.identity, 1f);
+                    WorldDinosaur.Create(E_DINO_TYPE.RAPTOR).Drop(bot.transform.position + Vector3.forward * 4f, Quaternion.identity, 1f);
                 }
-                Assert.Equal(E_DINO_TYPE.NONE, WorldDinosaur.GetDinosaurTypeForSpawn(true, false, false));
-                int loot = Object.FindObjectsOfType<WorldPickup>().Length;
-                for (int i = 0; i < 40; i++)
-                {
-                    Arena.Current().lootAreas[1].SpawnLoot(LootArea.LootType.WEAPONS);
-                }
-                Assert.Equal(8, Object.FindObjectsOfType<WorldDinosaur>().Count(d => d.dinoType == E_DINO_TYPE.RAPTOR));
-                Assert.True(Object.FindObjectsOfType<WorldPickup>().Length > loot + 20);
-
-                for (int i = 0; i < 60 && !Object.FindObjectsOfType<AIPlayer>().Any(b => b.IsOnDino()); i++)
+                for (int i = 0; i < 30 && !Object.FindObjectsOfType<AIPlayer>().Any(b => b.IsOnDino()); i++)
                 {
                     game.Run("wait 1");
                 }
                 AIPlayer rider = Object.FindObjectsOfType<AIPlayer>().First(b => b.IsOnDino());
                 Assert.True(rider.currentDino.IsHidden());
+
+                // Area 1 reaches only small ground: with all eight raptors out, its rolls give loot, never a ninth.
+                while (Object.FindObjectsOfType<WorldDinosaur>().Count(d => d.dinoType == E_DINO_TYPE.RAPTOR) < 8)
+                {
+                    WorldDinosaur.Create(E_DINO_TYPE.RAPTOR).Drop(Vector3.forward * 20f, Quaternion.identity, 1f);
+                }
+                Assert.Equal(E_DINO_TYPE.NONE, WorldDinosaur.GetDinosaurTypeForSpawn(true, false, false));
+                int dinos = Object.FindObjectsOfType<WorldDinosaur>().Length;
+                int loot = Object.FindObjectsOfType<WorldPickup>().Length;
+                for (int i = 0; i < 40; i++)
+                {
+                    Arena.Current().lootAreas[1].SpawnLoot(LootArea.LootType.WEAPONS);
+                }
+                Assert.Equal(dinos, Object.FindObjectsOfType<WorldDinosaur>().Length);
+                Assert.True(Object.FindObjectsOfType<WorldPickup>().Length >= loot + 40);
             }
         }
 
@@ -270,31 +276,6 @@ namespace Game.Tests
                 Assert.True(model.CanAttack());
                 model.gameObject.SetActive(false);
                 Assert.False(model.CanAttack());
-            }
-        }
-    }
-}
-namespace Game.Tests
-{
-    public class LootScratch
-    {
-        private readonly Xunit.Abstractions.ITestOutputHelper log;
-        public LootScratch(Xunit.Abstractions.ITestOutputHelper log) { this.log = log; }
-        [Theory]
-        [InlineData(1)][InlineData(2)][InlineData(3)][InlineData(4)][InlineData(5)][InlineData(6)]
-        public void Dbg(int run)
-        {
-            var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
-            System.IO.Directory.CreateDirectory(path);
-            System.IO.File.WriteAllLines(System.IO.Path.Combine(path, "PlayerPrefs.txt"), new[] { "i\tagreedToTOS\t1", "i\tSawTutorialPanels\t1", "i\tdidTutorial\t1" });
-            using (var game = new TestGame(path))
-            {
-                game.Run("wait 2", "press MenuSwitchButton@SP_LEVEL_SELECT.OnClick", "press DifficultySelect.SelectDifficulty 0", "wait 11");
-                foreach (var b in Object.FindObjectsOfType<AIPlayer>())
-                    WorldDinosaur.Create(E_DINO_TYPE.RAPTOR).Drop(b.transform.position + Vector3.forward * 4f, Quaternion.identity, 1f);
-                int i = 0;
-                for (; i < 60 && !Object.FindObjectsOfType<AIPlayer>().Any(b => b.IsOnDino()); i++) game.Run("wait 1");
-                log.WriteLine($"run {run}: {i} needgun={Object.FindObjectsOfType<AIPlayer>().Count(b => b.NeedsGun())} me={(NetworkedPlayer.myPlayer != null)}");
             }
         }
     }

@@ -266,22 +266,21 @@ namespace Game.Tests
             }
         }
 
-        // Offline, quick play and the tutorial are local rooms; the tutorial puts an online player back online after it.
+        // The tutorial is a local solo room; an online player is back online after it and goes on to matchmaking.
         [Fact]
-        public void OfflineGamesAndTheTutorialAreLocalRooms()
+        public void J10_TutorialIsALocalRoomThenMatchmakingIsOnline()
         {
             using (TestGame game = AtStart())
             {
                 game.Run("press TutBut.OnPressed True");
                 Assert.True(PhotonNetwork.offlineMode);
                 Assert.Equal((int)Level.TUTORIAL, PhotonNetwork.room.CustomProperties["map"]);
-                PhotonNetwork.LeaveRoom();
-                game.Run("wait 0.1");
-                Assert.True(PhotonNetwork.insideLobby);
+                Assert.Equal((int)GameType.SOLO, PhotonNetwork.room.CustomProperties["gameType"]);
+                game.Run("wait 1");
+                Assert.NotNull(TutorialManager.Current());
 
-                game.Run("press MenuSwitchButton@SP_LEVEL_SELECT.OnClick");
-                NetworkManagerTorrinex.Instance().JoinRandomGame(false);
-                Assert.True(PhotonNetwork.offlineMode);
+                game.Run("press TutorialManager.QuitTutorial True", "wait 1");
+                Assert.False(PhotonNetwork.offlineMode);
                 AssertMatchRoom((int)GameType.SOLO);
             }
         }

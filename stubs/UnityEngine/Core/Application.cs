@@ -1,4 +1,4 @@
-// Stand-in for Unity: UnityEngine.Application, Screen, SystemInfo and Debug (logging to stderr).
+// Stand-in for Unity: UnityEngine.Application, Screen, SystemInfo and Debug (logging to stderr, drawn lines recorded).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -129,8 +129,12 @@ namespace UnityEngine
             Console.Error.WriteLine(exception);
         }
 
+        // Every line drawn since the last Engine.Reset (extra, for tests; nothing is shown).
+        public static readonly List<(Vector3 start, Vector3 end, Color color)> Lines = new List<(Vector3, Vector3, Color)>();
+
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
         {
+            Lines.Add((start, end, color));
         }
     }
 }

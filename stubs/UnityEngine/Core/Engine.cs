@@ -23,11 +23,12 @@ namespace UnityEngine
         static string s_PendingScene;
         static readonly List<AsyncOperation> s_PendingOps = new List<AsyncOperation>();
         static bool s_InStep;
+        static readonly string[] s_CameraMessages = { "OnPreCull", "OnPreRender", "OnPostRender" };
 
         // Other parts of the stand-in clear their static state here.
         public static event Action OnReset;
 
-        // One frame: time, Start, physics, Update, coroutines, LateUpdate, OnPostRender, scene load, destroys.
+        // One frame: time, Start, physics, Update, coroutines, LateUpdate, camera messages, scene load, destroys.
         public static void Step()
         {
             if (s_InStep)
@@ -64,7 +65,7 @@ namespace UnityEngine
             }
         }
 
-        // Nothing is drawn, but after each enabled camera "renders" its scripts get OnPostRender, as in Unity.
+        // Nothing is drawn, but each enabled camera's scripts get OnPreCull, OnPreRender and OnPostRender, as in Unity.
         static void RenderCameras()
         {
             int n = s_Objects.Count;
@@ -74,10 +75,13 @@ namespace UnityEngine
                 Camera cam = go.m_Destroyed ? null : go.GetComponent<Camera>();
                 if (cam == null || !cam.isActiveAndEnabled)
                     continue;
-                foreach (Component c in go.m_Components.ToArray())
+                foreach (string message in s_CameraMessages)
                 {
-                    if (c is MonoBehaviour && c.m_Notified && !c.m_Destroyed)
-                        Call(c, FindMessage(c.GetType(), "OnPostRender", false), null);
+                    foreach (Component c in go.m_Components.ToArray())
+                    {
+                        if (c is MonoBehaviour && c.m_Notified && !c.m_Destroyed)
+                            Call(c, FindMessage(c.GetType(), message, false), null);
+                    }
                 }
             }
         }
@@ -120,6 +124,7 @@ namespace UnityEngine
             s_PrefabBuilding = 0;
             s_InStep = false;
             Application.OpenedURLs.Clear();
+            Debug.Lines.Clear();
             Screen.ResetDefaults();
             Application.platform = RuntimePlatform.Android;
             PlayerPrefs.s_Data = null;
