@@ -132,7 +132,7 @@ namespace Host
                 output.WriteLine("no type " + target);
                 return;
             }
-            Component component = Live(type).FirstOrDefault(c => objectName == null || c.gameObject.name == objectName);
+            Component component = Live(type).FirstOrDefault(c => c.gameObject.activeInHierarchy && (objectName == null || c.gameObject.name == objectName));
             if (component == null)
             {
                 output.WriteLine("no live " + target + (objectName != null ? " on " + objectName : ""));

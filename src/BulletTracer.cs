@@ -24,18 +24,32 @@ public class BulletTracer : MonoBehaviour
         line.enabled = !silenced;
     }
 
-    /// <summary>
-    /// Hits are taken nearest first. The shooter, dead players and the ignored colliders are shot
-    /// through, as are other triggers; the first other player or solid collider stops the shot.
-    /// Only the authority sends the hit, and teammates take no damage.
-    /// </summary>
     public void Cast(bool isAuthority, RaycastHit[] hitBuffer, List<RaycastHit> sortedHits, Collider[] ignoreColliders = null)
     {
         Vector3 origin = transform.position;
         Vector3 direction = transform.forward;
         float range = gunDescriptor != null ? gunDescriptor._actualRange * GameController.GlobalWeaponRangeMultiplier : 0f;
-        Vector3 end = origin + direction * range;
+        Vector3 end;
+        if (!Shoot(origin, direction, range, hitMask, hitBuffer, sortedHits, ignoreColliders, isAuthority, shooter, damage,
+            gunDescriptor != null ? gunDescriptor.effect : Weapon.Effect.NONE, out end))
+        {
+            end = origin + direction * range;
+        }
 
+        line.SetPosition(0, origin);
+        line.SetPosition(1, end);
+        ObjectPoolManager.DestroyPooled(gameObject, lifetime);
+    }
+
+    /// <summary>
+    /// Hits are taken nearest first. The shooter, dead players and the ignored colliders are shot
+    /// through, as are other triggers; the first other player or solid collider stops the shot
+    /// (true, and where). Only the authority sends the hit, and teammates take no damage.
+    /// </summary>
+    public static bool Shoot(Vector3 origin, Vector3 direction, float range, LayerMask hitMask, RaycastHit[] hitBuffer,
+        List<RaycastHit> sortedHits, Collider[] ignoreColliders, bool isAuthority, NetworkedPlayer shooter, float damage,
+        Weapon.Effect effect, out Vector3 stop)
+    {
         sortedHits.Clear();
         if (range > 0f)
         {
@@ -60,24 +74,22 @@ public class BulletTracer : MonoBehaviour
                 {
                     continue;
                 }
-                end = hit.point;
                 if (isAuthority && shooter != null && damage > 0f && !shooter.IsTeammate(hitPlayer))
                 {
                     // Sent in the target's local space, as melee hits are.
                     hitPlayer.photonView.RPC("HitCheck", PhotonTargets.All, damage, hitPlayer.transform.InverseTransformPoint(hit.point), direction,
-                        shooter.photonView.viewID, shooter.AiPhotonViewId(), gunDescriptor.effect);
+                        shooter.photonView.viewID, shooter.AiPhotonViewId(), effect);
                 }
-                break;
+                stop = hit.point;
+                return true;
             }
             if (!hit.collider.isTrigger)
             {
-                end = hit.point;
-                break;
+                stop = hit.point;
+                return true;
             }
         }
-
-        line.SetPosition(0, origin);
-        line.SetPosition(1, end);
-        ObjectPoolManager.DestroyPooled(gameObject, lifetime);
+        stop = origin + direction * range;
+        return false;
     }
 }

@@ -6,41 +6,9 @@ using UnityEngine;
 /// Finds the component that owns a collider (found in the collider's parents) and remembers it,
 /// so repeated trigger and overlap checks skip the hierarchy search.
 /// </summary>
-public class ColliderDictionaryManager : MonoBehaviour
+public class ColliderDictionaryManager : Singleton<ColliderDictionaryManager>
 {
-    private static ColliderDictionaryManager instance;
-
     private readonly Dictionary<Type, Dictionary<Collider, Component>> found = new Dictionary<Type, Dictionary<Collider, Component>>();
-
-    /// <summary>
-    /// The scene's manager; one is made (and kept across scene loads) if none exists.
-    /// </summary>
-    public static ColliderDictionaryManager Instance
-    {
-        get
-        {
-            if (instance == null)
-            {
-                instance = FindObjectOfType<ColliderDictionaryManager>();
-                if (instance == null)
-                {
-                    instance = new GameObject("ColliderDictionaryManager").AddComponent<ColliderDictionaryManager>();
-                }
-            }
-            return instance;
-        }
-    }
-
-    private void Awake()
-    {
-        if (instance != null && instance != this)
-        {
-            Destroy(gameObject);
-            return;
-        }
-        instance = this;
-        DontDestroyOnLoad(gameObject);
-    }
 
     /// <summary>
     /// True with the owning T when the collider or one of its parents has one.

@@ -657,6 +657,11 @@ public class NetworkedPlayer : Photon.PunBehaviour
         if (this == myPlayer)
         {
             observerPlayer = this;
+            // Whatever counted down to the spawn is over.
+            if (UIManager.Instance() != null)
+            {
+                UIManager.Instance().UpdateCountdownTimer(0f, 0f);
+            }
         }
     }
 
@@ -1014,7 +1019,16 @@ public class NetworkedPlayer : Photon.PunBehaviour
             MissionGoal[] goals = { MissionGoal.EQUIP_HEAD, MissionGoal.EQUIP_CHEST, MissionGoal.EQUIP_LEGS, MissionGoal.EQUIP_FEET };
             MissionsManager.Instance().EquippedItem(goals[slot], pickup.descriptor.rarity, pickupViewId);
             Tutorial()?.PlayerPickedUpArmor();
-            SoundManager.PlaySound2D(GameSound.Gameplay_Equip_Clothing);
+            global::ClothingSlot hud = FindObjectOfType<global::ClothingSlot>();
+            if (hud != null)
+            {
+                // The slot plays the equip sound; later comparisons measure against this armour.
+                hud.Populate(pickup.descriptor);
+            }
+            else
+            {
+                SoundManager.PlaySound2D(GameSound.Gameplay_Equip_Clothing);
+            }
         }
         RememberMyLoadout();
     }

@@ -6,44 +6,12 @@ using UnityEngine;
 /// Keeps one ObjectPool per prefab. Pooled copies go back to their pool instead of being
 /// destroyed; anything not made by a pool is destroyed as usual.
 /// </summary>
-public class ObjectPoolManager : MonoBehaviour
+public class ObjectPoolManager : Singleton<ObjectPoolManager>
 {
-    private static ObjectPoolManager instance;
-
     private readonly Dictionary<GameObject, ObjectPool> pools = new Dictionary<GameObject, ObjectPool>();
     // Copies currently out of their pool, and every copy a pool ever made.
     private readonly Dictionary<GameObject, ObjectPool> live = new Dictionary<GameObject, ObjectPool>();
     private readonly HashSet<GameObject> pooled = new HashSet<GameObject>();
-
-    /// <summary>
-    /// The scene's manager; one is made (and kept across scene loads) if none exists.
-    /// </summary>
-    public static ObjectPoolManager Instance
-    {
-        get
-        {
-            if (instance == null)
-            {
-                instance = FindObjectOfType<ObjectPoolManager>();
-                if (instance == null)
-                {
-                    instance = new GameObject("ObjectPoolManager").AddComponent<ObjectPoolManager>();
-                }
-            }
-            return instance;
-        }
-    }
-
-    private void Awake()
-    {
-        if (instance != null && instance != this)
-        {
-            Destroy(gameObject);
-            return;
-        }
-        instance = this;
-        DontDestroyOnLoad(gameObject);
-    }
 
     public static GameObject CreatePooled(GameObject prefab, Vector3 position, Quaternion rotation)
     {

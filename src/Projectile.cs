@@ -37,44 +37,15 @@ public class Projectile : MonoBehaviour
             return;
         }
         float step = speed * Time.deltaTime;
-        Vector3 direction = transform.forward;
-        int count = Mathf.Min(Physics.RaycastNonAlloc(new Ray(transform.position, direction), hitBuffer, step, hitMask), hitBuffer.Length);
-        sortedHits.Clear();
-        for (int i = 0; i < count; i++)
+        Vector3 stop;
+        if (BulletTracer.Shoot(transform.position, transform.forward, step, hitMask, hitBuffer, sortedHits, ignoreColliders, isAuthority,
+            shooter, damage, Weapon.Effect.NONE, out stop))
         {
-            sortedHits.Add(hitBuffer[i]);
-        }
-        sortedHits.Sort((RaycastHit x, RaycastHit y) => x.distance.CompareTo(y.distance));
-
-        foreach (RaycastHit hit in sortedHits)
-        {
-            if (ignoreColliders != null && System.Array.IndexOf(ignoreColliders, hit.collider) >= 0)
-            {
-                continue;
-            }
-            NetworkedPlayer hitPlayer;
-            if (ColliderDictionaryManager.Instance.TryGet(hit.collider, out hitPlayer))
-            {
-                if (hitPlayer == shooter || !hitPlayer.IsAlive())
-                {
-                    continue;
-                }
-                if (isAuthority && shooter != null && !shooter.IsTeammate(hitPlayer))
-                {
-                    hitPlayer.photonView.RPC("HitCheck", PhotonTargets.All, damage, hitPlayer.transform.InverseTransformPoint(hit.point), direction,
-                        shooter.photonView.viewID, shooter.AiPhotonViewId(), Weapon.Effect.NONE);
-                }
-                Finish(hit.point);
-                return;
-            }
-            if (!hit.collider.isTrigger)
-            {
-                Finish(hit.point);
-                return;
-            }
+            Finish(stop);
+            return;
         }
 
-        transform.position += direction * step;
+        transform.position = stop;
         if (Time.time >= endTime)
         {
             Finish(transform.position);

@@ -17,8 +17,8 @@ namespace Host.Scenes
 
             // Managers that keep themselves across scene loads; those that destroy a duplicate get their own object.
             NetworkManager = Make.Add<NetworkManagerTorrinex>(Make.Object("NetworkManager"));
-            Make.Add<ObjectPoolManager>(Make.Object("ObjectPoolManager"));
-            Make.Add<ColliderDictionaryManager>(Make.Object("ColliderDictionaryManager"));
+            Make.Add<ObjectPoolManager>(Make.Object("ObjectPoolManager"), ("dontDestroyOnLoad", true));
+            Make.Add<ColliderDictionaryManager>(Make.Object("ColliderDictionaryManager"), ("dontDestroyOnLoad", true));
             Make.Add<PersistentAudioListener>(Make.Object("AudioListener"));
             Make.Add<DebugWindow>(Make.Object("DebugWindow"));
             GameObject managers = Make.Object("Managers");

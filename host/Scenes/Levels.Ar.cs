@@ -62,7 +62,7 @@ namespace Host.Scenes
 
             // The surface the owner aims at a table; its marks are the placed basis.
             GameObject surfaceObject = Build.Object("ArPlaySurface");
-            ArView(surfaceObject, ArenaViewId);
+            MatchView(surfaceObject, ArenaViewId);
             GameObject ground = Build.Object("Ground", surfaceObject);
             ground.AddComponent<MeshRenderer>();
             ArPlaySurface surface = Build.Add<ArPlaySurface>(surfaceObject,
@@ -76,17 +76,17 @@ namespace Host.Scenes
             GameObject inputManager = BuildInput(camera);
             BuildHud(inputManager);
             BuildZone();
-            GameObject canvas = ArCanvas("GameplayCanvas", null);
+            GameObject canvas = MatchCanvas("GameplayCanvas", null);
             GameObject matchManager = Build.Object("MatchManager", (Transform)null, false);
-            ArView(matchManager, MatchManagerViewId);
+            MatchView(matchManager, MatchManagerViewId);
             Build.Add<MatchManager>(matchManager, ("inputManager", inputManager), ("gameplayCanvas", canvas),
-                ("playersText", ArText("PlayersText", canvas)), ("numPlayersText", ArText("NumPlayersText", canvas)),
-                ("botsText", ArText("BotsText", canvas)), ("numBotsText", ArText("NumBotsText", canvas)),
-                ("gameText", ArText("GameText", canvas)), ("arena", surface));
+                ("playersText", MatchText("PlayersText", canvas)), ("numPlayersText", MatchText("NumPlayersText", canvas)),
+                ("botsText", MatchText("BotsText", canvas)), ("numBotsText", MatchText("NumBotsText", canvas)),
+                ("gameText", MatchText("GameText", canvas)), ("arena", surface));
 
             Build.Add<ArMatchManager>(Build.Object("ArMatchManager"), ("match", matchManager));
             Build.Add<ArModeController>(Build.Object("ArModeController"));
-            GameObject arUi = ArCanvas("ArUI", null);
+            GameObject arUi = MatchCanvas("ArUI", null);
             Build.Add<ArUIController>(arUi, ("playSurface", surface), ("placementPrompt", Build.Object("PlacePrompt", arUi)));
         }
 
@@ -106,8 +106,8 @@ namespace Host.Scenes
             GameObject placer = Build.Object("ObjectPlacer");
             Build.Add<PhotonObjectPlacer>(placer, ("m_HitTransform", Build.Object("HitPose", placer).transform));
 
-            GameObject sync = ArCanvas("ArWorldMapSync", camera);
-            ArView(sync, 1);
+            GameObject sync = MatchCanvas("ArWorldMapSync", camera);
+            MatchView(sync, 1);
             TMP_Text Status(string name) => Build.Add<TextMeshProUGUI>(Build.Object(name, sync));
             Build.Add<NetworkedARManager>(sync, ("m_ARCameraManager", Build.Add<UnityARCameraManager>(Build.Object("ARCameraManager", sync))),
                 ("calibrationGuide", guide), ("networkRoleText", Status("NetworkRole")), ("networkStatusText", Status("NetworkStatus")),
@@ -117,29 +117,11 @@ namespace Host.Scenes
                 ("placeButton", Build.Object("PlaceButton", sync)), ("transmitFill", Build.Add<Image>(Build.Object("TransmitFill", sync))));
         }
 
-        private static void ArView(GameObject go, int viewId)
-        {
-            Build.Add<PhotonView>(go).viewID = viewId;
-        }
-
         private static Transform ArPoint(string name, GameObject parent, float x, float z)
         {
             Transform t = Build.Object(name, parent).transform;
             t.localPosition = new Vector3(x, 0f, z);
             return t;
-        }
-
-        private static GameObject ArCanvas(string name, Camera worldCamera)
-        {
-            GameObject go = Build.Object(name);
-            go.AddComponent<RectTransform>().rect = new Rect(0f, 0f, 1920f, 1080f);
-            Build.Add<Canvas>(go).worldCamera = worldCamera;
-            return go;
-        }
-
-        private static Text ArText(string name, GameObject parent)
-        {
-            return Build.Add<Text>(Build.Object(name, parent));
         }
     }
 }

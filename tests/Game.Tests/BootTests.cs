@@ -152,6 +152,10 @@ namespace Game.Tests
                     Application.OpenedURLs.Skip(Application.OpenedURLs.Count - 2));
                 int coins = GameController.numCoins;
                 game.Run("press SettingsMenu.RestorePurchases", "wait 1");
+                Assert.Equal(0, UnityEngine.Purchasing.UnityPurchasing.RestoresAsked); // Android builds don't restore
+                Application.platform = RuntimePlatform.IPhonePlayer;
+                game.Run("press SettingsMenu.RestorePurchases", "wait 1");
+                Assert.Equal(1, UnityEngine.Purchasing.UnityPurchasing.RestoresAsked);
                 Assert.Equal(0, AdController.noAds);
                 Assert.Equal(coins, GameController.numCoins);
                 game.Run("press SettingsMenu.CheckNoAds");

@@ -33,6 +33,7 @@ namespace UnityEngine.Purchasing
 
         public void RestoreTransactions(Action<bool> callback)
         {
+            UnityPurchasing.RestoresAsked++;
             callback(false);
         }
     }

@@ -8,9 +8,16 @@ namespace UnityEngine.Purchasing
     {
         private static StandInStore s_Store;
 
+        // Stand-in extra: how many restores the store was asked for (each answered with nothing restored).
+        public static int RestoresAsked;
+
         static UnityPurchasing()
         {
-            Engine.OnReset += () => s_Store = null;
+            Engine.OnReset += () =>
+            {
+                s_Store = null;
+                RestoresAsked = 0;
+            };
         }
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
