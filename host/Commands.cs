@@ -14,7 +14,8 @@ namespace Host
     public class Commands
     {
         private readonly TextWriter output;
-        private int urlsShown, eventsShown;
+        private int urlsShown, eventsShown, sharesShown, scoresShown, leaderboardsShown;
+        private string notificationsShown = "";
 
         public Commands(TextWriter output)
         {
@@ -200,8 +201,8 @@ namespace Host
             }
         }
 
-        // Shows a native dialog while it is open, and each URL the game opened and analytics event it sent since the
-        // last command.
+        // Shows a native dialog while it is open, and what the game asked of the platform since the last command: URLs,
+        // analytics events, shared pictures, leaderboard and scheduled notifications.
         private void ShowNews()
         {
             UI.AlertDialog dialog = NPBinding.UI.OpenDialog;
@@ -218,6 +219,25 @@ namespace Host
                 var e = UnityEngine.Analytics.Analytics.events[eventsShown++];
                 string data = e.data == null ? "" : " " + string.Join(", ", e.data.Select(d => d.Key + "=" + d.Value));
                 output.WriteLine("analytics: " + e.name + data);
+            }
+            while (sharesShown < EasyMobile.Sharing.Shared.Count)
+            {
+                output.WriteLine("shared picture: " + EasyMobile.Sharing.Shared[sharesShown++].Filename);
+            }
+            while (scoresShown < AppAdvisory.social.LeaderboardManager.ReportedScores.Count)
+            {
+                output.WriteLine("leaderboard score: " + AppAdvisory.social.LeaderboardManager.ReportedScores[scoresShown++]);
+            }
+            for (; leaderboardsShown < AppAdvisory.social.LeaderboardManager.LeaderboardShown; leaderboardsShown++)
+            {
+                output.WriteLine("leaderboard shown");
+            }
+            string notifications = string.Join("; ", Assets.SimpleAndroidNotifications.NotificationManager.Scheduled
+                .Select(n => n.Title + " in " + n.Delay));
+            if (notifications != notificationsShown)
+            {
+                notificationsShown = notifications;
+                output.WriteLine("notifications scheduled: " + (notifications.Length > 0 ? notifications : "none"));
             }
         }
 
