@@ -20,7 +20,7 @@ public class EventManager : MonoBehaviour
     // Where to fetch this shit from
     private const string eventsUrl = "https://events.example/DinosRoyale/events/event";
     // Possible options for random selection, each level is dependent of gameType  as they contain unique cutscenes
-    private Level[] possibleMaps = new Level[] { Level.Map1 };
+    private Level[] possibleMaps = new Level[] { Level.MAP1 };
     // Randomly selected  from this list of options
     private GameType[] possibleGameTypes = new GameType[] { GameType.SOLO, GameType.DUO, GameType.SQUAD };
 
@@ -192,7 +192,7 @@ public class EventManager : MonoBehaviour
         Texture2D[] imgArr = null;
         switch (forInfo.map)
         {
-            case Level.Map1:
+            case Level.MAP1:
                 imgArr = map1EventImages;
                 break;
         }

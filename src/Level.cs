@@ -9,8 +9,5 @@ public enum Level
     MAP4,
     AR,
     TUTORIAL,
-    COUNT,
-
-    // Older spelling of MAP1 still used by the event schedule.
-    Map1 = MAP1
+    COUNT
 }

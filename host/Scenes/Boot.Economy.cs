@@ -282,6 +282,9 @@ namespace Host.Scenes
 
         static CatalogueData catalogue;
 
+        // The catalogue names store products by the part after the prefix the store's ids share.
+        static readonly string ProductPrefix = Purchaser.kProductIDGemsPack.Substring(0, Purchaser.kProductIDGemsPack.LastIndexOf('_') + 1);
+
         static void BuildCatalogue()
         {
             string json = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "catalogue.json"));
@@ -291,7 +294,7 @@ namespace Host.Scenes
             PrefabFactory.PrefabEntry[] heads = catalogue.Heads.Select(h => Entry(h.Id, Asset(h.Id, () =>
             {
                 GameObject go = B.Object(h.Id);
-                B.Add<Head>(go, ("id", h.Id), ("male", h.Male), ("unlockedAtStart", h.Starter), ("productIds", h.Products),
+                B.Add<Head>(go, ("id", h.Id), ("male", h.Male), ("unlockedAtStart", h.Starter), ("productIds", h.Products.Select(p => ProductPrefix + p).ToArray()),
                     ("normalLook", B.Object("Normal", go)), ("shootingLook", B.Object("Shooting", go, false)));
                 return go;
             }), null)).ToArray();

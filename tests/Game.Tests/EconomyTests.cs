@@ -253,9 +253,9 @@ namespace Game.Tests
                 game.Run("press MenuSwitchButton@CHARACTER.OnClick", "wait 2", "press Button@StoreButton.onClick");
                 Assert.Equal("$0.99", Text("BeastPackPrice"));
                 game.Run("press Purchaser.BuyGemsPack", "press Purchaser.BuyBeastPack", "press Purchaser.BuySubscription",
-                    "press Purchaser.BuyProductID torrinex_dinosroyale_cowgirl", "press Purchaser.RestorePurchases", "wait 1");
-                Assert.Equal(new[] { "torrinex_dinosroyale_gemspack", "torrinex_dinosroyale_beastpack", "torrinex_dinosroyale_diamond_mem",
-                    "torrinex_dinosroyale_cowgirl" }, Analytics.events.Where(e => e.name == "AttemptedIAPPurchase").Select(e => e.data["IAP_ID"]));
+                    "press Purchaser.BuyProductID " + Purchaser.kProductID_cowgirl, "press Purchaser.RestorePurchases", "wait 1");
+                Assert.Equal(new[] { Purchaser.kProductIDGemsPack, Purchaser.kProductID_beastpack, Purchaser.kProductID_diamond_membership,
+                    Purchaser.kProductID_cowgirl }, Analytics.events.Where(e => e.name == "AttemptedIAPPurchase").Select(e => e.data["IAP_ID"]));
                 Assert.DoesNotContain(Analytics.events, e => e.name == "MadeIAPPurchase");
                 Assert.Equal(0, GameController.numGems);
                 Assert.Equal(0, PlayerPrefs.GetInt("diamondMember"));
