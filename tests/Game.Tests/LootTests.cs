@@ -234,6 +234,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheRiderGetsOffByChoiceAndMountsAgainOnlyAfterWalkingOffTheDino()
+        {
+            using (var game = InMatch())
+            {
+                WorldDinosaur raptor = WorldDinosaur.Create(E_DINO_TYPE.RAPTOR);
+                raptor.Drop(Me.transform.position + Vector3.right * 3f, Quaternion.identity, raptor.basePrefab.startingHealth);
+                WalkRight(game);
+                Assert.Same(raptor, Me.currentDino);
+
+                game.Run("press NetworkedPlayer.DoDinoDismount", "wait 1");
+                Assert.False(Me.IsOnDino());
+                Assert.False(raptor.IsHidden());
+
+                game.Run("touch 240 240", "drag 140 240", "wait 1.5", "release", "wait 0.1");
+                Assert.False(Me.IsOnDino());
+                game.Run("touch 240 240", "drag 340 240", "wait 1.5", "release", "wait 0.1");
+                Assert.Same(raptor, Me.currentDino);
+            }
+        }
+
+        [Fact]
         public void BotsRideDinosAndLootAreasSpawnNoneBeyondTheLimit()
         {
             using (var game = InMatch())
