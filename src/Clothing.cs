@@ -1,4 +1,3 @@
-using Gameworks.Objects;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine.UI;
 using UnityEngine;
-using Gameworks.Objects;
 using System.Collections;
 using UnityEngine.EventSystems;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Code.BuyingSystem;
 using UnityEngine;
 
 public class EventManager : MonoBehaviour

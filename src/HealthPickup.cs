@@ -1,6 +1,4 @@
 using UnityEngine;
-using BattleRoyale.Cloud;
-using BattleRoyale.Extensions;
 
 public class HealthPickup : WorldPickup
 {

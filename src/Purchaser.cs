@@ -1,7 +1,6 @@
 #pragma warning disable 0414
 using System;
 using System.Collections.Generic;
-using EasyMobile;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
