@@ -36,7 +36,14 @@ namespace Host.Scenes
             Make.Add<AdController>(managers);
             Make.Add<AnalyticsManager>(managers);
             Make.Add<CaptureManager>(managers);
-            Effects = Make.Add<EffectsManager>(managers, ("dontDestroyOnLoad", true), ("effectPrefabs", new EffectsManager.EffectPrefab[0]));
+            // The effects that hits call for (art blank): the blunt melee impact and the short laser projectile.
+            Make.Add<EffectsManager>(managers, ("dontDestroyOnLoad", true), ("effectPrefabs", new[]
+            {
+                new EffectsManager.EffectPrefab { type = E_EFFECTTYPE.MELEE_IMP_BLUNT, prefab = Asset("BluntImpact", () =>
+                    Make.Add<ImpactEffect>(Make.Object("BluntImpact"), ("pooled", true)).gameObject) },
+                new EffectsManager.EffectPrefab { type = E_EFFECTTYPE.PROJECTILE_LASERSHORT, prefab = Asset("LaserShort", () =>
+                    Make.Add<Projectile>(Make.Object("LaserShort")).gameObject) },
+            }));
             Make.Add<QualityControl>(managers, ("qualityPresets", new[]
             {
                 new QualityControl.QualityPreset { name = "Low", lowQualityCanopies = true, lowQualityShaders = true, noShadows = true },

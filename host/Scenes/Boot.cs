@@ -8,8 +8,7 @@ namespace Host.Scenes
     // CurrencyUI.startMenuUI (= StartMenu) and Purchaser.settingsMenu (= Settings): BuildEconomy;
     // TutBut.matchmakingPanel (= MatchmakingPanel), NetworkManagerTorrinex's wiring (= NetworkManager) and the
     // ConnectionOverlay panels NET shows (= ConnectionOverlay): BuildNetworking;
-    // ArSupportWrapper's AR managers and button (= ArSupport): BuildAr; EffectsManager.effectPrefabs (= Effects):
-    // whoever builds the effect prefabs.
+    // ArSupportWrapper's AR managers and button (= ArSupport): BuildAr.
     // Inside Boot the name Build is the Build() method: write Host.Build.Object(...) or alias it
     // (Boot.Core.cs has `using Make = Host.Build;`).
     public static partial class Boot
@@ -33,7 +32,6 @@ namespace Host.Scenes
         public static NetworkManagerTorrinex NetworkManager;
         public static ConnectionOverlay ConnectionOverlay;
         public static ArSupportWrapper ArSupport;
-        public static EffectsManager Effects;
 
         public static void Build()
         {

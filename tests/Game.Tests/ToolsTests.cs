@@ -62,17 +62,13 @@ namespace Game.Tests
         {
             using (new TestGame())
             {
-                Resources.Register("Tools/BluntImpact", () => Build.Object("BluntImpact"));
-                Build.Set(EffectsManager.Instance, "effectPrefabs", new[]
-                {
-                    new EffectsManager.EffectPrefab { type = E_EFFECTTYPE.MELEE_IMP_BLUNT, prefab = (GameObject)Resources.Load("Tools/BluntImpact") },
-                });
                 MakeArena();
                 Build.Object("ParticleTester").AddComponent<ParticleTester>();
 
-                Engine.Run(2f);
-                Vector3[] impacts = Object.FindObjectsOfType<Transform>().Where(t => t.name.StartsWith("BluntImpact")).Select(t => t.position).ToArray();
-                Assert.True(impacts.Length > 5);
+                // At most 0.3 s apart, and each impact lasts at least a second.
+                Engine.Run(1f);
+                Vector3[] impacts = Object.FindObjectsOfType<ImpactEffect>().Select(t => t.transform.position).ToArray();
+                Assert.True(impacts.Length >= 3);
                 Assert.All(impacts, p => Assert.True(p.y == 1f && p.x >= 1000f && p.x <= 1100f && p.z >= 1000f && p.z <= 1100f));
             }
         }
