@@ -113,7 +113,8 @@ namespace Host
         }
 
         // "Type.Method [arg]" or "Type@objectName.Method [arg]": what a tap on a button wired to that method does;
-        // "Button@objectName.onClick" taps a button that the scene wired to other objects.
+        // "Type#N.Method" taps the Nth of several (the Nth entry of a list); "Button@objectName.onClick" taps a button
+        // that the scene wired to other objects.
         private void Press(string text)
         {
             string[] parts = text.Split(new[] { ' ' }, 2);
@@ -127,13 +128,21 @@ namespace Host
                 objectName = target.Substring(at + 1);
                 target = target.Substring(0, at);
             }
+            int index = 1;
+            int hash = target.IndexOf('#');
+            if (hash >= 0)
+            {
+                index = int.Parse(target.Substring(hash + 1));
+                target = target.Substring(0, hash);
+            }
             Type type = typeof(MenusManager).Assembly.GetType(target) ?? typeof(UnityEngine.UI.Button).Assembly.GetType("UnityEngine.UI." + target);
             if (type == null)
             {
                 output.WriteLine("no type " + target);
                 return;
             }
-            Component component = Live(type).FirstOrDefault(c => c.gameObject.activeInHierarchy && (objectName == null || c.gameObject.name == objectName));
+            Component component = Live(type).Where(c => c.gameObject.activeInHierarchy && (objectName == null || c.gameObject.name == objectName))
+                .Skip(index - 1).FirstOrDefault();
             if (component == null)
             {
                 output.WriteLine("no live " + target + (objectName != null ? " on " + objectName : ""));

@@ -7,11 +7,18 @@ namespace Host
     public static class Game
     {
         public const string BootScene = "Boot";
+        public const string PlatformSetting = "PLATFORM";
 
         public static void Boot(string dataPath)
         {
             Engine.Reset();
             Application.persistentDataPath = dataPath;
+            // The build the player runs as (Android unless the setting names another RuntimePlatform, e.g. IPhonePlayer).
+            string platform = System.Environment.GetEnvironmentVariable(PlatformSetting);
+            if (!string.IsNullOrEmpty(platform))
+            {
+                Application.platform = (RuntimePlatform)System.Enum.Parse(typeof(RuntimePlatform), platform);
+            }
             SceneManager.RegisterScene(BootScene, Scenes.Boot.Build);
             SceneManager.RegisterScene("Empty", () => { });
             Scenes.Levels.Register();

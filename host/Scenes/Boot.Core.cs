@@ -164,7 +164,8 @@ namespace Host.Scenes
             Make.Set(StartMenu, "spendNotification", Make.Object("SpendNotification", start, false));
             Make.Add<ShowMenuArena>(start);
             Make.Add<QuitBack>(start);
-            foreach (MenuType type in new[] { MenuType.CHARACTER, MenuType.FRIENDS, MenuType.SP_LEVEL_SELECT, MenuType.MP_JOIN, MenuType.AR_SETUP })
+            // The AR setup opens through the AR mode button, which is hidden on a device without AR (Boot.Ar.cs).
+            foreach (MenuType type in new[] { MenuType.CHARACTER, MenuType.FRIENDS, MenuType.SP_LEVEL_SELECT, MenuType.MP_JOIN })
             {
                 SwitchButton(start, type);
             }

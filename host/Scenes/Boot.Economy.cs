@@ -137,7 +137,9 @@ namespace Host.Scenes
             {
                 Label(Tap(difficultyCanvas, d.ToString(), () => difficulty.SelectDifficulty((int)d)), "Label").text = d.ToString();
             }
-            B.Add<GameModeSelect>(B.Object("GameModeSelect", Persistent));
+            GameModeSelect modes = B.Add<GameModeSelect>(B.Object("GameModeSelect", Persistent));
+            // The single-player menu's play button: solo, then the difficulty choice.
+            Tap(Menus[MenuType.SP_LEVEL_SELECT], "PlaySolo", () => modes.SelectGameMode((int)GameType.SOLO));
             GameObject bonus = B.Object("BonusPrompt", UI, false);
             GameObject center = B.Object("Center", bonus);
             PerkPrompt perk = B.Add<PerkPrompt>(B.Object("PerkPrompt", Persistent), ("bonusPrompt", bonus), ("bonusPrompt_centerTransform", Rect(center, null)),
