@@ -161,7 +161,16 @@ namespace Host
                 output.WriteLine("no public method " + target + "." + method);
                 return;
             }
-            object[] args = parts.Length > 1 ? new[] { Convert(parts[1], info.GetParameters()[0].ParameterType) } : new object[0];
+            object[] args;
+            try
+            {
+                args = parts.Length > 1 ? new[] { Convert(parts[1], info.GetParameters()[0].ParameterType) } : new object[0];
+            }
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is OverflowException)
+            {
+                output.WriteLine(parts[1] + " is not a " + info.GetParameters()[0].ParameterType.Name);
+                return;
+            }
             try
             {
                 info.Invoke(component, args);

@@ -822,6 +822,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
             heldWeapon = Weapon.CreateFromDescriptor(descriptor);
             body.RigWeapon(heldWeapon);
         }
+        ShowAmmo();
     }
 
     /// <summary>
@@ -868,6 +869,21 @@ public class NetworkedPlayer : Photon.PunBehaviour
             case Weapon.Type.HEAVY:
                 heavyAmmo = Mathf.Max(0, heavyAmmo + amount);
                 break;
+        }
+        ShowAmmo();
+    }
+
+    // The local player's weapon slot shows the ammo of the gun in hand.
+    private void ShowAmmo()
+    {
+        if (this != myPlayer || currentWeaponDescriptor == null || currentWeaponDescriptor.type == Weapon.Type.MELEE)
+        {
+            return;
+        }
+        WeaponSlot hud = FindObjectOfType<WeaponSlot>();
+        if (hud != null)
+        {
+            hud.UpdateAmmo(Ammo(currentWeaponDescriptor.type), currentWeaponDescriptor.capacity, 0);
         }
     }
 
@@ -936,8 +952,8 @@ public class NetworkedPlayer : Photon.PunBehaviour
     }
 
     /// <summary>
-    /// The weapon replaces the one of its type (dropped at the player's feet) and comes with its
-    /// capacity in ammo; a bot or a player holding melee takes it in hand.
+    /// The weapon replaces the one of its type (dropped at the player's feet), comes with its
+    /// capacity in ammo and goes in hand.
     /// </summary>
     [PunRPC]
     protected void GiveWeaponPickup(int pickupViewId)
@@ -954,7 +970,6 @@ public class NetworkedPlayer : Photon.PunBehaviour
         {
             return;
         }
-        bool takeInHand = this is AIPlayer || currentWeaponDescriptor == null || currentWeaponDescriptor.type == Weapon.Type.MELEE || currentWeaponDescriptor.type == descriptor.type;
         DropCarried("DropGunPickup", weaponPickupIds[slot]);
         weaponPickupIds[slot] = pickupViewId;
         switch (descriptor.type)
@@ -973,10 +988,8 @@ public class NetworkedPlayer : Photon.PunBehaviour
                 break;
         }
         AddAmmo(descriptor.type, descriptor.capacity);
-        if (takeInHand)
-        {
-            SwitchToGun(descriptor.type);
-        }
+        // A weapon taken goes in hand, as the weapon slot shows it.
+        SwitchToGun(descriptor.type);
         if (this == myPlayer)
         {
             MissionGoal[] goals = { MissionGoal.EQUIP_PISTOL, MissionGoal.EQUIP_SMG, MissionGoal.EQUIP_RIFLE, MissionGoal.EQUIP_SHOTGUN };
@@ -1616,6 +1629,8 @@ public class NetworkedPlayer : Photon.PunBehaviour
             {
                 arena.photonView.RPC("CrateAmmoPickup", PhotonTargets.MasterClient, id, crateId, position);
             }
+            // The crate also hands out once each kind of ammo the player still carried.
+            crate.RPC("SetAmmo", PhotonTargets.All, lightAmmo > 0, mediumAmmo > 0, heavyAmmo > 0);
             arena.photonView.RPC("DropCratePickup", PhotonTargets.MasterClient, position, Quaternion.identity, crateId);
         }
         else
@@ -1645,6 +1660,9 @@ public class NetworkedPlayer : Photon.PunBehaviour
     /// A dino in reach: a bot that went for it asks to mount; the local player would be prompted,
     /// and without a prompt in the HUD it mounts at once.
     /// </summary>
+    // The dino this player last got off, while the player still stands on it.
+    private WorldDinosaur leftDino;
+
     public void RegisterDinosaurForPrompt(WorldDinosaur dino)
     {
         if (dino == null || !IsAlive() || IsOnDino() || !photonView.isMine)
@@ -1652,15 +1670,19 @@ public class NetworkedPlayer : Photon.PunBehaviour
             return;
         }
         AIPlayer ai = this as AIPlayer;
-        if ((ai != null && ai.TargetingDino()) || this == myPlayer)
+        if ((ai != null && ai.TargetingDino()) || (this == myPlayer && dino != leftDino))
         {
             dino.photonView.RPC("Mount", PhotonTargets.MasterClient, photonView.viewID);
         }
     }
 
-    // Nothing to take back: no prompt was shown.
+    // No prompt was shown; the dino the player got off can be mounted again once the player has walked off it.
     public void DeregisterDinosaurForPrompt(WorldDinosaur dino)
     {
+        if (dino == leftDino)
+        {
+            leftDino = null;
+        }
     }
 
     [PunRPC]
@@ -1730,6 +1752,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
         {
             return;
         }
+        leftDino = currentDino;
         Arena.Current().photonView.RPC("DismountDino", PhotonTargets.MasterClient, transform.position, bodyRotation, currentDino.photonView.viewID, currentDino.currentHealth);
         photonView.RPC("MountDino", PhotonTargets.All, -1);
     }

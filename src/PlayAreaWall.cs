@@ -50,7 +50,9 @@ public class PlayAreaWall : Photon.MonoBehaviour
 
     private IEnumerator ZoneLoop()
     {
-        while (!MatchManager.InGame())
+        // The tutorial brings the zone in only at its late steps.
+        TutorialManager tutorial = MatchManager.Instance() as TutorialManager;
+        while (!MatchManager.InGame() || (tutorial != null && !tutorial.ShouldDoPlayZone()))
         {
             yield return null;
         }

@@ -58,7 +58,12 @@ namespace Host.Scenes
             GameObject trophyPanel = Host.Build.Object("Trophies", menuObj);
             GameObject[] trophies = Tier("Trophy", trophyPanel), titles = Tier("TrophyTitle", trophyPanel);
             GameObject[] top = Tier("TopBand", trophyPanel), mid = Tier("MidBand", trophyPanel), bottom = Tier("BottomBand", trophyPanel);
-            Host.Build.Add<Button>(Host.Build.Object("TrophyPrizeButton", trophyPanel)).onClick.AddListener(menu.TrophyPrizeAccepted);
+            // A newly won trophy shows with its prize button; taking the prize dismisses the button.
+            foreach (GameObject trophy in trophies)
+            {
+                GameObject prize = Host.Build.Object("TrophyPrizeButton", trophy);
+                Host.Build.Add<Button>(prize).onClick.AddListener(() => { menu.TrophyPrizeAccepted(); prize.SetActive(false); });
+            }
 
             Host.Build.Set(menu, "playAgainButtons", new[] { playAgain });
             Host.Build.Set(menu, "pictureButton", pictureButton);

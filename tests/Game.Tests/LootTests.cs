@@ -243,7 +243,7 @@ namespace Game.Tests
                 WalkRight(game);
                 Assert.Same(raptor, Me.currentDino);
 
-                game.Run("press NetworkedPlayer.DoDinoDismount", "wait 1");
+                game.Run("wait 2", "press NetworkedPlayer.DoDinoDismount", "wait 1");
                 Assert.False(Me.IsOnDino());
                 Assert.False(raptor.IsHidden());
 

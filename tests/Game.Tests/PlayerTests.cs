@@ -305,6 +305,7 @@ namespace Game.Tests
                 Assert.False(crate.IsHidden());
                 Assert.False(drop.IsHidden());
                 Assert.Contains(gun, crate.contents);
+                Assert.True(crate.heavyAmmo && !crate.lightAmmo && !crate.mediumAmmo);
                 Assert.True(Vector3.Distance(new Vector3(where.x, 0f, where.z), crate.transform.position) < 0.1f);
             }
         }

@@ -163,6 +163,8 @@ namespace Game.Tests
                     game.Run("wait 0.5");
                     Assert.Equal(step + 2, Step);
                 }
+                // The zone comes in only for the bots' fight.
+                Assert.False(PlayAreaWall.safeZoneActive);
                 game.Run("press Button@Prompt5_a.onClick", "press Button@Prompt5_b.onClick");
                 NetworkedPlayer me = NetworkedPlayer.myPlayer;
                 AIPlayer bot = Object.FindObjectOfType<AIPlayer>();
