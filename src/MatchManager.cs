@@ -703,7 +703,7 @@ public partial class MatchManager : Photon.PunBehaviour {
 
     if (this.gameText != null) {
       if (PhotonNetwork.room != null && !string.IsNullOrEmpty(PhotonNetwork.room.Name)) {
-        gameText.text = Localizer.String("gr_81", true, new string[]{PhotonNetwork.room.Name.Substring(PhotonNetwork.room.Name.Length - 5).ToUpper()});
+        gameText.text = Localizer.String("gr_81", true, new string[]{PhotonNetwork.room.Name.Substring(Mathf.Max(0, PhotonNetwork.room.Name.Length - 5)).ToUpper()});
       }
       else {
         gameText.text = string.Empty;

@@ -33,6 +33,11 @@ public class MenuStart : Menu
     {
         eventPanel.SetActive(true);
         eventTimeText.text = Util.TimeToString((float)info.timeRemaining.TotalSeconds, false);
+        // A player who accepted reminders is told when the event ends.
+        if (PlayerPrefs.GetInt("notificationsAccepted", 0) == 1)
+        {
+            EventManager.Instance.DoNotifications();
+        }
     }
 
     /// <summary>

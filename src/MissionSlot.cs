@@ -112,6 +112,11 @@ public class MissionSlot : MonoBehaviour
                 SoundManager.PlaySound2D(GameSound.Menu_Coin_ChaChing, 1f);
                 CurrencyUI.Instance().GiveRewardedCoins(mission.rewardValue, dingerOrigin);
             }
+            // The slot now waits for its next mission: the player is offered a reminder for it.
+            if (PlayerPrefs.GetInt("notificationsAccepted", 0) != 1)
+            {
+                MissionsManager.Instance().PromptNotifications();
+            }
         }
         Populate(mission);
     }

@@ -64,7 +64,9 @@ namespace Host.Scenes
             GameObject missionsGo = B.Object("MissionsManager");
             GameObject prompt = B.Object("NotificationPrompt", missionsGo, false);
             MissionsManager missions = B.Add<MissionsManager>(missionsGo, ("notificationPrompt", prompt));
-            Tap(prompt, "Accept", missions.AcceptNotifications);
+            // The reminders prompt: accepting schedules them; either button closes the prompt.
+            Tap(prompt, "AcceptReminders", () => { missions.AcceptNotifications(); prompt.SetActive(false); });
+            Tap(prompt, "NotNow", () => prompt.SetActive(false));
             BuildMissionsUI(start);
 
             // The free reward box on the start menu; its animation events call DailyPrize.

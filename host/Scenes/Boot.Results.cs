@@ -20,11 +20,12 @@ namespace Host.Scenes
             GameObject panel = Host.Build.Object("ResultsPanel", menuObj);
             GameObject panelAr = Host.Build.Object("ResultsPanelAR", menuObj, false);
 
-            // The death-menu animator: results shown, the rewarded-ad offer, the coins tripled (DoCoinUIUpdate).
-            GameObject dm = Host.Build.Object("DeathMenu", menuObj);
+            // The death-menu animator, on the menu's own object: results shown (then the picture button, once the
+            // snapshots are taken), the rewarded-ad offer, the coins tripled (DoCoinUIUpdate, through DoResultsShim).
+            GameObject dm = menu.gameObject;
             RuntimeAnimatorController states = new RuntimeAnimatorController();
             states.State("static", 0.1f);
-            states.State("NoTrophy", 1f, "ResultsIdle");
+            states.State("NoTrophy", 5f, "ResultsIdle").Event(5f, "ShowPictureButton");
             states.State("ResultsIdle", 0.1f);
             states.State("RewardedAdOffer", 0.1f);
             states.State("GetCoins", 1f, "ResultsIdle").Event(0.5f, "DoCoinUIUpdate");

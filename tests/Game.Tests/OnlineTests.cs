@@ -1,7 +1,9 @@
 using System.Linq;
 using ExitGames.Client.Photon;
+using Host;
 using Host.Scenes;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -240,16 +242,21 @@ namespace Game.Tests
             }
         }
 
-        [Fact]
-        public void J09_NamedPrivateGameIsFilteredAndCreated()
+        [Theory]
+        [InlineData("shit game", @"^\*{4}_game\d{3}$")]
+        [InlineData("a", @"^a\d{3}$")] // shorter than the five-letter game code the match shows
+        public void J09_NamedPrivateGameIsFilteredAndCreated(string typed, string roomName)
         {
             using (TestGame game = AtStart())
             {
-                game.Run("press MenuSwitchButton@FRIENDS.OnClick", "press CreateGamePrompt.SetGameName shit game",
+                game.Run("press MenuSwitchButton@FRIENDS.OnClick", "press CreateGamePrompt.SetGameName " + typed,
                     "press CreateGamePrompt.SetPublicPrivate False", "press CreateGamePrompt.Launch", "wait 0.1");
-                Assert.Matches(@"^\*{4}_game\d{3}$", PhotonNetwork.room.Name);
+                string name = PhotonNetwork.room.Name;
+                Assert.Matches(roomName, name);
                 Assert.False(PhotonServer.Rooms.Single().IsVisible);
                 AssertMatchRoom((int)GameType.SOLO);
+                game.Run("wait 0.5");
+                Assert.Equal("gr_81 " + name.Substring(System.Math.Max(0, name.Length - 5)).ToUpper(), Build.Get<Text>(MatchManager.Instance(), "gameText").text);
             }
         }
 

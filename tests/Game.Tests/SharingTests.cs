@@ -68,7 +68,7 @@ namespace Game.Tests
                 int rank = int.Parse(Find(MenuType.MP_MATCH_OVER, "ResultsPanel/rankValueText").GetComponent<Text>().text.Split('/')[0]);
                 Assert.Equal(rank, HighScoreSnapshot.highestRank);
                 // The results animation shows the picture button once the pictures are made.
-                game.Run("wait 4", "press MenuMatchOverMP.ShowPictureButton");
+                game.Run("wait 5");
                 GameObject rig = ShareSnapshot.Instance().gameObject;
                 Assert.True(CaptureManager.HasGoodCapture());
                 Assert.False(Child(rig, "SnapshotCamera").activeSelf);
@@ -160,29 +160,32 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J35_AcceptedNotificationsAreScheduledAgainOnEachStartAndReplacedByTheEventReminder()
+        public void J35_ClaimingAMissionOffersRemindersThatComeBackOnEachStartAndGiveWayToTheEventReminder()
         {
             string dataPath;
-            using (var game = AtStart())
+            using (var server = new EventsServer.Server(0))
             {
-                dataPath = game.DataPath;
-                Assert.Empty(NotificationManager.Scheduled);
-                game.Run("press MissionsManager.AcceptNotifications");
-                Assert.Equal(new[] { "gr_464", "gr_465", "gr_466", "You have a new mission available!" },
-                    NotificationManager.Scheduled.Select(n => n.Message));
-                Assert.Equal(new[] { 8 * 60 * 12, 60 * 24 * 7, 60 * 24 * 30 },
-                    NotificationManager.Scheduled.Take(3).Select(n => (int)n.Delay.TotalMinutes));
+                using (var game = AtStart())
+                {
+                    dataPath = game.DataPath;
+                    MissionsManager.Instance().ProgressMissions(MissionGoal.OPEN_LOOT);
+                    game.Run("press Button@MissionsButton.onClick", "press MissionSlot@MissionSlot1.Claim");
+                    Assert.Empty(NotificationManager.Scheduled);
+                    game.Run("press Button@AcceptReminders.onClick");
+                    Assert.Equal(new[] { "gr_464", "gr_465", "gr_466", "You have a new mission available!" },
+                        NotificationManager.Scheduled.Select(n => n.Message));
+                    Assert.Equal(new[] { 8 * 60 * 12, 60 * 24 * 7, 60 * 24 * 30 },
+                        NotificationManager.Scheduled.Take(3).Select(n => (int)n.Delay.TotalMinutes));
 
-                game.Run("press EventManager.DoNotifications");
-                Assert.Equal(new[] { "gr_464", "gr_465", "gr_466", "gr_463" }, NotificationManager.Scheduled.Select(n => n.Message));
-                Assert.InRange(NotificationManager.Scheduled[3].Delay.TotalMinutes, 1, 6 * 60);
-
-                Notifications.CancelAllNotifications();
-                Assert.Empty(NotificationManager.Scheduled);
-            }
-            using (var game = AtStart(null, dataPath))
-            {
-                Assert.Equal(4, NotificationManager.Scheduled.Count);
+                    Notifications.CancelAllNotifications();
+                    Assert.Empty(NotificationManager.Scheduled);
+                }
+                // The next start schedules them again, and the event shown on the start menu replaces the mission one.
+                using (var game = AtStart(server.Url, dataPath))
+                {
+                    Assert.Equal(new[] { "gr_464", "gr_465", "gr_466", "gr_463" }, NotificationManager.Scheduled.Select(n => n.Message));
+                    Assert.InRange(NotificationManager.Scheduled[3].Delay.TotalMinutes, 1, 6 * 60);
+                }
             }
         }
 
