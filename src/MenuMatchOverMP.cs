@@ -377,6 +377,7 @@ public class MenuMatchOverMP : Menu {
 			}
 		}
 		pictureButton.gameObject.SetActive (false);
+		JoinGamePromptController.Instance().SwitchDisplayMode(JoinGamePromptController.DisplayMode.DEATH);
 		dmAnimator.SetTrigger ("NoTrophy");
 		// Populate must already have run, because DoResultsMenu and ResultsSound read
 		// coinsCollected and placement.

@@ -201,6 +201,23 @@ namespace Game.Tests
             }
         }
 
+        // On the results screen, back in the lobby, a new room comes up on the death prompt, whose Join plays again in it.
+        [Fact]
+        public void AtTheResultsANewRoomIsOfferedOnTheDeathPromptAndJoinPlaysAgainInIt()
+        {
+            using (TestGame game = AtStart())
+            {
+                game.Run("press MenuSwitchButton@MP_JOIN.OnClick", "wait 2", "pause", "resume", "wait 2");
+                Assert.Equal(MenuType.MP_MATCH_OVER, MenusManager.Instance().GetCurMenuType());
+                PhotonServer.AddRoom("RexRoom", 12, 3, Props(0, "Rex"));
+                game.Run("wait 1");
+                Assert.Null(Shown(Prompt("StartPrompt"), "playerName"));
+                Assert.Equal("Rex", Shown(Prompt("DeathPrompt"), "playerName"));
+                game.Run("press JoinGamePrompt@DeathPrompt.Join", "wait 0.5");
+                Assert.Equal("RexRoom", PhotonNetwork.room.Name);
+            }
+        }
+
         // A friend's public room is prompted as the friend's game; a private one as a lobby invite, joined as a party.
         [Theory]
         [InlineData(true, "gr_162", null)]
