@@ -3,10 +3,7 @@ namespace GoogleARCore
 {
     public enum SessionStatus
     {
-        None,
-        Initializing,
         Tracking,
-        LostTracking,
         NotTracking,
         FatalError,
         ErrorPermissionNotGranted

@@ -6,7 +6,6 @@ namespace GoogleARCore
     [Flags]
     public enum TrackableHitFlags
     {
-        None = 0,
         PlaneWithinPolygon = 1,
         Default = PlaneWithinPolygon
     }

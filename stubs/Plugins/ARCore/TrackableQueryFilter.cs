@@ -4,7 +4,6 @@ namespace GoogleARCore
     public enum TrackableQueryFilter
     {
         All,
-        New,
-        Updated
+        New
     }
 }

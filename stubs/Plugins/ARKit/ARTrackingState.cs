@@ -3,8 +3,6 @@ namespace UnityEngine.XR.iOS
 {
     public enum ARTrackingState
     {
-        ARTrackingStateNotAvailable,
-        ARTrackingStateLimited,
-        ARTrackingStateNormal
+        ARTrackingStateNotAvailable
     }
 }

@@ -3,7 +3,6 @@ namespace UnityEngine.XR.iOS
 {
     public enum ARTrackingStateReason
     {
-        ARTrackingStateReasonNone,
-        ARTrackingStateReasonInitializing
+        ARTrackingStateReasonNone
     }
 }

@@ -4,7 +4,6 @@ namespace UnityEngine.XR.iOS
     public enum ARWorldMappingStatus
     {
         ARWorldMappingStatusNotAvailable,
-        ARWorldMappingStatusLimited,
         ARWorldMappingStatusExtending,
         ARWorldMappingStatusMapped
     }

@@ -6,7 +6,6 @@ namespace Crosstales.BadWord
     [Flags]
     public enum ManagerMask
     {
-        None = 0,
         BadWord = 1
     }
 }

@@ -3,10 +3,6 @@ public class AuthenticationValues
 {
     public string UserId { get; set; }
 
-    public AuthenticationValues()
-    {
-    }
-
     public AuthenticationValues(string userId)
     {
         UserId = userId;

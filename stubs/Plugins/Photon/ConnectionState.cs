@@ -4,6 +4,5 @@ public enum ConnectionState
     Disconnected,
     Connecting,
     Connected,
-    Disconnecting,
     InitializingApplication
 }

@@ -1,7 +1,5 @@
 // Stand-in for Photon PUN classic: LobbyType.
 public enum LobbyType
 {
-    Default,
-    SqlLobby,
-    AsyncRandomLobby
+    Default
 }

@@ -1,7 +1,5 @@
 // Stand-in for Photon PUN classic: MatchmakingMode (how JoinRandomRoom picks among matching rooms).
 public enum MatchmakingMode
 {
-    FillRoom,
-    SerialMatching,
-    RandomMatching
+    FillRoom
 }

@@ -21,7 +21,6 @@ public static class PhotonNetwork
     private static bool offline;
     private static ClientState state;
     private static Room currentRoom;
-    private static TypedLobby currentLobby;
     private static PhotonPlayer local;
     private static PhotonPlayer[] localList;
     private static int epoch;
@@ -113,11 +112,6 @@ public static class PhotonNetwork
         }
     }
 
-    public static ServerConnection Server
-    {
-        get { return state == ClientState.Joining || state == ClientState.Joined || state == ClientState.Leaving ? ServerConnection.GameServer : ServerConnection.MasterServer; }
-    }
-
     public static bool insideLobby
     {
         get { return !offline && state == ClientState.JoinedLobby; }
@@ -152,11 +146,6 @@ public static class PhotonNetwork
     public static PhotonPlayer[] playerList
     {
         get { return currentRoom != null ? localList : none; }
-    }
-
-    public static PhotonPlayer[] otherPlayers
-    {
-        get { return none; }
     }
 
     public static string playerName
@@ -223,37 +212,10 @@ public static class PhotonNetwork
         Later(() => Broadcast("OnDisconnectedFromPhoton"));
     }
 
-    public static bool JoinLobby()
-    {
-        return JoinLobby(null);
-    }
-
-    public static bool JoinLobby(TypedLobby typedLobby)
-    {
-        if (offline || (state != ClientState.ConnectedToMaster && state != ClientState.JoinedLobby))
-        {
-            Debug.LogError("JoinLobby() failed: the client must be on the master server, online. State: " + connectionStateDetailed);
-            return false;
-        }
-        currentLobby = typedLobby ?? TypedLobby.Default;
-        Later(() =>
-        {
-            if (state == ClientState.ConnectedToMaster || state == ClientState.JoinedLobby)
-            {
-                EnterLobby();
-            }
-        });
-        return true;
-    }
-
+    // The client is only ever in the default lobby.
     public static RoomInfo[] GetRoomList()
     {
-        return insideLobby ? PhotonServer.Listed(currentLobby).ToArray() : new RoomInfo[0];
-    }
-
-    public static bool CreateRoom(string roomName)
-    {
-        return CreateRoom(roomName, null, null, null);
+        return insideLobby ? PhotonServer.Listed(null).ToArray() : new RoomInfo[0];
     }
 
     public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
@@ -342,17 +304,7 @@ public static class PhotonNetwork
         return true;
     }
 
-    public static bool JoinRandomRoom()
-    {
-        return JoinRandomRoom(null, 0, MatchmakingMode.FillRoom, null, null);
-    }
-
-    public static bool JoinRandomRoom(Hashtable expectedCustomRoomProperties, byte expectedMaxPlayers)
-    {
-        return JoinRandomRoom(expectedCustomRoomProperties, expectedMaxPlayers, MatchmakingMode.FillRoom, null, null);
-    }
-
-    // Every mode takes the oldest matching room; sqlLobbyFilter is not evaluated.
+    // Takes the oldest matching room; sqlLobbyFilter is not evaluated.
     public static bool JoinRandomRoom(Hashtable expectedCustomRoomProperties, byte expectedMaxPlayers, MatchmakingMode matchingType, TypedLobby typedLobby, string sqlLobbyFilter, string[] expectedUsers = null)
     {
         if (!ReadyToJoin("JoinRandomRoom"))
@@ -364,10 +316,9 @@ public static class PhotonNetwork
             EnterOfflineRoom("offline room", null, null);
             return true;
         }
-        TypedLobby lobby = typedLobby ?? currentLobby;
         RequestJoin(before =>
         {
-            foreach (RoomInfo entry in PhotonServer.Listed(lobby))
+            foreach (RoomInfo entry in PhotonServer.Listed(typedLobby))
             {
                 if (entry.open && !IsFull(entry) && (expectedMaxPlayers == 0 || entry.max == expectedMaxPlayers) && Matches(entry.props, expectedCustomRoomProperties))
                 {
@@ -429,24 +380,9 @@ public static class PhotonNetwork
         return Spawn(prefabName, position, rotation, null, false);
     }
 
-    public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
-    {
-        return Spawn(prefabName, position, rotation, data, false);
-    }
-
     public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
     {
         return Spawn(prefabName, position, rotation, data, true);
-    }
-
-    public static void Destroy(PhotonView targetView)
-    {
-        if (targetView == null)
-        {
-            Debug.LogError("Destroy(targetView) failed: targetView is null.");
-            return;
-        }
-        Destroy(targetView.gameObject);
     }
 
     public static void Destroy(GameObject targetGo)
@@ -518,7 +454,6 @@ public static class PhotonNetwork
         offline = false;
         state = ClientState.PeerCreated;
         currentRoom = null;
-        currentLobby = TypedLobby.Default;
         local = new PhotonPlayer(true, -1);
         localList = new PhotonPlayer[] { local };
         instantiated.Clear();

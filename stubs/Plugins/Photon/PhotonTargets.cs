@@ -5,7 +5,5 @@ public enum PhotonTargets
     Others,
     MasterClient,
     AllBuffered,
-    OthersBuffered,
-    AllViaServer,
-    AllBufferedViaServer
+    OthersBuffered
 }

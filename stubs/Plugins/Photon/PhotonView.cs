@@ -29,16 +29,6 @@ public class PhotonView : Photon.MonoBehaviour
         }
     }
 
-    public int CreatorActorNr
-    {
-        get { return id / 1000; }
-    }
-
-    public bool isSceneView
-    {
-        get { return CreatorActorNr == 0; }
-    }
-
     public PhotonPlayer owner
     {
         get { return PhotonPlayer.Find(ownerId); }

@@ -1,6 +1,4 @@
 // Stand-in for Photon PUN classic: Photon.PunBehaviour (the callbacks as empty virtuals; PhotonNetwork sends them by name).
-using ExitGames.Client.Photon;
-
 namespace Photon
 {
     public class PunBehaviour : MonoBehaviour
@@ -17,10 +15,6 @@ namespace Photon
         {
         }
 
-        public virtual void OnCreatedRoom()
-        {
-        }
-
         public virtual void OnJoinedRoom()
         {
         }
@@ -29,19 +23,11 @@ namespace Photon
         {
         }
 
-        public virtual void OnPhotonCreateRoomFailed(object[] codeAndMsg)
-        {
-        }
-
         public virtual void OnPhotonJoinRoomFailed(object[] codeAndMsg)
         {
         }
 
         public virtual void OnPhotonRandomJoinFailed(object[] codeAndMsg)
-        {
-        }
-
-        public virtual void OnDisconnectedFromPhoton()
         {
         }
 
@@ -58,18 +44,6 @@ namespace Photon
         }
 
         public virtual void OnMasterClientSwitched(PhotonPlayer newMasterClient)
-        {
-        }
-
-        public virtual void OnPhotonCustomRoomPropertiesChanged(Hashtable propertiesThatChanged)
-        {
-        }
-
-        public virtual void OnPhotonPlayerPropertiesChanged(object[] playerAndUpdatedProps)
-        {
-        }
-
-        public virtual void OnPhotonInstantiate(PhotonMessageInfo info)
         {
         }
     }

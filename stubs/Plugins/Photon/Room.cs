@@ -1,6 +1,4 @@
 // Stand-in for Photon PUN classic: Room (the room the local client is in; online, changes reach the server's list entry).
-using ExitGames.Client.Photon;
-
 public class Room : RoomInfo
 {
     // The server's list entry (online) or null (offline room).
@@ -47,16 +45,6 @@ public class Room : RoomInfo
         }
     }
 
-    public new bool IsVisible
-    {
-        get { return visible; }
-        set
-        {
-            visible = value;
-            Sync();
-        }
-    }
-
     public string[] ExpectedUsers
     {
         get { return expected; }
@@ -68,28 +56,6 @@ public class Room : RoomInfo
         Sync();
     }
 
-    public bool SetCustomProperties(Hashtable propertiesToSet, Hashtable expectedValues = null, bool webForward = false)
-    {
-        if (propertiesToSet == null)
-        {
-            return false;
-        }
-        if (expectedValues != null)
-        {
-            foreach (var pair in expectedValues)
-            {
-                if (!Equals(props[pair.Key], pair.Value))
-                {
-                    return false;
-                }
-            }
-        }
-        props.Merge(propertiesToSet);
-        Sync();
-        PhotonNetwork.Notify("OnPhotonCustomRoomPropertiesChanged", propertiesToSet);
-        return true;
-    }
-
     private void Sync()
     {
         if (listing == null)
@@ -98,7 +64,6 @@ public class Room : RoomInfo
         }
         listing.max = max;
         listing.open = open;
-        listing.visible = visible;
         listing.expected = expected;
         PhotonServer.Changed();
     }

@@ -1,15 +1,8 @@
 // Stand-in for Photon PUN classic: TypedLobby (a named lobby; rooms are listed per lobby).
 public class TypedLobby
 {
-    public static readonly TypedLobby Default = new TypedLobby();
-
     public string Name;
     public LobbyType Type;
-
-    public TypedLobby()
-    {
-        Name = string.Empty;
-    }
 
     public TypedLobby(string name, LobbyType type)
     {

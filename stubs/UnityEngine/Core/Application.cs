@@ -21,11 +21,6 @@ namespace UnityEngine
         // Android by default; settable (extra) so a test can run as another build of the game.
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 
-        public static SystemLanguage systemLanguage
-        {
-            get { return SystemLanguage.English; }
-        }
-
         // The PlayerPrefs file lives here; the setter is an extra for the host and tests.
         public static string persistentDataPath
         {

@@ -102,7 +102,7 @@ namespace UnityEngine
     {
         const int MaxDepth = 10;
 
-        internal static Object Instantiate(Object original, Transform parent, bool worldStays, bool placed, Vector3 pos, Quaternion rot)
+        internal static Object Instantiate(Object original, Transform parent, bool placed, Vector3 pos, Quaternion rot)
         {
             if ((object)original == null || original.m_Destroyed)
                 throw new ArgumentException("The Object you want to instantiate is null.");
@@ -129,7 +129,7 @@ namespace UnityEngine
                 rt.position = pos;
                 rt.rotation = rot;
             }
-            else if (parent == null || worldStays)
+            else if (parent == null)
             {
                 rt.position = st.position;
                 rt.rotation = st.rotation;

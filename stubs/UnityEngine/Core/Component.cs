@@ -44,11 +44,6 @@ namespace UnityEngine
             return m_GameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return m_GameObject.GetComponent(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return m_GameObject.GetComponents<T>();
@@ -72,26 +67,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>()
         {
             return m_GameObject.GetComponentInParent<T>();
-        }
-
-        public void SendMessage(string methodName)
-        {
-            m_GameObject.SendMessage(methodName);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            m_GameObject.SendMessage(methodName, value);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            m_GameObject.SendMessage(methodName, options);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            m_GameObject.SendMessage(methodName, value, options);
         }
     }
 
@@ -124,54 +99,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            return Engine.StartCoroutine(this, routine, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine(methodName, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            Engine.Msg m = Engine.FindMessage(GetType(), methodName, value != null);
-            IEnumerator routine = null;
-            if (m != null && typeof(IEnumerator).IsAssignableFrom(m.Method.ReturnType))
-                routine = Engine.Call(this, m, value, false) as IEnumerator;
-            if (routine == null)
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-                return null;
-            }
-            return Engine.StartCoroutine(this, routine, methodName);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            if (m_Coroutines == null)
-                return;
-            foreach (Coroutine co in m_Coroutines.ToArray())
-            {
-                if (co.m_Routine == routine)
-                    Engine.Finish(co);
-            }
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && routine.m_Owner == this)
-                Engine.Finish(routine);
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            if (m_Coroutines == null)
-                return;
-            foreach (Coroutine co in m_Coroutines.ToArray())
-            {
-                if (co.m_Method == methodName)
-                    Engine.Finish(co);
-            }
+            return Engine.StartCoroutine(this, routine);
         }
 
         public void StopAllCoroutines()

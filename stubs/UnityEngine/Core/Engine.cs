@@ -409,7 +409,7 @@ namespace UnityEngine
 
         // ---- coroutines ----
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null)
             {
@@ -423,8 +423,6 @@ namespace UnityEngine
             }
             Coroutine co = new Coroutine();
             co.m_Owner = owner;
-            co.m_Routine = routine;
-            co.m_Method = method;
             co.m_Stack.Push(routine);
             if (owner.m_Coroutines == null)
                 owner.m_Coroutines = new List<Coroutine>();
@@ -608,10 +606,10 @@ namespace UnityEngine
         }
 
         // Invokes a message; exceptions are logged and the loop goes on. A returned IEnumerator runs as a coroutine.
-        internal static object Call(Component c, Msg m, object arg, bool startCoroutine = true)
+        internal static void Call(Component c, Msg m, object arg)
         {
             if (m == null)
-                return null;
+                return;
             try
             {
                 object[] args = null;
@@ -623,14 +621,12 @@ namespace UnityEngine
                     args = new object[] { arg };
                 }
                 object r = m.Method.Invoke(c, BindingFlags.DoNotWrapExceptions, null, args, null);
-                if (startCoroutine && r is IEnumerator e && c is MonoBehaviour mb)
-                    StartCoroutine(mb, e, null);
-                return r;
+                if (r is IEnumerator e && c is MonoBehaviour mb)
+                    StartCoroutine(mb, e);
             }
             catch (Exception e)
             {
                 Debug.LogException(e);
-                return null;
             }
         }
     }

@@ -95,27 +95,22 @@ namespace UnityEngine
         // Instantiate: a deep clone of the hierarchy (see Cloner).
         public static Object Instantiate(Object original)
         {
-            return Cloner.Instantiate(original, null, false, false, default(Vector3), default(Quaternion));
+            return Cloner.Instantiate(original, null, false, default(Vector3), default(Quaternion));
         }
 
         public static Object Instantiate(Object original, Transform parent)
         {
-            return Cloner.Instantiate(original, parent, false, false, default(Vector3), default(Quaternion));
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Cloner.Instantiate(original, parent, instantiateInWorldSpace, false, default(Vector3), default(Quaternion));
+            return Cloner.Instantiate(original, parent, false, default(Vector3), default(Quaternion));
         }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            return Cloner.Instantiate(original, null, false, true, position, rotation);
+            return Cloner.Instantiate(original, null, true, position, rotation);
         }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
         {
-            return Cloner.Instantiate(original, parent, false, true, position, rotation);
+            return Cloner.Instantiate(original, parent, true, position, rotation);
         }
 
         public static T Instantiate<T>(T original) where T : Object
@@ -126,11 +121,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             return (T)Instantiate((Object)original, parent);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent, worldPositionStays);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object

@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public static class PlayerPrefs
     {
-        // One line a key: type (i, f or s), tab, key, tab, value; tabs, newlines and backslashes escaped.
+        // One line a key: type (i or s), tab, key, tab, value; tabs, newlines and backslashes escaped.
         const string FileName = "PlayerPrefs.txt";
         internal static Dictionary<string, KeyValuePair<char, string>> s_Data;
         static string s_LoadedFrom;
@@ -96,17 +96,6 @@ namespace UnityEngine
             return v != null ? int.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
         }
 
-        public static void SetFloat(string key, float value)
-        {
-            Set(key, 'f', value.ToString("R", CultureInfo.InvariantCulture));
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            string v = Get(key, 'f');
-            return v != null ? float.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
-        }
-
         public static void SetString(string key, string value)
         {
             Set(key, 's', value);
@@ -126,12 +115,6 @@ namespace UnityEngine
         {
             if (Data.Remove(key))
                 Write();
-        }
-
-        public static void DeleteAll()
-        {
-            Data.Clear();
-            Write();
         }
 
         // Every change is already on disk.

@@ -80,11 +80,6 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public int childCount
-        {
-            get { return m_Children.Count; }
-        }
-
         public Transform GetChild(int index)
         {
             return m_Children[index];

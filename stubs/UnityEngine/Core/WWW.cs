@@ -16,7 +16,6 @@ namespace UnityEngine
         readonly Task m_Task;
         readonly int m_Frame;
         byte[] m_Bytes;
-        string m_Error;
         Texture2D m_Texture;
 
         public WWW(string url)
@@ -33,6 +32,7 @@ namespace UnityEngine
             return requested;
         }
 
+        // A failed request leaves no bytes.
         async Task Fetch(string target)
         {
             try
@@ -41,13 +41,10 @@ namespace UnityEngine
                 {
                     if (r.IsSuccessStatusCode)
                         m_Bytes = await r.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-                    else
-                        m_Error = (int)r.StatusCode + " " + r.ReasonPhrase;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                m_Error = e.Message;
             }
         }
 
@@ -61,16 +58,6 @@ namespace UnityEngine
                 m_Task.Wait();
                 return false;
             }
-        }
-
-        public bool isDone
-        {
-            get { return m_Task.IsCompleted; }
-        }
-
-        public string error
-        {
-            get { return m_Task.IsCompleted ? m_Error : null; }
         }
 
         public string text

@@ -30,7 +30,7 @@ namespace UnityEngine
             return m;
         }
 
-        // Translation, rotation and scale: p' = pos + q * Scale(s, p).
+        // Translation, rotation and scale: p' = pos + q * (p scaled by s per axis).
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
             double[] r = q.Matrix();
@@ -55,12 +55,6 @@ namespace UnityEngine
             m.m13 = -(top + bottom) / (top - bottom);
             m.m23 = -(zFar + zNear) / (zFar - zNear);
             return m;
-        }
-
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            return MultiplyPoint3x4(p) / w;
         }
 
         public Vector3 MultiplyPoint3x4(Vector3 p)

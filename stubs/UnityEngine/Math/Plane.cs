@@ -1,4 +1,4 @@
-// Stand-in for Unity: UnityEngine.Plane (normal and distance; ray intersection).
+// Stand-in for Unity: UnityEngine.Plane (from a normal and a point; ray intersection).
 namespace UnityEngine
 {
     public struct Plane
@@ -11,9 +11,6 @@ namespace UnityEngine
             m_Normal = inNormal.normalized;
             m_Distance = -Vector3.Dot(m_Normal, inPoint);
         }
-
-        public Vector3 normal => m_Normal;
-        public float distance => m_Distance;
 
         // enter is the distance along the ray; false when parallel or when the plane is behind the origin.
         public bool Raycast(Ray ray, out float enter)

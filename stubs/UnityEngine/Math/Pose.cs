@@ -8,11 +8,5 @@ namespace UnityEngine
     {
         public Vector3 position;
         public Quaternion rotation;
-
-        public Pose(Vector3 position, Quaternion rotation)
-        {
-            this.position = position;
-            this.rotation = rotation;
-        }
     }
 }

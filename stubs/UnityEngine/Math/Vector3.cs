@@ -56,8 +56,6 @@ namespace UnityEngine
             return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         }
 
-        public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-
         // Unsigned angle in degrees, 0 when either vector is (near) zero.
         public static float Angle(Vector3 from, Vector3 to)
         {

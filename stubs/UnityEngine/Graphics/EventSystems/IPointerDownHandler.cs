@@ -1,8 +1,7 @@
-// Stand-in for Unity: UnityEngine.EventSystems.IPointerDownHandler.
+// Stand-in for Unity: UnityEngine.EventSystems.IPointerDownHandler (a marker: nothing raises pointer events).
 namespace UnityEngine.EventSystems
 {
     public interface IPointerDownHandler
     {
-        void OnPointerDown(PointerEventData eventData);
     }
 }

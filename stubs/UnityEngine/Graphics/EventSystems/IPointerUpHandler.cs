@@ -1,8 +1,7 @@
-// Stand-in for Unity: UnityEngine.EventSystems.IPointerUpHandler.
+// Stand-in for Unity: UnityEngine.EventSystems.IPointerUpHandler (a marker: nothing raises pointer events).
 namespace UnityEngine.EventSystems
 {
     public interface IPointerUpHandler
     {
-        void OnPointerUp(PointerEventData eventData);
     }
 }

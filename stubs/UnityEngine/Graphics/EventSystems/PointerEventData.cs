@@ -3,8 +3,5 @@ namespace UnityEngine.EventSystems
 {
     public class PointerEventData
     {
-        public PointerEventData(EventSystem eventSystem)
-        {
-        }
     }
 }

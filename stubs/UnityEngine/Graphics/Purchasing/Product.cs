@@ -7,7 +7,6 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; }
         public bool availableToPurchase { get { return true; } }
-        public bool hasReceipt { get { return false; } }
         public string receipt { get { return null; } }
 
         internal Product(ProductDefinition definition)

@@ -21,11 +21,6 @@ namespace UnityEngine.Purchasing
             listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
         }
 
-        public void InitiatePurchase(string productId)
-        {
-            InitiatePurchase(products.WithID(productId));
-        }
-
         public T GetExtension<T>()
         {
             return this is T extension ? extension : default(T);
