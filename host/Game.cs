@@ -7,7 +7,7 @@ namespace Host
     public static class Game
     {
         public const string BootScene = "Boot";
-        public const string PlatformSetting = "PLATFORM";
+        public const string PlatformSetting = "GAME_PLATFORM";
 
         public static void Boot(string dataPath)
         {
