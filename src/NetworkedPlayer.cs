@@ -880,7 +880,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
         {
             return;
         }
-        WeaponSlot hud = FindObjectOfType<WeaponSlot>();
+        WeaponSlot hud = WeaponHud();
         if (hud != null)
         {
             hud.UpdateAmmo(Ammo(currentWeaponDescriptor.type), currentWeaponDescriptor.capacity, 0);
@@ -998,7 +998,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
             {
                 Tutorial()?.PlayerPickedUpSMG();
             }
-            WeaponSlot hud = FindObjectOfType<WeaponSlot>();
+            WeaponSlot hud = WeaponHud();
             if (hud != null)
             {
                 hud.Populate(descriptor, false);
@@ -1032,7 +1032,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
             MissionGoal[] goals = { MissionGoal.EQUIP_HEAD, MissionGoal.EQUIP_CHEST, MissionGoal.EQUIP_LEGS, MissionGoal.EQUIP_FEET };
             MissionsManager.Instance().EquippedItem(goals[slot], pickup.descriptor.rarity, pickupViewId);
             Tutorial()?.PlayerPickedUpArmor();
-            global::ClothingSlot hud = FindObjectOfType<global::ClothingSlot>();
+            ClothingSlot hud = ClothingHud();
             if (hud != null)
             {
                 // The slot plays the equip sound; later comparisons measure against this armour.
@@ -1158,10 +1158,24 @@ public class NetworkedPlayer : Photon.PunBehaviour
         }
     }
 
+    // The match HUD's weapon and armour slots, looked up once a scene (none outside a match or in a HUD without them).
+    private WeaponSlot weaponHud;
+    private ClothingSlot clothingHud;
+
+    private WeaponSlot WeaponHud()
+    {
+        return weaponHud != null ? weaponHud : (weaponHud = FindObjectOfType<WeaponSlot>());
+    }
+
+    private ClothingSlot ClothingHud()
+    {
+        return clothingHud != null ? clothingHud : (clothingHud = FindObjectOfType<ClothingSlot>());
+    }
+
     // Pickups in reach of the local player are shown in the HUD's comparison slot, when it has one.
     public void RegisterWeaponPickupForComparison(WeaponPickup pickup)
     {
-        WeaponSlot hud = FindObjectOfType<WeaponSlot>();
+        WeaponSlot hud = WeaponHud();
         if (hud != null)
         {
             hud.SetComparison(pickup);
@@ -1170,7 +1184,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
 
     public void DeregisterWeaponPickupForComparison(WeaponPickup pickup)
     {
-        WeaponSlot hud = FindObjectOfType<WeaponSlot>();
+        WeaponSlot hud = WeaponHud();
         if (hud != null && hud.currentComparisonPickup == pickup)
         {
             hud.SetComparison(null);
@@ -1179,7 +1193,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
 
     public void RegisterClothingPickupForComparison(ClothingPickup pickup)
     {
-        ClothingSlot hud = FindObjectOfType<ClothingSlot>();
+        ClothingSlot hud = ClothingHud();
         if (hud != null)
         {
             hud.SetComparison(pickup);
@@ -1188,7 +1202,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
 
     public void DeregisterClothingPickupForComparison(ClothingPickup pickup)
     {
-        ClothingSlot hud = FindObjectOfType<ClothingSlot>();
+        ClothingSlot hud = ClothingHud();
         if (hud != null && hud.currentComparisonPickup == pickup)
         {
             hud.SetComparison(null);
