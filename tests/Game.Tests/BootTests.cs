@@ -14,8 +14,7 @@ namespace Game.Tests
         static TestGame AtStart(string dataPath = null)
         {
             var game = new TestGame(dataPath);
-            game.Run("wait 1", "answer gr_428", "wait 1", "press TutorialPanels.NextPanel", "press TutorialPanels.NextPanel",
-                "press TutorialPanels.NextPanel");
+            game.Run(TestGame.FirstLaunch);
             Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
             return game;
         }

@@ -16,11 +16,7 @@ namespace Game.Tests
         // A returning player (terms agreed, intro seen) with these saved ints, at the start menu.
         static TestGame Returning(params (string key, int value)[] prefs)
         {
-            string path = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(path);
-            File.WriteAllLines(Path.Combine(path, "PlayerPrefs.txt"),
-                new[] { ("agreedToTOS", 1), ("SawTutorialPanels", 1) }.Concat(prefs).Select(p => "i\t" + p.Item1 + "\t" + p.Item2));
-            var game = new TestGame(path);
+            var game = new TestGame(TestGame.ReturningPlayer(prefs));
             game.Run("wait 3");
             Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
             return game;

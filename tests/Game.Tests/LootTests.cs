@@ -14,9 +14,7 @@ namespace Game.Tests
         // A returning player's solo match, run until everyone has spawned and the loot is out.
         static TestGame InMatch()
         {
-            string path = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(path);
-            File.WriteAllLines(Path.Combine(path, "PlayerPrefs.txt"), new[] { "i\tagreedToTOS\t1", "i\tSawTutorialPanels\t1", "i\tdidTutorial\t1" });
+            string path = TestGame.ReturningPlayer(("didTutorial", 1));
             var game = new TestGame(path);
             game.Run("wait 2", "press MenuSwitchButton@SP_LEVEL_SELECT.OnClick", "press DifficultySelect.SelectDifficulty 0", "wait 11");
             Assert.True(NetworkedPlayer.myPlayer.IsAlive());

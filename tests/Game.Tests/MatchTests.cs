@@ -13,8 +13,7 @@ namespace Game.Tests
         static TestGame Match(bool online = false)
         {
             var game = new TestGame();
-            game.Run("wait 1", "answer gr_428", "wait 1", "press TutorialPanels.NextPanel", "press TutorialPanels.NextPanel",
-                "press TutorialPanels.NextPanel");
+            game.Run(TestGame.FirstLaunch);
             game.Run(online ? new[] { "wait 1", "press MenuSwitchButton@MP_JOIN.OnClick", "wait 2" }
                 : new[] { "press MenuSwitchButton@SP_LEVEL_SELECT.OnClick", "press DifficultySelect.SelectDifficulty 0", "wait 1" });
             Assert.NotNull(Object.FindObjectOfType<MatchManager>());

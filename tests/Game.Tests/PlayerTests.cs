@@ -13,9 +13,7 @@ namespace Game.Tests
         // A returning player starts a solo match from the single-player menu; it runs until everyone has spawned.
         static TestGame InMatch(int difficulty = 1)
         {
-            string path = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(path);
-            File.WriteAllLines(Path.Combine(path, "PlayerPrefs.txt"), new[] { "i\tagreedToTOS\t1", "i\tSawTutorialPanels\t1" });
+            string path = TestGame.ReturningPlayer();
             var game = new TestGame(path);
             game.Run("wait 2", "press MenuSwitchButton@SP_LEVEL_SELECT.OnClick", "press DifficultySelect.SelectDifficulty " + difficulty, "wait 11");
             Assert.True(MatchManager.InGame());

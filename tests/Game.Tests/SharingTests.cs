@@ -21,8 +21,7 @@ namespace Game.Tests
                 var game = new TestGame(dataPath);
                 if (dataPath == null)
                 {
-                    game.Run("wait 1", "answer gr_428", "wait 1", "press TutorialPanels.NextPanel", "press TutorialPanels.NextPanel",
-                        "press TutorialPanels.NextPanel");
+                    game.Run(TestGame.FirstLaunch);
                 }
                 game.Run("wait 1");
                 Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
@@ -53,9 +52,9 @@ namespace Game.Tests
         static TestGame AtResults()
         {
             var game = new TestGame();
-            game.Run("wait 1", "answer gr_428", "wait 1", "press TutorialPanels.NextPanel", "press TutorialPanels.NextPanel",
-                "press TutorialPanels.NextPanel", "press MenuSwitchButton@SP_LEVEL_SELECT.OnClick",
-                "press DifficultySelect.SelectDifficulty 0", "wait 12", "pause", "resume", "wait 1");
+            game.Run(TestGame.FirstLaunch);
+            game.Run("press MenuSwitchButton@SP_LEVEL_SELECT.OnClick", "press DifficultySelect.SelectDifficulty 0", "wait 12", "pause", "resume",
+                "wait 1");
             Assert.Equal(MenuType.MP_MATCH_OVER, MenusManager.Instance().GetCurMenuType());
             return game;
         }

@@ -14,12 +14,38 @@ namespace Game.Tests
         public readonly StringWriter Output = new StringWriter();
         public readonly Commands Commands;
 
+        // A first launch's way to the start menu: agree to the terms, then go through the intro panels.
+        public static readonly string[] FirstLaunch =
+        {
+            "wait 1", "answer gr_428", "wait 1", "press TutorialPanels.NextPanel", "press TutorialPanels.NextPanel", "press TutorialPanels.NextPanel"
+        };
+
         public TestGame(string dataPath = null)
         {
-            DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            DataPath = dataPath ?? NewDataPath();
             Directory.CreateDirectory(DataPath);
             Host.Game.Boot(DataPath);
             Commands = new Commands(Output);
+        }
+
+        // The data folder of a returning player: terms agreed, intro panels seen, and these saved ints.
+        public static string ReturningPlayer(params (string key, int value)[] prefs)
+        {
+            string path = NewDataPath();
+            Directory.CreateDirectory(path);
+            UnityEngine.Application.persistentDataPath = path;
+            UnityEngine.PlayerPrefs.SetInt("agreedToTOS", 1);
+            UnityEngine.PlayerPrefs.SetInt("SawTutorialPanels", 1);
+            foreach ((string key, int value) in prefs)
+            {
+                UnityEngine.PlayerPrefs.SetInt(key, value);
+            }
+            return path;
+        }
+
+        static string NewDataPath()
+        {
+            return Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         }
 
         // Runs typed commands, one a line, and returns what they printed.

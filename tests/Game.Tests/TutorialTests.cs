@@ -14,8 +14,7 @@ namespace Game.Tests
         static TestGame FirstLaunch()
         {
             var game = new TestGame();
-            game.Run("wait 1", "answer gr_428", "wait 1", "press TutorialPanels.NextPanel", "press TutorialPanels.NextPanel",
-                "press TutorialPanels.NextPanel");
+            game.Run(TestGame.FirstLaunch);
             return game;
         }
 
@@ -146,9 +145,7 @@ namespace Game.Tests
         [Fact]
         public void LaterRunAdvancesOnTimeoutsAndReturnsToStart()
         {
-            string path = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(path);
-            File.WriteAllLines(Path.Combine(path, "PlayerPrefs.txt"), new[] { "i\tagreedToTOS\t1", "i\tSawTutorialPanels\t1", "i\tdidTutorial\t1" });
+            string path = TestGame.ReturningPlayer(("didTutorial", 1));
             using (var game = new TestGame(path))
             {
                 game.Run("wait 2");
