@@ -23,6 +23,12 @@ namespace Host
             return Object(name, parent != null ? parent.transform : null, active);
         }
 
+        // A UI text on a new child object.
+        public static UnityEngine.UI.Text Label(GameObject parent, string name)
+        {
+            return Object(name, parent).AddComponent<UnityEngine.UI.Text>();
+        }
+
         // Adds a component and sets its fields by name (public or [SerializeField] private, of the class or a base).
         public static T Add<T>(GameObject go, params (string field, object value)[] fields) where T : Component
         {

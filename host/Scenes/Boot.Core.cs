@@ -84,7 +84,7 @@ namespace Host.Scenes
             // The matchmaking panel opens over the start menu and closes with it when a match starts.
             MatchmakingPanel = Make.Object("MatchmakingPanel", Menus[MenuType.START], false);
             Make.Add<TipsManager>(MatchmakingPanel, ("animator", Animated(MatchmakingPanel, "TipIdle", "Reset", "Fade")),
-                ("tipsText", Label(MatchmakingPanel, "Tip")));
+                ("tipsText", Make.Label(MatchmakingPanel, "Tip")));
             Make.Add<MenusManager>(root, ("menuCamera", camera), ("menus", menus), ("menuLight", light),
                 ("matchmakingPanelObj", MatchmakingPanel));
 
@@ -126,17 +126,17 @@ namespace Host.Scenes
             GameObject alert = Make.Object("AlertWindow", UI);
             GameObject alertFrame = Make.Object("Window", alert, false);
             alertGroup = alertFrame.AddComponent<CanvasGroup>();
-            Make.Add<AlertWindow>(alert, ("window", alertFrame), ("text", Label(alertFrame, "Message")), ("titleText", Label(alertFrame, "Title")));
+            Make.Add<AlertWindow>(alert, ("window", alertFrame), ("text", Make.Label(alertFrame, "Message")), ("titleText", Make.Label(alertFrame, "Title")));
 
             GameObject info = Make.Object("InfoBanner", UI);
             Animation infoAnim = info.AddComponent<Animation>();
             infoAnim.playAutomatically = false;
             infoAnim.AddClip(new AnimationClipData("InfoShow", 2f));
-            Make.Add<InfoAnimController>(info, ("anim", infoAnim), ("text", Label(info, "Text")));
+            Make.Add<InfoAnimController>(info, ("anim", infoAnim), ("text", Make.Label(info, "Text")));
 
             GameObject confirm = Make.Object("ConfirmationWindow", UI);
             GameObject confirmFrame = Make.Object("Window", confirm, false);
-            Make.Add<ConfirmationWindow>(confirm, ("window", confirmFrame), ("text", Label(confirmFrame, "Message")));
+            Make.Add<ConfirmationWindow>(confirm, ("window", confirmFrame), ("text", Make.Label(confirmFrame, "Message")));
 
             GameObject overlay = Make.Object("ConnectionOverlay", UI);
             ConnectionOverlay = Make.Add<ConnectionOverlay>(overlay, ("panels", new[] { Make.Object("Connecting", overlay, false) }));
@@ -223,11 +223,6 @@ namespace Host.Scenes
         {
             GameObject go = Make.Object(target.ToString(), parent);
             Make.Add<MenuSwitchButton>(go, ("menuType", target));
-        }
-
-        static Text Label(GameObject parent, string name)
-        {
-            return Make.Object(name, parent).AddComponent<Text>();
         }
 
         // An Animator whose default state goes on each trigger to a state of that name, then back.

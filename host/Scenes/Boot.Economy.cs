@@ -25,7 +25,7 @@ namespace Host.Scenes
             // Currency: the counters, the flying coin and gem templates, and where they fly from and to.
             GameObject currency = B.Object("CurrencyUI");
             GameObject canvas = B.Object("Canvas", currency);
-            CurrencyUI currencyUI = B.Add<CurrencyUI>(currency, ("coinsText", Label(canvas, "Coins")), ("gemsText", Label(canvas, "Gems")),
+            CurrencyUI currencyUI = B.Add<CurrencyUI>(currency, ("coinsText", B.Label(canvas, "Coins")), ("gemsText", B.Label(canvas, "Gems")),
                 ("canvas", canvas), ("coinDingerObj", B.Add<CoinDinger>(B.Object("CoinDinger", canvas, false))),
                 ("gemDingerObj", B.Add<CoinDinger>(B.Object("GemDinger", canvas, false))), ("coinDingerTarget", Rect(canvas, "CoinTarget")),
                 ("gemDingerTarget", Rect(canvas, "GemTarget")), ("dingerOrigin", new[] { Rect(canvas, "DingerOrigin") }),
@@ -36,12 +36,12 @@ namespace Host.Scenes
             CharacterWheel characterWheel = B.Add<CharacterWheel>(wheel, ("wheel", B.Object("Wheel", wheel).transform), ("instaPrizeHeadId", catalogue.InstaPrizeHead));
             GameObject purchaserGo = B.Object("Purchaser");
             GameObject store = B.Object("Store", purchaserGo, false);
-            Purchaser purchaser = B.Add<Purchaser>(purchaserGo, ("coins1Text", Label(store, "GemsPackPrice")), ("beastPackPrice", Label(store, "BeastPackPrice")),
-                ("heroPackPrice", Label(store, "SurvivorPackPrice")), ("noAdsPrice", Label(store, "NoAdsPrice")),
-                ("noAdsHeroPrice", new[] { Label(store, "NoAdsHeroPrice"), Label(store, "OfferPrice") }),
+            Purchaser purchaser = B.Add<Purchaser>(purchaserGo, ("coins1Text", B.Label(store, "GemsPackPrice")), ("beastPackPrice", B.Label(store, "BeastPackPrice")),
+                ("heroPackPrice", B.Label(store, "SurvivorPackPrice")), ("noAdsPrice", B.Label(store, "NoAdsPrice")),
+                ("noAdsHeroPrice", new[] { B.Label(store, "NoAdsHeroPrice"), B.Label(store, "OfferPrice") }),
                 ("noAdsHeroStoreButton", B.Object("NoAdsHeroButton", store)), ("noAdsHeroOfferWindow", B.Object("NoAdsHeroOffer", store, false)),
-                ("noAdsStoreButton", B.Object("NoAdsButton", store)), ("diamondMemPriceMonthly", Label(store, "DiamondMonthly")),
-                ("diamondMemPriceYearly", Label(store, "DiamondYearly")), ("diamondWindow", B.Object("DiamondWindow", store, false)),
+                ("noAdsStoreButton", B.Object("NoAdsButton", store)), ("diamondMemPriceMonthly", B.Label(store, "DiamondMonthly")),
+                ("diamondMemPriceYearly", B.Label(store, "DiamondYearly")), ("diamondWindow", B.Object("DiamondWindow", store, false)),
                 ("diamondCoinsWindow", B.Object("DiamondCoinsWindow", store, false)), ("canvas", store), ("coinGroup", B.Object("CoinGroup", store, false)),
                 ("settingsMenu", Settings), ("characterWheel", characterWheel));
             Tap(store, "Dismiss", purchaser.Dismiss);
@@ -89,9 +89,9 @@ namespace Host.Scenes
             B.Set(rewardBox, "availableAnim", B.Object("Available", box).AddComponent<Animator>());
             B.Set(rewardBox, "coinAmount", B.Object("CoinAmount", box).AddComponent<Animator>());
             B.Set(rewardBox, "availableText", B.Object("AvailableText", box));
-            B.Set(rewardBox, "timerText", Label(box, "Timer"));
+            B.Set(rewardBox, "timerText", B.Label(box, "Timer"));
             B.Set(rewardBox, "fillTimer", B.Object("FillTimer", box).AddComponent<Image>());
-            B.Set(rewardBox, "coinPrizeText", Label(box, "CoinPrize"));
+            B.Set(rewardBox, "coinPrizeText", B.Label(box, "CoinPrize"));
 
             // Costume crates on the character menu: the crate button starts the spin, whose events stop it and open
             // the crate; the loot box's opening state reveals the prize.
@@ -104,7 +104,7 @@ namespace Host.Scenes
             Animator lootAnim = lootGo.AddComponent<Animator>();
             lootAnim.runtimeAnimatorController = lootController;
             LootBoxMenuController loot = B.Add<LootBoxMenuController>(lootGo, ("anim", lootAnim), ("prizeParent", B.Object("Prize", lootGo).transform),
-                ("prizeText", Label(lootGo, "PrizeName")));
+                ("prizeText", B.Label(lootGo, "PrizeName")));
             B.Set(loot, "closeButton", Tap(lootGo, "Close", loot.Close));
             GameObject prizeGo = B.Object("PrizePanel", character);
             Animation spin = prizeGo.AddComponent<Animation>();
@@ -115,8 +115,8 @@ namespace Host.Scenes
             crateReady.AddClip(new AnimationClipData("CrateReady", 1f, "CrateReady"));
             GameObject alert = B.Object("Alert", prizeGo, false);
             PrizePanel prizePanel = B.Add<PrizePanel>(prizeGo, ("lootBox", loot), ("anim", crateReady), ("rayBlockers", new[] { B.Object("RayBlocker", UI, false) }),
-                ("fill", B.Object("Fill", prizeGo).AddComponent<Image>()), ("sliderCoin", B.Object("SliderCoin", prizeGo)), ("coinNum", Label(prizeGo, "CoinNum")),
-                ("alert", alert), ("alertNum", Label(alert, "AlertNum")), ("lootboxImage", crate.AddComponent<Image>()),
+                ("fill", B.Object("Fill", prizeGo).AddComponent<Image>()), ("sliderCoin", B.Object("SliderCoin", prizeGo)), ("coinNum", B.Label(prizeGo, "CoinNum")),
+                ("alert", alert), ("alertNum", B.Label(alert, "AlertNum")), ("lootboxImage", crate.AddComponent<Image>()),
                 ("godRays", B.Object("GodRays", prizeGo).AddComponent<Animator>()));
             Tap(prizeGo, "OpenCrate", prizePanel.OpenPrizeCrate).GetComponent<Button>().onClick.AddListener(() => spin.Play("PrizeSpin"));
             B.Set(currencyUI, "prizePanel", prizePanel);
@@ -137,7 +137,7 @@ namespace Host.Scenes
                 ("hardLockedButton", Locked(difficultyCanvas, "HardLocked")), ("proLockedButton", Locked(difficultyCanvas, "ProLocked")));
             foreach (Difficulty d in Enum.GetValues(typeof(Difficulty)))
             {
-                Label(Tap(difficultyCanvas, d.ToString(), () => difficulty.SelectDifficulty((int)d)), "Label").text = d.ToString();
+                B.Label(Tap(difficultyCanvas, d.ToString(), () => difficulty.SelectDifficulty((int)d)), "Label").text = d.ToString();
             }
             GameModeSelect modes = B.Add<GameModeSelect>(B.Object("GameModeSelect", Persistent));
             // The single-player menu's play button: solo, then the difficulty choice.
@@ -202,9 +202,9 @@ namespace Host.Scenes
             for (int i = 0; i < slots.Length; i++)
             {
                 GameObject go = B.Object("MissionSlot" + i, panel);
-                slots[i] = B.Add<MissionSlot>(go, ("slot", i), ("description", Label(go, "Description")), ("progress", Label(go, "Progress")),
-                    ("progressFill", B.Object("ProgressFill", go).AddComponent<Image>()), ("reward", Label(go, "Reward")),
-                    ("coinIcon", B.Object("CoinIcon", go)), ("gemIcon", B.Object("GemIcon", go)), ("timer", Label(go, "Timer")),
+                slots[i] = B.Add<MissionSlot>(go, ("slot", i), ("description", B.Label(go, "Description")), ("progress", B.Label(go, "Progress")),
+                    ("progressFill", B.Object("ProgressFill", go).AddComponent<Image>()), ("reward", B.Label(go, "Reward")),
+                    ("coinIcon", B.Object("CoinIcon", go)), ("gemIcon", B.Object("GemIcon", go)), ("timer", B.Label(go, "Timer")),
                     ("claimedMark", B.Object("Claimed", go)));
                 B.Set(slots[i], "acceptButton", Tap(go, "Accept", slots[i].Accept));
                 B.Set(slots[i], "claimButton", Tap(go, "Claim", slots[i].Claim));
@@ -221,7 +221,7 @@ namespace Host.Scenes
             RectTransform view = Rect(go, "Viewport");
             GameObject proto = B.Object(name + "Entry", view);
             TPanel panel = go.AddComponent<TPanel>();
-            TEntry entry = B.Add<TEntry>(proto, ("lockObject", B.Object("Lock", proto)), ("lockText", Label(proto, "LockText")),
+            TEntry entry = B.Add<TEntry>(proto, ("lockObject", B.Object("Lock", proto)), ("lockText", B.Label(proto, "LockText")),
                 ("selectedImage", B.Object("Selected", proto, false)), ("scrollRect", view), ("contents", B.Object("Contents", proto)),
                 ("mainImage", proto.AddComponent<Image>()));
             wire(entry, panel, proto);
@@ -238,7 +238,7 @@ namespace Host.Scenes
         static GameObject Locked(GameObject parent, string name)
         {
             GameObject go = B.Object(name, parent);
-            Label(go, "Label").text = "Locked";
+            B.Label(go, "Label").text = "Locked";
             return go;
         }
 

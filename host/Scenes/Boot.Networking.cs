@@ -33,7 +33,7 @@ namespace Host.Scenes
             Host.Build.Object("OnlineOnly", Menus[MenuType.MP_MATCH_OVER]).AddComponent<DestroyInOfflineMode>();
 
             GameObject create = Host.Build.Object("CreateGamePrompt", Menus[MenuType.FRIENDS]);
-            Host.Build.Add<CreateGamePrompt>(create, ("promptText", Label(create, "Prompt")),
+            Host.Build.Add<CreateGamePrompt>(create, ("promptText", Host.Build.Label(create, "Prompt")),
                 ("publicPrivateToggle", Host.Build.Object("PublicToggle", create).AddComponent<Toggle>()),
                 ("privateGameMessage", Host.Build.Object("PrivateGameMessage", create, false)),
                 ("capacityDropDown", Host.Build.Object("Capacity", create).AddComponent<Dropdown>()),
@@ -61,10 +61,10 @@ namespace Host.Scenes
                 .OnTrigger(style + "_SlideOn", "Reset", style + "_SlideOff");
             Animator animator = go.AddComponent<Animator>();
             animator.runtimeAnimatorController = controller;
-            Text message = Label(go, "Message");
+            Text message = Host.Build.Label(go, "Message");
             message.gameObject.AddComponent<Outline>();
             return Host.Build.Add<JoinGamePrompt>(go, ("deathMenu", deathMenu), ("animator", animator),
-                ("playerName", Label(go, "PlayerName")), ("messageText", message), ("hideObjs", new GameObject[0]),
+                ("playerName", Host.Build.Label(go, "PlayerName")), ("messageText", message), ("hideObjs", new GameObject[0]),
                 ("buttonImage", Host.Build.Object("JoinButton", go).AddComponent<Image>()),
                 ("iconImage", Host.Build.Object("Icon", go).AddComponent<Image>()));
         }

@@ -76,17 +76,17 @@ namespace Host.Scenes
             Host.Build.Set(menu, "topBands", top);
             Host.Build.Set(menu, "midBands", mid);
             Host.Build.Set(menu, "bottomBands", bottom);
-            Host.Build.Set(menu, "trophyKills", ResultText("TrophyKills", trophyPanel));
+            Host.Build.Set(menu, "trophyKills", Host.Build.Label(trophyPanel, "TrophyKills"));
             Host.Build.Set(menu, "confettii", Host.Build.Add<ParticleSystem>(Host.Build.Object("Confetti", menuObj)));
             foreach (string field in new[] { "killsLabelText", "rankValueText", "rankTitle", "killCountValueText", "gearValueText", "scoreValueText", "coinsValueText" })
             {
-                Host.Build.Set(menu, field, ResultText(field, panel));
+                Host.Build.Set(menu, field, Host.Build.Label(panel, field));
             }
-            Host.Build.Set(menu, "tripleCoinsText", ResultText("TripleCoins", rewardedAd));
+            Host.Build.Set(menu, "tripleCoinsText", Host.Build.Label(rewardedAd, "TripleCoins"));
             Host.Build.Set(menu, "resultsPanel_NORMAL", panel);
             Host.Build.Set(menu, "resultsPanel_AR", panelAr);
-            Host.Build.Set(menu, "resultText_AR", ResultText("Result", panelAr));
-            Host.Build.Set(menu, "rewardText_AR", ResultText("Reward", panelAr));
+            Host.Build.Set(menu, "resultText_AR", Host.Build.Label(panelAr, "Result"));
+            Host.Build.Set(menu, "rewardText_AR", Host.Build.Label(panelAr, "Reward"));
         }
 
         // One object per trophy tier, shown one at a time by the menu.
@@ -98,11 +98,6 @@ namespace Host.Scenes
                 tier[i] = Host.Build.Object(name + i, parent, false);
             }
             return tier;
-        }
-
-        private static Text ResultText(string name, GameObject parent)
-        {
-            return Host.Build.Add<Text>(Host.Build.Object(name, parent));
         }
     }
 }

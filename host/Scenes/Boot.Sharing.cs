@@ -24,7 +24,7 @@ namespace Host.Scenes
             GameObject start = Menus[MenuType.START];
             GameObject eventPanel = Make.Object("EventPanel", start, false);
             Make.Set(StartMenu, "eventPanel", eventPanel);
-            Make.Set(StartMenu, "eventTimeText", Label(eventPanel, "TimeLeft"));
+            Make.Set(StartMenu, "eventTimeText", Make.Label(eventPanel, "TimeLeft"));
             Make.Add<LeaderboardsButton>(Make.Object("LeaderboardsButton", start));
 
             // The snapshot rigs: camera, stand and rank, shown only while a picture is made.
@@ -38,7 +38,7 @@ namespace Host.Scenes
             GameObject sharing = Make.Object("SharingUI", Menus[MenuType.CHARACTER]);
             Make.Add<SharingUI>(sharing);
             Share(Make.Object("ShareButton", sharing));
-            Make.Add<SharesCount>(Label(sharing, "SharesCount").gameObject);
+            Make.Add<SharesCount>(Make.Label(sharing, "SharesCount").gameObject);
         }
 
         static void SnapshotRig<TSnapshot, TCamera>(string name, string cameraField)
@@ -47,7 +47,7 @@ namespace Host.Scenes
             GameObject rig = Make.Object(name, Persistent);
             Make.Add<Light>(Make.Object("Light", rig));
             Transform stand = Make.Object("Stand", rig).transform;
-            Text rank = Label(rig, "Rank");
+            Text rank = Make.Label(rig, "Rank");
             TSnapshot snapshot = Make.Add<TSnapshot>(rig, ("bodyParent", stand), ("rankText", rank),
                 ("target", new RenderTexture(512, 512, 24)));
             GameObject camera = Make.Object("SnapshotCamera", rig);

@@ -80,9 +80,9 @@ namespace Host.Scenes
             GameObject matchManager = Build.Object("MatchManager", (Transform)null, false);
             MatchView(matchManager, MatchManagerViewId);
             Build.Add<MatchManager>(matchManager, ("inputManager", inputManager), ("gameplayCanvas", canvas),
-                ("playersText", MatchText("PlayersText", canvas)), ("numPlayersText", MatchText("NumPlayersText", canvas)),
-                ("botsText", MatchText("BotsText", canvas)), ("numBotsText", MatchText("NumBotsText", canvas)),
-                ("gameText", MatchText("GameText", canvas)), ("arena", surface));
+                ("playersText", Build.Label(canvas, "PlayersText")), ("numPlayersText", Build.Label(canvas, "NumPlayersText")),
+                ("botsText", Build.Label(canvas, "BotsText")), ("numBotsText", Build.Label(canvas, "NumBotsText")),
+                ("gameText", Build.Label(canvas, "GameText")), ("arena", surface));
 
             Build.Add<ArMatchManager>(Build.Object("ArMatchManager"), ("match", matchManager));
             Build.Add<ArModeController>(Build.Object("ArModeController"));

@@ -35,14 +35,14 @@ namespace Host.Scenes
             // The match's own canvas: player and bot counts, room code, join lines.
             GameObject canvas = MatchCanvas("GameplayCanvas", null);
             GameObject joinLeavePanel = Build.Object("JoinLeavePanel", canvas);
-            Text joinLeaveEntry = MatchText("JoinLeaveEntry", Build.Object("JoinLeaveTemplates", joinLeavePanel, false));
+            Text joinLeaveEntry = Build.Label(Build.Object("JoinLeaveTemplates", joinLeavePanel, false), "JoinLeaveEntry");
             GameObject matchManager = Build.Object("MatchManager");
             MatchView(matchManager, MatchManagerViewId);
             return Build.Add<TManager>(matchManager,
                 ("inputManager", inputManager), ("gameplayCanvas", canvas),
-                ("playersText", MatchText("PlayersText", canvas)), ("numPlayersText", MatchText("NumPlayersText", canvas)),
-                ("botsText", MatchText("BotsText", canvas)), ("numBotsText", MatchText("NumBotsText", canvas)),
-                ("gameText", MatchText("GameText", canvas)),
+                ("playersText", Build.Label(canvas, "PlayersText")), ("numPlayersText", Build.Label(canvas, "NumPlayersText")),
+                ("botsText", Build.Label(canvas, "BotsText")), ("numBotsText", Build.Label(canvas, "NumBotsText")),
+                ("gameText", Build.Label(canvas, "GameText")),
                 ("joinLeavePanel", joinLeavePanel.transform), ("joinLeaveEntry", joinLeaveEntry),
                 ("joinColor", new Color(0.6f, 1f, 0.6f)), ("leaveColor", new Color(1f, 0.5f, 0.5f)),
                 ("arena", arena));
@@ -65,7 +65,7 @@ namespace Host.Scenes
 
             GameObject arrow = Build.Object("Arrow", rig);
             arrow.transform.localPosition = new Vector3(0f, 1.5f, 0f);
-            Build.Add<Arrow>(arrow, ("visual", Build.Object("Pointer", arrow)), ("arrowMessageText", MatchText("ArrowMessage", arrow)),
+            Build.Add<Arrow>(arrow, ("visual", Build.Object("Pointer", arrow)), ("arrowMessageText", Build.Label(arrow, "ArrowMessage")),
                 ("pointerMat", new Material(Shader.Find("Standard"))));
             return camera;
         }
@@ -130,7 +130,7 @@ namespace Host.Scenes
             feedStates.State("DeathMessage_On", 2.5f, "DeathMessage_Idle");
             feedStates.OnTrigger("DeathMessage_Idle", "On", "DeathMessage_On");
             DeathMessageQueue deathMessages = Build.Add<DeathMessageQueue>(feed, ("animator", MatchAnimator(feed, feedStates)),
-                ("killerText", MatchText("Killer", feed)), ("killeeText", MatchText("Killee", feed)), ("killedText", MatchText("Killed", feed)));
+                ("killerText", Build.Label(feed, "Killer")), ("killeeText", Build.Label(feed, "Killee")), ("killedText", Build.Label(feed, "Killed")));
 
             GameObject messages = Build.Object("MessageQueue", ui);
             RuntimeAnimatorController messageStates = new RuntimeAnimatorController();
@@ -138,15 +138,15 @@ namespace Host.Scenes
             messageStates.State("MessageOn", 0.5f);
             messageStates.State("MessageOff", 0.5f, "MessageIdle");
             messageStates.OnTrigger("MessageIdle", "On", "MessageOn").OnTrigger("MessageOn", "Off", "MessageOff");
-            Build.Add<MessageQueue>(messages, ("animator", MatchAnimator(messages, messageStates)), ("text", MatchText("Message", messages)));
+            Build.Add<MessageQueue>(messages, ("animator", MatchAnimator(messages, messageStates)), ("text", Build.Label(messages, "Message")));
 
             // The scoreboard list (toggled by its button) holds the template row that RefreshPlayerList copies.
             GameObject scores = Build.Object("ScoresList", ui, false);
             GameObject row = Build.Object("ScoreRow", scores, false);
-            Text ai = MatchText("AI", row);
+            Text ai = Build.Label(row, "AI");
             ai.text = "AI";
-            MatchInfoEntry scoreRow = Build.Add<MatchInfoEntry>(row, ("visualTransform", row.transform), ("nameText", MatchText("Name", row)),
-                ("killsText", MatchText("Kills", row)), ("deathsText", MatchText("Deaths", row)), ("aiText", ai), ("pingText", MatchText("Ping", row)));
+            MatchInfoEntry scoreRow = Build.Add<MatchInfoEntry>(row, ("visualTransform", row.transform), ("nameText", Build.Label(row, "Name")),
+                ("killsText", Build.Label(row, "Kills")), ("deathsText", Build.Label(row, "Deaths")), ("aiText", ai), ("pingText", Build.Label(row, "Ping")));
             Build.Add<ScoresButton>(Build.Object("ScoresButton", ui), ("scoresList", scores), ("inputManager", inputManager));
 
             GameObject markers = Build.Object("EdgeMarkers", ui);
@@ -166,13 +166,13 @@ namespace Host.Scenes
             for (int i = 0; i < flashes.Length; i++)
             {
                 flashes[i] = Build.Object("DryFire" + (Weapon.Type)i, ui, false);
-                Build.Add<ObjectiveMessage>(flashes[i], ("text", MatchText("Text", flashes[i])));
+                Build.Add<ObjectiveMessage>(flashes[i], ("text", Build.Label(flashes[i], "Text")));
             }
 
-            Build.Add<UIManager>(hud, ("gameplayUI", ui), ("countdownPanel", countdown), ("countdownText", MatchText("CountdownText", countdown)),
-                ("countdownFill", fill), ("playersLeftText", MatchText("PlayersLeft", ui)), ("scoreboardEntry", scoreRow),
+            Build.Add<UIManager>(hud, ("gameplayUI", ui), ("countdownPanel", countdown), ("countdownText", Build.Label(countdown, "CountdownText")),
+                ("countdownFill", fill), ("playersLeftText", Build.Label(ui, "PlayersLeft")), ("scoreboardEntry", scoreRow),
                 ("deathMessageQueue", deathMessages), ("pingWarning", Build.Object("PingWarning", ui, false)),
-                ("levelText", MatchText("Level", ui)), ("dryFireFlashes", flashes));
+                ("levelText", Build.Label(ui, "Level")), ("dryFireFlashes", flashes));
         }
 
         // The shrinking zone at the map centre: its wall and the line round the next safe zone.
@@ -204,11 +204,6 @@ namespace Host.Scenes
             go.AddComponent<RectTransform>().rect = new Rect(0f, 0f, 1920f, 1080f);
             Build.Add<Canvas>(go).worldCamera = worldCamera;
             return go;
-        }
-
-        private static Text MatchText(string name, GameObject parent)
-        {
-            return Build.Add<Text>(Build.Object(name, parent));
         }
 
         private static Animator MatchAnimator(GameObject go, RuntimeAnimatorController controller)
