@@ -5,17 +5,19 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using VoxelBusters.NativePlugins;
 
 namespace Host
 {
-    // The player's typed input (wait, press, answer, touch, drag, release, pause, resume, link, screen) and the other
-    // players on the game-server stand-in (room, friend).
+    // The player's typed input (wait, press, type, answer, touch, drag, release, back, pause, resume, link, screen) and
+    // the other players on the game-server stand-in (room, friend).
     public class Commands
     {
         private readonly TextWriter output;
         private int urlsShown, eventsShown, sharesShown, scoresShown, leaderboardsShown;
         private string notificationsShown = "";
+        private bool quitShown;
 
         public Commands(TextWriter output)
         {
@@ -39,6 +41,10 @@ namespace Host
                     Press(rest);
                     Engine.Step();
                     break;
+                case "type":
+                    Type(rest);
+                    Engine.Step();
+                    break;
                 case "answer":
                     if (!NPBinding.UI.Answer(rest))
                     {
@@ -48,19 +54,23 @@ namespace Host
                     break;
                 case "touch":
                 case "drag":
-                    float[] xy = rest.Split(' ').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+                    float[] xy = rest.Split(' ').Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();
                     if (words[0] == "touch")
                     {
-                        EasyTouch.Touch(xy[0], xy[1]);
+                        EasyTouch.Touch((int)xy[0], xy[1], xy[2]);
                     }
                     else
                     {
-                        EasyTouch.Drag(xy[0], xy[1]);
+                        EasyTouch.Drag((int)xy[0], xy[1], xy[2]);
                     }
                     Engine.Step();
                     break;
                 case "release":
-                    EasyTouch.Release();
+                    EasyTouch.Release(int.Parse(rest));
+                    Engine.Step();
+                    break;
+                case "back":
+                    Input.PressKey(KeyCode.Escape);
                     Engine.Step();
                     break;
                 case "pause":
@@ -112,97 +122,64 @@ namespace Host
             PhotonServer.AddRoom(words[0], int.Parse(words[1]), int.Parse(words[2]), properties);
         }
 
-        // "Type.Method [arg]" or "Type@objectName.Method [arg]": what a tap on a button wired to that method does;
-        // "Type#N.Method" taps the Nth of several (the Nth entry of a list); "Button@objectName.onClick" taps a button
-        // that the scene wired to other objects.
-        private void Press(string text)
+        // "press NAME" taps the control NAME that is on screen (NAME: its object's name or the end of its path, such as
+        // MissionSlot1/Claim; NAME#N the Nth of several): a button runs what the scene wired to it, a toggle flips.
+        private void Press(string name)
         {
-            string[] parts = text.Split(new[] { ' ' }, 2);
-            int dot = parts[0].LastIndexOf('.');
-            string target = parts[0].Substring(0, dot);
-            string method = parts[0].Substring(dot + 1);
-            string objectName = null;
-            int at = target.IndexOf('@');
-            if (at >= 0)
-            {
-                objectName = target.Substring(at + 1);
-                target = target.Substring(0, at);
-            }
-            int index = 1;
-            int hash = target.IndexOf('#');
-            if (hash >= 0)
-            {
-                index = int.Parse(target.Substring(hash + 1));
-                target = target.Substring(0, hash);
-            }
-            Type type = typeof(MenusManager).Assembly.GetType(target) ?? typeof(UnityEngine.UI.Button).Assembly.GetType("UnityEngine.UI." + target);
-            if (type == null)
-            {
-                output.WriteLine("no type " + target);
-                return;
-            }
-            Component component = Live(type).Where(c => c.gameObject.activeInHierarchy && (objectName == null || c.gameObject.name == objectName))
-                .Skip(index - 1).FirstOrDefault();
-            if (component == null)
-            {
-                output.WriteLine("no live " + target + (objectName != null ? " on " + objectName : ""));
-                return;
-            }
-            MethodInfo info = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
-                .FirstOrDefault(m => m.Name == method && m.GetParameters().Length == (parts.Length > 1 ? 1 : 0));
-            // A button that the scene wired to other objects (e.g. Button@InfoButton.onClick) is tapped through its event.
-            if (info == null && type.GetField(method)?.GetValue(component) is UnityEngine.Events.UnityEvent tap)
-            {
-                tap.Invoke();
-                return;
-            }
-            if (info == null)
-            {
-                output.WriteLine("no public method " + target + "." + method);
-                return;
-            }
-            object[] args;
+            Selectable control = OnScreen<Selectable>(name);
             try
             {
-                args = parts.Length > 1 ? new[] { Convert(parts[1], info.GetParameters()[0].ParameterType) } : new object[0];
-            }
-            catch (Exception e) when (e is FormatException || e is ArgumentException || e is OverflowException)
-            {
-                output.WriteLine(parts[1] + " is not a " + info.GetParameters()[0].ParameterType.Name);
-                return;
-            }
-            try
-            {
-                info.Invoke(component, args);
+                if (control is Button button)
+                {
+                    button.onClick.Invoke();
+                }
+                else if (control is Toggle toggle)
+                {
+                    toggle.isOn = !toggle.isOn;
+                }
             }
             catch (TargetInvocationException e)
             {
-                // As in Unity, an exception in a button's handler is logged and the game goes on.
+                // As in Unity, an exception in a control's handler is logged and the game goes on.
                 Debug.LogException(e.InnerException);
             }
         }
 
-        private static object Convert(string value, Type type)
+        // "type NAME TEXT" types TEXT (empty too) into the input field NAME on screen and ends the edit.
+        private void Type(string line)
         {
-            if (type.IsEnum)
+            string[] parts = line.Split(new[] { ' ' }, 2);
+            InputField field = OnScreen<InputField>(parts[0]);
+            if (field != null)
             {
-                return Enum.Parse(type, value);
+                field.text = parts.Length > 1 ? parts[1] : "";
+                field.onEndEdit.Invoke(field.text);
             }
-            return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }
 
-        // Live components of a type, those on active objects first, then those of exactly that type (a player before a bot).
-        public static IEnumerable<Component> Live(Type type)
+        private T OnScreen<T>(string name) where T : Selectable
         {
-            MethodInfo find = typeof(UnityEngine.Object).GetMethod("FindObjectsOfType", Type.EmptyTypes).MakeGenericMethod(type);
-            return ((Component[])find.Invoke(null, null)).OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1).ThenBy(c => c.GetType() == type ? 0 : 1);
+            int index = 1;
+            int hash = name.LastIndexOf('#');
+            if (hash >= 0 && int.TryParse(name.Substring(hash + 1), out index))
+            {
+                name = name.Substring(0, hash);
+            }
+            T control = Taps.OnScreen<T>().Where(c => ("/" + Path(c.transform)).EndsWith("/" + name)).Skip(index - 1).FirstOrDefault();
+            if (control == null)
+            {
+                output.WriteLine("nothing on screen is " + name + (hash >= 0 ? "#" + index : ""));
+            }
+            return control;
         }
 
-        // What the screen shows: the open menu, an open native dialog and every active text.
+        // What the screen shows: the open menu, the controls a finger reaches, and every active text.
         private void Screen()
         {
             MenusManager menus = MenusManager.Instance();
             output.WriteLine("menu: " + (menus != null ? menus.GetCurMenuType().ToString() : "none"));
+            output.WriteLine("controls: " + string.Join(", ", Taps.OnScreen<Selectable>().Where(c => c is Button || c is Toggle || c is InputField).GroupBy(c => c.name)
+                .Select(g => g.Count() > 1 ? g.Key + "#1.." + g.Count() : g.Key)));
             foreach (UnityEngine.UI.Text text in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>())
             {
                 if (text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text))
@@ -220,9 +197,14 @@ namespace Host
         }
 
         // Shows a native dialog while it is open, and what the game asked of the platform since the last command: URLs,
-        // analytics events, shared pictures, leaderboard and scheduled notifications.
+        // analytics events, shared pictures, leaderboard, scheduled notifications and quitting.
         private void ShowNews()
         {
+            if (Application.hasQuit && !quitShown)
+            {
+                quitShown = true;
+                output.WriteLine("the app quit");
+            }
             UI.AlertDialog dialog = NPBinding.UI.OpenDialog;
             if (dialog != null)
             {

@@ -12,6 +12,7 @@ namespace Host
         public static void Boot(string dataPath)
         {
             Engine.Reset();
+            Taps.Clear();
             Application.persistentDataPath = dataPath;
             // The build the player runs as (Android unless the setting names another RuntimePlatform, e.g. IPhonePlayer).
             string platform = System.Environment.GetEnvironmentVariable(PlatformSetting);

@@ -12,7 +12,7 @@ namespace Host
             Game.Boot(dataPath);
             Commands commands = new Commands(Console.Out);
             string line;
-            while ((line = Console.ReadLine()) != null)
+            while (!UnityEngine.Application.hasQuit && (line = Console.ReadLine()) != null)
             {
                 if (line.Trim() == "quit")
                 {

@@ -1,11 +1,19 @@
 using UnityEngine;
 
 /// <summary>
-/// What the device back key does on a screen. This build has no back key, so only the screen's
-/// own button calls Press.
+/// What the device back key does on a screen: the back key (Escape on Android) reaches the
+/// BackButton of the screen that is open.
 /// </summary>
 public class BackButton : MonoBehaviour
 {
+    void Update()
+    {
+        if (Input.GetKeyDown(KeyCode.Escape))
+        {
+            Press();
+        }
+    }
+
     public virtual void Press()
     {
     }

@@ -24,10 +24,12 @@ namespace Host.Scenes
             button.SetActive(true);
             button.AddComponent<ArButton>();
             ArModeButton arModeButton = button.AddComponent<ArModeButton>();
+            button.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(arModeButton.OnPressed);
 
             Make.Set(MenuComponents[MenuType.AR_SETUP], "arModeButton", arModeButton);
             Make.Set(MenuComponents[MenuType.AR_SETUP], "planePrefab", plane);
             Make.Set(MenuComponents[MenuType.AR_SETUP], "arFrameTransform", Make.Object("ArFrame", Menus[MenuType.AR_SETUP], false).transform);
+            Tap(Menus[MenuType.AR_SETUP], "Cancel", ((MenuArSetup)MenuComponents[MenuType.AR_SETUP]).Cancel);
         }
     }
 }

@@ -136,25 +136,31 @@ namespace Host.Scenes
 
             GameObject confirm = Make.Object("ConfirmationWindow", UI);
             GameObject confirmFrame = Make.Object("Window", confirm, false);
-            Make.Add<ConfirmationWindow>(confirm, ("window", confirmFrame), ("text", Make.Label(confirmFrame, "Message")));
+            Tap(confirmFrame, "OK", Make.Add<ConfirmationWindow>(confirm, ("window", confirmFrame), ("text", Make.Label(confirmFrame, "Message"))).Close);
+            Taps.Layer(confirmFrame, (int)Layer.Window);
 
             GameObject overlay = Make.Object("ConnectionOverlay", UI);
             ConnectionOverlay = Make.Add<ConnectionOverlay>(overlay, ("panels", new[] { Make.Object("Connecting", overlay, false) }));
 
-            // The intro panels: the panel buttons call DismissPanel, whose slide-out ends by moving to the next panel.
+            // The intro panels: the panel buttons call DismissPanel, whose slide-out ends by moving to the next panel; the
+            // fade-out hides them.
             GameObject panels = Make.Object("TutorialPanels", UI);
             Animation panelsAnim = panels.AddComponent<Animation>();
             panelsAnim.playAutomatically = false;
             panelsAnim.AddClip(new AnimationClipData("TutorialPanelsFadeIn", 0.5f));
             panelsAnim.AddClip(new AnimationClipData("TutorialPanelIn", 0.3f));
             panelsAnim.AddClip(new AnimationClipData("TutorialPanelOut", 0.3f).Event(0.3f, "NextPanel"));
-            panelsAnim.AddClip(new AnimationClipData("TutorialPanelsFadeOut", 0.5f));
+            AnimationClipData fadeOut = new AnimationClipData("TutorialPanelsFadeOut", 0.5f);
+            panelsAnim.AddClip(fadeOut);
             GameObject[] pages = new GameObject[3];
+            TutorialPanels tutorialPanels = panels.AddComponent<TutorialPanels>();
             for (int i = 0; i < pages.Length; i++)
             {
-                pages[i] = Make.Object("Panel" + (i + 1), panels, false);
+                pages[i] = Tap(panels, "Panel" + (i + 1), tutorialPanels.DismissPanel, false);
+                fadeOut.Active(0.5f, pages[i].name, false);
+                Taps.Layer(pages[i], (int)Layer.Intro);
             }
-            Make.Add<TutorialPanels>(panels, ("tutorialPanels", pages));
+            Make.Set(tutorialPanels, "tutorialPanels", pages);
         }
 
         static void BuildStartMenu()
@@ -172,7 +178,12 @@ namespace Host.Scenes
 
             // The rate-us prompt counts the launch when the title animation first activates it.
             GameObject rate = Make.Object("RateUsPrompt", UI, false);
-            Make.Add<RateUsPrompt>(rate, ("appStoreLinkAnd", "https://store.example/app"), ("prompt", Make.Object("Prompt", rate, false)));
+            GameObject ratePrompt = Make.Object("Prompt", rate, false);
+            RateUsPrompt rateUs = Make.Add<RateUsPrompt>(rate, ("appStoreLinkAnd", "https://store.example/app"), ("prompt", ratePrompt));
+            Make.Label(ratePrompt, "Label").text = "Rate us?";
+            Tap(ratePrompt, "Yes", rateUs.PressedYes);
+            Tap(ratePrompt, "No", rateUs.PressedNo);
+            Taps.Layer(ratePrompt, (int)Layer.RateUs);
 
             // The title plays each time the start menu opens; its clip's events call the TitleAnim methods.
             GameObject title = Make.Object("Title", start);
@@ -185,6 +196,8 @@ namespace Host.Scenes
                 ("alertWindow", alertGroup), ("updateWindow", update.AddComponent<CanvasGroup>()));
         }
 
+        // The settings screen, opened from the start menu's settings button: its main frame's buttons, the info and help
+        // pages that open in its place, and the dismiss button that closes one level at a time.
         static void BuildSettings()
         {
             GameObject settings = Make.Object("Settings", UI);
@@ -192,21 +205,27 @@ namespace Host.Scenes
             GameObject frame = Make.Object("MainFrame", bg);
             GameObject info = Make.Object("Info", bg, false);
             GameObject help = Make.Object("Help", bg, false);
+            Taps.Layer(bg, (int)Layer.Settings);
             // The info and help buttons open their page in place of the main frame, as the scene wires them.
             foreach (GameObject page in new[] { info, help })
             {
-                Button open = Make.Object(page.name + "Button", frame).AddComponent<Button>();
-                open.onClick.AddListener(() => { Settings.MenuForward(); page.SetActive(true); frame.SetActive(false); });
+                Tap(frame, page.name + "Button", () => { Settings.MenuForward(); page.SetActive(true); frame.SetActive(false); });
             }
             GameObject slider = Make.Object("MotionSmoothing", frame);
             slider.AddComponent<Slider>();
             MotionSmoothing smoothing = slider.AddComponent<MotionSmoothing>();
             slider.GetComponent<Slider>().onValueChanged.AddListener(smoothing.OnValueChange);
-            Make.Add<Emailer>(Make.Object("Support", frame), ("subject", "Support"), ("body", ""));
+            GameObject support = Make.Object("Support", frame);
+            support.AddComponent<Button>().onClick.AddListener(Make.Add<Emailer>(support, ("subject", "Support"), ("body", "")).SendEmail);
             Settings = Make.Add<SettingsMenu>(settings, ("settingsBG", bg), ("info", info), ("help", help), ("mainFrame", frame),
                 ("soundToggleAnim", Toggle(frame, "Sound")), ("hapticsToggleAnim", Toggle(frame, "Haptics")),
                 ("aimAssistToggleAnim", Toggle(frame, "AimAssist")), ("inviteToggleAnim", Toggle(frame, "Invites")),
-                ("noAdButton", Make.Object("NoAdsButton", frame)));
+                ("noAdButton", Tap(frame, "NoAdsButton", () => Purchaser.Instance().BuyNoAds())));
+            Tap(frame, "Privacy", Settings.ShowPrivacyPolicy);
+            Tap(frame, "Terms", Settings.ShowTOS);
+            Tap(frame, "Restore", Settings.RestorePurchases);
+            Tap(bg, "Dismiss", Settings.Dismiss);
+            Tap(Menus[MenuType.START], "SettingsButton", Settings.Toggle).GetComponent<Button>().onClick.AddListener(Settings.CheckNoAds);
         }
 
         static Animation Toggle(GameObject parent, string name)
@@ -218,11 +237,11 @@ namespace Host.Scenes
             return anim;
         }
 
-        // A MenuSwitchButton named after its target menu, so `press MenuSwitchButton@CHARACTER.OnClick` taps it.
+        // A menu button named after its target menu, so `press CHARACTER` taps it.
         static void SwitchButton(GameObject parent, MenuType target)
         {
             GameObject go = Make.Object(target.ToString(), parent);
-            Make.Add<MenuSwitchButton>(go, ("menuType", target));
+            go.AddComponent<Button>().onClick.AddListener(Make.Add<MenuSwitchButton>(go, ("menuType", target)).OnClick);
         }
 
         // An Animator whose default state goes on each trigger to a state of that name, then back.

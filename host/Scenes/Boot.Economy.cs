@@ -5,6 +5,7 @@ using System.Text.Json;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using UnityEditor.Events;
 using B = Host.Build;
 
 namespace Host.Scenes
@@ -45,6 +46,13 @@ namespace Host.Scenes
                 ("diamondCoinsWindow", B.Object("DiamondCoinsWindow", store, false)), ("canvas", store), ("coinGroup", B.Object("CoinGroup", store, false)),
                 ("settingsMenu", Settings), ("characterWheel", characterWheel));
             Tap(store, "Dismiss", purchaser.Dismiss);
+            Tap(store, "GemsPack", purchaser.BuyGemsPack);
+            Tap(store, "BeastPack", purchaser.BuyBeastPack);
+            Tap(store, "SurvivorPack", purchaser.BuySurvivorPack);
+            Tap(store, "DiamondMembership", purchaser.BuySubscription);
+            purchaser.noAdsHeroStoreButton.AddComponent<Button>().onClick.AddListener(purchaser.BuyNoAdsAndHeroPack);
+            purchaser.noAdsStoreButton.AddComponent<Button>().onClick.AddListener(purchaser.BuyNoAds);
+            Taps.Layer(store, (int)Layer.Store);
             // A fresh start of the player: the store statics outlive a boot in one process.
             B.Set(purchaser, "m_StoreController", null);
             B.Set(purchaser, "m_StoreExtensionProvider", null);
@@ -57,6 +65,7 @@ namespace Host.Scenes
             Tap(insta, "Follow", () => SocialPrize.Instance().OpenInstagramForPrize());
             Tap(insta, "Close", () => insta.SetActive(false));
             Tap(character, "InstagramPrizeButton", () => insta.SetActive(true));
+            Taps.Layer(insta, (int)Layer.Panel);
 
             // Timers, the eight trophy tiers (HARD needs trophy 1, PRO trophy 4) and missions.
             B.Add<TorrinexTimer>(B.Object("TorrinexTimer", Persistent));
@@ -67,6 +76,7 @@ namespace Host.Scenes
             // The reminders prompt: accepting schedules them; either button closes the prompt.
             Tap(prompt, "AcceptReminders", () => { missions.AcceptNotifications(); prompt.SetActive(false); });
             Tap(prompt, "NotNow", () => prompt.SetActive(false));
+            Taps.Layer(prompt, (int)Layer.Reminders);
             BuildMissionsUI(start);
 
             // The free reward box on the start menu; its animation events call DailyPrize.
@@ -106,6 +116,7 @@ namespace Host.Scenes
             LootBoxMenuController loot = B.Add<LootBoxMenuController>(lootGo, ("anim", lootAnim), ("prizeParent", B.Object("Prize", lootGo).transform),
                 ("prizeText", B.Label(lootGo, "PrizeName")));
             B.Set(loot, "closeButton", Tap(lootGo, "Close", loot.Close));
+            Taps.Layer(lootGo, (int)Layer.Panel);
             GameObject prizeGo = B.Object("PrizePanel", character);
             Animation spin = prizeGo.AddComponent<Animation>();
             spin.playAutomatically = false;
@@ -135,10 +146,18 @@ namespace Host.Scenes
             GameObject difficultyCanvas = B.Object("Canvas", difficultyGo, false);
             DifficultySelect difficulty = B.Add<DifficultySelect>(difficultyGo, ("canvas", difficultyCanvas), ("deathMenu", deathMenu),
                 ("hardLockedButton", Locked(difficultyCanvas, "HardLocked")), ("proLockedButton", Locked(difficultyCanvas, "ProLocked")));
+            // The locks are drawn over their buttons; the back button closes the panel.
             foreach (Difficulty d in Enum.GetValues(typeof(Difficulty)))
             {
-                B.Label(Tap(difficultyCanvas, d.ToString(), () => difficulty.SelectDifficulty((int)d)), "Label").text = d.ToString();
+                GameObject button = Tap(difficultyCanvas, d.ToString(), () => difficulty.SelectDifficulty((int)d));
+                B.Label(button, "Label").text = d.ToString();
+                if (d >= Difficulty.HARD)
+                {
+                    Taps.Lock(B.Get<GameObject>(difficulty, d == Difficulty.HARD ? "hardLockedButton" : "proLockedButton"), button);
+                }
             }
+            Tap(difficultyCanvas, "Back", difficulty.Hide);
+            Taps.Layer(difficultyCanvas, (int)Layer.Difficulty);
             GameModeSelect modes = B.Add<GameModeSelect>(B.Object("GameModeSelect", Persistent));
             // The single-player menu's play button: solo, then the difficulty choice.
             Tap(Menus[MenuType.SP_LEVEL_SELECT], "PlaySolo", () => modes.SelectGameMode((int)GameType.SOLO));
@@ -152,20 +171,24 @@ namespace Host.Scenes
             Tap(bonus, "Gems", perk.PressedGems);
             Tap(bonus, "WatchVideo", () => AdController.Instance().ShowRewardedVideo()).GetComponent<Button>().onClick.AddListener(perk.RewardWithBonusGun);
             Tap(bonus, "NoThanks", perk.StartGame);
+            Taps.Layer(bonus, (int)Layer.Perk);
 
             // The pickers (each opened in place of the currency counters) and the soldier on the stand.
             BuildPicker<CharacterPanel, CharacterPanelEntry>(character, canvas, "Characters", (entry, panel, proto) =>
             {
+                UnityEventTools.AddPersistentListener(proto.AddComponent<Button>().onClick, entry.OnButtonPressed);
                 B.Set(entry, "bodyModelParent", B.Object("Model", proto).transform);
                 B.Set(entry, "characterPanel", panel);
             });
             BuildPicker<HeadPanel, HeadPanelEntry>(character, canvas, "Heads", (entry, panel, proto) =>
             {
+                UnityEventTools.AddPersistentListener(proto.AddComponent<Button>().onClick, entry.OnButtonPressed);
                 B.Set(entry, "headModelParent", B.Object("Model", proto).transform);
                 B.Set(entry, "headPanel", panel);
             });
             BuildPicker<ClothingPanel, ClothingPanelEntry>(character, canvas, "Clothing", (entry, panel, proto) =>
             {
+                UnityEventTools.AddPersistentListener(proto.AddComponent<Button>().onClick, entry.OnButtonPressed);
                 B.Set(panel, "clothingType", Clothing.Type.HEAD_ARMOR);
                 B.Set(panel, "removeButton", B.Add<RemoveButton>(B.Object("RemoveButton", proto.transform.parent)).transform);
                 B.Set(entry, "clothingPanel", panel);
@@ -196,6 +219,7 @@ namespace Host.Scenes
         static void BuildMissionsUI(GameObject start)
         {
             GameObject panel = B.Object("Missions", start, false);
+            Taps.Layer(panel, (int)Layer.Panel);
             Tap(start, "MissionsButton", () => panel.SetActive(true));
             Tap(panel, "Close", () => panel.SetActive(false));
             MissionSlot[] slots = new MissionSlot[3];
@@ -231,6 +255,8 @@ namespace Host.Scenes
             B.Set(panel, "scrollRect", go.AddComponent<ScrollRect>());
             B.Set(panel, "loadingBar", B.Object("LoadingBar", go).AddComponent<Image>());
             B.Set(panel, "loadingCover", B.Object("LoadingCover", go, false));
+            Taps.Layer(go, (int)Layer.Panel);
+            Taps.Layer(B.Get<GameObject>(panel, "loadingCover"), (int)Layer.LoadingCover);
             Tap(menu, name + "Button", () => { go.SetActive(true); currencyCanvas.SetActive(false); });
         }
 

@@ -17,6 +17,7 @@ namespace Host.Scenes
             GameObject menuObj = Menus[MenuType.MP_MATCH_OVER];
             MenuMatchOverMP menu = (MenuMatchOverMP)MenuComponents[MenuType.MP_MATCH_OVER];
 
+            Taps.Layer(menuObj, (int)Layer.Results);
             GameObject panel = Host.Build.Object("ResultsPanel", menuObj);
             GameObject panelAr = Host.Build.Object("ResultsPanelAR", menuObj, false);
 

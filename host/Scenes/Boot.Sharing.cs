@@ -25,7 +25,8 @@ namespace Host.Scenes
             GameObject eventPanel = Make.Object("EventPanel", start, false);
             Make.Set(StartMenu, "eventPanel", eventPanel);
             Make.Set(StartMenu, "eventTimeText", Make.Label(eventPanel, "TimeLeft"));
-            Make.Add<LeaderboardsButton>(Make.Object("LeaderboardsButton", start));
+            GameObject leaderboards = Make.Object("LeaderboardsButton", start);
+            leaderboards.AddComponent<Button>().onClick.AddListener(Make.Add<LeaderboardsButton>(leaderboards).OnClick);
 
             // The snapshot rigs: camera, stand and rank, shown only while a picture is made.
             SnapshotRig<HighScoreSnapshot, SnapshotCamera>("HighScoreSnapshot", "highScoreSnapshot");

@@ -33,6 +33,9 @@ namespace Host.Scenes
         public static ConnectionOverlay ConnectionOverlay;
         public static ArSupportWrapper ArSupport;
 
+        // The drawing order of the boot scene's windows and overlays, lowest first (Host.Taps).
+        public enum Layer { Results, Prompts, Panel, LoadingCover, Store, Difficulty, Perk, Settings, Reminders, RateUs, Intro, Window }
+
         public static void Build()
         {
             Menus.Clear();

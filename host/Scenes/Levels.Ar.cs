@@ -87,7 +87,9 @@ namespace Host.Scenes
             Build.Add<ArMatchManager>(Build.Object("ArMatchManager"), ("match", matchManager));
             Build.Add<ArModeController>(Build.Object("ArModeController"));
             GameObject arUi = MatchCanvas("ArUI", null);
-            Build.Add<ArUIController>(arUi, ("playSurface", surface), ("placementPrompt", Build.Object("PlacePrompt", arUi)));
+            ArUIController controller = Build.Add<ArUIController>(arUi, ("playSurface", surface), ("placementPrompt", Build.Object("PlacePrompt", arUi)));
+            Build.Add<Button>(Build.Object("PlaceButton", arUi)).onClick.AddListener(controller.OnPlacePressed);
+            Build.Add<Button>(Build.Object("QuitButton", arUi)).onClick.AddListener(controller.OnQuitPressed);
         }
 
         // The ARKit session's share of the world map between devices, with its status texts and buttons.
@@ -109,12 +111,14 @@ namespace Host.Scenes
             GameObject sync = MatchCanvas("ArWorldMapSync", camera);
             MatchView(sync, 1);
             TMP_Text Status(string name) => Build.Add<TextMeshProUGUI>(Build.Object(name, sync));
-            Build.Add<NetworkedARManager>(sync, ("m_ARCameraManager", Build.Add<UnityARCameraManager>(Build.Object("ARCameraManager", sync))),
+            GameObject transmit = Build.Object("TransmitButton", sync, false);
+            NetworkedARManager manager = Build.Add<NetworkedARManager>(sync, ("m_ARCameraManager", Build.Add<UnityARCameraManager>(Build.Object("ARCameraManager", sync))),
                 ("calibrationGuide", guide), ("networkRoleText", Status("NetworkRole")), ("networkStatusText", Status("NetworkStatus")),
                 ("networkCountText", Status("NetworkCount")), ("trackingStatusText", Status("TrackingStatus")),
                 ("trackingReasonText", Status("TrackingReason")), ("worldmapStatusText", Status("WorldMapStatus")),
-                ("transmitStatus", Status("TransmitStatus")), ("transmitButton", Build.Object("TransmitButton", sync, false)),
+                ("transmitStatus", Status("TransmitStatus")), ("transmitButton", transmit),
                 ("placeButton", Build.Object("PlaceButton", sync)), ("transmitFill", Build.Add<Image>(Build.Object("TransmitFill", sync))));
+            Build.Add<Button>(transmit).onClick.AddListener(manager.TransmitSerializedARWorldMap);
         }
 
         private static Transform ArPoint(string name, GameObject parent, float x, float z)

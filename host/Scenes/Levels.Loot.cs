@@ -5,7 +5,8 @@ namespace Host.Scenes
 {
     // The HUD's loot slots (BuildHud adds them): the weapon slot and the armour slot, each showing what the player
     // carries and, while a pickup is in reach, that pickup with its better/worse/equal stat arrows and the button
-    // that takes it. A tap on the button plays its "Press" state, whose end takes the pickup (SelectCompared...).
+    // that takes it (its icon, TakeWeapon or TakeArmor, takes the tap while shown). A tap plays the button's "Press"
+    // state, whose end takes the pickup (SelectCompared...).
     public static partial class Levels
     {
         private static readonly Color[] RarityColors = { new Color(0.9f, 0.9f, 0.9f), new Color(0.5f, 0.5f, 1f), new Color(0.67f, 0.55f, 0.77f) };
@@ -16,12 +17,12 @@ namespace Host.Scenes
             Build.Add<WeaponSlot>(weapon, SlotFields(weapon, "weaponParentTransform", "comparisonGunParentTransform",
                 ("damageStatImages", (object)StatImages(weapon, "Damage")), ("rateOfFireStatImages", StatImages(weapon, "RateOfFire")),
                 ("ammoText", Build.Add<Text>(Build.Object("Ammo", weapon))), ("ammoText_plus", Build.Add<Text>(Build.Object("AmmoPlus", weapon)))));
-            ComparisonButton<WeaponComparisonButton>(weapon, "SelectComparedWeapon");
+            ComparisonButton<WeaponComparisonButton>(weapon, "SelectComparedWeapon", "TakeWeapon", b => b.OnPress);
 
             GameObject clothing = Build.Object("ClothingSlot", ui);
             Build.Add<ClothingSlot>(clothing, SlotFields(clothing, "clothingParentTransform", "comparisonClothingParentTransform",
                 ("armorStatImages", (object)StatImages(clothing, "Armor")), ("speedStatImages", StatImages(clothing, "Speed"))));
-            ComparisonButton<ClothingComparisonButton>(clothing, "SelectComparedClothing");
+            ComparisonButton<ClothingComparisonButton>(clothing, "SelectComparedClothing", "TakeArmor", b => b.OnPress);
         }
 
         // What both slots hold: the carried item's and the compared item's thumbnail, background and model parent, and the flash.
@@ -55,10 +56,11 @@ namespace Host.Scenes
         }
 
         // The button shows while the slot compares ("Active") and hides otherwise; a press plays "Pressed", which takes the pickup.
-        private static void ComparisonButton<T>(GameObject slot, string select) where T : Component
+        private static void ComparisonButton<T>(GameObject slot, string select, string take, System.Func<T, UnityEngine.Events.UnityAction> press) where T : Component
         {
             GameObject button = Build.Object("ComparisonButton", slot);
-            Build.Add<Image>(Build.Object("Icon", button));
+            GameObject icon = Build.Object(take, button);
+            Build.Add<Image>(icon);
             GameObject fill = Build.Object("SelectionFill", button);
             Build.Add<Animator>(Build.Object("Radial", fill));
             RuntimeAnimatorController states = new RuntimeAnimatorController();
@@ -67,7 +69,7 @@ namespace Host.Scenes
             states.State("Pressed", 0.5f, "Hidden").Event(0.5f, select);
             states.OnBool("Hidden", "Active", true, "Shown").OnBool("Shown", "Active", false, "Hidden").OnTrigger("Shown", "Press", "Pressed");
             Build.Add<Animator>(button).runtimeAnimatorController = states;
-            Build.Add<T>(button, ("selectionFill", fill));
+            Build.Add<Button>(icon).onClick.AddListener(press(Build.Add<T>(button, ("selectionFill", fill))));
         }
     }
 }

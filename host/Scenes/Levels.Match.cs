@@ -114,7 +114,8 @@ namespace Host.Scenes
             return canvas;
         }
 
-        // The HUD (UIManager): countdown, players left, kill feed, messages, scoreboard, ping warning, level, edge markers.
+        // The HUD (UIManager): countdown, players left, kill feed, messages, scoreboard, ping warning, level, edge markers,
+        // the leave button.
         private static void BuildHud(GameObject inputManager)
         {
             GameObject hud = MatchCanvas("UIManager", null);
@@ -147,7 +148,9 @@ namespace Host.Scenes
             ai.text = "AI";
             MatchInfoEntry scoreRow = Build.Add<MatchInfoEntry>(row, ("visualTransform", row.transform), ("nameText", Build.Label(row, "Name")),
                 ("killsText", Build.Label(row, "Kills")), ("deathsText", Build.Label(row, "Deaths")), ("aiText", ai), ("pingText", Build.Label(row, "Ping")));
-            Build.Add<ScoresButton>(Build.Object("ScoresButton", ui), ("scoresList", scores), ("inputManager", inputManager));
+            GameObject scoresButton = Build.Object("ScoresButton", ui);
+            Build.Add<Button>(scoresButton).onClick.AddListener(Build.Add<ScoresButton>(scoresButton, ("scoresList", scores), ("inputManager", inputManager)).OnPressed);
+            Build.Add<Button>(Build.Object("LeaveButton", ui)).onClick.AddListener(() => MatchManager.Instance().LeaveEarly());
 
             GameObject markers = Build.Object("EdgeMarkers", ui);
             EdgeMarker[] edgeMarkers = new EdgeMarker[3];

@@ -53,12 +53,12 @@ namespace Game.Tests
                 Assert.True(ArUIController.Instance.IsWaitingForPlacement());
 
                 // No surface is ever found here, so a tap places nothing and the match does not start.
-                game.Run("press ArUIController.OnPlacePressed", "wait 2");
+                game.Run("press PlaceButton", "wait 2");
                 Assert.False(Find<ArPlaySurface>().finalized);
                 Assert.True(ArUIController.Instance.IsWaitingForPlacement());
                 Assert.False(MatchManager.InGame());
 
-                game.Run("press ArUIController.OnQuitPressed", "wait 1");
+                game.Run("press QuitButton", "wait 1");
                 Assert.False(ArMatchManager.inArMode);
                 Assert.False(session.activeSelf);
                 Assert.False(PhotonNetwork.inRoom);
@@ -133,7 +133,7 @@ namespace Game.Tests
                 Assert.True(GameController.arMode);
                 Assert.Equal(MenuType.AR_SETUP, MenusManager.Instance().GetCurMenuType());
 
-                game.Run("press MenuArSetup.Cancel");
+                ((MenuArSetup)Boot.MenuComponents[MenuType.AR_SETUP]).Cancel();
                 Assert.False(GameController.arMode);
                 Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
             }
@@ -161,7 +161,8 @@ namespace Game.Tests
                 Assert.Equal("master", Build.Get<TMP_Text>(manager, "networkRoleText").text);
 
                 // This device has no world map to send.
-                game.Run("press NetworkedARManager.TransmitSerializedARWorldMap", "wait 1");
+                manager.TransmitSerializedARWorldMap();
+                game.Run("wait 1");
                 TMP_Text status = Build.Get<TMP_Text>(manager, "transmitStatus");
                 Assert.Equal(" ", status.text);
 

@@ -54,13 +54,15 @@ namespace Game.Tests
             using (var game = new TestGame())
             {
                 dataPath = game.DataPath;
-                game.Run("wait 1", "answer gr_428", "wait 1", "press TutorialPanels.DismissPanel", "wait 1");
+                game.Run("wait 1", "answer gr_428", "wait 1", "press Panel1", "wait 1");
                 GameObject[] panels = Host.Build.Get<GameObject[]>(TutorialPanels.Instance(), "tutorialPanels");
                 Assert.True(panels[1].activeSelf);
                 Assert.Equal(MenuType.COUNT, MenusManager.Instance().GetCurMenuType());
-                game.Run("press TutorialPanels.NextPanel", "press TutorialPanels.NextPanel");
+                game.Run("press Panel2", "wait 1", "press Panel3", "wait 1");
                 Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
                 Assert.Equal(1, PlayerPrefs.GetInt("SawTutorialPanels"));
+                game.Run("wait 1");
+                Assert.DoesNotContain(panels, p => p.activeSelf);
                 Assert.Equal(new[] { "StartedPanelTutorial", "TutorialPanel1", "TutorialPanel2", "FinishedPanelTutorial" },
                     Analytics.events.Select(e => e.name).Where(n => n.Contains("PanelTutorial") || n.StartsWith("TutorialPanel")));
             }
@@ -80,13 +82,14 @@ namespace Game.Tests
             {
                 foreach (var target in new[] { MenuType.CHARACTER, MenuType.FRIENDS, MenuType.SP_LEVEL_SELECT })
                 {
-                    game.Run("press MenuSwitchButton@" + target + ".OnClick");
+                    game.Run("press " + target);
                     Assert.Equal(new[] { target }, OpenMenus());
-                    game.Run("press MenuSwitchButton@START.OnClick");
+                    game.Run("press START");
                     Assert.Equal(new[] { MenuType.START }, OpenMenus());
                 }
 
-                game.Run("press MenusManager.OpenMenu CHARACTER", "press MenuTransition.DoTransition START");
+                MenusManager.Instance().OpenMenu(MenuType.CHARACTER);
+                MenuTransition.Instance().DoTransition(MenuType.START);
                 Assert.True(MenuTransition.Instance().IsTransitioning());
                 Assert.Equal(MenuType.CHARACTER, MenusManager.Instance().GetCurMenuType());
                 game.Run("wait 1");
@@ -96,25 +99,23 @@ namespace Game.Tests
             }
         }
 
-        [Theory]
-        [InlineData(MenuType.CHARACTER)]
-        [InlineData(MenuType.FRIENDS)]
-        [InlineData(MenuType.SP_LEVEL_SELECT)]
-        [InlineData(MenuType.MP_JOIN)]
-        public void OpenMenuShowsOnlyThatMenuAndCloseAllHidesTheMenuWorld(MenuType type)
+        // A tap reaches only a control on screen: no method by name, nothing hidden, locked or under a panel, no retry
+        // button off the online menus; the device back key on START quits.
+        [Fact]
+        public void TapsReachOnlyControlsOnScreenAndBackQuitsFromStart()
         {
             using (var game = AtStart())
             {
-                game.Run("press MenusManager.OpenMenu " + type);
-                Assert.Equal(new[] { type }, OpenMenus());
-                Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
-                game.Run("press MenusManager.CloseAllMenus");
-                Assert.Empty(OpenMenus());
-                Assert.False(MenuArena.Instance().gameObject.activeSelf);
-                Assert.False(Camera.main.enabled);
-                game.Run("press MenusManager.OpenMenu " + type);
-                Assert.True(Camera.main.enabled);
-                Assert.Equal(new[] { type }, OpenMenus());
+                string refused = game.Run("press MenuCharacter.GiveRewardedCoins 5000", "press Yes", "press SP_LEVEL_SELECT",
+                    "press PhotonConnectButton", "press PlaySolo", "press PRO", "press START");
+                Assert.Equal(5, refused.Split("nothing on screen").Length - 1);
+                Assert.Equal(0, GameController.numCoins);
+                Assert.False(PlayerPrefs.HasKey("DidRateUs"));
+                Assert.False(PhotonNetwork.inRoom);
+
+                game.Run("press Back", "press START", "back");
+                Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
+                Assert.True(Application.hasQuit);
             }
         }
 
@@ -137,28 +138,28 @@ namespace Game.Tests
             {
                 GameObject bg = Host.Build.Get<GameObject>(Boot.Settings, "settingsBG");
                 GameObject info = Host.Build.Get<GameObject>(Boot.Settings, "info");
-                game.Run("press SettingsMenu.Toggle", "press Button@InfoButton.onClick");
+                game.Run("press SettingsButton", "press InfoButton");
                 Assert.True(info.activeSelf);
                 Assert.False(Host.Build.Get<GameObject>(Boot.Settings, "mainFrame").activeSelf);
-                game.Run("press SettingsMenu.Dismiss");
+                game.Run("press Dismiss");
                 Assert.False(info.activeSelf);
                 Assert.True(bg.activeSelf);
-                game.Run("press SettingsMenu.Dismiss");
-                Assert.False(bg.activeSelf);
 
-                game.Run("press SettingsMenu.ShowPrivacyPolicy", "press SettingsMenu.ShowTOS");
+                game.Run("press Privacy", "press Terms");
                 Assert.Equal(new[] { "https://www.studio.example/privacy", "https://www.studio.example/termsofservice" },
                     Application.OpenedURLs.Skip(Application.OpenedURLs.Count - 2));
                 int coins = GameController.numCoins;
-                game.Run("press SettingsMenu.RestorePurchases", "wait 1");
+                game.Run("press Restore", "wait 1");
                 Assert.Equal(0, UnityEngine.Purchasing.UnityPurchasing.RestoresAsked); // Android builds don't restore
                 Application.platform = RuntimePlatform.IPhonePlayer;
-                game.Run("press SettingsMenu.RestorePurchases", "wait 1");
+                game.Run("press Restore", "wait 1");
                 Assert.Equal(1, UnityEngine.Purchasing.UnityPurchasing.RestoresAsked);
                 Assert.Equal(0, AdController.noAds);
                 Assert.Equal(coins, GameController.numCoins);
-                game.Run("press SettingsMenu.CheckNoAds");
-                Assert.True(Host.Build.Get<GameObject>(Boot.Settings, "noAdButton").activeSelf);
+                game.Run("press NoAdsButton", "wait 1");
+                Assert.Equal(0, AdController.noAds);
+                game.Run("press Dismiss");
+                Assert.False(bg.activeSelf);
             }
         }
 
@@ -169,30 +170,13 @@ namespace Game.Tests
             using (var game = AtStart())
             {
                 dataPath = game.DataPath;
-                AdController.Instance().NoAdsPurchased();
+                UnityEngine.Purchasing.UnityPurchasing.TestCompletePurchase(Purchaser.kProductIDNoAds);
             }
             using (var game = new TestGame(dataPath))
             {
-                game.Run("wait 1", "press SettingsMenu.CheckNoAds");
+                game.Run("wait 1", "press SettingsButton");
                 Assert.Equal(1, AdController.noAds);
                 Assert.False(Host.Build.Get<GameObject>(Boot.Settings, "noAdButton").activeSelf);
-            }
-        }
-
-        [Fact]
-        public void RewardedVideoIsNeverAvailableUnlessATestSaysSo()
-        {
-            using (var game = AtStart())
-            {
-                game.Run("press MenuSwitchButton@CHARACTER.OnClick", "press AdController.ShowRewardedVideo", "wait 2");
-                Assert.False(AdController.Instance().IsRewardedVideoAvailable());
-                Assert.Equal(0, GameController.numCoins);
-
-                AdController.Instance().testVideoAvailable = true;
-                game.Run("press AdController.ShowRewardedVideo", "wait 5");
-                Assert.Equal(20, GameController.numCoins);
-                Assert.True(Host.Build.Get<GameObject>(ConfirmationWindow.Instance(), "window").activeSelf);
-                Assert.False(AdController.Instance().IsRewardedVideoAvailable());
             }
         }
 
@@ -201,7 +185,7 @@ namespace Game.Tests
         {
             using (var game = AtStart())
             {
-                game.Run("press SettingsMenu.Toggle", "press Emailer.SendEmail");
+                game.Run("press SettingsButton", "press Support");
                 string url = Application.OpenedURLs.Last();
                 Assert.StartsWith("mailto:support@studio.example?subject=Support&body=", url);
                 Assert.Contains(System.Uri.EscapeDataString(SystemInfo.deviceModel), url);
@@ -229,7 +213,7 @@ namespace Game.Tests
                 Assert.Equal(shown, Host.Build.Get<GameObject>(rate, "prompt").activeSelf);
                 if (shown)
                 {
-                    game.Run("press RateUsPrompt.PressedYes");
+                    game.Run("press Yes");
                     Assert.Equal(1, PlayerPrefs.GetInt("DidRateUs"));
                     Assert.Equal("https://store.example/app", Application.OpenedURLs.Last());
                     Assert.Contains(Analytics.events, e => e.name == "RateUsResponse_Yes");

@@ -85,13 +85,13 @@ namespace Game.Tests
         {
             using (var game = Returning(("menuTutorialStatus", 1)))
             {
-                game.Run("press MenuSwitchButton@CHARACTER.OnClick", "wait 2");
+                game.Run("press CHARACTER", "wait 2");
                 Assert.Equal(2, GameController.menuTutorialStatus);
-                game.Run("press Button@CharactersButton.onClick", "wait 2", "press CharacterPanelEntry.OnButtonPressed");
+                game.Run("press CharactersButton", "wait 2", "press CharactersEntry(Clone)");
                 Assert.Equal(3, GameController.menuTutorialStatus);
                 Assert.Equal(3, PlayerPrefs.GetInt("menuTutorialStatus"));
                 Assert.True(Shown("TutorialUpgrades"));
-                game.Run("press Button@CharactersButton.onClick", "wait 2", "press CharacterPanelEntry.OnButtonPressed");
+                game.Run("press CharactersButton", "wait 2", "press CharactersEntry(Clone)");
                 Assert.Equal(3, GameController.menuTutorialStatus);
             }
         }
@@ -124,12 +124,12 @@ namespace Game.Tests
                 Assert.Equal(new[] { MissionGoal.PLAY_TUTORIAL, MissionGoal.OPEN_LOOT, MissionGoal.KILLS },
                     Enumerable.Range(0, 3).Select(i => MissionsManager.Mission.UnMarshal(PlayerPrefs.GetString("activeMission" + i)).goal));
                 missions.ProgressMissions(MissionGoal.OPEN_LOOT);
-                game.Run("press Button@MissionsButton.onClick");
+                game.Run("press MissionsButton");
                 Assert.Equal("1/1", SlotText(1, "Progress"));
                 Assert.True(Shown("Claim"));
                 Assert.StartsWith("5:59:", SlotText(0, "Timer"));
 
-                game.Run("press MissionSlot@MissionSlot0.Claim", "press MissionSlot@MissionSlot1.Claim", "wait 6", "press MissionSlot@MissionSlot1.Claim", "wait 2");
+                game.Run("press MissionSlot1/Claim", "wait 6", "press NotNow", "press MissionSlot1/Claim", "wait 2");
                 Assert.Equal(35, GameController.numCoins);
                 Assert.True(missions.GetActiveMission(1).claimed);
                 Assert.False(Shown("Claim"));
@@ -141,7 +141,7 @@ namespace Game.Tests
                 Assert.False(next.started);
                 missions.ProgressMissions(next.goal, next.goalAmount);
                 Assert.Equal(0, next.goalProgress);
-                game.Run("press MissionSlot@MissionSlot0.Accept");
+                game.Run("press MissionSlot0/Accept");
                 Assert.True(MissionsManager.Mission.UnMarshal(PlayerPrefs.GetString("activeMission0")).started);
                 Assert.False(Shown("Accept"));
             }
@@ -157,7 +157,7 @@ namespace Game.Tests
                 MakeVideoAvailable();
                 game.Run("wait 1");
                 Assert.True(Shown("PrizeButton"));
-                game.Run("press RewardBox.OpenBox", "wait 3");
+                game.Run("press PrizeButton", "wait 3");
                 Assert.InRange(GameController.numCoins, 20, 32);
                 Assert.Equal("+" + GameController.numCoins, Text("CoinPrize"));
                 Assert.Equal(1, PlayerPrefs.GetInt("prizeNum"));
@@ -176,15 +176,15 @@ namespace Game.Tests
         {
             using (var game = Returning())
             {
-                game.Run("press MenuSwitchButton@CHARACTER.OnClick", "wait 2");
+                game.Run("press CHARACTER", "wait 2");
                 Assert.False(Shown("VideoButton"));
-                game.Run("press AdController.ShowRewardedVideo", "wait 3");
+                game.Run("press VideoButton", "wait 3");
                 Assert.Equal(0, GameController.numCoins);
 
                 MakeVideoAvailable();
-                game.Run("press MenuSwitchButton@START.OnClick", "wait 2", "press MenuSwitchButton@CHARACTER.OnClick", "wait 2");
+                game.Run("press START", "wait 2", "press CHARACTER", "wait 2");
                 Assert.True(Shown("VideoButton"));
-                game.Run("press AdController.ShowRewardedVideo", "wait 3");
+                game.Run("press VideoButton", "wait 3");
                 Assert.Equal(20, GameController.numCoins);
                 Assert.Equal(20, PlayerPrefs.GetInt("numCoins"));
                 Assert.Equal("gr_77 20", Text("Message"));
@@ -197,7 +197,7 @@ namespace Game.Tests
         {
             using (var game = Returning(("numCoins", 150)))
             {
-                game.Run("press MenuSwitchButton@CHARACTER.OnClick", "wait 2", "press Button@OpenCrate.onClick", "wait 4");
+                game.Run("press CHARACTER", "wait 2", "press OpenCrate", "wait 4");
                 Assert.Equal(50, GameController.numCoins);
                 string prize = Text("PrizeName");
                 Head head = PrefabFactory.Instance.headEntries.First(e => e.id == prize).gameObject.GetComponent<Head>();
@@ -205,7 +205,7 @@ namespace Game.Tests
                 Assert.Equal(1, PlayerPrefs.GetInt(prize));
                 Assert.True(MissionsManager.Instance().GetActiveMission(1).IsCompleted());
 
-                game.Run("press LootBoxMenuController.Close", "press Button@OpenCrate.onClick", "wait 3");
+                game.Run("press Close", "press OpenCrate", "wait 3");
                 Assert.Equal(50, GameController.numCoins);
                 Assert.False(Shown("LootBox"));
                 Assert.Equal("gr_329 100", Text("Text"));
@@ -217,7 +217,7 @@ namespace Game.Tests
         {
             using (var game = Returning(("numGems", 1)))
             {
-                game.Run("press MenuSwitchButton@SP_LEVEL_SELECT.OnClick", "wait 2");
+                game.Run("press SP_LEVEL_SELECT", "wait 2");
                 MakeVideoAvailable();
                 for (int i = 0; i < 3 && !Shown("BonusPrompt"); i++)
                 {
@@ -228,14 +228,14 @@ namespace Game.Tests
                 Assert.Equal("unarmed", UnityEngine.Object.FindObjectsOfType<Weapon>().Single(w => w.transform.parent != null && w.transform.parent.name == "WeaponParent").Id());
                 DifficultySelect.Instance().Hide();
 
-                game.Run("press PerkPrompt.PressedGems");
+                game.Run("press Gems");
                 Assert.Equal(0, GameController.numGems);
                 Assert.Equal("unarmed", JsonUtility.FromJson<Weapon.WeaponDescriptor>(PlayerPrefs.GetString("StartBonusDescriptor")).baseId);
                 Assert.False(Shown("BonusPrompt"));
                 Assert.True(Build.Get<GameObject>(DifficultySelect.Instance(), "canvas").activeSelf);
                 Assert.Equal(GameType.SOLO, GameController.SelectedGameType);
                 Assert.False(PerkPrompt.Instance().PresentStartBonusPrompt());
-                game.Run("press DifficultySelect.SelectDifficulty 1");
+                game.Run("press MEDIUM");
                 Assert.Equal(Difficulty.MEDIUM, GameController.difficulty);
                 Assert.True(PhotonNetwork.inRoom && PhotonNetwork.offlineMode);
             }
@@ -246,16 +246,14 @@ namespace Game.Tests
         {
             using (var game = Returning())
             {
-                game.Run("press MenuSwitchButton@CHARACTER.OnClick", "wait 2", "press Button@StoreButton.onClick");
-                Assert.Equal("$0.99", Text("BeastPackPrice"));
-                game.Run("press Purchaser.BuyGemsPack", "press Purchaser.BuyBeastPack", "press Purchaser.BuySubscription",
-                    "press Purchaser.BuyProductID " + Purchaser.kProductID_cowgirl, "press Purchaser.RestorePurchases", "wait 1");
+                game.Run("press CHARACTER", "wait 2", "press StoreButton", "press GemsPack", "press BeastPack", "press DiamondMembership",
+                    "press SurvivorPack", "wait 1");
                 Assert.Equal(new[] { Purchaser.kProductIDGemsPack, Purchaser.kProductID_beastpack, Purchaser.kProductID_diamond_membership,
-                    Purchaser.kProductID_cowgirl }, Analytics.events.Where(e => e.name == "AttemptedIAPPurchase").Select(e => e.data["IAP_ID"]));
+                    Purchaser.kProductID_survivorpack }, Analytics.events.Where(e => e.name == "AttemptedIAPPurchase").Select(e => e.data["IAP_ID"]));
                 Assert.DoesNotContain(Analytics.events, e => e.name == "MadeIAPPurchase");
                 Assert.Equal(0, GameController.numGems);
                 Assert.Equal(0, PlayerPrefs.GetInt("diamondMember"));
-                Assert.False(PlayerPrefs.HasKey("churchill_head") || PlayerPrefs.HasKey("cowgirl_head") || PlayerPrefs.HasKey("beastPackPurchased"));
+                Assert.False(PlayerPrefs.HasKey("churchill_head") || PlayerPrefs.HasKey("beastPackPurchased") || PlayerPrefs.HasKey("heroPackPurchased"));
 
                 Assert.Equal(PurchaseProcessingResult.Complete, UnityPurchasing.TestCompletePurchase(Purchaser.kProductIDGemsPack));
                 Assert.Equal(300, GameController.numGems);
@@ -278,7 +276,7 @@ namespace Game.Tests
             {
                 Assert.Null(Head.Create("nobody_head"));
                 Assert.Equal("rookie_head", Head.SelectedHeadId());
-                game.Run("press MenuSwitchButton@CHARACTER.OnClick", "wait 2", "press Button@CharactersButton.onClick", "wait 2");
+                game.Run("press CHARACTER", "wait 2", "press CharactersButton", "wait 2");
                 Assert.Equal(PrefabFactory.Instance.headEntries.Length, UnityEngine.Object.FindObjectsOfType<CharacterPanelEntry>().Length);
                 Assert.False(Child(EntryOf<CharacterPanelEntry>("cowgirl_head"), "Lock").activeSelf);
                 EntryOf<CharacterPanelEntry>("kitten_head").OnButtonPressed();
@@ -295,7 +293,7 @@ namespace Game.Tests
                 Assert.Equal(LayerMask.NameToLayer("UI_World"), body.gameObject.layer);
                 Assert.False(Shown("CharactersPanel"));
 
-                game.Run("press Button@HeadsButton.onClick", "wait 2");
+                game.Run("press HeadsButton", "wait 2");
                 EntryOf<HeadPanelEntry>("rookie_head").OnButtonPressed();
                 game.Run("wait 1");
                 Assert.Equal("rookie_head", SoldierStand.Instance().GetComponentInChildren<Head>().Id());
@@ -307,7 +305,7 @@ namespace Game.Tests
         {
             using (var game = Returning(("helmet", 1)))
             {
-                game.Run("press MenuSwitchButton@CHARACTER.OnClick", "wait 2", "press Button@ClothingButton.onClick", "wait 2");
+                game.Run("press CHARACTER", "wait 2", "press ClothingButton", "wait 2");
                 ClothingPanelEntry[] entries = UnityEngine.Object.FindObjectsOfType<ClothingPanelEntry>();
                 Assert.Equal(new[] { "cap", "helmet", "visor_helmet" }, entries.Select(e => e.id).OrderBy(id => id));
                 ClothingPanelEntry visor = entries.Single(e => e.id == "visor_helmet"), helmet = entries.Single(e => e.id == "helmet");
@@ -329,9 +327,9 @@ namespace Game.Tests
         {
             using (var game = Returning())
             {
-                game.Run("press MenuSwitchButton@CHARACTER.OnClick", "wait 2", "press Button@InstagramPrizeButton.onClick", "pause", "resume");
+                game.Run("press CHARACTER", "wait 2", "press InstagramPrizeButton", "pause", "resume");
                 Assert.False(PlayerPrefs.HasKey("insta_head"));
-                game.Run("press SocialPrize.OpenInstagramForPrize", "pause", "resume");
+                game.Run("press Follow", "pause", "resume");
                 Assert.Equal("https://instagram.example/sample_studio/", Application.OpenedURLs.Last());
                 Assert.Equal(1, PlayerPrefs.GetInt("insta_head"));
                 Assert.Equal("Prize Unlocked!", Text("Message"));

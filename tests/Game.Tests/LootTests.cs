@@ -16,7 +16,7 @@ namespace Game.Tests
         {
             string path = TestGame.ReturningPlayer(("didTutorial", 1));
             var game = new TestGame(path);
-            game.Run("wait 2", "press MenuSwitchButton@SP_LEVEL_SELECT.OnClick", "press DifficultySelect.SelectDifficulty 0", "wait 11");
+            game.Run("wait 2", "press SP_LEVEL_SELECT", "press PlaySolo", "press EASY", "wait 11");
             Assert.True(NetworkedPlayer.myPlayer.IsAlive());
             return game;
         }
@@ -36,7 +36,7 @@ namespace Game.Tests
         // The local player walks right for half a second (into what lies beside it) and stops.
         static void WalkRight(TestGame game)
         {
-            game.Run("touch 240 240", "drag 340 240", "wait 0.5", "release", "wait 0.1");
+            game.Run("touch 0 240 240", "drag 0 340 240", "wait 0.5", "release 0", "wait 0.1");
         }
 
         static int Ammo(Weapon.Type type)
@@ -73,7 +73,7 @@ namespace Game.Tests
                 Assert.Equal(new[] { true, false, false }, Arrows(weaponSlot, "damageStatImages"));
                 Assert.True(Object.FindObjectOfType<WeaponComparisonButton>().GetComponentsInChildren<Image>(true)[0].gameObject.activeSelf);
 
-                game.Run("press WeaponComparisonButton.OnPress", "wait 1");
+                game.Run("press TakeWeapon", "wait 1");
                 Assert.True(gun.IsHidden());
                 Assert.Same(gun.gunDescriptor, Me.GunDescriptors()[2]);
                 Assert.Equal(gun.gunDescriptor.capacity, Ammo(Weapon.Type.MEDIUM));
@@ -86,7 +86,7 @@ namespace Game.Tests
                 WalkRight(game);
                 Assert.Same(vest, clothingSlot.currentComparisonPickup);
                 Assert.Equal(vest.descriptor.armorStat > 0f, Arrows(clothingSlot, "armorStatImages")[0]);
-                game.Run("press ClothingComparisonButton.OnPress", "wait 1");
+                game.Run("press TakeArmor", "wait 1");
                 Assert.True(vest.IsHidden());
                 Assert.Same(vest.descriptor, Me.ClothingDescriptors()[1]);
                 Assert.Equal(1, missions[1].goalProgress);
@@ -120,7 +120,7 @@ namespace Game.Tests
                 Assert.Equal(new[] { before[0] + 18, before[1], before[2] + 5 }, new[] { Ammo(Weapon.Type.LIGHT), Ammo(Weapon.Type.MEDIUM), Ammo(Weapon.Type.HEAVY) });
                 Assert.False(crate.lightAmmo || crate.heavyAmmo);
 
-                game.Run("touch 240 240", "drag 140 240", "wait 1", "release");
+                game.Run("touch 0 240 240", "drag 0 140 240", "wait 1", "release 0");
                 WalkRight(game);
                 Assert.Equal(before[0] + 18, Ammo(Weapon.Type.LIGHT));
             }
@@ -214,7 +214,7 @@ namespace Game.Tests
                 Assert.True(raptor.IsHidden());
 
                 Vector3 from = Me.transform.position;
-                game.Run("touch 240 240", "drag 240 340", "wait 1", "release");
+                game.Run("touch 0 240 240", "drag 0 240 340", "wait 1", "release 0");
                 Assert.True(Me.transform.position.z > from.z + 2f);
 
                 // Hits wear the dino down first; when it is spent the rider is put down where it is.
@@ -241,13 +241,15 @@ namespace Game.Tests
                 WalkRight(game);
                 Assert.Same(raptor, Me.currentDino);
 
-                game.Run("wait 2", "press NetworkedPlayer.DoDinoDismount", "wait 1");
+                game.Run("wait 2");
+                NetworkedPlayer.myPlayer.DoDinoDismount();
+                game.Run("wait 1");
                 Assert.False(Me.IsOnDino());
                 Assert.False(raptor.IsHidden());
 
-                game.Run("touch 240 240", "drag 140 240", "wait 1.5", "release", "wait 0.1");
+                game.Run("touch 0 240 240", "drag 0 140 240", "wait 1.5", "release 0", "wait 0.1");
                 Assert.False(Me.IsOnDino());
-                game.Run("touch 240 240", "drag 340 240", "wait 1.5", "release", "wait 0.1");
+                game.Run("touch 0 240 240", "drag 0 340 240", "wait 1.5", "release 0", "wait 0.1");
                 Assert.Same(raptor, Me.currentDino);
             }
         }

@@ -14,8 +14,8 @@ namespace Game.Tests
         {
             var game = new TestGame();
             game.Run(TestGame.FirstLaunch);
-            game.Run(online ? new[] { "wait 1", "press MenuSwitchButton@MP_JOIN.OnClick", "wait 2" }
-                : new[] { "press MenuSwitchButton@SP_LEVEL_SELECT.OnClick", "press DifficultySelect.SelectDifficulty 0", "wait 1" });
+            game.Run(online ? new[] { "wait 1", "press MP_JOIN", "wait 2" }
+                : new[] { "press SP_LEVEL_SELECT", "press PlaySolo", "press EASY", "wait 1" });
             Assert.NotNull(Object.FindObjectOfType<MatchManager>());
             return game;
         }
@@ -48,12 +48,12 @@ namespace Game.Tests
                 Assert.Equal("10", Shown("PlayersLeft"));
                 Assert.Null(Shown("CountdownText"));
 
-                game.Run("press ScoresButton.OnPressed");
+                game.Run("press ScoresButton");
                 MatchInfoEntry[] rows = Object.FindObjectsOfType<MatchInfoEntry>();
                 Assert.Equal(scores.Select(s => s.name).OrderBy(n => n), rows.Select(r => Host.Build.Get<Text>(r, "nameText").text).OrderBy(n => n));
                 Assert.Equal(9, rows.Count(r => Host.Build.Get<Text>(r, "aiText").gameObject.activeSelf));
                 Assert.False(InputManager.Instance().gameObject.activeSelf);
-                game.Run("press ScoresButton.OnPressed");
+                game.Run("press ScoresButton");
                 Assert.True(InputManager.Instance().gameObject.activeSelf);
 
                 // The first death: the kill feed names the killer and the victim, who leaves the scoreboard.
@@ -142,7 +142,7 @@ namespace Game.Tests
         {
             using (var game = Match())
             {
-                game.Run("wait 12", "press MatchManager.LeaveEarly", "wait 3");
+                game.Run("wait 12", "press LeaveButton", "wait 3");
                 Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
                 Assert.Null(Object.FindObjectOfType<MatchManager>());
                 Assert.Empty(Object.FindObjectsOfType<NetworkedPlayer>());
@@ -208,7 +208,7 @@ namespace Game.Tests
                 Assert.True(Host.Build.Get<GameObject[]>(MenuMatchOverMP.Instance(), "trophies")[0].activeSelf);
 
                 // Back at the start menu the prize coins fly to the counter.
-                game.Run("press MenuSwitchButton@HomeButton.OnClick", "wait 4");
+                game.Run("press HomeButton", "wait 4");
                 Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
                 Assert.Equal(coins, GameController.numCoins);
                 Assert.Equal(coins.ToString(), Shown("Coins"));
@@ -228,12 +228,12 @@ namespace Game.Tests
                 int coins = MenuMatchOverMP.coinsCollected, games = GameController.gamesPlayed;
                 Assert.True(coins >= 5);
 
-                game.Run("press Button@PlayAgainButton.onClick");
+                game.Run("press PlayAgainButton");
                 Assert.Equal(!online, Host.Build.Get<GameObject>(DifficultySelect.Instance(), "canvas").activeSelf);
                 if (!online)
                 {
-                    game.Run("press DifficultySelect.SelectDifficulty 2");
-                    Assert.Equal(Difficulty.HARD, GameController.difficulty);
+                    game.Run("press MEDIUM");
+                    Assert.Equal(Difficulty.MEDIUM, GameController.difficulty);
                 }
                 game.Run("wait 3");
                 Assert.NotSame(first, MatchManager.Instance());

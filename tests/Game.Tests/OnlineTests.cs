@@ -65,14 +65,14 @@ namespace Game.Tests
                 Assert.False(connecting.activeSelf);
                 Assert.True(PhotonNetwork.insideLobby);
 
-                game.Run("press MenuSwitchButton@SP_LEVEL_SELECT.OnClick");
+                game.Run("press SP_LEVEL_SELECT");
                 Assert.True(NetworkManagerTorrinex.IsInOfflineMode());
                 GameObject results = Boot.Menus[MenuType.MP_MATCH_OVER];
                 results.SetActive(true);
                 game.Run("wait 0.1");
                 Assert.DoesNotContain(results.GetComponentsInChildren<Transform>(true), t => t.name == "OnlineOnly");
                 results.SetActive(false);
-                game.Run("press MenuSwitchButton@START.OnClick", "wait 0.1");
+                game.Run("press START", "wait 0.1");
                 Assert.False(NetworkManagerTorrinex.IsInOfflineMode());
                 Assert.True(PhotonNetwork.insideLobby);
             }
@@ -90,7 +90,7 @@ namespace Game.Tests
                 {
                     PlayerPrefs.SetInt("hasPlayedFirstGame", 1);
                 }
-                game.Run("press MenuSwitchButton@MP_JOIN.OnClick", "wait 0.1");
+                game.Run("press MP_JOIN", "wait 0.1");
                 AssertMatchRoom((int)GameType.SOLO);
                 Assert.Single(PhotonServer.Rooms);
 
@@ -115,7 +115,7 @@ namespace Game.Tests
             {
                 try
                 {
-                    game.Run("press GameModeSelect.SelectGameMode " + (int)type, "wait 0.1");
+                    game.Run("link app://invite?friendId=F1&name=Bob", "wait 2", "press " + (type == GameType.DUO ? "DuosButton" : "SquadsButton"), "wait 0.1");
                     AssertMatchRoom((int)type);
                     game.Run("wait 33");
                     NetworkedPlayer me = NetworkedPlayer.myPlayer;
@@ -154,7 +154,7 @@ namespace Game.Tests
                 GameController.SelectedGameType = type;
                 try
                 {
-                    game.Run("press MenuSwitchButton@MP_JOIN.OnClick", "wait 0.1");
+                    game.Run("press MP_JOIN", "wait 0.1");
                 }
                 finally
                 {
@@ -195,7 +195,7 @@ namespace Game.Tests
                 Assert.Equal(prompted ? "Rex" : null, Shown(prompt, "playerName"));
                 if (prompted)
                 {
-                    game.Run("press JoinGamePrompt@StartPrompt.Join", "wait 0.1");
+                    game.Run("press StartPrompt/JoinButton", "wait 0.1");
                     Assert.Equal("RexRoom", PhotonNetwork.room.Name);
                 }
             }
@@ -207,13 +207,13 @@ namespace Game.Tests
         {
             using (TestGame game = AtStart())
             {
-                game.Run("press MenuSwitchButton@MP_JOIN.OnClick", "wait 2", "pause", "resume", "wait 2");
+                game.Run("press MP_JOIN", "wait 2", "pause", "resume", "wait 2");
                 Assert.Equal(MenuType.MP_MATCH_OVER, MenusManager.Instance().GetCurMenuType());
                 PhotonServer.AddRoom("RexRoom", 12, 3, Props(0, "Rex"));
                 game.Run("wait 1");
                 Assert.Null(Shown(Prompt("StartPrompt"), "playerName"));
                 Assert.Equal("Rex", Shown(Prompt("DeathPrompt"), "playerName"));
-                game.Run("press JoinGamePrompt@DeathPrompt.Join", "wait 0.5");
+                game.Run("press DeathPrompt/JoinButton", "wait 0.5");
                 Assert.Equal("RexRoom", PhotonNetwork.room.Name);
             }
         }
@@ -234,7 +234,7 @@ namespace Game.Tests
                 Assert.Equal("Rex", Shown(prompt, "playerName"));
                 Assert.Equal(message, Shown(prompt, "messageText"));
 
-                game.Run("press JoinGamePrompt@StartPrompt.Join", "wait 0.1");
+                game.Run("press StartPrompt/JoinButton", "wait 0.1");
                 Assert.Equal("RexRoom", PhotonNetwork.room.Name);
                 Assert.Equal(partyId, PhotonNetwork.player.CustomProperties["partyId"]);
             }
@@ -262,12 +262,13 @@ namespace Game.Tests
         [Theory]
         [InlineData("shit game", @"^\*{4}_game\d{3}$")]
         [InlineData("a", @"^a\d{3}$")] // shorter than the five-letter game code the match shows
+        [InlineData("", @"^[A-Z2-9]{3}-[A-Z2-9]{3}$")] // no name: a random one
         public void J09_NamedPrivateGameIsFilteredAndCreated(string typed, string roomName)
         {
             using (TestGame game = AtStart())
             {
-                game.Run("press MenuSwitchButton@FRIENDS.OnClick", "press CreateGamePrompt.SetGameName " + typed,
-                    "press CreateGamePrompt.SetPublicPrivate False", "press CreateGamePrompt.Launch", "wait 0.1");
+                game.Run("press FRIENDS", "type GameName " + typed,
+                    "press PublicToggle", "press Launch", "wait 0.1");
                 string name = PhotonNetwork.room.Name;
                 Assert.Matches(roomName, name);
                 Assert.False(PhotonServer.Rooms.Single().IsVisible);
@@ -296,14 +297,15 @@ namespace Game.Tests
         {
             using (TestGame game = AtStart())
             {
-                game.Run("press TutBut.OnPressed True");
+                game.Run("press PlayTutorial");
                 Assert.True(PhotonNetwork.offlineMode);
                 Assert.Equal((int)Level.TUTORIAL, PhotonNetwork.room.CustomProperties["map"]);
                 Assert.Equal((int)GameType.SOLO, PhotonNetwork.room.CustomProperties["gameType"]);
                 game.Run("wait 1");
                 Assert.NotNull(TutorialManager.Current());
 
-                game.Run("press TutorialManager.QuitTutorial True", "wait 1");
+                TutorialManager.Current().QuitTutorial(true);
+                game.Run("wait 1");
                 Assert.False(PhotonNetwork.offlineMode);
                 AssertMatchRoom((int)GameType.SOLO);
             }

@@ -13,9 +13,9 @@ namespace Game.Tests
         // A returning player starts a solo match from the single-player menu; it runs until everyone has spawned.
         static TestGame InMatch(int difficulty = 1)
         {
-            string path = TestGame.ReturningPlayer();
+            string path = TestGame.ReturningPlayer(("trophyUnlocked", 4));
             var game = new TestGame(path);
-            game.Run("wait 2", "press MenuSwitchButton@SP_LEVEL_SELECT.OnClick", "press DifficultySelect.SelectDifficulty " + difficulty, "wait 11");
+            game.Run("wait 2", "press SP_LEVEL_SELECT", "press PlaySolo", "press " + (Difficulty)difficulty, "wait 11");
             Assert.True(MatchManager.InGame());
             Assert.True(NetworkedPlayer.myPlayer.IsAlive());
             return game;
@@ -86,25 +86,21 @@ namespace Game.Tests
                 }
                 Place(me, Vector3.zero);
 
-                // The left half moves at run speed: a drag up the screen walks away from the camera (+z, a little
-                // to the left, where the finger is).
-                game.Run("touch 400 500", "drag 400 700", "wait 1", "release");
+                // Two fingers: the left half moves (a drag up the screen walks away from the camera, +z a little to the
+                // left, where the finger is) at half the run speed while the right half aims where it is dragged and fires.
+                game.Run("touch 0 400 500", "drag 0 400 700", "touch 1 1400 500", "drag 1 1600 500", "wait 1", "release 0");
                 Vector3 moved = me.transform.position;
-                Assert.InRange(moved.magnitude, 3.5f, 4.5f);
+                Assert.InRange(moved.magnitude, 1.8f, 2.5f);
                 Assert.InRange(Vector3.Angle(moved, Vector3.forward), 5f, 30f);
-
-                // The right half aims where it is dragged and fires while held.
-                game.Run("touch 1400 500", "drag 1600 500", "wait 0.2");
                 Assert.True(me.fireEffect.IsPlaying());
                 Assert.True(Vector3.Angle(me.fireEffect.transform.forward, Vector3.right) < 1f);
-                Assert.Equal(moved, me.transform.position);
-                game.Run("release", "wait 2");
+                game.Run("release 1", "wait 2");
                 Assert.False(me.fireEffect.IsPlaying());
 
                 // A tap attacks once, turning to an enemy within reach (aim assist): the bot is punched.
                 AIPlayer target = Bots()[0];
                 Place(target, me.transform.position + new Vector3(-1.2f, 0f, 0f));
-                game.Run("touch 1400 500", "release", "wait 0.5");
+                game.Run("touch 1 1400 500", "release 1", "wait 0.5");
                 Assert.True(Vector3.Angle(me.fireEffect.transform.forward, Vector3.left) < 1f);
                 Assert.True(target.health < target.maxHealth);
             }

@@ -53,7 +53,7 @@ namespace Game.Tests
         {
             var game = new TestGame();
             game.Run(TestGame.FirstLaunch);
-            game.Run("press MenuSwitchButton@SP_LEVEL_SELECT.OnClick", "press DifficultySelect.SelectDifficulty 0", "wait 12", "pause", "resume",
+            game.Run("press SP_LEVEL_SELECT", "press PlaySolo", "press EASY", "wait 12", "pause", "resume",
                 "wait 1");
             Assert.Equal(MenuType.MP_MATCH_OVER, MenusManager.Instance().GetCurMenuType());
             return game;
@@ -74,7 +74,7 @@ namespace Game.Tests
                 Assert.NotNull(rig.GetComponentInChildren<Body>(true));
                 Assert.Equal(Util.OrdinalSuffix(rank), Child(rig, "Rank").GetComponent<Text>().text);
 
-                game.Run("press ShareButton@PictureButton.Share");
+                game.Run("press PictureButton");
                 Texture2D matchPicture = CaptureManager.LastCapture();
                 Assert.Same(matchPicture, Sharing.Shared.Single().Texture);
                 Assert.True(ShareButton.isSharing);
@@ -82,9 +82,9 @@ namespace Game.Tests
 
                 game.Run("wait 5.2");
                 Assert.False(ShareButton.isSharing);
-                game.Run("press MenuSwitchButton@HomeButton.OnClick", "wait 4", "press MenuSwitchButton@CHARACTER.OnClick", "wait 1");
+                game.Run("press HomeButton", "wait 4", "press CHARACTER", "wait 1");
                 Assert.Equal("gr_391 1/5", Find(MenuType.CHARACTER, "SharingUI/SharesCount").GetComponent<Text>().text);
-                game.Run("press ShareButton.Share");
+                game.Run("press ShareButton");
                 Assert.NotSame(matchPicture, Sharing.Shared.Last().Texture);
                 Assert.Same(CaptureManager.LastCapture(), Sharing.Shared.Last().Texture);
             }
@@ -97,7 +97,7 @@ namespace Game.Tests
             {
                 PrefabFactory.PrefabEntry prize = PrefabFactory.Instance.clothingEntries[0];
                 prize.gameObject.GetComponent<Clothing>().unlockType = Clothing.UnlockType.SHARE_SOCIAL;
-                game.Run("press MenuSwitchButton@CHARACTER.OnClick", "wait 1", "press ShareButton.Share");
+                game.Run("press CHARACTER", "wait 1", "press ShareButton");
                 Assert.Empty(Sharing.Shared);
 
                 ShareSnapshot.Instance().MakeSnapshot(Head.SelectedHeadId(), new Clothing.ClothingComboDescriptor[0], new[] { Weapon.defaultDescriptor }, 1);
@@ -105,7 +105,7 @@ namespace Game.Tests
                 for (int i = 1; i <= 5; i++)
                 {
                     Assert.False(Clothing.IsIdUnlocked(prize.id));
-                    game.Run("press ShareButton.Share");
+                    game.Run("press ShareButton");
                 }
                 Assert.True(Clothing.IsIdUnlocked(prize.id));
                 GameObject sharing = Find(MenuType.CHARACTER, "SharingUI");
@@ -114,7 +114,7 @@ namespace Game.Tests
                 Assert.Equal("gr_391 5/5", Child(sharing, "SharesCount").GetComponent<Text>().text);
 
                 CaptureManager.Reset();
-                game.Run("press ShareButton.Share");
+                game.Run("press ShareButton");
                 Assert.Equal(5, Sharing.Shared.Count);
             }
         }
@@ -127,10 +127,10 @@ namespace Game.Tests
             {
                 using (var game = AtStart())
                 {
-                    game.Run("press MenuSwitchButton@CHARACTER.OnClick", "wait 1");
+                    game.Run("press CHARACTER", "wait 1");
                     Assert.True(Find(MenuType.CHARACTER, "SharingUI").activeSelf);
                     settings.allowSharing = false;
-                    game.Run("press MenuSwitchButton@START.OnClick", "wait 1", "press MenuSwitchButton@CHARACTER.OnClick", "wait 1");
+                    game.Run("press START", "wait 1", "press CHARACTER", "wait 1");
                     Assert.False(Find(MenuType.CHARACTER, "SharingUI").activeSelf);
                 }
             }
@@ -147,13 +147,13 @@ namespace Game.Tests
             {
                 int first = PlayerPrefs.GetInt("highScore");
                 Assert.Equal(new[] { first }, LeaderboardManager.ReportedScores);
-                game.Run("press Button@PlayAgainButton.onClick", "press DifficultySelect.SelectDifficulty 0", "wait 12", "pause", "resume", "wait 1");
+                game.Run("press PlayAgainButton", "press PlaySolo", "press EASY", "wait 12", "pause", "resume", "wait 1");
                 string score = Find(MenuType.MP_MATCH_OVER, "ResultsPanel/scoreValueText").GetComponent<Text>().text;
                 int total = first + int.Parse(score.Substring(score.LastIndexOf(' ') + 1));
                 Assert.Equal(new[] { first, total }, LeaderboardManager.ReportedScores);
                 Assert.Equal(total, PlayerPrefs.GetInt("highScore"));
 
-                game.Run("press MenuSwitchButton@HomeButton.OnClick", "wait 4", "press LeaderboardsButton.OnClick");
+                game.Run("press HomeButton", "wait 4", "press LeaderboardsButton");
                 Assert.Equal(1, LeaderboardManager.LeaderboardShown);
             }
         }
@@ -168,9 +168,9 @@ namespace Game.Tests
                 {
                     dataPath = game.DataPath;
                     MissionsManager.Instance().ProgressMissions(MissionGoal.OPEN_LOOT);
-                    game.Run("press Button@MissionsButton.onClick", "press MissionSlot@MissionSlot1.Claim");
+                    game.Run("press MissionsButton", "press MissionSlot1/Claim");
                     Assert.Empty(NotificationManager.Scheduled);
-                    game.Run("press Button@AcceptReminders.onClick");
+                    game.Run("press AcceptReminders");
                     Assert.Equal(new[] { "gr_464", "gr_465", "gr_466", "You have a new mission available!" },
                         NotificationManager.Scheduled.Select(n => n.Message));
                     Assert.Equal(new[] { 8 * 60 * 12, 60 * 24 * 7, 60 * 24 * 30 },

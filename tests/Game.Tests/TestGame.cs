@@ -17,7 +17,7 @@ namespace Game.Tests
         // A first launch's way to the start menu: agree to the terms, then go through the intro panels.
         public static readonly string[] FirstLaunch =
         {
-            "wait 1", "answer gr_428", "wait 1", "press TutorialPanels.NextPanel", "press TutorialPanels.NextPanel", "press TutorialPanels.NextPanel"
+            "wait 1", "answer gr_428", "wait 1", "press Panel1", "wait 1", "press Panel2", "wait 1", "press Panel3", "wait 1"
         };
 
         public TestGame(string dataPath = null)

@@ -1,5 +1,6 @@
 // Stand-in for the EasyTouch plugin: EasyTouch's static touch events, raised from the host's typed input
-// (one finger, index 0, in screen pixels).
+// (each finger by its index, in screen pixels; several fingers at once).
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class EasyTouch
@@ -9,9 +10,8 @@ public static class EasyTouch
     public delegate void TouchUpHandler(Gesture gesture);
     public delegate void SwipeEndHandler(Gesture gesture);
 
-    private static bool down;
-    private static bool swiped;
-    private static Vector2 last;
+    // The fingers that are down: where each is, and whether it has moved since it went down.
+    private static readonly Dictionary<int, (Vector2 position, bool swiped)> fingers = new Dictionary<int, (Vector2, bool)>();
 
     static EasyTouch()
     {
@@ -24,59 +24,57 @@ public static class EasyTouch
     public static event SwipeEndHandler On_SwipeEnd;
 
     // Extra for the host: the finger goes down at (x, y).
-    public static void Touch(float x, float y)
+    public static void Touch(int finger, float x, float y)
     {
-        down = true;
-        swiped = false;
-        last = new Vector2(x, y);
+        fingers[finger] = (new Vector2(x, y), false);
         if (On_TouchStart != null)
         {
-            On_TouchStart(Finger());
+            On_TouchStart(Finger(finger));
         }
     }
 
-    // Extra for the host: the finger that is down moves to (x, y).
-    public static void Drag(float x, float y)
+    // Extra for the host: the finger, if down, moves to (x, y).
+    public static void Drag(int finger, float x, float y)
     {
-        if (!down)
+        if (!fingers.ContainsKey(finger))
         {
             return;
         }
-        swiped = true;
-        last = new Vector2(x, y);
+        fingers[finger] = (new Vector2(x, y), true);
         if (On_Swipe != null)
         {
-            On_Swipe(Finger());
+            On_Swipe(Finger(finger));
         }
     }
 
-    // Extra for the host: the finger goes up where it is.
-    public static void Release()
+    // Extra for the host: the finger, if down, goes up where it is.
+    public static void Release(int finger)
     {
-        if (!down)
+        if (!fingers.ContainsKey(finger))
         {
             return;
         }
-        down = false;
+        Gesture gesture = Finger(finger);
+        bool swiped = fingers[finger].swiped;
+        fingers.Remove(finger);
         if (On_TouchUp != null)
         {
-            On_TouchUp(Finger());
+            On_TouchUp(gesture);
         }
         if (swiped && On_SwipeEnd != null)
         {
-            On_SwipeEnd(Finger());
+            On_SwipeEnd(gesture);
         }
     }
 
-    private static Gesture Finger()
+    private static Gesture Finger(int finger)
     {
-        return new Gesture { fingerIndex = 0, position = last };
+        return new Gesture { fingerIndex = finger, position = fingers[finger].position };
     }
 
     private static void Reset()
     {
-        down = false;
-        swiped = false;
+        fingers.Clear();
         On_TouchStart = null;
         On_Swipe = null;
         On_TouchUp = null;

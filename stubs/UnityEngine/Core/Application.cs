@@ -38,8 +38,12 @@ namespace UnityEngine
             OpenedURLs.Add(url);
         }
 
+        // Extra for the host: the game asked to quit (the host ends the run).
+        public static bool hasQuit { get; internal set; }
+
         public static void Quit()
         {
+            hasQuit = true;
         }
 
         public static void LoadLevel(string name)

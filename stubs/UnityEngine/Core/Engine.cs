@@ -124,6 +124,7 @@ namespace UnityEngine
             s_PrefabBuilding = 0;
             s_InStep = false;
             Application.OpenedURLs.Clear();
+            Application.hasQuit = false;
             Debug.Lines.Clear();
             Screen.ResetDefaults();
             Application.platform = RuntimePlatform.Android;

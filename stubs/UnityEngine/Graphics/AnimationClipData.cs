@@ -16,6 +16,10 @@ namespace UnityEngine
         // Animation events, kept in time order: at that time, gameObject.SendMessage(method[, argument]).
         public readonly List<(float time, string method, object argument)> events = new List<(float, string, object)>();
 
+        // Active-state keys, the clip's curves on its children's GameObject.m_IsActive: at that time, the child of that
+        // name is shown or hidden.
+        public readonly List<(float time, string child, bool active)> activeKeys = new List<(float, string, bool)>();
+
         public AnimationClipData(string name, float length, string next = null)
         {
             this.name = name;
@@ -27,6 +31,12 @@ namespace UnityEngine
         {
             int i = events.FindLastIndex(e => e.time <= time) + 1;
             events.Insert(i, (time, method, argument));
+            return this;
+        }
+
+        public AnimationClipData Active(float time, string child, bool active)
+        {
+            activeKeys.Add((time, child, active));
             return this;
         }
     }

@@ -1,4 +1,5 @@
-// Stand-in helper (internal): plays one AnimationClipData, advancing its time and sending its events.
+// Stand-in helper (internal): plays one AnimationClipData, advancing its time, sending its events and setting its
+// active-state keys.
 namespace UnityEngine
 {
     internal class ClipPlayback
@@ -31,6 +32,19 @@ namespace UnityEngine
                     if (replaced)
                     {
                         return false;
+                    }
+                }
+            }
+            foreach (var k in clip.activeKeys)
+            {
+                if (k.time >= from && (k.time < time || (ended && k.time <= clip.length)))
+                {
+                    foreach (Transform child in owner.transform)
+                    {
+                        if (child.name == k.child)
+                        {
+                            child.gameObject.SetActive(k.active);
+                        }
                     }
                 }
             }
