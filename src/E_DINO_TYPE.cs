@@ -1,10 +1,9 @@
 /// <summary>
-/// Rideable dinosaur kinds. NONE means no kind is available; OLD is a retired kind.
+/// Rideable dinosaur kinds. NONE means no kind is available.
 /// </summary>
 public enum E_DINO_TYPE
 {
     NONE,
-    OLD,
     RAPTOR,
     TRI,
     REX

@@ -9,7 +9,6 @@ public class MenuStart : Menu
     [SerializeField]
     private GameObject spendNotification;
 
-    private const int CRATE_PRICE = 100;
 
     // The current timed event: its panel, shown once the event arrives, and the time it has left.
     [SerializeField]
@@ -51,6 +50,6 @@ public class MenuStart : Menu
 
     public void CheckSpendNotification()
     {
-        spendNotification.SetActive(GameController.numCoins >= CRATE_PRICE);
+        spendNotification.SetActive(GameController.numCoins >= PrizePanel.boxCost);
     }
 }

@@ -20,7 +20,7 @@ public class PrizePanel : MonoBehaviour
     [SerializeField] Sprite lootReady;
     [SerializeField] Animator godRays;
 
-    const int boxCost = 100;
+    public const int boxCost = 100;
 
     bool doingSpin;
     int prizeType;

@@ -1,6 +1,7 @@
 #pragma warning disable 0414
 using System;
 using System.Collections.Generic;
+using EasyMobile;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;

@@ -82,16 +82,6 @@ public static class Util
         Debug.LogFormat(format, args);
     }
 
-    public static void LogWarning(string message)
-    {
-        Debug.LogWarning(message);
-    }
-
-    public static void LogWarningFormat(string format, params object[] args)
-    {
-        Debug.LogWarningFormat(format, args);
-    }
-
     public static void LogError(string message)
     {
         Debug.LogError(message);

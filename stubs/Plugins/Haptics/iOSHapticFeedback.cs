@@ -1,6 +1,4 @@
-// Stand-in for the iOS Haptic Feedback plugin: records each feedback triggered.
-using System.Collections.Generic;
-using UnityEngine;
+// Stand-in for the iOS Haptic Feedback plugin: a device without haptics (a feedback does nothing).
 
 public class iOSHapticFeedback
 {
@@ -11,14 +9,6 @@ public class iOSHapticFeedback
 
     private static readonly iOSHapticFeedback instance = new iOSHapticFeedback();
 
-    // Extra for tests: the feedbacks triggered.
-    public static readonly List<iOSFeedbackType> Triggered = new List<iOSFeedbackType>();
-
-    static iOSHapticFeedback()
-    {
-        Engine.OnReset += Triggered.Clear;
-    }
-
     public static iOSHapticFeedback Instance
     {
         get { return instance; }
@@ -26,6 +16,5 @@ public class iOSHapticFeedback
 
     public void Trigger(iOSFeedbackType feedbackType)
     {
-        Triggered.Add(feedbackType);
     }
 }

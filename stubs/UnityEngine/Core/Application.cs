@@ -108,11 +108,6 @@ namespace UnityEngine
             Console.Error.WriteLine("Warning: " + message);
         }
 
-        public static void LogWarningFormat(string format, params object[] args)
-        {
-            LogWarning(string.Format(format, args));
-        }
-
         public static void LogError(object message)
         {
             Console.Error.WriteLine("Error: " + message);
