@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The match's camera rig: it moves to the observed player (else the local player) each frame.
+/// The match's camera rig: it follows the observed player (else the local player) each frame.
 /// Instance is null outside a match.
 /// </summary>
 public class FollowPlayer : MonoBehaviour
@@ -31,7 +31,9 @@ public class FollowPlayer : MonoBehaviour
         NetworkedPlayer target = NetworkedPlayer.observerPlayer != null ? NetworkedPlayer.observerPlayer : NetworkedPlayer.myPlayer;
         if (target != null)
         {
-            transform.position = target.transform.position;
+            // Motion smoothing (the settings slider) is a lag in seconds: keeping value / (value +
+            // deltaTime) of the gap each frame trails a steadily moving player by that long; 0 snaps.
+            transform.position = Vector3.Lerp(target.transform.position, transform.position, MotionSmoothing.value / (MotionSmoothing.value + Time.deltaTime));
         }
     }
 }

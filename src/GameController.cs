@@ -92,12 +92,16 @@ public static class GameController
     }
 
     /// <summary>
-    /// Adds coins; a negative amount spends them.
+    /// Adds coins; a negative amount spends them. Coins gained count toward a coins mission.
     /// </summary>
     public static void GetCoins(int amount)
     {
         numCoins += amount;
         PlayerPrefs.SetInt("numCoins", numCoins);
+        if (MissionsManager.Instance() != null)
+        {
+            MissionsManager.Instance().ProgressMissions(MissionGoal.COINS, amount);
+        }
     }
 
     /// <summary>

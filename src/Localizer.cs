@@ -20,6 +20,6 @@ public static class Localizer
 
     public static SystemLanguage CurrentSystemLanguage()
     {
-        return SystemLanguage.English;
+        return Application.systemLanguage;
     }
 }

@@ -78,7 +78,9 @@ public class NetworkedARManager : Photon.PunBehaviour
 
     void Start()
     {
-
+        UnityARSessionNativeInterface.ARFrameUpdatedEvent += CheckWorldMapStatus;
+        UnityARSessionNativeInterface.ARFrameUpdatedEvent += OnFrameUpdate;
+        UnityARSessionNativeInterface.ARSessionTrackingChangedEvent += OnTrackingChanged;
     }
 
     void Update()

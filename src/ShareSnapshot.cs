@@ -65,5 +65,9 @@ public class ShareSnapshot : Snapshot
             }
         }
         PlayerPrefs.Save();
+        foreach (SharesCount count in FindObjectsOfType<SharesCount>())
+        {
+            count.UpdateText();
+        }
     }
 }

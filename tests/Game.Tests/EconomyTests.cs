@@ -124,13 +124,20 @@ namespace Game.Tests
                 Assert.Equal(new[] { MissionGoal.PLAY_TUTORIAL, MissionGoal.OPEN_LOOT, MissionGoal.KILLS },
                     Enumerable.Range(0, 3).Select(i => MissionsManager.Mission.UnMarshal(PlayerPrefs.GetString("activeMission" + i)).goal));
                 missions.ProgressMissions(MissionGoal.OPEN_LOOT);
+                // Coins gained count toward a coins mission, each once; a device in another language has no plural ids.
+                MissionsManager.Mission coins = missions.GetActiveMission(2);
+                coins.goal = MissionGoal.COINS;
+                coins.goalAmount = 100;
+                Application.systemLanguage = SystemLanguage.German;
                 game.Run("press Button@MissionsButton.onClick");
+                Assert.Equal("gr_245 100", SlotText(2, "Description"));
                 Assert.Equal("1/1", SlotText(1, "Progress"));
                 Assert.True(Shown("Claim"));
                 Assert.StartsWith("5:59:", SlotText(0, "Timer"));
 
                 game.Run("press MissionSlot@MissionSlot0.Claim", "press MissionSlot@MissionSlot1.Claim", "wait 6", "press MissionSlot@MissionSlot1.Claim", "wait 2");
                 Assert.Equal(35, GameController.numCoins);
+                Assert.Equal(30, coins.goalProgress);
                 Assert.True(missions.GetActiveMission(1).claimed);
                 Assert.False(Shown("Claim"));
 
@@ -311,7 +318,7 @@ namespace Game.Tests
                 ClothingPanelEntry[] entries = UnityEngine.Object.FindObjectsOfType<ClothingPanelEntry>();
                 Assert.Equal(new[] { "cap", "helmet", "visor_helmet" }, entries.Select(e => e.id).OrderBy(id => id));
                 ClothingPanelEntry visor = entries.Single(e => e.id == "visor_helmet"), helmet = entries.Single(e => e.id == "helmet");
-                Assert.True(Child(visor, "locked_facebook").activeSelf);
+                Assert.True(Child(visor, "locked_share").activeSelf);
                 Assert.False(Child(helmet, "Lock").activeSelf);
 
                 entries.Single(e => e.id == "cap").OnButtonPressed();

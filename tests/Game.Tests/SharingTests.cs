@@ -95,8 +95,7 @@ namespace Game.Tests
         {
             using (var game = AtStart())
             {
-                PrefabFactory.PrefabEntry prize = PrefabFactory.Instance.clothingEntries[0];
-                prize.gameObject.GetComponent<Clothing>().unlockType = Clothing.UnlockType.SHARE_SOCIAL;
+                PrefabFactory.PrefabEntry prize = PrefabFactory.Instance.clothingEntries.Single(e => e.id == "visor_helmet");
                 game.Run("press MenuSwitchButton@CHARACTER.OnClick", "wait 1", "press ShareButton.Share");
                 Assert.Empty(Sharing.Shared);
 
@@ -106,12 +105,9 @@ namespace Game.Tests
                 {
                     Assert.False(Clothing.IsIdUnlocked(prize.id));
                     game.Run("press ShareButton.Share");
+                    Assert.Equal("gr_391 " + i + "/5", Find(MenuType.CHARACTER, "SharingUI/SharesCount").GetComponent<Text>().text);
                 }
                 Assert.True(Clothing.IsIdUnlocked(prize.id));
-                GameObject sharing = Find(MenuType.CHARACTER, "SharingUI");
-                sharing.SetActive(false);
-                sharing.SetActive(true);
-                Assert.Equal("gr_391 5/5", Child(sharing, "SharesCount").GetComponent<Text>().text);
 
                 CaptureManager.Reset();
                 game.Run("press ShareButton.Share");

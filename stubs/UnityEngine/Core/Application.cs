@@ -1,6 +1,7 @@
 // Stand-in for Unity: UnityEngine.Application, Screen, SystemInfo and Debug (logging to stderr, drawn lines recorded).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
 
@@ -20,6 +21,22 @@ namespace UnityEngine
 
         // Android by default; settable (extra) so a test can run as another build of the game.
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+
+        // The machine's UI language by default (settable, extra, so a test can run as a device in another language).
+        public static SystemLanguage systemLanguage { get; set; } = MachineLanguage();
+
+        // The invariant culture (no language set, e.g. LANG=C) is .NET's English one; a language Unity has no name for
+        // is Unknown.
+        internal static SystemLanguage MachineLanguage()
+        {
+            CultureInfo culture = CultureInfo.CurrentUICulture;
+            SystemLanguage language;
+            if (culture.Equals(CultureInfo.InvariantCulture))
+            {
+                return SystemLanguage.English;
+            }
+            return Enum.TryParse(culture.EnglishName.Split(' ')[0], out language) ? language : SystemLanguage.Unknown;
+        }
 
         // The PlayerPrefs file lives here; the setter is an extra for the host and tests.
         public static string persistentDataPath

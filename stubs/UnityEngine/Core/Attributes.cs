@@ -90,9 +90,13 @@ namespace UnityEngine
         Android = 11,
     }
 
+    // Unity's languages in Unity's order (English = 10), for the machine's culture to map onto.
     public enum SystemLanguage
     {
-        English = 10,
+        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
+        Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian,
+        Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish,
+        Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown,
     }
 
     public static class SleepTimeout

@@ -127,6 +127,7 @@ namespace UnityEngine
             Debug.Lines.Clear();
             Screen.ResetDefaults();
             Application.platform = RuntimePlatform.Android;
+            Application.systemLanguage = Application.MachineLanguage();
             PlayerPrefs.s_Data = null;
             OnReset?.Invoke();
         }
