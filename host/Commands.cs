@@ -217,6 +217,7 @@ namespace Host
                     output.WriteLine("  " + Path(text.transform) + ": " + text.text);
                 }
             }
+            World.Show(output);
         }
 
         // Shows a native dialog while it is open, and what the game asked of the platform since the last command: URLs,

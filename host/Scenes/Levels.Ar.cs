@@ -52,7 +52,7 @@ namespace Host.Scenes
                 nodes[i] = Build.Object("Node" + i, loop).transform;
                 nodes[i].position = Quaternion.Euler(0f, 90f * i, 0f) * Vector3.forward * 25f;
             }
-            Build.Add<NavMeshHandler>(Build.Object("NavMeshHandler"), ("navMeshData", new NavMeshData()));
+            Build.Add<NavMeshHandler>(Build.Object("NavMeshHandler"), ("navMeshData", MapNavMesh()));
 
             GameObject staticObject = Build.Object("StaticPlaySurface", (Transform)null, false);
             GameObject board = Build.Object("Board", staticObject);

@@ -24,7 +24,7 @@ namespace Host.Scenes
         {
             Camera camera = BuildCameraRig();
             Arena arena = BuildArena<TArena>();
-            Build.Add<NavMeshHandler>(Build.Object("NavMeshHandler"), ("navMeshData", new NavMeshData()));
+            Build.Add<NavMeshHandler>(Build.Object("NavMeshHandler"), ("navMeshData", MapNavMesh()));
             GameObject inputManager = BuildInput(camera);
             BuildHud(inputManager);
             BuildZone();
@@ -158,7 +158,10 @@ namespace Host.Scenes
                 edgeMarkers[i] = Build.Add<EdgeMarker>(marker);
             }
             Build.Add<EdgeMarkerController>(markers, ("markers", edgeMarkers));
-            Build.Add<XpBar>(Build.Object("XpBar", ui));
+            // The bar's animation changes the level text.
+            RuntimeAnimatorController xpStates = new RuntimeAnimatorController();
+            xpStates.State("XpBar", 1f).Event(1f, "ChangeLevelText");
+            MatchAnimator(Build.Add<XpBar>(Build.Object("XpBar", ui)).gameObject, xpStates);
             BuildLootSlots(ui);
 
             // One out-of-ammo flash per weapon type (MELEE, LIGHT, HEAVY, MEDIUM); each hides itself.
@@ -184,6 +187,12 @@ namespace Host.Scenes
             LineRenderer renderer = Build.Add<LineRenderer>(Build.Object("Line", line));
             renderer.sharedMaterial = new Material(Shader.Find("Standard"));
             Build.Add<PlayAreaWall>(zone, ("wall", Build.Object("Wall", zone).transform), ("safeAreaLine", Build.Add<SafeAreaLine>(line)));
+        }
+
+        // The baked NavMesh: the whole map is walkable, and nothing past its edges.
+        private static NavMeshData MapNavMesh()
+        {
+            return new NavMeshData { sourceBounds = new Bounds(Vector3.zero, new Vector3(100f, 0f, 100f)) };
         }
 
         private static void MatchView(GameObject go, int viewId)

@@ -77,6 +77,26 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void J16_ScreenListsTheWorldAroundThePlayerWhoStopsAtTheMapEdge()
+        {
+            using (var game = Match())
+            {
+                game.Run("wait 12");
+                NetworkedPlayer me = NetworkedPlayer.myPlayer;
+                string screen = game.Run("screen");
+                Assert.Contains("you: " + me.name + " at ", screen);
+                Assert.Contains("zone: centre (0, 0)", screen);
+                Assert.Contains("  bot Player ", screen);
+                Assert.Equal((TrophiesManager.trophyUnlocked + 1).ToString(), Shown("Level"));
+
+                // Two seconds' walk left from 5 m inside the edge ends on it.
+                me.transform.position = new Vector3(-45f, 0f, 0f);
+                game.Run("touch 480 540", "drag 380 540", "wait 2", "release");
+                Assert.Equal(-50f, me.transform.position.x);
+            }
+        }
+
         [Theory]
         [InlineData(3f, 4f, false, true, 3f, 4f)]
         [InlineData(30f, 40f, false, false, 6f, 8f)]

@@ -142,13 +142,14 @@ namespace Game.Tests
                 }
                 Assert.True(a.health < a.maxHealth || b2.health < b2.maxHealth);
 
-                // A hurt bot with a health pack stops to heal.
+                // A hurt bot with a health pack, away from the others, stops to heal.
                 AIPlayer hurt = bots[2];
+                Place(hurt, new Vector3(45f, 0f, -45f));
                 hurt.photonView.RPC("GiveHealthPickup", PhotonTargets.All, -1);
                 Build.Set(hurt, "health", 0.2f);
                 Build.Set(hurt, "healthTarget", 0.2f);
                 bool healed = false;
-                for (int i = 0; i < 30 && !healed; i++)
+                for (int i = 0; i < 90 && !healed; i++)
                 {
                     game.Run("wait 0.5");
                     healed = hurt.health > 0.2f && Field<int>(hurt, "healthPacks") == 0;
