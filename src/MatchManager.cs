@@ -880,6 +880,7 @@ public partial class MatchManager : Photon.PunBehaviour {
             totalPlayers = aiPlayers + PhotonNetwork.room.PlayerCount;
             if (totalPlayers < PhotonNetwork.room.MaxPlayers && aiPlayers < maxPlayersForAi) {
               CreateAIs(1);
+              totalPlayers++;
             }
 
             nextAiAddTime = Time.time + Random.Range(0.1f, 5.0f);
@@ -930,6 +931,7 @@ public partial class MatchManager : Photon.PunBehaviour {
             totalPlayers = aiPlayers + PhotonNetwork.room.PlayerCount;
             if (totalPlayers < PhotonNetwork.room.MaxPlayers && aiPlayers < maxPlayersForAi) {
               CreateAIs(1);
+              totalPlayers++;
             }
 
             nextAiAddTime = Time.time + Random.Range(0.1f, 0.5f);

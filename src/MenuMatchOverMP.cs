@@ -393,6 +393,19 @@ public class MenuMatchOverMP : Menu {
 			numPrizeCoins = 0;
 		}
 	}
+	// Closing the app on this screen credits at once the prize coins that have not flown yet.
+	protected override void OnApplicationPause (bool pauseStatus) {
+		base.OnApplicationPause (pauseStatus);
+		if (pauseStatus)
+			OnApplicationQuit ();
+	}
+	void OnApplicationQuit () {
+		if (numPrizeCoins > 0) {
+			GameController.GetCoins (numPrizeCoins);
+			numPrizeCoins = 0;
+			PlayerPrefs.Save ();
+		}
+	}
 	public static bool noThanksPressed = false;
 
 	public void ResultsSound () {

@@ -349,6 +349,11 @@ public class NetworkedPlayer : Photon.PunBehaviour
     {
         TryRegisterAsMyTeammate();
         TryShowTeamSpawn();
+        CheckForWin();
+        if (this == myPlayer && UIManager.Instance() != null)
+        {
+            UIManager.Instance().ShowDinoButtons(IsAlive() && !IsOnDino() && promptDino != null, IsAlive() && IsOnDino());
+        }
         if (!IsAlive())
         {
             return;
@@ -361,7 +366,6 @@ public class NetworkedPlayer : Photon.PunBehaviour
             ProcessPlayArea();
             InputMovement();
             ProcessHealth();
-            CheckForWin();
         }
         else
         {
@@ -417,7 +421,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
 
     /// <summary>
     /// A tap on the attack side: one attack, turned first to the nearest enemy in range when aim
-    /// assist is on.
+    /// assist is on; an empty gun dry-fires as when fire is held, then the next weapon is taken.
     /// </summary>
     public void FireOneOffAttack()
     {
@@ -450,6 +454,12 @@ public class NetworkedPlayer : Photon.PunBehaviour
         {
             fireEffect.DoOneOffAttack(numBursts);
             lastAim = Time.time;
+        }
+        else if (!IsOnDino() && !CheckAmmo(currentWeaponDescriptor.type))
+        {
+            SoundManager.PlaySoundAt(GameSound.Gameplay_DryFire, transform.position, currentWeaponDescriptor.shotVolume);
+            UIManager.Instance().DidDryFire(currentWeaponDescriptor.type);
+            TrySwitchGun();
         }
     }
 
@@ -661,6 +671,12 @@ public class NetworkedPlayer : Photon.PunBehaviour
             if (UIManager.Instance() != null)
             {
                 UIManager.Instance().UpdateCountdownTimer(0f, 0f);
+            }
+            // The perk bought before the match (PerkPrompt): the master client gives its gun, once.
+            if (PlayerPrefs.HasKey("StartBonusDescriptor") && !MatchManager.isInTutorial)
+            {
+                Arena.Current().photonView.RPC("GiveBonusGun", PhotonTargets.MasterClient, PlayerPrefs.GetString("StartBonusDescriptor"), photonView.viewID);
+                PlayerPrefs.DeleteKey("StartBonusDescriptor");
             }
         }
     }
@@ -953,7 +969,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
 
     /// <summary>
     /// The weapon replaces the one of its type (dropped at the player's feet), comes with its
-    /// capacity in ammo and goes in hand.
+    /// capacity in ammo on its first take only, and goes in hand.
     /// </summary>
     [PunRPC]
     protected void GiveWeaponPickup(int pickupViewId)
@@ -987,9 +1003,16 @@ public class NetworkedPlayer : Photon.PunBehaviour
                 heavyDescriptor = descriptor;
                 break;
         }
-        AddAmmo(descriptor.type, descriptor.capacity);
-        // A weapon taken goes in hand, as the weapon slot shows it.
-        SwitchToGun(descriptor.type);
+        if (!pickup.ammoTaken)
+        {
+            AddAmmo(descriptor.type, descriptor.capacity);
+            pickup.ammoTaken = true;
+        }
+        // A melee weapon goes in hand only in place of melee or an empty gun: melee never dry-fires back to the guns.
+        if (descriptor.type != Weapon.Type.MELEE || Ammo(currentWeaponDescriptor.type) == 0)
+        {
+            SwitchToGun(descriptor.type);
+        }
         if (this == myPlayer)
         {
             MissionGoal[] goals = { MissionGoal.EQUIP_PISTOL, MissionGoal.EQUIP_SMG, MissionGoal.EQUIP_RIFLE, MissionGoal.EQUIP_SHOTGUN };
@@ -1001,7 +1024,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
             WeaponSlot hud = WeaponHud();
             if (hud != null)
             {
-                hud.Populate(descriptor, false);
+                hud.Populate(currentWeaponDescriptor, false);
             }
         }
         RememberMyLoadout();
@@ -1551,11 +1574,12 @@ public class NetworkedPlayer : Photon.PunBehaviour
     }
 
     /// <summary>
-    /// The last player (or team) standing wins: rank 1, and the match ends as after a death.
+    /// The last player (or team, the dead local player's too) standing wins: rank 1, and the match
+    /// ends as after a death.
     /// </summary>
     private void CheckForWin()
     {
-        if (won || this != myPlayer || MatchManager.isInTutorial || !MatchManager.InGame())
+        if (won || this != myPlayer || !hasSpawned || MatchManager.isInTutorial || !MatchManager.InGame())
         {
             return;
         }
@@ -1670,13 +1694,12 @@ public class NetworkedPlayer : Photon.PunBehaviour
 
     #region Dinosaurs
 
-    /// <summary>
-    /// A dino in reach: a bot that went for it asks to mount; the local player would be prompted,
-    /// and without a prompt in the HUD it mounts at once.
-    /// </summary>
-    // The dino this player last got off, while the player still stands on it.
-    private WorldDinosaur leftDino;
+    // The dino in reach that the local player is offered a ride on (the HUD's ride button).
+    private WorldDinosaur promptDino;
 
+    /// <summary>
+    /// A dino in reach: a bot that went for it asks to mount; the local player is offered a ride.
+    /// </summary>
     public void RegisterDinosaurForPrompt(WorldDinosaur dino)
     {
         if (dino == null || !IsAlive() || IsOnDino() || !photonView.isMine)
@@ -1684,18 +1707,31 @@ public class NetworkedPlayer : Photon.PunBehaviour
             return;
         }
         AIPlayer ai = this as AIPlayer;
-        if ((ai != null && ai.TargetingDino()) || (this == myPlayer && dino != leftDino))
+        if (ai != null && ai.TargetingDino())
         {
             dino.photonView.RPC("Mount", PhotonTargets.MasterClient, photonView.viewID);
         }
+        else if (this == myPlayer)
+        {
+            promptDino = dino;
+        }
     }
 
-    // No prompt was shown; the dino the player got off can be mounted again once the player has walked off it.
+    // The dino is out of reach (or hidden): the ride is no longer offered.
     public void DeregisterDinosaurForPrompt(WorldDinosaur dino)
     {
-        if (dino == leftDino)
+        if (dino == promptDino)
         {
-            leftDino = null;
+            promptDino = null;
+        }
+    }
+
+    // A tap on the HUD's ride button.
+    public void RidePromptedDinosaur()
+    {
+        if (promptDino != null)
+        {
+            promptDino.photonView.RPC("Mount", PhotonTargets.MasterClient, photonView.viewID);
         }
     }
 
@@ -1766,7 +1802,6 @@ public class NetworkedPlayer : Photon.PunBehaviour
         {
             return;
         }
-        leftDino = currentDino;
         Arena.Current().photonView.RPC("DismountDino", PhotonTargets.MasterClient, transform.position, bodyRotation, currentDino.photonView.viewID, currentDino.currentHealth);
         photonView.RPC("MountDino", PhotonTargets.All, -1);
     }

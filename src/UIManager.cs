@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The in-match HUD: player list, countdown, kill feed, ping warning and ammo flashes.
+/// The in-match HUD: player list, countdown, kill feed, ping warning, ammo flashes and riding buttons.
 /// </summary>
 public class UIManager : Photon.MonoBehaviour
 {
@@ -21,6 +21,9 @@ public class UIManager : Photon.MonoBehaviour
     [SerializeField] private Text levelText;
     // One flash per Weapon.Type, each hiding itself again (ObjectiveMessage).
     [SerializeField] private GameObject[] dryFireFlashes;
+    // Riding: a tap on one mounts the dinosaur in reach, on the other gets off.
+    [SerializeField] private GameObject rideButton;
+    [SerializeField] private GameObject dismountButton;
 
     private readonly List<MatchInfoEntry> scoreboardRows = new List<MatchInfoEntry>();
 
@@ -96,6 +99,22 @@ public class UIManager : Photon.MonoBehaviour
     public void ChangeLevelText()
     {
         levelText.text = (TrophiesManager.trophyUnlocked + 1).ToString();
+    }
+
+    public void ShowDinoButtons(bool canRide, bool riding)
+    {
+        rideButton.SetActive(canRide);
+        dismountButton.SetActive(riding);
+    }
+
+    public void RideDino()
+    {
+        NetworkedPlayer.myPlayer.RidePromptedDinosaur();
+    }
+
+    public void DismountDino()
+    {
+        NetworkedPlayer.myPlayer.DoDinoDismount();
     }
 
     public void DidDryFire(Weapon.Type type)

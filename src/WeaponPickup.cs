@@ -9,6 +9,9 @@ public class WeaponPickup : WorldPickup
     private const string prefabPath = "Prefabs/WeaponPickup";
 
     public Weapon.WeaponDescriptor gunDescriptor;
+    // Its capacity in ammo goes with the first take only (every client's GiveWeaponPickup sets it).
+    [HideInInspector]
+    public bool ammoTaken;
 
     // Default pickups are kept hidden by the Arena for players who die unarmed.
     private bool isDefault;

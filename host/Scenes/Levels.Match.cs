@@ -115,7 +115,7 @@ namespace Host.Scenes
         }
 
         // The HUD (UIManager): countdown, players left, kill feed, messages, scoreboard, ping warning, level, edge markers,
-        // the leave button.
+        // the leave button, the riding buttons.
         private static void BuildHud(GameObject inputManager)
         {
             GameObject hud = MatchCanvas("UIManager", null);
@@ -175,10 +175,14 @@ namespace Host.Scenes
                 Build.Add<ObjectiveMessage>(flashes[i], ("text", Build.Label(flashes[i], "Text")));
             }
 
-            Build.Add<UIManager>(hud, ("gameplayUI", ui), ("countdownPanel", countdown), ("countdownText", Build.Label(countdown, "CountdownText")),
+            // The riding buttons, hidden until the HUD shows them: ride the dinosaur in reach, get off.
+            GameObject ride = Build.Object("RideButton", ui, false), dismount = Build.Object("DismountButton", ui, false);
+            UIManager manager = Build.Add<UIManager>(hud, ("gameplayUI", ui), ("countdownPanel", countdown), ("countdownText", Build.Label(countdown, "CountdownText")),
                 ("countdownFill", fill), ("playersLeftText", Build.Label(ui, "PlayersLeft")), ("scoreboardEntry", scoreRow),
                 ("deathMessageQueue", deathMessages), ("pingWarning", Build.Object("PingWarning", ui, false)),
-                ("levelText", Build.Label(ui, "Level")), ("dryFireFlashes", flashes));
+                ("levelText", Build.Label(ui, "Level")), ("dryFireFlashes", flashes), ("rideButton", ride), ("dismountButton", dismount));
+            ride.AddComponent<Button>().onClick.AddListener(manager.RideDino);
+            dismount.AddComponent<Button>().onClick.AddListener(manager.DismountDino);
         }
 
         // The shrinking zone at the map centre: its wall and the line round the next safe zone.

@@ -220,7 +220,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J25_PerkIsOfferedWithAVideoOneGemBuysItAndTheChosenDifficultyStartsTheMatch()
+        public void J25_PerkIsOfferedWithAVideoOneGemBuysItAndTheNextMatchGivesItOnce()
         {
             using (var game = Returning(("numGems", 1)))
             {
@@ -245,6 +245,11 @@ namespace Game.Tests
                 game.Run("press MEDIUM");
                 Assert.Equal(Difficulty.MEDIUM, GameController.difficulty);
                 Assert.True(PhotonNetwork.inRoom && PhotonNetwork.offlineMode);
+
+                // The match gives the player the bought weapon at the spawn, once.
+                game.Run("wait 11");
+                Assert.True(NetworkedPlayer.myPlayer.GunDescriptors()[0].isReward);
+                Assert.False(PlayerPrefs.HasKey("StartBonusDescriptor"));
             }
         }
 

@@ -156,7 +156,7 @@ namespace Game.Tests
                 CratePickup crate = CratePickup.Create();
                 crate.AddPickup(gun.photonView.viewID);
                 gun.PickUp(Me.photonView.viewID);
-                Assert.Equal(heavy + gun.gunDescriptor.capacity, Ammo(Weapon.Type.HEAVY));
+                Assert.Equal(heavy, Ammo(Weapon.Type.HEAVY));
                 Assert.Empty(crate.contents);
                 Assert.Equal(-1, gun.crateId);
             }
@@ -200,22 +200,40 @@ namespace Game.Tests
             }
         }
 
+        static bool Shown(string button)
+        {
+            return Build.Get<GameObject>(UIManager.Instance(), button).activeSelf;
+        }
+
         [Fact]
-        public void J14_APlayerMountsADinoItWalksIntoAndRidesItUntilItIsSpent()
+        public void J14_ADinoInReachOffersARideTheButtonsMountAndDismountAndItIsRiddenUntilSpent()
         {
             using (var game = InMatch())
             {
                 WorldDinosaur raptor = WorldDinosaur.Create(E_DINO_TYPE.RAPTOR);
                 raptor.Drop(Me.transform.position + Vector3.right * 3f, Quaternion.identity, raptor.basePrefab.startingHealth);
+                Assert.False(Shown("rideButton"));
                 WalkRight(game);
+                Assert.False(Me.IsOnDino());
+                Assert.True(Shown("rideButton"));
+                game.Run("press RideButton");
                 Assert.Same(raptor, Me.currentDino);
                 Assert.Equal(E_NAV_GROUP.SMALL, Me.navGroup);
                 game.Run("wait 1");
                 Assert.True(raptor.IsHidden());
+                Assert.Equal(new[] { false, true }, new[] { Shown("rideButton"), Shown("dismountButton") });
 
                 Vector3 from = Me.transform.position;
                 game.Run("touch 0 240 240", "drag 0 240 340", "wait 1", "release 0");
                 Assert.True(Me.transform.position.z > from.z + 2f);
+
+                // Getting off puts the dino down where the rider stands, offered again.
+                game.Run("press DismountButton", "wait 1");
+                Assert.False(Me.IsOnDino());
+                Assert.False(raptor.IsHidden());
+                Assert.Equal(new[] { true, false }, new[] { Shown("rideButton"), Shown("dismountButton") });
+                game.Run("press RideButton", "wait 1");
+                Assert.Same(raptor, Me.currentDino);
 
                 // Hits wear the dino down first; when it is spent the rider is put down where it is.
                 int shooter = Object.FindObjectOfType<AIPlayer>().photonView.viewID;
@@ -228,29 +246,6 @@ namespace Game.Tests
                 Assert.Equal(1f, Me.health);
                 Assert.True(raptor.IsHidden());
                 Assert.Equal(new Vector3(Me.transform.position.x, 0f, Me.transform.position.z), raptor.transform.position);
-            }
-        }
-
-        [Fact]
-        public void TheRiderGetsOffByChoiceAndMountsAgainOnlyAfterWalkingOffTheDino()
-        {
-            using (var game = InMatch())
-            {
-                WorldDinosaur raptor = WorldDinosaur.Create(E_DINO_TYPE.RAPTOR);
-                raptor.Drop(Me.transform.position + Vector3.right * 3f, Quaternion.identity, raptor.basePrefab.startingHealth);
-                WalkRight(game);
-                Assert.Same(raptor, Me.currentDino);
-
-                game.Run("wait 2");
-                NetworkedPlayer.myPlayer.DoDinoDismount();
-                game.Run("wait 1");
-                Assert.False(Me.IsOnDino());
-                Assert.False(raptor.IsHidden());
-
-                game.Run("touch 0 240 240", "drag 0 140 240", "wait 1.5", "release 0", "wait 0.1");
-                Assert.False(Me.IsOnDino());
-                game.Run("touch 0 240 240", "drag 0 340 240", "wait 1.5", "release 0", "wait 0.1");
-                Assert.Same(raptor, Me.currentDino);
             }
         }
 

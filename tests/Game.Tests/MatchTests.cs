@@ -171,9 +171,10 @@ namespace Game.Tests
             }
         }
 
-        // Pausing the app ends the match with results; before the player has spawned it counts as not finished.
+        // Pausing the app ends the match with results; before the player has spawned it counts as not finished, last of
+        // the players counted so far.
         [Theory]
-        [InlineData(2, false)]
+        [InlineData(6, false)]
         [InlineData(12, true)]
         public void J17_PausingEndsTheMatchWithResults(int seconds, bool spawned)
         {
@@ -183,9 +184,12 @@ namespace Game.Tests
                 Assert.Equal(MenuType.MP_MATCH_OVER, MenusManager.Instance().GetCurMenuType());
                 Assert.True(MatchManager.Instance().GameHasEnded());
                 Assert.Equal(spawned ? "0" : "--", Shown("killCountValueText"));
-                Assert.True(!spawned || Shown("rankValueText") == "10/10");
+                Assert.Matches(spawned ? "^10/10$" : @"^(\d+)/\1$", Shown("rankValueText"));
                 Assert.Equal(spawned ? 1 : 0, GameController.playerStats.offlineMatches);
                 Assert.Equal(spawned, MenuMatchOverMP.coinsCollected >= 5);
+                // The app closed on the results keeps the match coins.
+                Host.Game.Quit();
+                Assert.Equal(MenuMatchOverMP.coinsCollected, PlayerPrefs.GetInt("numCoins"));
             }
         }
 

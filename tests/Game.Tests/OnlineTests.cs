@@ -105,11 +105,11 @@ namespace Game.Tests
         }
 
         // Duo and squad: the player's team is filled with AI teammates placed near the player; once it is out, the
-        // results rank it among the teams.
+        // results rank it among the teams, and a dead player whose teammates outlive every other team wins.
         [Theory]
-        [InlineData(GameType.DUO, 2)]
-        [InlineData(GameType.SQUAD, 4)]
-        public void J06_TeamModesPutAiTeammatesNearThePlayer(GameType type, int teamSize)
+        [InlineData(GameType.DUO, 2, false)]
+        [InlineData(GameType.SQUAD, 4, true)]
+        public void J06_TeamModesPutAiTeammatesNearThePlayer(GameType type, int teamSize, bool myTeamWins)
         {
             using (TestGame game = AtStart())
             {
@@ -125,13 +125,14 @@ namespace Game.Tests
                     Assert.All(team, p => Assert.True((Arena.Current().WorldPositionToNormalizedPosition(p.nextSpawnPosition) - mine).magnitude < 0.15f));
 
                     int teamsLeft = MatchManager.Instance().RemainingTeams();
-                    foreach (NetworkedPlayer p in team)
+                    NetworkedPlayer[] dying = myTeamWins ? Object.FindObjectsOfType<NetworkedPlayer>().Where(p => !p.IsTeammate(me)).Prepend(me).ToArray() : team;
+                    foreach (NetworkedPlayer p in dying)
                     {
                         p.photonView.RPC("Die", PhotonTargets.All, Vector3.down, 0f);
                     }
                     game.Run("wait 5");
                     Assert.Equal(MenuType.MP_MATCH_OVER, MenusManager.Instance().GetCurMenuType());
-                    Assert.Equal(teamsLeft + "/" + MatchManager.Instance().Totalteams(), Object.FindObjectsOfType<UnityEngine.UI.Text>().Single(t => t.name == "rankValueText").text);
+                    Assert.Equal((myTeamWins ? 1 : teamsLeft) + "/" + MatchManager.Instance().Totalteams(), Object.FindObjectsOfType<UnityEngine.UI.Text>().Single(t => t.name == "rankValueText").text);
                 }
                 finally
                 {

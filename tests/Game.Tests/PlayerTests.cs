@@ -42,10 +42,11 @@ namespace Game.Tests
             target.photonView.RPC("HitCheck", PhotonTargets.All, damage, Vector3.zero, Vector3.forward, shooter.photonView.viewID, shooter.AiPhotonViewId(), effect);
         }
 
-        static void Arm(NetworkedPlayer player, Weapon.Type type)
+        static WeaponPickup Arm(NetworkedPlayer player, Weapon.Type type, WeaponPickup gun = null)
         {
-            WeaponPickup gun = WeaponPickup.CreateRandom(Rarity.COMMON, type);
+            gun = gun ?? WeaponPickup.CreateRandom(Rarity.COMMON, type);
             gun.photonView.RPC("PickUp", PhotonTargets.MasterClient, player.photonView.viewID);
+            return gun;
         }
 
         static T Field<T>(object target, string name)
@@ -279,13 +280,13 @@ namespace Game.Tests
         [Fact]
         public void GunsBringTheirAmmoSpendItAndADryGunSwitchesBack()
         {
-            using (InMatch())
+            using (var game = InMatch())
             {
                 NetworkedPlayer me = NetworkedPlayer.myPlayer;
                 Assert.True(me.CheckAmmo(Weapon.Type.MELEE) && me.SpendAmmo(Weapon.Type.MELEE));
                 Assert.False(me.CheckAmmo(Weapon.Type.LIGHT) || me.SpendAmmo(Weapon.Type.LIGHT));
 
-                Arm(me, Weapon.Type.LIGHT);
+                WeaponPickup first = Arm(me, Weapon.Type.LIGHT);
                 int capacity = Field<Weapon.WeaponDescriptor>(me, "lightDescriptor").capacity;
                 Assert.Equal(capacity, Field<int>(me, "lightAmmo"));
                 Assert.Equal(Weapon.Type.LIGHT, Field<Weapon.WeaponDescriptor>(me, "currentWeaponDescriptor").type);
@@ -295,11 +296,22 @@ namespace Game.Tests
                     Assert.True(me.SpendAmmo(Weapon.Type.LIGHT));
                 }
                 Assert.False(me.SpendAmmo(Weapon.Type.LIGHT));
-                me.TrySwitchGun();
+                // A tap with the empty gun dry-fires, as holding fire does, and switches.
+                game.Run("touch 1 1400 500", "release 1");
+                Assert.True(Field<GameObject[]>(UIManager.Instance(), "dryFireFlashes")[(int)Weapon.Type.LIGHT].activeSelf);
                 Assert.Equal(Weapon.Type.MELEE, Field<Weapon.WeaponDescriptor>(me, "currentWeaponDescriptor").type);
 
                 me.photonView.RPC("GiveAmmo", PhotonTargets.All, (int)Weapon.Type.LIGHT, 18, Vector3.zero, -1);
                 me.TrySwitchGun();
+                Assert.Equal(Weapon.Type.LIGHT, Field<Weapon.WeaponDescriptor>(me, "currentWeaponDescriptor").type);
+
+                // A gun's ammo comes with its first take only: the first gun, dropped for a second one, brings none back.
+                Arm(me, Weapon.Type.LIGHT);
+                int ammo = Field<int>(me, "lightAmmo");
+                Arm(me, Weapon.Type.LIGHT, first);
+                Assert.Equal(ammo, Field<int>(me, "lightAmmo"));
+                // A melee weapon taken leaves a loaded gun in hand.
+                Arm(me, Weapon.Type.MELEE);
                 Assert.Equal(Weapon.Type.LIGHT, Field<Weapon.WeaponDescriptor>(me, "currentWeaponDescriptor").type);
             }
         }
