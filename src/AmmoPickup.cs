@@ -8,13 +8,9 @@ public class AmmoPickup : WorldPickup
 {
     private const string prefabPath = "Prefabs/AmmoPickup";
 
-    // Rounds in a pile, as many as a crate hands out of that type.
-    private const int lightAmount = 18;
-    private const int mediumAmount = 8;
-    private const int heavyAmount = 5;
-
     [HideInInspector]
     public Weapon.Type ammoType;
+    // Rounds in the pile, as many as a crate hands out of that type.
     [HideInInspector]
     public int amount;
 
@@ -67,13 +63,13 @@ public class AmmoPickup : WorldPickup
         switch (this.ammoType)
         {
             case Weapon.Type.LIGHT:
-                amount = lightAmount;
+                amount = CratePickup.lightAmmoDrop;
                 break;
             case Weapon.Type.MEDIUM:
-                amount = mediumAmount;
+                amount = CratePickup.mediumAmmoDrop;
                 break;
             default:
-                amount = heavyAmount;
+                amount = CratePickup.heavyAmmoDrop;
                 break;
         }
         Arena.Current().RegisterAmmoPickup(this);

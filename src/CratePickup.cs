@@ -11,12 +11,12 @@ public class CratePickup : WorldPickup {
 	public bool lightAmmo = false, mediumAmmo = false, heavyAmmo = false;
 
 	// numbers for how much ammo each type gives
-	private const int lightAmmoDrop = 18;
+	public const int lightAmmoDrop = 18;
 	/// <summary>
 	/// Each flag gives its amount once; RequestAmmo clears the flag after handing it out.
 	/// </summary>
-	private const int mediumAmmoDrop = 8;
-	private const int heavyAmmoDrop = 5;
+	public const int mediumAmmoDrop = 8;
+	public const int heavyAmmoDrop = 5;
 
 	// the non-ammo pickups contained in this CratePickup
 	[HideInInspector]

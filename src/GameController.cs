@@ -9,7 +9,7 @@ using UnityEngine;
 public static class GameController
 {
     // Coins the matches of one day may pay out in total.
-    public const int EARNABLE_COINS_PER_DAY = 500;
+    private const int EARNABLE_COINS_PER_DAY = 500;
 
     // Saved.
     public static int numCoins;

@@ -115,6 +115,12 @@ public class NetworkedPlayer : Photon.PunBehaviour
     private int healthDropId = -1;
     private int crateId = -1;
 
+    // The match HUD's weapon and armour slots, looked up once a scene (none outside a match or in a HUD without them).
+    private WeaponSlot weaponHud;
+    private ClothingSlot clothingHud;
+    // The dino in reach that the local player is offered a ride on (the HUD's ride button).
+    private WorldDinosaur promptDino;
+
     #region Creation and registry
 
     /// <summary>
@@ -395,7 +401,10 @@ public class NetworkedPlayer : Photon.PunBehaviour
             UnityEngine.AI.NavMeshHit hit;
             if (NavMeshHandler.SamplePosition(next, out hit, 1f, navGroup))
             {
-                Tutorial()?.PlayerMoved(Vector3.Distance(transform.position, hit.position));
+                if (Tutorial() != null)
+                {
+                    Tutorial().PlayerMoved(Vector3.Distance(transform.position, hit.position));
+                }
                 transform.position = hit.position;
             }
             if (!aiming)
@@ -411,7 +420,10 @@ public class NetworkedPlayer : Photon.PunBehaviour
         bool firing = aiming && InputManager.HoldingAttackStrict();
         if (firing)
         {
-            Tutorial()?.PlayerShot(Time.deltaTime);
+            if (Tutorial() != null)
+            {
+                Tutorial().PlayerShot(Time.deltaTime);
+            }
         }
         if (firing != fireEffect.IsPlaying())
         {
@@ -1019,7 +1031,10 @@ public class NetworkedPlayer : Photon.PunBehaviour
             MissionsManager.Instance().EquippedItem(goals[slot], descriptor.rarity, pickupViewId);
             if (descriptor.type == Weapon.Type.LIGHT)
             {
-                Tutorial()?.PlayerPickedUpSMG();
+                if (Tutorial() != null)
+                {
+                    Tutorial().PlayerPickedUpSMG();
+                }
             }
             WeaponSlot hud = WeaponHud();
             if (hud != null)
@@ -1054,7 +1069,10 @@ public class NetworkedPlayer : Photon.PunBehaviour
         {
             MissionGoal[] goals = { MissionGoal.EQUIP_HEAD, MissionGoal.EQUIP_CHEST, MissionGoal.EQUIP_LEGS, MissionGoal.EQUIP_FEET };
             MissionsManager.Instance().EquippedItem(goals[slot], pickup.descriptor.rarity, pickupViewId);
-            Tutorial()?.PlayerPickedUpArmor();
+            if (Tutorial() != null)
+            {
+                Tutorial().PlayerPickedUpArmor();
+            }
             ClothingSlot hud = ClothingHud();
             if (hud != null)
             {
@@ -1153,15 +1171,15 @@ public class NetworkedPlayer : Photon.PunBehaviour
         }
         if (lightDescriptor != null)
         {
-            AddAmmo(Weapon.Type.LIGHT, 18);
+            AddAmmo(Weapon.Type.LIGHT, CratePickup.lightAmmoDrop);
         }
         if (mediumDescriptor != null)
         {
-            AddAmmo(Weapon.Type.MEDIUM, 8);
+            AddAmmo(Weapon.Type.MEDIUM, CratePickup.mediumAmmoDrop);
         }
         if (heavyDescriptor != null)
         {
-            AddAmmo(Weapon.Type.HEAVY, 5);
+            AddAmmo(Weapon.Type.HEAVY, CratePickup.heavyAmmoDrop);
         }
     }
 
@@ -1180,10 +1198,6 @@ public class NetworkedPlayer : Photon.PunBehaviour
             PrefabFactory.Instance.CreatePickupUI(type, amount, transform.position + Vector3.up);
         }
     }
-
-    // The match HUD's weapon and armour slots, looked up once a scene (none outside a match or in a HUD without them).
-    private WeaponSlot weaponHud;
-    private ClothingSlot clothingHud;
 
     private WeaponSlot WeaponHud()
     {
@@ -1693,9 +1707,6 @@ public class NetworkedPlayer : Photon.PunBehaviour
     #endregion
 
     #region Dinosaurs
-
-    // The dino in reach that the local player is offered a ride on (the HUD's ride button).
-    private WorldDinosaur promptDino;
 
     /// <summary>
     /// A dino in reach: a bot that went for it asks to mount; the local player is offered a ride.

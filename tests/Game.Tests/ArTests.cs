@@ -34,7 +34,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ArMatchWaitsForPlacementAndQuitsToStart()
+        public void J37_ArMatchWaitsForPlacementAndQuitsToStart()
         {
             using (var game = new TestGame())
             {
@@ -150,7 +150,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WorldMapIsSharedInChunksInItsRoom()
+        public void J38_WorldMapIsSharedInChunksInItsRoom()
         {
             using (var game = new TestGame())
             {

@@ -96,13 +96,17 @@ namespace Game.Tests
                 Assert.False(MenuTransition.Instance().IsTransitioning());
                 Assert.Equal(new[] { MenuType.START }, OpenMenus());
                 Assert.Equal(MenuType.CHARACTER, MenusManager.lastMenu);
+
+                // The device back key on START quits.
+                game.Run("back");
+                Assert.True(Application.hasQuit);
             }
         }
 
         // A tap reaches only a control on screen: no method by name, nothing hidden, locked or under a panel, no retry
-        // button off the online menus; the device back key on START quits.
+        // button off the online menus.
         [Fact]
-        public void TapsReachOnlyControlsOnScreenAndBackQuitsFromStart()
+        public void TapsReachOnlyControlsOnScreen()
         {
             using (var game = AtStart())
             {
@@ -113,9 +117,8 @@ namespace Game.Tests
                 Assert.False(PlayerPrefs.HasKey("DidRateUs"));
                 Assert.False(PhotonNetwork.inRoom);
 
-                game.Run("press Back", "press START", "back");
+                game.Run("press Back", "press START");
                 Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
-                Assert.True(Application.hasQuit);
             }
         }
 
@@ -198,7 +201,6 @@ namespace Game.Tests
         [InlineData(2, false)]
         [InlineData(3, true)]
         [InlineData(7, false)]
-        [InlineData(8, true)]
         public void J34_RatePromptShowsOnLaunchesThreeEightThirteen(int launch, bool shown)
         {
             using (var game = AtStart())

@@ -13,15 +13,6 @@ namespace Game.Tests
 {
     public class EconomyTests
     {
-        // A returning player (terms agreed, intro seen) with these saved ints, at the start menu.
-        static TestGame Returning(params (string key, int value)[] prefs)
-        {
-            var game = new TestGame(TestGame.ReturningPlayer(prefs));
-            game.Run("wait 3");
-            Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
-            return game;
-        }
-
         static bool Shown(string name)
         {
             return UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name == name);
@@ -57,7 +48,7 @@ namespace Game.Tests
         [InlineData(true, 3)]
         public void J40_RewardFliesPooledDingersThatEachAddOneThenSaves(bool gems, int amount)
         {
-            using (var game = Returning())
+            using (var game = TestGame.AtStart())
             {
                 if (gems)
                 {
@@ -83,7 +74,7 @@ namespace Game.Tests
         [Fact]
         public void J11_CharacterMenuAndFirstPickAdvanceTheMenuCoaching()
         {
-            using (var game = Returning(("menuTutorialStatus", 1)))
+            using (var game = TestGame.AtStart(("menuTutorialStatus", 1)))
             {
                 game.Run("press CHARACTER", "wait 2");
                 Assert.Equal(2, GameController.menuTutorialStatus);
@@ -102,7 +93,7 @@ namespace Game.Tests
         [InlineData(20000, 6, false, false)]
         public void J20_HighScoreUnlocksTrophiesAndTheyUnlockDifficulties(int highScore, int trophy, bool hardLocked, bool proLocked)
         {
-            using (var game = Returning(("highScore", highScore)))
+            using (var game = TestGame.AtStart(("highScore", highScore)))
             {
                 Assert.Equal(-1, TrophiesManager.trophyUnlocked);
                 Assert.True(TrophiesManager.Instance().SubmitXP(0));
@@ -118,7 +109,7 @@ namespace Game.Tests
         [Fact]
         public void J21_MissionsAreSavedProgressClaimOncePayAndAreReplacedWhenTimeIsUp()
         {
-            using (var game = Returning(("numCoins", 5)))
+            using (var game = TestGame.AtStart(("numCoins", 5)))
             {
                 MissionsManager missions = MissionsManager.Instance();
                 Assert.Equal(new[] { MissionGoal.PLAY_TUTORIAL, MissionGoal.OPEN_LOOT, MissionGoal.KILLS },
@@ -157,7 +148,7 @@ namespace Game.Tests
         [Fact]
         public void J22_FreeBoxNeedsAVideoThenPaysAndWaitsItsCooldown()
         {
-            using (var game = Returning(("matchesRun", 1), ("menuTutorialStatus", 2)))
+            using (var game = TestGame.AtStart(("matchesRun", 1), ("menuTutorialStatus", 2)))
             {
                 game.Run("wait 1");
                 Assert.False(Shown("PrizeButton"));
@@ -181,7 +172,7 @@ namespace Game.Tests
         [Fact]
         public void J23_RewardedVideoPaysTwentyCoinsOnlyWhenOneIsAvailable()
         {
-            using (var game = Returning())
+            using (var game = TestGame.AtStart())
             {
                 game.Run("press CHARACTER", "wait 2");
                 Assert.False(Shown("VideoButton"));
@@ -202,7 +193,7 @@ namespace Game.Tests
         [Fact]
         public void J24_CrateSpendsHundredCoinsAndUnlocksAnUncollectedHead()
         {
-            using (var game = Returning(("numCoins", 150)))
+            using (var game = TestGame.AtStart(("numCoins", 150)))
             {
                 game.Run("press CHARACTER", "wait 2", "press OpenCrate", "wait 4");
                 Assert.Equal(50, GameController.numCoins);
@@ -222,7 +213,7 @@ namespace Game.Tests
         [Fact]
         public void J25_PerkIsOfferedWithAVideoOneGemBuysItAndTheNextMatchGivesItOnce()
         {
-            using (var game = Returning(("numGems", 1)))
+            using (var game = TestGame.AtStart(("numGems", 1)))
             {
                 game.Run("press SP_LEVEL_SELECT", "wait 2");
                 MakeVideoAvailable();
@@ -256,7 +247,7 @@ namespace Game.Tests
         [Fact]
         public void J26_StoreShowsPricesAndAnswersEveryPurchaseUnpaidUnlessATestCompletesIt()
         {
-            using (var game = Returning())
+            using (var game = TestGame.AtStart())
             {
                 game.Run("press CHARACTER", "wait 2", "press StoreButton", "press GemsPack", "press BeastPack", "press DiamondMembership",
                     "press SurvivorPack", "wait 1");
@@ -284,7 +275,7 @@ namespace Game.Tests
         [Fact]
         public void J27_PickingAnUnlockedCharacterSavesItAndRebuildsTheStandALockedOneOnlyHints()
         {
-            using (var game = Returning(("cowgirl_head", 1)))
+            using (var game = TestGame.AtStart(("cowgirl_head", 1)))
             {
                 Assert.Null(Head.Create("nobody_head"));
                 Assert.Equal("rookie_head", Head.SelectedHeadId());
@@ -315,7 +306,7 @@ namespace Game.Tests
         [Fact]
         public void J28_ClothingPanelListsItsTypeWithLockBadgesAndSelectsOnlyUnlockedItems()
         {
-            using (var game = Returning(("helmet", 1)))
+            using (var game = TestGame.AtStart(("helmet", 1)))
             {
                 game.Run("press CHARACTER", "wait 2", "press ClothingButton", "wait 2");
                 ClothingPanelEntry[] entries = UnityEngine.Object.FindObjectsOfType<ClothingPanelEntry>();
@@ -337,7 +328,7 @@ namespace Game.Tests
         [Fact]
         public void J29_InstagramPrizeUnlocksOnReturnToTheAppOnce()
         {
-            using (var game = Returning())
+            using (var game = TestGame.AtStart())
             {
                 game.Run("press CHARACTER", "wait 2", "press InstagramPrizeButton", "pause", "resume");
                 Assert.False(PlayerPrefs.HasKey("insta_head"));

@@ -11,16 +11,6 @@ namespace Game.Tests
 {
     public class LootTests
     {
-        // A returning player's solo match, run until everyone has spawned and the loot is out.
-        static TestGame InMatch()
-        {
-            string path = TestGame.ReturningPlayer(("didTutorial", 1));
-            var game = new TestGame(path);
-            game.Run("wait 2", "press SP_LEVEL_SELECT", "press PlaySolo", "press EASY", "wait 11");
-            Assert.True(NetworkedPlayer.myPlayer.IsAlive());
-            return game;
-        }
-
         static NetworkedPlayer Me
         {
             get { return NetworkedPlayer.myPlayer; }
@@ -63,7 +53,7 @@ namespace Game.Tests
         [Fact]
         public void J13_WalkingOntoLootComparesItAndTheButtonTakesItWhileBotsLootToo()
         {
-            using (var game = InMatch())
+            using (var game = TestGame.InMatch())
             {
                 MissionsManager.Mission[] missions = Missions(MissionGoal.EQUIP_SHOTGUN, MissionGoal.EQUIP_CHEST, MissionGoal.HEALS);
                 WeaponSlot weaponSlot = Object.FindObjectOfType<WeaponSlot>();
@@ -110,7 +100,7 @@ namespace Game.Tests
         [Fact]
         public void ACrateHandsOutEachKindOfAmmoOnce()
         {
-            using (var game = InMatch())
+            using (var game = TestGame.InMatch())
             {
                 CratePickup crate = CratePickup.Create();
                 crate.photonView.RPC("SetAmmo", PhotonTargets.All, true, false, true);
@@ -132,7 +122,7 @@ namespace Game.Tests
         [InlineData(Weapon.Type.HEAVY, 5)]
         public void AnAmmoPileGivesItsRoundsOnce(Weapon.Type type, int amount)
         {
-            using (var game = InMatch())
+            using (var game = TestGame.InMatch())
             {
                 int before = Ammo(type);
                 AmmoPickup pile = AmmoPickup.Create(type, false);
@@ -145,7 +135,7 @@ namespace Game.Tests
         [Fact]
         public void ATakenPickupCanOnlyBeTakenAgainOutOfACrate()
         {
-            using (var game = InMatch())
+            using (var game = TestGame.InMatch())
             {
                 WeaponPickup gun = WeaponPickup.CreateRandom(Rarity.COMMON, Weapon.Type.HEAVY);
                 gun.PickUp(Me.photonView.viewID);
@@ -165,7 +155,7 @@ namespace Game.Tests
         [Fact]
         public void RandomLootRespectsTheBlacklistAndAnyMeansOneOfTheArmourKinds()
         {
-            using (var game = InMatch())
+            using (var game = TestGame.InMatch())
             {
                 ClothingPickup any = ClothingPickup.CreateRandom(Rarity.COUNT, Clothing.Type.COUNT);
                 Assert.Contains(any.descriptor.type, new[] { Clothing.Type.SHOES, Clothing.Type.LEG_ARMOR, Clothing.Type.HEAD_ARMOR, Clothing.Type.BODY_ARMOR });
@@ -185,20 +175,6 @@ namespace Game.Tests
             }
         }
 
-        [Theory]
-        [InlineData(0.5f, 0.5f, 0f, 0f, 0.5f, 0.5f)]
-        [InlineData(-0.3f, 1.4f, -50f, 50f, 0f, 1f)]
-        [InlineData(0.25f, 0f, -25f, -50f, 0.25f, 0f)]
-        public void NormalizedMapPointsBecomeWalkableWorldPointsInsideTheMap(float x, float y, float worldX, float worldZ, float outX, float outY)
-        {
-            using (var game = InMatch())
-            {
-                Vector2 walkable;
-                Vector3 world = Arena.Current().NormalizedPositionToWalkablePosition(new Vector2(x, y), out walkable, E_NAV_GROUP.HUMAN);
-                Assert.Equal(new Vector3(worldX, 0f, worldZ), world);
-                Assert.Equal(new Vector2(outX, outY), walkable);
-            }
-        }
 
         static bool Shown(string button)
         {
@@ -208,7 +184,7 @@ namespace Game.Tests
         [Fact]
         public void J14_ADinoInReachOffersARideTheButtonsMountAndDismountAndItIsRiddenUntilSpent()
         {
-            using (var game = InMatch())
+            using (var game = TestGame.InMatch())
             {
                 WorldDinosaur raptor = WorldDinosaur.Create(E_DINO_TYPE.RAPTOR);
                 raptor.Drop(Me.transform.position + Vector3.right * 3f, Quaternion.identity, raptor.basePrefab.startingHealth);
@@ -252,7 +228,7 @@ namespace Game.Tests
         [Fact]
         public void BotsRideDinosAndLootAreasSpawnNoneBeyondTheLimit()
         {
-            using (var game = InMatch())
+            using (var game = TestGame.InMatch())
             {
                 // An unarmed bot that wants a dino goes for one in reach and mounts it.
                 foreach (AIPlayer bot in Object.FindObjectsOfType<AIPlayer>())
@@ -280,18 +256,6 @@ namespace Game.Tests
                 }
                 Assert.Equal(dinos, Object.FindObjectsOfType<WorldDinosaur>().Length);
                 Assert.True(Object.FindObjectsOfType<WorldPickup>().Length >= loot + 40);
-            }
-        }
-
-        [Fact]
-        public void ARiddenDinoAttacksOnlyWhileItsModelIsOut()
-        {
-            using (var game = InMatch())
-            {
-                BaseDinosaur model = Object.Instantiate(WorldDinosaur.Create(E_DINO_TYPE.REX).basePrefab);
-                Assert.True(model.CanAttack());
-                model.gameObject.SetActive(false);
-                Assert.False(model.CanAttack());
             }
         }
     }

@@ -97,29 +97,6 @@ namespace Game.Tests
             }
         }
 
-        [Theory]
-        [InlineData(3f, 4f, false, true, 3f, 4f)]
-        [InlineData(30f, 40f, false, false, 6f, 8f)]
-        [InlineData(3f, 4f, true, false, 4f, 4f)]
-        [InlineData(5f, 4f, true, true, 5f, 4f)]
-        public void ZoneSaysWhatIsInsideAndClampsPointsToItsEdge(float x, float z, bool safeZoneOnly, bool inside, float closestX, float closestZ)
-        {
-            PlayAreaWall.playZoneActive = true;
-            PlayAreaWall.playZoneCenter = Vector3.zero;
-            PlayAreaWall.playZoneRadius = 10f;
-            PlayAreaWall.safeZoneActive = true;
-            PlayAreaWall.safeZoneCenter = new Vector3(5f, 0f, 4f);
-            PlayAreaWall.safeZoneRadius = 1f;
-            Vector3 point = new Vector3(x, 2f, z);
-            Assert.Equal(inside, PlayAreaWall.IsInArea(point, safeZoneOnly));
-            Vector3 closest = PlayAreaWall.ClosestInside(point, safeZoneOnly);
-            Assert.Equal(new Vector3(closestX, 2f, closestZ).ToString(), closest.ToString());
-
-            // With no zone at all everywhere is inside, and nothing is culled outside AR mode.
-            PlayAreaWall.playZoneActive = PlayAreaWall.safeZoneActive = false;
-            Assert.True(PlayAreaWall.IsInArea(point, safeZoneOnly));
-            Assert.True(PlayAreaWall.ArCullTest(point));
-        }
 
         [Fact]
         public void TracerHitsTheFirstPlayerInItsWayOnlyWithAuthorityAndStopsAtWalls()

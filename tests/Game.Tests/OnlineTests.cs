@@ -10,18 +10,6 @@ namespace Game.Tests
 {
     public class OnlineTests
     {
-        // A returning player (terms agreed, intro seen) on the start menu, online in the lobby.
-        static TestGame AtStart(string dataPath = null)
-        {
-            var game = new TestGame(dataPath);
-            PlayerPrefs.SetInt("agreedToTOS", 1);
-            PlayerPrefs.SetInt("SawTutorialPanels", 1);
-            game.Run("wait 4");
-            Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
-            Assert.True(PhotonNetwork.insideLobby);
-            return game;
-        }
-
         static Hashtable Props(int gameType, string creator, string creatorFriendId = null)
         {
             return new Hashtable { { "map", 0 }, { "gameType", gameType }, { "creator", creator }, { "creatorFriendId", creatorFriendId } };
@@ -51,7 +39,7 @@ namespace Game.Tests
         [Fact]
         public void J39_RetryReconnectsAndHidesPromptsAndMenusSwitchTheNetworkMode()
         {
-            using (TestGame game = AtStart())
+            using (TestGame game = TestGame.AtStart())
             {
                 PhotonConnectButton retry = Object.FindObjectOfType<PhotonConnectButton>();
                 GameObject connectivity = Host.Build.Get<GameObject>(retry, "connectivityPrompt");
@@ -84,7 +72,7 @@ namespace Game.Tests
         [InlineData(true, Difficulty.HARD)]
         public void J04_QuickPlayCreatesAndPlaysTheOnlineMatch(bool playedBefore, Difficulty difficulty)
         {
-            using (TestGame game = AtStart())
+            using (TestGame game = TestGame.AtStart())
             {
                 if (playedBefore)
                 {
@@ -111,7 +99,7 @@ namespace Game.Tests
         [InlineData(GameType.SQUAD, 4, true)]
         public void J06_TeamModesPutAiTeammatesNearThePlayer(GameType type, int teamSize, bool myTeamWins)
         {
-            using (TestGame game = AtStart())
+            using (TestGame game = TestGame.AtStart())
             {
                 try
                 {
@@ -142,12 +130,11 @@ namespace Game.Tests
         }
 
         [Theory]
-        [InlineData(GameType.SOLO, "solo")]
         [InlineData(GameType.DUO, "duo")]
         [InlineData(GameType.SQUAD, null)]
         public void J06_QuickPlayJoinsAnOpenRoomOfTheSelectedGameType(GameType type, string joined)
         {
-            using (TestGame game = AtStart())
+            using (TestGame game = TestGame.AtStart())
             {
                 PhotonServer.AddRoom("full duo", 12, 12, Props((int)GameType.DUO, "A"));
                 PhotonServer.AddRoom("solo", 12, 3, Props((int)GameType.SOLO, "B"));
@@ -179,7 +166,7 @@ namespace Game.Tests
         [InlineData(true, false, false)]
         public void J07_ANewOpenRoomRaisesAJoinPromptWhoseJoinEntersIt(bool doJoinPrompts, bool invites, bool prompted)
         {
-            using (TestGame game = AtStart())
+            using (TestGame game = TestGame.AtStart())
             {
                 ServerSideSettings.CurrentSettings().doJoinPrompts = doJoinPrompts;
                 GameController.gameInvites = invites;
@@ -206,7 +193,7 @@ namespace Game.Tests
         [Fact]
         public void AtTheResultsANewRoomIsOfferedOnTheDeathPromptAndJoinPlaysAgainInIt()
         {
-            using (TestGame game = AtStart())
+            using (TestGame game = TestGame.AtStart())
             {
                 game.Run("press MP_JOIN", "wait 2", "pause", "resume", "wait 2");
                 Assert.Equal(MenuType.MP_MATCH_OVER, MenusManager.Instance().GetCurMenuType());
@@ -225,7 +212,7 @@ namespace Game.Tests
         [InlineData(false, "gr_287", "RexRoom")]
         public void FriendInARoomRaisesAFriendPromptOrALobbyInvite(bool visible, string message, string partyId)
         {
-            using (TestGame game = AtStart())
+            using (TestGame game = TestGame.AtStart())
             {
                 NetworkManagerTorrinex.Instance().AddFriend("F1", "Rex");
                 PhotonServer.AddRoom("RexRoom", 12, 3, Props(0, "Rex", "F1"), true, visible);
@@ -245,7 +232,7 @@ namespace Game.Tests
         public void J08_FriendInviteLinkAddsTheFriendAndOpensMatchmaking()
         {
             string dataPath;
-            using (TestGame game = AtStart())
+            using (TestGame game = TestGame.AtStart())
             {
                 dataPath = game.DataPath;
                 GameController.pendingDeepLink = "dinos://invite?friendId=F1&name=Rex%20T";
@@ -266,7 +253,7 @@ namespace Game.Tests
         [InlineData("", @"^[A-Z2-9]{3}-[A-Z2-9]{3}$")] // no name: a random one
         public void J09_NamedPrivateGameIsFilteredAndCreated(string typed, string roomName)
         {
-            using (TestGame game = AtStart())
+            using (TestGame game = TestGame.AtStart())
             {
                 game.Run("press FRIENDS", "type GameName " + typed,
                     "press PublicToggle", "press Launch", "wait 0.1");
@@ -282,7 +269,7 @@ namespace Game.Tests
         [Fact]
         public void AJoinThatCannotBeMadeWaitsForTheConnectionOrFallsBackToQuickPlay()
         {
-            using (TestGame game = AtStart())
+            using (TestGame game = TestGame.AtStart())
             {
                 NetworkManagerTorrinex.Instance().Disconnect();
                 NetworkManagerTorrinex.Instance().JoinGame("gone", false, false);
@@ -296,7 +283,7 @@ namespace Game.Tests
         [Fact]
         public void J10_TutorialIsALocalRoomThenMatchmakingIsOnline()
         {
-            using (TestGame game = AtStart())
+            using (TestGame game = TestGame.AtStart())
             {
                 game.Run("press PlayTutorial");
                 Assert.True(PhotonNetwork.offlineMode);

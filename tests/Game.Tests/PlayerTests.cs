@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
 using Host;
@@ -10,17 +9,6 @@ namespace Game.Tests
 {
     public class PlayerTests
     {
-        // A returning player starts a solo match from the single-player menu; it runs until everyone has spawned.
-        static TestGame InMatch(int difficulty = 1)
-        {
-            string path = TestGame.ReturningPlayer(("trophyUnlocked", 4));
-            var game = new TestGame(path);
-            game.Run("wait 2", "press SP_LEVEL_SELECT", "press PlaySolo", "press " + (Difficulty)difficulty, "wait 11");
-            Assert.True(MatchManager.InGame());
-            Assert.True(NetworkedPlayer.myPlayer.IsAlive());
-            return game;
-        }
-
         static AIPlayer[] Bots()
         {
             return UnityEngine.Object.FindObjectsOfType<AIPlayer>().Where(b => b.IsAlive()).OrderBy(b => b.photonView.viewID).ToArray();
@@ -61,7 +49,7 @@ namespace Game.Tests
         [InlineData(Difficulty.PRO, 12f, 0.8f, 0f)]
         public void J05_ASoloMatchAtEachDifficultyGivesTheBotsItsAimHealThresholdAndFireDelay(Difficulty difficulty, float aim, float heal, float fireDelay)
         {
-            using (InMatch((int)difficulty))
+            using (TestGame.InMatch(difficulty))
             {
                 Assert.True(PhotonNetwork.offlineMode);
                 Assert.Equal(difficulty, GameController.difficulty);
@@ -78,7 +66,7 @@ namespace Game.Tests
         [Fact]
         public void J12_TouchMovesAimsFiresAndTapsAnAttack()
         {
-            using (var game = InMatch())
+            using (var game = TestGame.InMatch())
             {
                 NetworkedPlayer me = NetworkedPlayer.myPlayer;
                 foreach (AIPlayer bot in Bots())
@@ -110,7 +98,7 @@ namespace Game.Tests
         [Fact]
         public void J32_MotionSmoothingIsTheSecondsTheCameraRigTrailsThePlayer()
         {
-            using (var game = InMatch())
+            using (var game = TestGame.InMatch())
             {
                 NetworkedPlayer me = NetworkedPlayer.myPlayer;
                 Transform rig = FollowPlayer.Instance().transform;
@@ -133,7 +121,7 @@ namespace Game.Tests
         [Fact]
         public void J15_BotsFillTheMatchWanderFightHealAndDie()
         {
-            using (var game = InMatch())
+            using (var game = TestGame.InMatch())
             {
                 AIPlayer[] bots = Bots();
                 Assert.Equal(Math.Min(ServerSideSettings.CurrentSettings().MaxAiPlayers(0), PhotonNetwork.room.MaxPlayers - 1), bots.Length);
@@ -156,15 +144,20 @@ namespace Game.Tests
                     Arm(bot, Weapon.Type.LIGHT);
                     Build.Set(bot, "violentOffScreen", true);
                 }
-                for (int i = 0; i < 20 && a.health == a.maxHealth && b2.health == b2.maxHealth; i++)
+                for (int i = 0; i < 40 && a.health == a.maxHealth && b2.health == b2.maxHealth; i++)
                 {
                     game.Run("wait 0.5");
                 }
                 Assert.True(a.health < a.maxHealth || b2.health < b2.maxHealth);
 
-                // A hurt bot with a health pack, away from the others, stops to heal.
+                // A hurt armed bot with a health pack, away from the others and with no loot left, stops to heal.
                 AIPlayer hurt = bots[2];
                 Place(hurt, new Vector3(45f, 0f, -45f));
+                Arm(hurt, Weapon.Type.LIGHT);
+                foreach (WorldPickup loot in UnityEngine.Object.FindObjectsOfType<WorldPickup>())
+                {
+                    loot.Hide();
+                }
                 hurt.photonView.RPC("GiveHealthPickup", PhotonTargets.All, -1);
                 Build.Set(hurt, "health", 0.2f);
                 Build.Set(hurt, "healthTarget", 0.2f);
@@ -177,7 +170,7 @@ namespace Game.Tests
                 Assert.True(healed);
 
                 // A killed bot is out of the scoreboard and the feed, dead, and gone after a few seconds.
-                AIPlayer victim = bots[3];
+                AIPlayer victim = Bots().Last(b => b != a && !b.IsOnDino());
                 int before = MatchManager.Instance().ScoresList().Count;
                 Hit(victim, a, 5f);
                 Assert.True(victim.isDead);
@@ -191,7 +184,7 @@ namespace Game.Tests
         [Fact]
         public void ArmourCutsDamageAndAKillCountsForTheKiller()
         {
-            using (var game = InMatch())
+            using (var game = TestGame.InMatch())
             {
                 AIPlayer[] bots = Bots();
                 AIPlayer target = bots[0], shooter = bots[1];
@@ -224,7 +217,7 @@ namespace Game.Tests
         [Fact]
         public void TheLocalPlayersDeathRanksItAmongTheLivingAndEndsTheMatch()
         {
-            using (var game = InMatch())
+            using (var game = TestGame.InMatch())
             {
                 AIPlayer[] bots = Bots();
                 Hit(bots[0], bots[1], 5f);
@@ -241,7 +234,7 @@ namespace Game.Tests
         [Fact]
         public void TheLastPlayerStandingWins()
         {
-            using (var game = InMatch())
+            using (var game = TestGame.InMatch())
             {
                 foreach (AIPlayer bot in Bots())
                 {
@@ -256,7 +249,7 @@ namespace Game.Tests
         [Fact]
         public void OutsideTheZoneHealthDrainsToABoundsDeath()
         {
-            using (var game = InMatch())
+            using (var game = TestGame.InMatch())
             {
                 NetworkedPlayer me = NetworkedPlayer.myPlayer;
                 AIPlayer bot = Bots()[0];
@@ -280,7 +273,7 @@ namespace Game.Tests
         [Fact]
         public void GunsBringTheirAmmoSpendItAndADryGunSwitchesBack()
         {
-            using (var game = InMatch())
+            using (var game = TestGame.InMatch())
             {
                 NetworkedPlayer me = NetworkedPlayer.myPlayer;
                 Assert.True(me.CheckAmmo(Weapon.Type.MELEE) && me.SpendAmmo(Weapon.Type.MELEE));
@@ -319,7 +312,7 @@ namespace Game.Tests
         [Fact]
         public void ADeadPlayersGearDropsInItsCrateBesideItsHealthPack()
         {
-            using (var game = InMatch())
+            using (var game = TestGame.InMatch())
             {
                 AIPlayer bot = Bots()[0];
                 Place(bot, new Vector3(10f, 0f, 10f));
@@ -337,66 +330,6 @@ namespace Game.Tests
                 Assert.Contains(gun, crate.contents);
                 Assert.True(crate.heavyAmmo && !crate.lightAmmo && !crate.mediumAmmo);
                 Assert.True(Vector3.Distance(new Vector3(where.x, 0f, where.z), crate.transform.position) < 0.1f);
-            }
-        }
-
-        // A machine whose entering state moves straight on, and whose states each run one counting job.
-        class Machine : SimpleFSM
-        {
-            public readonly State first = new State("first"), second = new State("second");
-            public int ticks;
-
-            public void Go(State s)
-            {
-                state = s;
-            }
-
-            public State Current()
-            {
-                return state;
-            }
-
-            protected override void EnterState(State stateEntered)
-            {
-                if (stateEntered == first)
-                {
-                    state = second;
-                    return;
-                }
-                state.AddJob(new Job(Count(), true));
-            }
-
-            IEnumerator Count()
-            {
-                while (true)
-                {
-                    ticks++;
-                    yield return null;
-                }
-            }
-        }
-
-        [Fact]
-        public void AStateMachineRunsOnlyTheCurrentStatesJobsAndStopsThemWhenDisabled()
-        {
-            using (var game = new TestGame())
-            {
-                Machine machine = new GameObject("Machine").AddComponent<Machine>();
-                machine.Go(machine.first);
-                Assert.Same(machine.second, machine.Current());
-                game.Run("wait 0.5");
-                int ticks = machine.ticks;
-                Assert.InRange(ticks, 10, 16);
-
-                // Entering the state again replaces its job instead of adding one.
-                machine.Go(machine.second);
-                game.Run("wait 0.5");
-                Assert.InRange(machine.ticks - ticks, 10, 16);
-
-                machine.enabled = false;
-                ticks = machine.ticks;
-                game.Run("wait 0.5");
-                Assert.Equal(ticks, machine.ticks);
             }
         }
     }

@@ -24,6 +24,10 @@ namespace Game.Tests
         {
             DataPath = dataPath ?? NewDataPath();
             Directory.CreateDirectory(DataPath);
+            // The game seeds Random from the clock at its first name: drawn here, before the boot resets Random, and with the
+            // names all free again, each test repeats exactly.
+            NameGenerator.RandomName(out _, out _);
+            NameGenerator.Reset();
             Host.Game.Boot(DataPath);
             Commands = new Commands(Output);
         }
@@ -41,6 +45,26 @@ namespace Game.Tests
                 UnityEngine.PlayerPrefs.SetInt(key, value);
             }
             return path;
+        }
+
+        // A returning player with these saved ints at the start menu, online in the lobby.
+        public static TestGame AtStart(params (string key, int value)[] prefs)
+        {
+            var game = new TestGame(ReturningPlayer(prefs));
+            game.Run("wait 4");
+            Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
+            Assert.True(PhotonNetwork.insideLobby);
+            return game;
+        }
+
+        // A returning player's solo match at that difficulty (all of them unlocked), run until everyone has spawned and
+        // the loot is out.
+        public static TestGame InMatch(Difficulty difficulty = Difficulty.MEDIUM)
+        {
+            var game = new TestGame(ReturningPlayer(("trophyUnlocked", 4), ("didTutorial", 1)));
+            game.Run("wait 2", "press SP_LEVEL_SELECT", "press PlaySolo", "press " + difficulty, "wait 11");
+            Assert.True(NetworkedPlayer.myPlayer.IsAlive());
+            return game;
         }
 
         static string NewDataPath()

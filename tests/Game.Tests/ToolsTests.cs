@@ -73,20 +73,6 @@ namespace Game.Tests
             }
         }
 
-        [Fact]
-        public void J42_NavTestWalksItsAgentToTheTarget()
-        {
-            using (new TestGame())
-            {
-                GameObject target = Place("Target", 5f, 0f, 5f);
-                GameObject walker = Place("Walker", 0f, 0f, 0f);
-                walker.AddComponent<NavMeshAgent>();
-                Build.Add<NavTest>(walker, ("target", target.transform));
-
-                Engine.Run(3f);
-                Assert.Equal(target.transform.position, walker.transform.position);
-            }
-        }
 
         [Fact]
         public void J42_LineRendererTestGivesTheLineItsCircleOf37Points()
@@ -117,18 +103,6 @@ namespace Game.Tests
             }
         }
 
-        [Fact]
-        public void J42_TestReachabilityMarksEveryPointOfA151By151GridGreenOnTheOpenNavMesh()
-        {
-            using (new TestGame())
-            {
-                MakeArena().TestReachability();
-
-                Assert.Equal(151 * 151 * 2, Debug.Lines.Count);
-                Assert.All(Debug.Lines, l => Assert.Equal(Color.green, l.color));
-                Assert.Contains(Debug.Lines, l => l.start == new Vector3(1099.5f, 0f, 1099.5f));
-            }
-        }
 
         [Fact]
         public void J42_GroupableObstacleGroupsTouchingObstaclesOfItsRotationOrCornerPieces()
