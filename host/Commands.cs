@@ -127,21 +127,13 @@ namespace Host
         private void Press(string name)
         {
             Selectable control = OnScreen<Selectable>(name);
-            try
+            if (control is Button button)
             {
-                if (control is Button button)
-                {
-                    button.onClick.Invoke();
-                }
-                else if (control is Toggle toggle)
-                {
-                    toggle.isOn = !toggle.isOn;
-                }
+                Send(button.onClick.Invoke);
             }
-            catch (TargetInvocationException e)
+            else if (control is Toggle toggle)
             {
-                // As in Unity, an exception in a control's handler is logged and the game goes on.
-                Debug.LogException(e.InnerException);
+                Send(() => toggle.isOn = !toggle.isOn);
             }
         }
 
@@ -153,7 +145,21 @@ namespace Host
             if (field != null)
             {
                 field.text = parts.Length > 1 ? parts[1] : "";
-                field.onEndEdit.Invoke(field.text);
+                Send(() => field.onEndEdit.Invoke(field.text));
+            }
+        }
+
+        // As in Unity's event system, an exception in a control's handler is logged and the game goes on (a handler
+        // that the scene saved by name is called through reflection, which wraps its exception).
+        private static void Send(Action handler)
+        {
+            try
+            {
+                handler();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e is TargetInvocationException ? e.InnerException : e);
             }
         }
 

@@ -32,8 +32,9 @@ namespace Host
             List<(Component thing, string text)> things = new List<(Component, string)>();
             foreach (NetworkedPlayer player in Object.FindObjectsOfType<NetworkedPlayer>().Where(p => p != me))
             {
+                Weapon.WeaponDescriptor held = Held(player);
                 things.Add((player, (player is AIPlayer ? "bot " : "player ") + player.name + ", health " + Number(player.health) + (player.IsAlive() ? "" : ", dead")
-                    + (Held(player) != null ? ", in hand " + Gun(Held(player)) : "") + (player.IsOnDino() ? ", riding " + player.currentDino.dinoType : "")));
+                    + (held != null ? ", in hand " + Gun(held) : "") + (player.IsOnDino() ? ", riding " + player.currentDino.dinoType : "")));
             }
             foreach (WorldPickup pickup in Object.FindObjectsOfType<WorldPickup>().Where(p => !p.IsHidden()))
             {

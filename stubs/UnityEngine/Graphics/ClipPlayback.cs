@@ -24,9 +24,11 @@ namespace UnityEngine
             float from = time;
             time += dt;
             bool ended = time >= clip.length;
+            // A key or event is passed when it lies in [from, time), or at the very end once the clip ends.
+            bool Passed(float t) => t >= from && (t < time || (ended && t <= clip.length));
             foreach (var e in clip.events.ToArray())
             {
-                if (e.time >= from && (e.time < time || (ended && e.time <= clip.length)))
+                if (Passed(e.time))
                 {
                     owner.gameObject.SendMessage(e.method, e.argument, SendMessageOptions.DontRequireReceiver);
                     if (replaced)
@@ -37,7 +39,7 @@ namespace UnityEngine
             }
             foreach (var k in clip.activeKeys)
             {
-                if (k.time >= from && (k.time < time || (ended && k.time <= clip.length)))
+                if (Passed(k.time))
                 {
                     foreach (Transform child in owner.transform)
                     {
