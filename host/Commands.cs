@@ -10,7 +10,7 @@ using VoxelBusters.NativePlugins;
 
 namespace Host
 {
-    // The player's typed input (wait, press, type, answer, touch, drag, release, back, pause, resume, link, screen) and
+    // The player's typed input (wait, press, type, slide, answer, touch, drag, release, back, pause, resume, link, screen) and
     // the other players on the game-server stand-in (room, friend).
     public class Commands
     {
@@ -43,6 +43,10 @@ namespace Host
                     break;
                 case "type":
                     Type(rest);
+                    Engine.Step();
+                    break;
+                case "slide":
+                    Slide(rest);
                     Engine.Step();
                     break;
                 case "answer":
@@ -149,6 +153,17 @@ namespace Host
             }
         }
 
+        // "slide NAME VALUE" moves the slider NAME on screen to VALUE (kept within its range), running what the scene wired to it.
+        private void Slide(string line)
+        {
+            string[] parts = line.Split(' ');
+            Slider slider = OnScreen<Slider>(parts[0]);
+            if (slider != null)
+            {
+                Send(() => slider.value = float.Parse(parts[1], CultureInfo.InvariantCulture));
+            }
+        }
+
         // As in Unity's event system, an exception in a control's handler is logged and the game goes on (a handler
         // that the scene saved by name is called through reflection, which wraps its exception).
         private static void Send(Action handler)
@@ -184,7 +199,7 @@ namespace Host
         {
             MenusManager menus = MenusManager.Instance();
             output.WriteLine("menu: " + (menus != null ? menus.GetCurMenuType().ToString() : "none"));
-            output.WriteLine("controls: " + string.Join(", ", Taps.OnScreen<Selectable>().Where(c => c is Button || c is Toggle || c is InputField).GroupBy(c => c.name)
+            output.WriteLine("controls: " + string.Join(", ", Taps.OnScreen<Selectable>().Where(c => c is Button || c is Toggle || c is InputField || c is Slider).GroupBy(c => c.name)
                 .Select(g => g.Count() > 1 ? g.Key + "#1.." + g.Count() : g.Key)));
             foreach (UnityEngine.UI.Text text in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>())
             {

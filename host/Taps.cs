@@ -2,11 +2,13 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using VoxelBusters.NativePlugins;
 
 namespace Host
 {
     // What a finger reaches, as Unity's event system and the scene's drawing order decide it: a control (a button, a
-    // toggle, an input field) on an active object, enabled and interactable, that no active cover is drawn over.
+    // toggle, an input field) on an active object, enabled and interactable, that no active cover is drawn over, while no
+    // native dialog is open (a native dialog is modal).
     public static class Taps
     {
         // The scene's layers in drawing order, the lowest first: a window or prompt takes every tap outside it (blocks),
@@ -42,7 +44,7 @@ namespace Host
 
         private static bool Reachable(Selectable control)
         {
-            if (!control.isActiveAndEnabled || !control.interactable
+            if (NPBinding.UI.OpenDialog != null || !control.isActiveAndEnabled || !control.interactable
                 || locks.Any(l => l.cover != null && l.cover.activeInHierarchy && l.control == control.gameObject))
             {
                 return false;

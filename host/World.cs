@@ -7,7 +7,8 @@ using UnityEngine;
 
 namespace Host
 {
-    // What a match shows around the local player (part of `screen`): the player, the zone, then each live bot, pickup
+    // What a match shows around the local player (part of `screen`): the player, where the view is centred (the camera
+    // rig trails the player by the motion smoothing), the zone, then each live bot, pickup
     // and dinosaur on an active object, nearest first. Positions are (x, z) on the map; "from you" is the offset from the
     // player (x to the right of the screen, z up it). Health is on the players' 0..1 scale.
     public static class World
@@ -24,6 +25,10 @@ namespace Host
             output.WriteLine("you: " + me.name + " at " + Xz(at) + ", health " + Number(me.health) + (me.IsAlive() ? "" : ", dead")
                 + (weapon != null ? ", in hand " + Gun(weapon) + ", ammo " + typeof(NetworkedPlayer).GetMethod("Ammo", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(me, new object[] { weapon.type }) : "")
                 + (me.IsOnDino() ? ", riding " + me.currentDino.dinoType + " (health " + Number(me.currentDino.currentHealth) + ")" : ", on foot"));
+            if (FollowPlayer.Instance() != null)
+            {
+                output.WriteLine("view: centred on " + Where(FollowPlayer.Instance().transform.position, at));
+            }
             if (PlayAreaWall.playZoneActive)
             {
                 output.WriteLine("zone: centre " + Where(PlayAreaWall.playZoneCenter, at) + ", radius " + Number(PlayAreaWall.playZoneRadius)

@@ -19,6 +19,7 @@ public class SettingsMenu : MonoBehaviour {
         // Missing preferences default to on, so toggles only slide off for an explicit zero.
         if (PlayerPrefs.GetInt("sound", 1) == 0) {
             soundToggleAnim.Play("toggleSlideOff");
+            AudioListener.volume = 0f;
         }
         if (PlayerPrefs.GetInt("enabledHaptics", 1) == 0) {
             hapticsToggleAnim.Play("toggleSlideOff");
@@ -29,6 +30,36 @@ public class SettingsMenu : MonoBehaviour {
         if (!GameController.gameInvites) {
             inviteToggleAnim.Play("toggleSlideOff");
         }
+    }
+
+    /// <summary>
+    /// A tap on a toggle flips its setting, slides the toggle and saves it; sound off mutes the game.
+    /// </summary>
+    public void ToggleSound () {
+        bool on = PlayerPrefs.GetInt("sound", 1) == 0;
+        PlayerPrefs.SetInt("sound", on ? 1 : 0);
+        AudioListener.volume = on ? 1f : 0f;
+        SlideToggle(soundToggleAnim, on);
+    }
+
+    public void ToggleHaptics () {
+        GameController.enabledHaptics = !GameController.enabledHaptics;
+        SlideToggle(hapticsToggleAnim, GameController.enabledHaptics);
+    }
+
+    public void ToggleAimAssist () {
+        GameController.aimAssist = !GameController.aimAssist;
+        SlideToggle(aimAssistToggleAnim, GameController.aimAssist);
+    }
+
+    public void ToggleInvites () {
+        GameController.gameInvites = !GameController.gameInvites;
+        SlideToggle(inviteToggleAnim, GameController.gameInvites);
+    }
+
+    void SlideToggle (Animation toggleAnim, bool on) {
+        toggleAnim.Play(on ? "toggleSlideOn" : "toggleSlideOff");
+        GameController.Save();
     }
 
     public void Toggle () {

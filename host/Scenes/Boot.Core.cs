@@ -218,8 +218,10 @@ namespace Host.Scenes
             GameObject support = Make.Object("Support", frame);
             support.AddComponent<Button>().onClick.AddListener(Make.Add<Emailer>(support, ("subject", "Support"), ("body", "")).SendEmail);
             Settings = Make.Add<SettingsMenu>(settings, ("settingsBG", bg), ("info", info), ("help", help), ("mainFrame", frame),
-                ("soundToggleAnim", Toggle(frame, "Sound")), ("hapticsToggleAnim", Toggle(frame, "Haptics")),
-                ("aimAssistToggleAnim", Toggle(frame, "AimAssist")), ("inviteToggleAnim", Toggle(frame, "Invites")),
+                ("soundToggleAnim", Toggle(frame, "Sound", () => Settings.ToggleSound())),
+                ("hapticsToggleAnim", Toggle(frame, "Haptics", () => Settings.ToggleHaptics())),
+                ("aimAssistToggleAnim", Toggle(frame, "AimAssist", () => Settings.ToggleAimAssist())),
+                ("inviteToggleAnim", Toggle(frame, "Invites", () => Settings.ToggleInvites())),
                 ("noAdButton", Tap(frame, "NoAdsButton", () => Purchaser.Instance().BuyNoAds())));
             Tap(frame, "Privacy", Settings.ShowPrivacyPolicy);
             Tap(frame, "Terms", Settings.ShowTOS);
@@ -228,12 +230,18 @@ namespace Host.Scenes
             Tap(Menus[MenuType.START], "SettingsButton", Settings.Toggle).GetComponent<Button>().onClick.AddListener(Settings.CheckNoAds);
         }
 
-        static Animation Toggle(GameObject parent, string name)
+        // A slide toggle that a tap flips; it starts on, and its slides show "on" or "off".
+        static Animation Toggle(GameObject parent, string name, UnityEngine.Events.UnityAction flip)
         {
-            Animation anim = Make.Object(name + "Toggle", parent).AddComponent<Animation>();
+            GameObject toggle = Tap(parent, name + "Toggle", flip);
+            Make.Label(toggle, "On").text = "on";
+            Text off = Make.Label(toggle, "Off");
+            off.text = "off";
+            off.gameObject.SetActive(false);
+            Animation anim = toggle.AddComponent<Animation>();
             anim.playAutomatically = false;
-            anim.AddClip(new AnimationClipData("toggleSlideOff", 0.2f));
-            anim.AddClip(new AnimationClipData("toggleSlideOn", 0.2f));
+            anim.AddClip(new AnimationClipData("toggleSlideOff", 0.2f).Active(0.2f, "On", false).Active(0.2f, "Off", true));
+            anim.AddClip(new AnimationClipData("toggleSlideOn", 0.2f).Active(0.2f, "Off", false).Active(0.2f, "On", true));
             return anim;
         }
 

@@ -60,8 +60,16 @@ namespace Host.Scenes
             Tap(character, "StoreButton", purchaser.ShowCanvas);
 
             GameObject insta = B.Object("InstagramPrize", UI, false);
-            B.Add<SocialPrize>(B.Object("SocialPrize", Persistent), ("characterWheel", characterWheel), ("instaWindow", insta),
+            SocialPrize social = B.Add<SocialPrize>(B.Object("SocialPrize", Persistent), ("characterWheel", characterWheel), ("instaWindow", insta),
                 ("urlDiscord", "https://discord.example/sample_studio"), ("urlReddit", "https://reddit.example/r/sample_studio"));
+            // The settings screen's links to the studio's pages.
+            GameObject settingsFrame = B.Get<GameObject>(Settings, "mainFrame");
+            Tap(settingsFrame, "Twitter", social.OpenTwitter);
+            Tap(settingsFrame, "Facebook", social.OpenFacebook);
+            Tap(settingsFrame, "Youtube", social.OpenYoutube);
+            Tap(settingsFrame, "Discord", social.OpenDiscord);
+            Tap(settingsFrame, "Reddit", social.OpenReddit);
+            Tap(settingsFrame, "Instagram", social.OpenInstagram);
             Tap(insta, "Follow", () => SocialPrize.Instance().OpenInstagramForPrize());
             Tap(insta, "Close", () => insta.SetActive(false));
             Tap(character, "InstagramPrizeButton", () => insta.SetActive(true));
@@ -173,20 +181,21 @@ namespace Host.Scenes
             Tap(bonus, "NoThanks", perk.StartGame);
             Taps.Layer(bonus, (int)Layer.Perk);
 
-            // The pickers (each opened in place of the currency counters) and the soldier on the stand.
+            // The pickers and the soldier on the stand. The character picker opens in place of the currency counters, which
+            // its entries show again; the head and clothing pickers leave them up.
             BuildPicker<CharacterPanel, CharacterPanelEntry>(character, canvas, "Characters", (entry, panel, proto) =>
             {
                 UnityEventTools.AddPersistentListener(proto.AddComponent<Button>().onClick, entry.OnButtonPressed);
                 B.Set(entry, "bodyModelParent", B.Object("Model", proto).transform);
                 B.Set(entry, "characterPanel", panel);
             });
-            BuildPicker<HeadPanel, HeadPanelEntry>(character, canvas, "Heads", (entry, panel, proto) =>
+            BuildPicker<HeadPanel, HeadPanelEntry>(character, null, "Heads", (entry, panel, proto) =>
             {
                 UnityEventTools.AddPersistentListener(proto.AddComponent<Button>().onClick, entry.OnButtonPressed);
                 B.Set(entry, "headModelParent", B.Object("Model", proto).transform);
                 B.Set(entry, "headPanel", panel);
             });
-            BuildPicker<ClothingPanel, ClothingPanelEntry>(character, canvas, "Clothing", (entry, panel, proto) =>
+            BuildPicker<ClothingPanel, ClothingPanelEntry>(character, null, "Clothing", (entry, panel, proto) =>
             {
                 UnityEventTools.AddPersistentListener(proto.AddComponent<Button>().onClick, entry.OnButtonPressed);
                 B.Set(panel, "clothingType", Clothing.Type.HEAD_ARMOR);
@@ -237,7 +246,7 @@ namespace Host.Scenes
         }
 
         // A scrolling picker panel on the character menu with its (inactive) entry prototype; the menu's button named
-        // after it opens it, hiding the currency counters, and its dismiss button closes it.
+        // after it opens it, hiding the currency counters if given, and its dismiss button closes it.
         static void BuildPicker<TPanel, TEntry>(GameObject menu, GameObject currencyCanvas, string name, Action<TEntry, TPanel, GameObject> wire)
             where TPanel : MonoBehaviour where TEntry : MonoBehaviour
         {
@@ -251,13 +260,13 @@ namespace Host.Scenes
             wire(entry, panel, proto);
             B.Set(panel, "entryParent", view.transform);
             B.Set(panel, "entryProto", entry);
-            B.Set(panel, "dismissButton", Tap(go, "Dismiss", () => { go.SetActive(false); currencyCanvas.SetActive(true); }).GetComponent<Button>());
+            B.Set(panel, "dismissButton", Tap(go, "Dismiss", () => { go.SetActive(false); currencyCanvas?.SetActive(true); }).GetComponent<Button>());
             B.Set(panel, "scrollRect", go.AddComponent<ScrollRect>());
             B.Set(panel, "loadingBar", B.Object("LoadingBar", go).AddComponent<Image>());
             B.Set(panel, "loadingCover", B.Object("LoadingCover", go, false));
             Taps.Layer(go, (int)Layer.Panel);
             Taps.Layer(B.Get<GameObject>(panel, "loadingCover"), (int)Layer.LoadingCover);
-            Tap(menu, name + "Button", () => { go.SetActive(true); currencyCanvas.SetActive(false); });
+            Tap(menu, name + "Button", () => { go.SetActive(true); currencyCanvas?.SetActive(false); });
         }
 
         // A lock overlay over a button.

@@ -54,7 +54,9 @@ namespace Host.Scenes
             Tap(tutorial, "PlayTutorial", () => tutBut.OnPressed(true));
             Tap(tutorial, "SkipTutorial", () => tutBut.OnPressed(false));
 
-            // The matchmaking panel's game modes.
+            // The start menu's button that opens the matchmaking panel, and the panel's game modes and close button.
+            Tap(Menus[MenuType.START], "MatchmakingButton", () => MenusManager.Instance().OpenMatchmakingMenu());
+            Tap(MatchmakingPanel, "Close", () => MatchmakingPanel.SetActive(false));
             GameObject solos = Host.Build.Object("SolosButton", MatchmakingPanel);
             solos.AddComponent<Button>().onClick.AddListener(() => GameModeSelect.Instance().SelectGameMode((int)GameType.SOLO));
             solos.AddComponent<SolosButton>();

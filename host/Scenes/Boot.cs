@@ -34,7 +34,8 @@ namespace Host.Scenes
         public static ArSupportWrapper ArSupport;
 
         // The drawing order of the boot scene's windows and overlays, lowest first (Host.Taps).
-        public enum Layer { Results, Prompts, Panel, LoadingCover, Store, Difficulty, Perk, Settings, Reminders, RateUs, Intro, Window }
+        // The join prompts slide in over the menus and panels.
+        public enum Layer { Results, Panel, LoadingCover, Store, Difficulty, Perk, Settings, Prompts, Reminders, RateUs, Intro, Window }
 
         public static void Build()
         {

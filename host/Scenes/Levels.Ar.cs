@@ -9,7 +9,7 @@ namespace Host.Scenes
 {
     // The AR match scene "ar": the device camera, the play surface that the player places on a table (the arena's
     // virtual space is 100 x 100 as in DinoMap1, the placed board 0.6 m wide), the AR managers and UI, and the match
-    // (MatchManager stays off until placement; HUD, input and zone as in DinoMap1).
+    // (MatchManager stays off until placement, and the HUD's leave button with it; HUD, input and zone as in DinoMap1).
     // The ARKit world-map sharing (J38: NetworkedARManager, calibration guide, object placer, camera marker) is a
     // prototype scene of its own that no game code loads: in the match scene NetworkedARManager's lobby callback
     // would pull a player who leaves the AR room into its "theRoom".
@@ -74,10 +74,10 @@ namespace Host.Scenes
                 ("groundObj", ground), ("layouts", Build.Object("Layouts", surfaceObject).transform));
 
             GameObject inputManager = BuildInput(camera);
-            BuildHud(inputManager);
+            GameObject matchManager = Build.Object("MatchManager", (Transform)null, false);
+            BuildHud(inputManager, matchManager);
             BuildZone();
             GameObject canvas = MatchCanvas("GameplayCanvas", null);
-            GameObject matchManager = Build.Object("MatchManager", (Transform)null, false);
             MatchView(matchManager, MatchManagerViewId);
             Build.Add<MatchManager>(matchManager, ("inputManager", inputManager), ("gameplayCanvas", canvas),
                 ("playersText", Build.Label(canvas, "PlayersText")), ("numPlayersText", Build.Label(canvas, "NumPlayersText")),

@@ -115,8 +115,8 @@ namespace Host.Scenes
         }
 
         // The HUD (UIManager): countdown, players left, kill feed, messages, scoreboard, ping warning, level, edge markers,
-        // the leave button, the riding buttons.
-        private static void BuildHud(GameObject inputManager)
+        // the leave button (under leaveParent when given, shown with it) and its prompt, the riding buttons.
+        private static void BuildHud(GameObject inputManager, GameObject leaveParent = null)
         {
             GameObject hud = MatchCanvas("UIManager", null);
             MatchView(hud, UIManagerViewId);
@@ -150,7 +150,13 @@ namespace Host.Scenes
                 ("killsText", Build.Label(row, "Kills")), ("deathsText", Build.Label(row, "Deaths")), ("aiText", ai), ("pingText", Build.Label(row, "Ping")));
             GameObject scoresButton = Build.Object("ScoresButton", ui);
             Build.Add<Button>(scoresButton).onClick.AddListener(Build.Add<ScoresButton>(scoresButton, ("scoresList", scores), ("inputManager", inputManager)).OnPressed);
-            Build.Add<Button>(Build.Object("LeaveButton", ui)).onClick.AddListener(() => MatchManager.Instance().LeaveEarly());
+            // The leave button asks first: Yes leaves the match, No closes the prompt.
+            GameObject quit = Build.Object("QuitGamePrompt", ui, false);
+            Build.Add<QuitGamePrompt>(Build.Label(quit, "Message").gameObject);
+            Build.Add<Button>(Build.Object("Yes", quit)).onClick.AddListener(() => MatchManager.Instance().LeaveEarly());
+            Build.Add<Button>(Build.Object("No", quit)).onClick.AddListener(() => quit.SetActive(false));
+            Taps.Layer(quit, (int)Boot.Layer.Window);
+            Build.Add<Button>(Build.Object("LeaveButton", leaveParent ?? ui)).onClick.AddListener(() => quit.SetActive(true));
 
             GameObject markers = Build.Object("EdgeMarkers", ui);
             EdgeMarker[] edgeMarkers = new EdgeMarker[3];

@@ -36,7 +36,7 @@ namespace Game.Tests
         [Fact]
         public void J37_ArMatchWaitsForPlacementAndQuitsToStart()
         {
-            using (var game = new TestGame())
+            using (var game = TestGame.AtStart())
             {
                 // Quick play for AR finds the room an AR device opened.
                 game.Run("wait 1");
@@ -52,8 +52,9 @@ namespace Game.Tests
                 Assert.NotNull(ArClient.mine);
                 Assert.True(ArUIController.Instance.IsWaitingForPlacement());
 
-                // No surface is ever found here, so a tap places nothing and the match does not start.
-                game.Run("press PlaceButton", "wait 2");
+                // No surface is ever found here, so a tap places nothing and the match does not start; until it runs, the
+                // HUD offers no leave button.
+                Assert.Equal("nothing on screen is LeaveButton", game.Run("press PlaceButton", "wait 2", "press LeaveButton").Trim());
                 Assert.False(Find<ArPlaySurface>().finalized);
                 Assert.True(ArUIController.Instance.IsWaitingForPlacement());
                 Assert.False(MatchManager.InGame());

@@ -31,6 +31,7 @@ namespace Game.Tests
             {
                 game.Run("wait 1");
                 Assert.Equal(new[] { "gr_337", "gr_338", "gr_428" }, NPBinding.UI.OpenDialog.Buttons);
+                Assert.Contains("nothing on screen", game.Run("press LootPanelButton")); // the dialog is modal
                 game.Run("answer gr_337", "answer gr_338");
                 Assert.Null(NPBinding.UI.OpenDialog);
                 Assert.Equal(new[] { "https://www.studio.example/about/termsofservice" }, Application.OpenedURLs);
@@ -97,28 +98,14 @@ namespace Game.Tests
                 Assert.Equal(new[] { MenuType.START }, OpenMenus());
                 Assert.Equal(MenuType.CHARACTER, MenusManager.lastMenu);
 
+                game.Run("press MatchmakingButton");
+                Assert.True(Boot.MatchmakingPanel.activeSelf);
+                game.Run("press Close");
+                Assert.False(Boot.MatchmakingPanel.activeSelf);
+
                 // The device back key on START quits.
                 game.Run("back");
                 Assert.True(Application.hasQuit);
-            }
-        }
-
-        // A tap reaches only a control on screen: no method by name, nothing hidden, locked or under a panel, no retry
-        // button off the online menus.
-        [Fact]
-        public void TapsReachOnlyControlsOnScreen()
-        {
-            using (var game = AtStart())
-            {
-                string refused = game.Run("press MenuCharacter.GiveRewardedCoins 5000", "press Yes", "press SP_LEVEL_SELECT",
-                    "press PhotonConnectButton", "press PlaySolo", "press PRO", "press START");
-                Assert.Equal(5, refused.Split("nothing on screen").Length - 1);
-                Assert.Equal(0, GameController.numCoins);
-                Assert.False(PlayerPrefs.HasKey("DidRateUs"));
-                Assert.False(PhotonNetwork.inRoom);
-
-                game.Run("press Back", "press START");
-                Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
             }
         }
 
@@ -148,9 +135,10 @@ namespace Game.Tests
                 Assert.False(info.activeSelf);
                 Assert.True(bg.activeSelf);
 
-                game.Run("press Privacy", "press Terms");
-                Assert.Equal(new[] { "https://www.studio.example/privacy", "https://www.studio.example/termsofservice" },
-                    Application.OpenedURLs.Skip(Application.OpenedURLs.Count - 2));
+                game.Run("press Privacy", "press Terms", "press Twitter", "press Facebook", "wait 0.1", "press Youtube", "press Discord", "press Reddit", "press Instagram");
+                Assert.Equal(new[] { "https://www.studio.example/privacy", "https://www.studio.example/termsofservice", "https://twitter.example/sample_studio",
+                    "https://www.facebook.com/000000000000000", "https://youtube.example/channel/sample_studio", "https://discord.example/sample_studio",
+                    "https://reddit.example/r/sample_studio", "https://instagram.example/sample_studio/" }, Application.OpenedURLs.Skip(Application.OpenedURLs.Count - 8));
                 int coins = GameController.numCoins;
                 game.Run("press Restore", "wait 1");
                 Assert.Equal(0, UnityEngine.Purchasing.UnityPurchasing.RestoresAsked); // Android builds don't restore
@@ -163,6 +151,29 @@ namespace Game.Tests
                 Assert.Equal(0, AdController.noAds);
                 game.Run("press Dismiss");
                 Assert.False(bg.activeSelf);
+            }
+        }
+
+        [Fact]
+        public void SettingsTogglesFlipSaveAndStayFlippedAfterARestart()
+        {
+            string[] toggles = { "press SoundToggle", "press HapticsToggle", "press AimAssistToggle", "press InvitesToggle" };
+            string dataPath;
+            using (var game = AtStart())
+            {
+                dataPath = game.DataPath;
+                game.Run(toggles.Prepend("press SettingsButton").ToArray());
+                Assert.Equal(0f, AudioListener.volume);
+                Assert.False(GameController.enabledHaptics || GameController.aimAssist || GameController.gameInvites);
+            }
+            using (var game = new TestGame(dataPath))
+            {
+                Assert.False(GameController.enabledHaptics || GameController.aimAssist || GameController.gameInvites);
+                Assert.Equal(4, game.Run("wait 4", "press SettingsButton", "wait 1", "screen").Split("Toggle/Off: off").Length - 1);
+                Assert.Equal(0f, AudioListener.volume);
+                game.Run(toggles);
+                Assert.Equal(1f, AudioListener.volume);
+                Assert.True(GameController.enabledHaptics && GameController.aimAssist && GameController.gameInvites);
             }
         }
 

@@ -249,7 +249,9 @@ namespace Game.Tests
         {
             using (var game = TestGame.AtStart())
             {
-                game.Run("press CHARACTER", "wait 2", "press StoreButton", "press GemsPack", "press BeastPack", "press DiamondMembership",
+                game.Run("press CHARACTER", "wait 2", "press StoreButton");
+                Assert.Equal(Purchaser.Instance().GetProductPrice(Purchaser.kProductID_beastpack), Text("BeastPackPrice"));
+                game.Run("press GemsPack", "press BeastPack", "press DiamondMembership",
                     "press SurvivorPack", "wait 1");
                 Assert.Equal(new[] { Purchaser.kProductIDGemsPack, Purchaser.kProductID_beastpack, Purchaser.kProductID_diamond_membership,
                     Purchaser.kProductID_survivorpack }, Analytics.events.Where(e => e.name == "AttemptedIAPPurchase").Select(e => e.data["IAP_ID"]));
@@ -300,6 +302,7 @@ namespace Game.Tests
                 EntryOf<HeadPanelEntry>("rookie_head").OnButtonPressed();
                 game.Run("wait 1");
                 Assert.Equal("rookie_head", SoldierStand.Instance().GetComponentInChildren<Head>().Id());
+                Assert.True(CurrencyUI.Instance().transform.GetChild(0).gameObject.activeSelf); // the coin and gem counters
             }
         }
 

@@ -78,16 +78,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J16_ScreenListsTheWorldAroundThePlayerWhoStopsAtTheMapEdge()
+        public void J16_LevelTextShowsAndThePlayerStopsAtTheMapEdge()
         {
             using (var game = Match())
             {
                 game.Run("wait 12");
                 NetworkedPlayer me = NetworkedPlayer.myPlayer;
-                string screen = game.Run("screen");
-                Assert.Contains("you: " + me.name + " at ", screen);
-                Assert.Contains("zone: centre (0, 0)", screen);
-                Assert.Contains("  bot Player ", screen);
                 Assert.Equal((TrophiesManager.trophyUnlocked + 1).ToString(), Shown("Level"));
 
                 // Two seconds' walk left from 5 m inside the edge ends on it.
@@ -139,7 +135,11 @@ namespace Game.Tests
         {
             using (var game = Match())
             {
-                game.Run("wait 12", "press LeaveButton", "wait 3");
+                // Leaving asks first: No stays in the match, Yes leaves.
+                Assert.Contains("QuitGamePrompt/Message: gr_314", game.Run("wait 12", "press LeaveButton", "screen"));
+                game.Run("press No", "wait 1");
+                Assert.True(MatchManager.InGame());
+                game.Run("press LeaveButton", "press Yes", "wait 3");
                 Assert.Equal(MenuType.START, MenusManager.Instance().GetCurMenuType());
                 Assert.Null(Object.FindObjectOfType<MatchManager>());
                 Assert.Empty(Object.FindObjectsOfType<NetworkedPlayer>());

@@ -103,7 +103,7 @@ namespace Game.Tests
             {
                 try
                 {
-                    game.Run("link app://invite?friendId=F1&name=Bob", "wait 2", "press " + (type == GameType.DUO ? "DuosButton" : "SquadsButton"), "wait 0.1");
+                    game.Run("press MatchmakingButton", "press " + (type == GameType.DUO ? "DuosButton" : "SquadsButton"), "wait 0.1");
                     AssertMatchRoom((int)type);
                     game.Run("wait 33");
                     NetworkedPlayer me = NetworkedPlayer.myPlayer;
@@ -235,10 +235,12 @@ namespace Game.Tests
             using (TestGame game = TestGame.AtStart())
             {
                 dataPath = game.DataPath;
-                GameController.pendingDeepLink = "dinos://invite?friendId=F1&name=Rex%20T";
-                game.Run("resume", "wait 1.5");
+                game.Run("link dinos://invite?friendId=F1&name=Rex%20T", "wait 1.5");
                 Assert.True(NetworkManagerTorrinex.Instance().IsFriend("F1"));
                 Assert.True(Boot.MatchmakingPanel.activeSelf);
+                // The friend's join prompt is drawn over the panel.
+                game.Run("room RexRoom 12 3 map=0 gameType=0 creator=Rex", "friend F1 RexRoom", "wait 2", "press StartPrompt/JoinButton", "wait 0.1");
+                Assert.Equal("RexRoom", PhotonNetwork.room.Name);
             }
             using (new TestGame(dataPath))
             {

@@ -98,23 +98,14 @@ namespace Game.Tests
         [Fact]
         public void J32_MotionSmoothingIsTheSecondsTheCameraRigTrailsThePlayer()
         {
-            using (var game = TestGame.InMatch())
+            using (var game = TestGame.InMatch(Difficulty.MEDIUM, "press SettingsButton", "slide MotionSmoothing 1", "press Dismiss"))
             {
                 NetworkedPlayer me = NetworkedPlayer.myPlayer;
                 Transform rig = FollowPlayer.Instance().transform;
-                Assert.Equal(me.transform.position, rig.position);
-                UnityEngine.UI.Slider slider = Host.Scenes.Boot.Settings.GetComponentInChildren<UnityEngine.UI.Slider>(true);
-                try
-                {
-                    slider.value = 1f;
-                    Place(me, me.transform.position + new Vector3(10f, 0f, 0f));
-                    game.Run("wait 1");
-                    Assert.InRange(Vector3.Distance(me.transform.position, rig.position), 3f, 4.5f);
-                }
-                finally
-                {
-                    slider.value = 0f;
-                }
+                game.Run("wait 5");
+                Place(me, me.transform.position + new Vector3(10f, 0f, 0f));
+                game.Run("wait 1");
+                Assert.InRange(Vector3.Distance(me.transform.position, rig.position), 3f, 4.5f);
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Host;
 using Xunit;
 
@@ -59,10 +60,11 @@ namespace Game.Tests
 
         // A returning player's solo match at that difficulty (all of them unlocked), run until everyone has spawned and
         // the loot is out.
-        public static TestGame InMatch(Difficulty difficulty = Difficulty.MEDIUM)
+        public static TestGame InMatch(Difficulty difficulty = Difficulty.MEDIUM, params string[] onStart)
         {
             var game = new TestGame(ReturningPlayer(("trophyUnlocked", 4), ("didTutorial", 1)));
-            game.Run("wait 2", "press SP_LEVEL_SELECT", "press PlaySolo", "press " + difficulty, "wait 11");
+            game.Run(onStart.Prepend("wait 2").ToArray());
+            game.Run("press SP_LEVEL_SELECT", "press PlaySolo", "press " + difficulty, "wait 11");
             Assert.True(NetworkedPlayer.myPlayer.IsAlive());
             return game;
         }
