@@ -24,10 +24,11 @@ namespace Game.Tests
         {
             DataPath = dataPath ?? NewDataPath();
             Directory.CreateDirectory(DataPath);
-            // The game seeds Random from the clock at its first name: drawn here, before the boot resets Random, and with the
-            // names all free again, each test repeats exactly.
+            // Random starts from the clock, and the game seeds it again from the clock at its first name: that name is drawn
+            // here, then with the names all free again and Random seeded, each test repeats exactly.
             NameGenerator.RandomName(out _, out _);
             NameGenerator.Reset();
+            UnityEngine.Random.InitState(0);
             Host.Game.Boot(DataPath);
             Commands = new Commands(Output);
         }

@@ -1,4 +1,4 @@
-// Stand-in for the UnbiasedTime plugin: the machine's UTC clock.
+// Stand-in for the UnbiasedTime plugin: the machine's local clock, as the plugin's Now() returns.
 using System;
 
 public class UnbiasedTime
@@ -20,6 +20,6 @@ public class UnbiasedTime
 
     public DateTime Now()
     {
-        return DateTime.UtcNow + TestOffset;
+        return DateTime.Now + TestOffset;
     }
 }

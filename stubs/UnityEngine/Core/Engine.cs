@@ -126,6 +126,7 @@ namespace UnityEngine
             Application.OpenedURLs.Clear();
             Application.hasQuit = false;
             Debug.Lines.Clear();
+            Input.s_Key = null;
             Screen.ResetDefaults();
             Application.platform = RuntimePlatform.Android;
             Application.systemLanguage = Application.MachineLanguage();

@@ -1,5 +1,5 @@
 // Stand-in for Unity: UnityEngine.Input, its keys only (the device back key is KeyCode.Escape on Android); the host
-// presses a key, which is down for the next frame.
+// presses a key, which is down for the next frame; Engine.Reset lets it go.
 namespace UnityEngine
 {
     public enum KeyCode
@@ -9,7 +9,7 @@ namespace UnityEngine
 
     public static class Input
     {
-        private static KeyCode? s_Key;
+        internal static KeyCode? s_Key;
         private static int s_KeyFrame;
 
         // Extra for the host: the key goes down in the next frame.

@@ -1,21 +1,14 @@
-// Stand-in for Unity: UnityEngine.Random (seedable xorshift128, so runs repeat exactly).
+// Stand-in for Unity: UnityEngine.Random (xorshift128), seeded from the clock once at start as Unity's is (Engine.Reset
+// leaves it); InitState makes a run repeat exactly.
 namespace UnityEngine
 {
     public static class Random
     {
-        private const int DefaultSeed = 0;
         private static uint s0, s1, s2, s3;
 
         static Random()
         {
-            InitState(DefaultSeed);
-            Engine.OnReset += ResetState;
-        }
-
-        // Back to the start-up sequence (for Engine.Reset).
-        internal static void ResetState()
-        {
-            InitState(DefaultSeed);
+            InitState((int)System.DateTime.Now.Ticks);
         }
 
         public static void InitState(int seed)
