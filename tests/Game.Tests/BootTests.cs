@@ -103,9 +103,14 @@ namespace Game.Tests
                 game.Run("press Close");
                 Assert.False(Boot.MatchmakingPanel.activeSelf);
 
-                // The device back key on START quits.
+                // The device back key on START quits, and is gone in the next boot of the same process.
                 game.Run("back");
                 Assert.True(Application.hasQuit);
+            }
+            using (var game = TestGame.AtStart())
+            {
+                game.Run("wait 10");
+                Assert.False(Application.hasQuit);
             }
         }
 

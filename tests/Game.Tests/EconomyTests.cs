@@ -106,6 +106,27 @@ namespace Game.Tests
             }
         }
 
+        // The saved mission ends are local times: a first start's timers read 6, 12 and 18 hours in a zone off UTC too.
+        [Fact]
+        public void MissionTimersReadRightOffUtc()
+        {
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                using (var game = TestGame.AtStart())
+                {
+                    Assert.Contains("MissionSlot0/Timer: 5:59:5", game.Run("press MissionsButton", "screen"));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
         [Fact]
         public void J21_MissionsAreSavedProgressClaimOncePayAndAreReplacedWhenTimeIsUp()
         {

@@ -184,43 +184,6 @@ namespace Game.Tests
             }
         }
 
-        // The saved mission ends are local times: a first start's timers read 6, 12 and 18 hours in a zone off UTC too.
-        [Fact]
-        public void MissionTimersReadRightOffUtc()
-        {
-            string zone = Environment.GetEnvironmentVariable("TZ");
-            Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
-            TimeZoneInfo.ClearCachedData();
-            try
-            {
-                using (var game = TestGame.AtStart())
-                {
-                    Assert.Contains("MissionSlot0/Timer: 5:59:5", game.Run("press MissionsButton", "screen"));
-                }
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("TZ", zone);
-                TimeZoneInfo.ClearCachedData();
-            }
-        }
-
-        // A back key pressed in one boot is gone in the next boot of the same process.
-        [Fact]
-        public void TheBackKeyOfOneBootDoesNotQuitTheNext()
-        {
-            using (var game = TestGame.AtStart())
-            {
-                game.Run("back");
-                Assert.True(Application.hasQuit);
-            }
-            using (var game = TestGame.AtStart())
-            {
-                game.Run("wait 1");
-                Assert.False(Application.hasQuit);
-            }
-        }
-
         [Fact]
         public void J36_StartMenuShowsTheEventTheServerHasForTheCurrentSlot()
         {
