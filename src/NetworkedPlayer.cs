@@ -120,6 +120,10 @@ public class NetworkedPlayer : Photon.PunBehaviour
     private ClothingSlot clothingHud;
     // The dino in reach that the local player is offered a ride on (the HUD's ride button).
     private WorldDinosaur promptDino;
+    // What is in reach of the local player, last entered last: when the compared one leaves, the one before it is compared.
+    private List<WeaponPickup> weaponPickupsInReach = new List<WeaponPickup>();
+    private List<ClothingPickup> clothingPickupsInReach = new List<ClothingPickup>();
+    private List<WorldDinosaur> dinosInReach = new List<WorldDinosaur>();
 
     #region Creation and registry
 
@@ -851,6 +855,10 @@ public class NetworkedPlayer : Photon.PunBehaviour
             body.RigWeapon(heldWeapon);
         }
         ShowAmmo();
+        if (this == myPlayer && WeaponHud() != null)
+        {
+            WeaponHud().Populate(descriptor, true);
+        }
     }
 
     /// <summary>
@@ -1212,6 +1220,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
     // Pickups in reach of the local player are shown in the HUD's comparison slot, when it has one.
     public void RegisterWeaponPickupForComparison(WeaponPickup pickup)
     {
+        weaponPickupsInReach.Add(pickup);
         WeaponSlot hud = WeaponHud();
         if (hud != null)
         {
@@ -1221,15 +1230,17 @@ public class NetworkedPlayer : Photon.PunBehaviour
 
     public void DeregisterWeaponPickupForComparison(WeaponPickup pickup)
     {
+        weaponPickupsInReach.Remove(pickup);
         WeaponSlot hud = WeaponHud();
         if (hud != null && hud.currentComparisonPickup == pickup)
         {
-            hud.SetComparison(null);
+            hud.SetComparison(LastInReach(weaponPickupsInReach));
         }
     }
 
     public void RegisterClothingPickupForComparison(ClothingPickup pickup)
     {
+        clothingPickupsInReach.Add(pickup);
         ClothingSlot hud = ClothingHud();
         if (hud != null)
         {
@@ -1239,11 +1250,19 @@ public class NetworkedPlayer : Photon.PunBehaviour
 
     public void DeregisterClothingPickupForComparison(ClothingPickup pickup)
     {
+        clothingPickupsInReach.Remove(pickup);
         ClothingSlot hud = ClothingHud();
         if (hud != null && hud.currentComparisonPickup == pickup)
         {
-            hud.SetComparison(null);
+            hud.SetComparison(LastInReach(clothingPickupsInReach));
         }
+    }
+
+    // The last one entered that is still there (a destroyed one sends no exit), or null.
+    private static T LastInReach<T>(List<T> inReach) where T : Component
+    {
+        inReach.RemoveAll(p => p == null);
+        return inReach.Count > 0 ? inReach[inReach.Count - 1] : null;
     }
 
     /// <summary>
@@ -1724,16 +1743,18 @@ public class NetworkedPlayer : Photon.PunBehaviour
         }
         else if (this == myPlayer)
         {
+            dinosInReach.Add(dino);
             promptDino = dino;
         }
     }
 
-    // The dino is out of reach (or hidden): the ride is no longer offered.
+    // The dino is out of reach (or hidden): the ride is offered on one still in reach, if any.
     public void DeregisterDinosaurForPrompt(WorldDinosaur dino)
     {
+        dinosInReach.Remove(dino);
         if (dino == promptDino)
         {
-            promptDino = null;
+            promptDino = LastInReach(dinosInReach);
         }
     }
 

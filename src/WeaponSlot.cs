@@ -194,6 +194,8 @@ public class WeaponSlot : MonoBehaviour
 			}
 			this.selectedThumbnail.sprite = weapon.thumbnailImg;
 			this.selectedThumbnail.color = Color.white;
+			// A melee weapon has no ammo to count; a gun's count comes back with UpdateAmmo.
+			this.ammoText.gameObject.SetActive(withDescriptor.type != Weapon.Type.MELEE);
 			// Safe to pool now because the sprite reference has already been copied off the
 			// weapon.
 			ObjectPoolManager.DestroyPooled(weapon.gameObject);

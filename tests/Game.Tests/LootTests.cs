@@ -97,6 +97,26 @@ namespace Game.Tests
             }
         }
 
+        // Standing on a vest after brushing a helmet 2 units further: the helmet leaves, the vest's button stays.
+        [Fact]
+        public void WhenOneOfTwoPickupsInReachLeavesTheOtherStaysCompared()
+        {
+            using (var game = TestGame.InMatch())
+            {
+                ClothingSlot clothingSlot = Object.FindObjectOfType<ClothingSlot>();
+                ClothingPickup vest = Beside(ClothingPickup.CreateRandom(Rarity.COMMON, Clothing.Type.BODY_ARMOR));
+                ClothingPickup helmet = ClothingPickup.CreateRandom(Rarity.COMMON, Clothing.Type.HEAD_ARMOR);
+                helmet.Drop(vest.transform.position + Vector3.right * 2f, Quaternion.identity);
+                WalkRight(game);
+                WalkRight(game);
+                Assert.Same(helmet, clothingSlot.currentComparisonPickup);
+                game.Run("touch 0 240 240", "drag 0 140 240", "wait 0.5", "release 0", "wait 0.1");
+                Assert.Same(vest, clothingSlot.currentComparisonPickup);
+                game.Run("press TakeArmor", "wait 1");
+                Assert.True(vest.IsHidden());
+            }
+        }
+
         [Fact]
         public void ACrateHandsOutEachKindOfAmmoOnce()
         {

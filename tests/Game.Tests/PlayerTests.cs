@@ -293,6 +293,10 @@ namespace Game.Tests
                 game.Run("touch 1 1400 500", "release 1");
                 Assert.True(Field<GameObject[]>(UIManager.Instance(), "dryFireFlashes")[(int)Weapon.Type.LIGHT].activeSelf);
                 Assert.Equal(Weapon.Type.MELEE, Field<Weapon.WeaponDescriptor>(me, "currentWeaponDescriptor").type);
+                // The HUD's weapon slot shows the weapon switched to, without the empty gun's ammo count.
+                WeaponSlot slot = UnityEngine.Object.FindObjectOfType<WeaponSlot>();
+                Assert.Same(Field<Weapon.WeaponDescriptor>(me, "currentWeaponDescriptor"), Field<Weapon.WeaponDescriptor>(slot, "currentDescriptor"));
+                Assert.DoesNotContain("WeaponSlot/Ammo", game.Run("screen"));
 
                 me.photonView.RPC("GiveAmmo", PhotonTargets.All, (int)Weapon.Type.LIGHT, 18, Vector3.zero, -1);
                 me.TrySwitchGun();
