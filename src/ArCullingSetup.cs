@@ -7,7 +7,8 @@ public class ArCullingSetup : MonoBehaviour {
 	private Matrix4x4 cullingMatrix;
 	private bool cullingMatrixSet;
 
-	private void OnPreCull() {
+	// Each frame before rendering; OnPreCull would stop with the camera that Start removes.
+	private void LateUpdate() {
 		if (cullingMatrixSet) {
 			// Pinning the culling matrix keeps culling from following later changes to arCamera's
 			// projection.

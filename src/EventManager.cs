@@ -86,7 +86,7 @@ public class EventManager : MonoBehaviour
 
             string currentJson = www.text;
 
-            // An empty response leaves info null, and then the callback is never invoked.
+            // An empty response leaves info null, and then the event is generated locally below.
             if (currentJson.Length != 0)
             {
                 info = EventInfo.FromJson(currentJson);
@@ -113,6 +113,13 @@ public class EventManager : MonoBehaviour
                     currentEventInfo = info;
                     callback(info);
                 }));
+            }
+            else
+            {
+                info = GenerateEvent(eventId);
+                info.timeRemaining = remainingTime;
+                currentEventInfo = info;
+                callback(info);
             }
         }
     }
@@ -148,6 +155,7 @@ public class EventManager : MonoBehaviour
         }
 
         // super hacky 'seeded random', don't wanna screw up the universal random init calls
+        UnityEngine.Random.State universalState = UnityEngine.Random.state;
         UnityEngine.Random.InitState(forEventId / possibleMaps.Length);
         // The seed only changes every Length ids, so consecutive ids in one block share one
         // shuffle and the modulo walks through it. For game types, ids 3, 4 and 5 share seed 1 and
@@ -167,6 +175,7 @@ public class EventManager : MonoBehaviour
         {
             pickGameType = UnityEngine.Random.Range(0, 2) == 0 ? GameType.SOLO : GameType.DUO;
         }
+        UnityEngine.Random.state = universalState;
 
         EventInfo info = new EventInfo
         {

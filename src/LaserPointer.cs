@@ -44,10 +44,10 @@ public class LaserPointer : MonoBehaviour {
         
 
         if (lineRenderer.enabled) {
-            // The ray starts half a unit behind the origin and reaches 20 units; a miss draws the
-            // full 20.
+            // The ray starts half a unit behind the origin and reaches 20 units; a hit ends the beam
+            // at the hit point, a miss draws the full 20.
             if (Physics.Raycast(lineRenderer.transform.position + lineRenderer.transform.up * 0.5f, -lineRenderer.transform.up, out laserHit, 20f, castMask))
-                lineRenderer.SetPositions(new Vector3[] { lineRenderer.transform.position, lineRenderer.transform.position - lineRenderer.transform.up * laserHit.distance });
+                lineRenderer.SetPositions(new Vector3[] { lineRenderer.transform.position, laserHit.point });
             else
                 lineRenderer.SetPositions(new Vector3[] { lineRenderer.transform.position, lineRenderer.transform.position - lineRenderer.transform.up * 20f });
         }

@@ -167,7 +167,10 @@ public class MenuArSetup : Menu
                 break;
         }
 
-        return !(prevSetupStep == setupStep);
+        bool changed = !(prevSetupStep == setupStep);
+        // The reset marker counts as a change once; later calls compare steps again.
+        prevSetupStep = setupStep;
+        return changed;
     }
 
     public void RepopulateArFrame()

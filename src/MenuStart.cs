@@ -21,7 +21,7 @@ public class MenuStart : Menu
         base.OpenMenu();
         CurrencyUI.Instance().UpdateUI();
         JoinGamePromptController.Instance().SwitchDisplayMode(JoinGamePromptController.DisplayMode.START);
-        // Without a reply from the events server no event arrives, and the panel stays hidden.
+        // Without a reply from the events server the event is generated on the device.
         if (EventManager.Instance != null)
         {
             EventManager.Instance.FetchCurrentEventInfo(ShowEvent);

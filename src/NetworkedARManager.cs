@@ -230,7 +230,7 @@ public class NetworkedARManager : Photon.PunBehaviour
 
     void CheckWorldMapStatus(UnityARCamera cam)
     {
-        if (cam.worldMappingStatus != _worldMappingStatus)
+        if (cam.worldMappingStatus != _worldMappingStatus || !_hasMapping)
         {
             UpdateWorldMapDebugUI(cam.worldMappingStatus);
             _worldMappingStatus = cam.worldMappingStatus;
@@ -408,7 +408,8 @@ public class NetworkedARManager : Photon.PunBehaviour
         }
 
         receivingBytesWrappers.Remove(wrapper.id);
-        HandleSerializedWorldMapping(wrapper.GetBytes());
+        if (wrapper.Progress() == 1)
+            HandleSerializedWorldMapping(wrapper.GetBytes());
     }
 
     [PunRPC]

@@ -41,7 +41,7 @@ public class ObjectToBillboard : MonoBehaviour {
         Bounds bb = objectToRender.GetComponent<Renderer>().bounds;
 
         cam.transform.position = bb.center;
-        cam.transform.position = new Vector3(cam.transform.position.x, cam.transform.position.y + 20.0f * Mathf.Sin(cam.transform.rotation.x), cam.transform.position.z - 10 * Mathf.Cos(cam.transform.rotation.x));
+        cam.transform.position = new Vector3(cam.transform.position.x, cam.transform.position.y + 20.0f * Mathf.Sin(cam.transform.rotation.eulerAngles.x * Mathf.PI / 180f), cam.transform.position.z - 10 * Mathf.Cos(cam.transform.rotation.eulerAngles.x * Mathf.PI / 180f));
 
         cam.nearClipPlane = 0.1f;
 

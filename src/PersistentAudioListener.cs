@@ -5,10 +5,15 @@ public class PersistentAudioListener : MonoBehaviour
     private static PersistentAudioListener pal;
 
     /// <summary>
-    /// Survives scene loads; Move always positions the instance that awoke last.
+    /// Survives scene loads; a copy from the scene loaded again removes itself, so Move positions the one kept.
     /// </summary>
     void Awake()
     {
+        if (pal != null)
+        {
+            Destroy(gameObject);
+            return;
+        }
         DontDestroyOnLoad(gameObject);
 
         pal = this;

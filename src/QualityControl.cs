@@ -115,7 +115,8 @@ public class QualityControl : MonoBehaviour
 			badPerfCount = goodPerfCount = 0;
 		}
 
-		nextPerfCheckTime = Time.time + perfCheckPeriod;
+		// A lower or raise keeps its longer wait.
+		nextPerfCheckTime = Mathf.Max(nextPerfCheckTime, Time.time + perfCheckPeriod);
 	}
 
 	private void LowerQuality()
@@ -155,9 +156,8 @@ public class QualityControl : MonoBehaviour
 
 		for (int i = 0; i < qualityPresets.Length; i++)
 		{
-			// The top preset's index is never written, so a stored index stays at its previous
-			// value when the highest preset is applied.
-			if (currentQuality == qualityPresets[i] && i < qualityPresets.Length - 1)
+			// The applied preset's index is stored, the highest one too, for the next launch.
+			if (currentQuality == qualityPresets[i])
 			{
 				PlayerPrefs.SetInt("qualitySetting", i);
 			}

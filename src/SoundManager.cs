@@ -105,9 +105,11 @@ public class SoundManager : MonoBehaviour
     public static void PlayLoop2D(GameSound sound, float vol = 1.0f) {
         foreach (GameSoundEntry entry in soundManager.soundDict){
             if (entry.gameSound == sound) {
-                // PlayOneShot ignores loop, so this flag only matters for a clip played with Play.
+                // PlayOneShot ignores loop, so the clip is played with Play until StopSound2D.
                 soundManager.audioSource2D.loop = true;
-                soundManager.audioSource2D.PlayOneShot(entry.soundClip, vol);
+                soundManager.audioSource2D.clip = entry.soundClip;
+                soundManager.audioSource2D.volume = vol;
+                soundManager.audioSource2D.Play();
                 return;
             }
         }
@@ -127,6 +129,8 @@ public class SoundManager : MonoBehaviour
     }
 
     public static void PlayMenuMusic() {
+        // Cancels any fade so the music is not faded out.
+        soundManager.fading = false;
         soundManager.menuMusic.clip = soundManager.music;
         // Swapping the clip while playing takes effect only on the next Play.
         if (!soundManager.menuMusic.isPlaying) {

@@ -56,8 +56,8 @@ public class TrophiesManager : MonoBehaviour {
 		trophyUnlocked = PlayerPrefs.GetInt("trophyUnlocked", -1);
 	}
 
-	void OnApplicationPause(bool hasFocus) {
-		if (hasFocus) {
+	void OnApplicationPause(bool paused) {
+		if (!paused) {
 			return;
 		}
 		Save ();

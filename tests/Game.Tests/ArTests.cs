@@ -103,6 +103,25 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void ArCameraCullsWithTheMatrixCapturedOnceTheCullingCameraSettles()
+        {
+            using (var game = new TestGame())
+            {
+                EnterArMatch(game);
+                ArCullingSetup setup = Find<ArCullingSetup>();
+                Matrix4x4 wide = Matrix4x4.Ortho(-50f, 50f, -50f, 50f, 0.01f, 100f);
+                setup.GetComponent<Camera>().cullingMatrix = wide;
+                game.Run("wait 4");
+                Assert.True(setup.GetComponent<Camera>() == null);
+                // Later changes to the AR camera's culling give way to the captured matrix, frame after frame.
+                Camera arCamera = Build.Get<Camera>(setup, "arCamera");
+                arCamera.ResetCullingMatrix();
+                game.Run("wait 0.1");
+                Assert.Equal(wide, arCamera.cullingMatrix);
+            }
+        }
+
         [Theory]
         [InlineData(1, 10)]
         [InlineData(3, 5)]

@@ -77,6 +77,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnAudioListenerFromTheBootSceneBuiltAgainGivesWayToTheOneKept()
+        {
+            using (var game = new TestGame())
+            {
+                PersistentAudioListener kept = Object.FindObjectOfType<PersistentAudioListener>();
+                Host.Build.Add<PersistentAudioListener>(Host.Build.Object("AudioListener"));
+                game.Run("wait 1");
+                Assert.Equal(new[] { kept }, Object.FindObjectsOfType<PersistentAudioListener>());
+                PersistentAudioListener.Move(new Vector3(1f, 2f, 3f));
+                Assert.Equal(new Vector3(1f, 2f, 3f), kept.transform.position);
+            }
+        }
+
+        [Fact]
         public void J03_MenuButtonsAndTransitionKeepOneMenuOpen()
         {
             using (var game = AtStart())

@@ -216,7 +216,17 @@ namespace Game.Tests
         {
             using (var game = TestGame.AtStart(("numCoins", 150)))
             {
-                game.Run("press CHARACTER", "wait 2", "press OpenCrate", "wait 4");
+                // The ratchet sound loops while the crate spins, until it opens.
+                SoundManager sounds = UnityEngine.Object.FindObjectOfType<SoundManager>();
+                AudioClip ratchet = new AudioClip();
+                Build.Get<System.Collections.Generic.List<SoundManager.GameSoundEntry>>(sounds, "soundDict").Add(
+                    new SoundManager.GameSoundEntry { gameSound = GameSound.PerkSelect_Ratchet, soundClip = ratchet });
+                AudioSource audio2D = Build.Get<AudioSource>(sounds, "audioSource2D");
+                game.Run("press CHARACTER", "wait 2", "press OpenCrate", "wait 1");
+                Assert.Equal(ratchet, audio2D.clip);
+                Assert.True(audio2D.isPlaying && audio2D.loop);
+                game.Run("wait 3");
+                Assert.False(audio2D.isPlaying);
                 Assert.Equal(50, GameController.numCoins);
                 string prize = Text("PrizeName");
                 Head head = PrefabFactory.Instance.headEntries.First(e => e.id == prize).gameObject.GetComponent<Head>();

@@ -206,7 +206,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WithoutTheEventsServerNoEventIsShown()
+        public void WithoutTheEventsServerTheStartMenuShowsAnEventMadeOnTheDevice()
         {
             string closed;
             using (var server = new EventsServer.Server(0))
@@ -215,8 +215,14 @@ namespace Game.Tests
             }
             using (var game = AtStart(closed))
             {
-                Assert.Null(EventManager.Instance.currentEventInfo);
-                Assert.False(Find(MenuType.START, "EventPanel").activeSelf);
+                EventManager.EventInfo info = EventManager.Instance.currentEventInfo;
+                int slot = (int)Math.Floor((DateTime.UtcNow - new DateTime(2018, 7, 19, 5, 0, 0, DateTimeKind.Utc)).TotalHours / 6);
+                Assert.Equal(slot, info.eventId);
+                Assert.False(info.IsCustomEvent());
+                Assert.Equal(Host.Build.Get<Texture2D>(EventManager.Instance, "defaultEventImage"), info.GetImage());
+                Assert.True(Find(MenuType.START, "EventPanel").activeSelf);
+                Assert.Equal(Util.TimeToString((float)info.timeRemaining.TotalSeconds, false),
+                    Find(MenuType.START, "EventPanel/TimeLeft").GetComponent<Text>().text);
             }
         }
 

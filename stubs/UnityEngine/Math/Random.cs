@@ -1,10 +1,22 @@
 // Stand-in for Unity: UnityEngine.Random (xorshift128), seeded from the clock once at start as Unity's is (Engine.Reset
-// leaves it); InitState makes a run repeat exactly.
+// leaves it); InitState makes a run repeat exactly, and state saves and restores it.
 namespace UnityEngine
 {
     public static class Random
     {
         private static uint s0, s1, s2, s3;
+
+        public struct State
+        {
+            internal uint s0, s1, s2, s3;
+        }
+
+        // The whole generator state, to put back after seeded draws.
+        public static State state
+        {
+            get { return new State { s0 = s0, s1 = s1, s2 = s2, s3 = s3 }; }
+            set { s0 = value.s0; s1 = value.s1; s2 = value.s2; s3 = value.s3; }
+        }
 
         static Random()
         {
