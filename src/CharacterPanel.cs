@@ -98,11 +98,11 @@ public class CharacterPanel : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Runs only after population has finished, so a half-built list is left in place when the
-	/// panel is disabled.
+	/// Also stops a population still running, so a half-built list is cleared when the panel is
+	/// disabled.
 	/// </summary>
 	public void Depopulate() {
-		if (populated) {
+		if (populated || populateJob != null) {
 			if (populateJob != null) {
 				populateJob.Kill ();
 			}

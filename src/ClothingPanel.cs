@@ -110,7 +110,8 @@ public class ClothingPanel : MonoBehaviour
 
     public void Depopulate()
     {
-        if(populated)
+        // A populate still running is stopped too, with the entries it has made so far.
+        if(populated || populateJob != null)
         {
             if(populateJob != null)
             {

@@ -59,6 +59,10 @@ public class InputManager : MonoBehaviour
         EasyTouch.On_Swipe -= OnTouchMove;
         EasyTouch.On_TouchUp -= OnTouchEnd;
         attackStart = curAttack = moveStart = curMove = Vector2.zero;
+        // A finger lifted while disabled sends no touch-up, so both sticks are freed here too.
+        moveStart_screen = curMove_screen = attackStart_screen = curAttack_screen = Vector3.zero;
+        moveIndex = attackIndex = -1;
+        holdingAttack = attackDragged = false;
     }
 
     private void OnDestroy()

@@ -44,8 +44,9 @@ public class InputManager2 : MonoBehaviour {
         EasyTouch.On_TouchUp -= OnTouchEnd;
 
         // Clearing the statics stops a stale move or queued shot from carrying over while this
-        // component is disabled.
+        // component is disabled; a finger lifted meanwhile sends no touch-up, so the sticks are freed.
         curMove = moveStart = curAttack = attackStart = fireInput = Vector2.zero;
+        moveIndex = attackIndex = -1;
     }
 
     void OnDestroy() {
@@ -66,7 +67,7 @@ public class InputManager2 : MonoBehaviour {
     /// Puts both sticks back at their resting spots at half opacity and frees both finger slots.
     /// </summary>
     public void Reset() {
-        fireInput = attackStart = moveStart = curMove = Vector2.zero;
+        fireInput = attackStart = curAttack = moveStart = curMove = Vector2.zero;
         
         leftThumbImage.transform.position = new Vector3(225f, -130f, 0f);
         leftOrigin.transform.position = new Vector3(160f, -130f, 0f);

@@ -162,14 +162,12 @@ public class JoinGamePromptController : PunBehaviour {
             PromptInfo pi = queuedFriendPrompts.Dequeue();
             if (pi != null && !pi.Expired()) {
                 Prompt(pi);
-                prompting = true;
             }
         }
         else if (queuedPrompts.Count > 0) {
             PromptInfo pi = queuedPrompts.Dequeue();
             if (pi != null && !pi.Expired()) {
                 Prompt(pi);
-                prompting = true;
             }
         }
     }
@@ -179,6 +177,8 @@ public class JoinGamePromptController : PunBehaviour {
         // Never offers players a game they created themselves.
         if (promptInfo.roomInfo != null && promptInfo.roomInfo.CustomProperties != null && string.Equals(PhotonNetwork.playerName, (string) promptInfo.roomInfo.CustomProperties["creator"])) return; //You have created this game.
 
+        // Set only here, so a prompt skipped above leaves the next queued one free to show.
+        prompting = true;
         // In OFF mode nothing is shown, and prompting stays true until a prompt calls
         // DonePrompting.
         switch (displayMode) {

@@ -196,6 +196,7 @@ public class PerkPrompt : MonoBehaviour
         
         // worldPositionStays keeps the centered placement while the parent moves under the scaler.
         bonusPrompt_weaponParentTransform.SetParent(bonusPrompt_scalerTransform, true);
+        bonusPrompt_scalerTransform.localScale = Vector3.one * scale;
 
 
         // Applied to every child, so attachments share the UI layer with the gun.

@@ -58,10 +58,15 @@ public class PrizePanel : MonoBehaviour
     public void DoPrizeCrate()
     {
         // Coins are checked again here because the balance may change during the spin. On failure
-        // the blockers stay up and doingSpin stays set.
+        // the spin ends without a crate: the blockers come down and doingSpin clears.
         if (GameController.numCoins < boxCost)
         {
             InfoAnimController.Instance().ShowInfo(Localizer.String("gr_329", false, boxCost.ToString()));
+            doingSpin = false;
+            foreach (GameObject g in rayBlockers)
+            {
+                g.SetActive(false);
+            }
             return;
         }
 

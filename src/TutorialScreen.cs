@@ -13,10 +13,13 @@ public class TutorialScreen : MonoBehaviour
 
     public static bool hasDoneTutorial = false;
 
-    // first frame the instance is active.
+    // first frame the instance is active: a tutorial already done this session is skipped.
     void Start()
     {
-        DidTutorial();
+        if (hasDoneTutorial)
+        {
+            DidTutorial();
+        }
     }
 
     void DidTutorial() {

@@ -204,8 +204,8 @@ public class WeaponSlot : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A null pickup, or one without a descriptor, hides the comparison. The pickup is stored
-	/// either way, so the next valid pickup after a null one sets "Active" again.
+	/// A null pickup, or one without a descriptor, hides the comparison and is stored as null, so
+	/// the next valid pickup after either sets "Active" again.
 	/// </summary>
 	public void SetComparison(WeaponPickup forPickup)
 	{
@@ -257,7 +257,7 @@ public class WeaponSlot : MonoBehaviour
 				animator2.SetBool("Active", false);
 			}
 		}
-		this.currentComparisonPickup = forPickup;
+		this.currentComparisonPickup = (weapon != null) ? forPickup : null;
 	}
 
 	public void PurgeComparisonContents()

@@ -228,6 +228,14 @@ namespace Game.Tests
                 Assert.Equal(50, GameController.numCoins);
                 Assert.False(Shown("LootBox"));
                 Assert.Equal("gr_329 100", Text("Text"));
+
+                // Coins spent while the crate spins: no crate, and the blocker over the menu comes down.
+                GameController.GetCoins(100);
+                game.Run("press OpenCrate", "wait 1");
+                Assert.True(Shown("RayBlocker"));
+                GameController.GetCoins(-100);
+                game.Run("wait 2");
+                Assert.False(Shown("LootBox") || Shown("RayBlocker"));
             }
         }
 
@@ -319,7 +327,13 @@ namespace Game.Tests
                 Assert.Equal(LayerMask.NameToLayer("UI_World"), body.gameObject.layer);
                 Assert.False(Shown("CharactersPanel"));
 
-                game.Run("press HeadsButton", "wait 2");
+                // Hidden and shown again while it still fills, the head panel lists each head once.
+                game.Run("press HeadsButton", "wait 0.1");
+                GameObject heads = UnityEngine.Object.FindObjectOfType<HeadPanel>().gameObject;
+                heads.SetActive(false);
+                heads.SetActive(true);
+                game.Run("wait 2");
+                Assert.Equal(PrefabFactory.Instance.headEntries.Length, UnityEngine.Object.FindObjectsOfType<HeadPanelEntry>().Length);
                 EntryOf<HeadPanelEntry>("rookie_head").OnButtonPressed();
                 game.Run("wait 1");
                 Assert.Equal("rookie_head", SoldierStand.Instance().GetComponentInChildren<Head>().Id());

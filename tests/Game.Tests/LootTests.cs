@@ -58,6 +58,11 @@ namespace Game.Tests
                 MissionsManager.Mission[] missions = Missions(MissionGoal.EQUIP_SHOTGUN, MissionGoal.EQUIP_CHEST, MissionGoal.HEALS);
                 WeaponSlot weaponSlot = Object.FindObjectOfType<WeaponSlot>();
                 WeaponPickup gun = Beside(WeaponPickup.CreateRandom(Rarity.RARE, Weapon.Type.MEDIUM));
+                // Compared once before its weapon is known (no descriptor yet), it still shows when walked onto.
+                Weapon.WeaponDescriptor descriptor = gun.gunDescriptor;
+                gun.gunDescriptor = null;
+                weaponSlot.SetComparison(gun);
+                gun.gunDescriptor = descriptor;
                 WalkRight(game);
                 Assert.Same(gun, weaponSlot.currentComparisonPickup);
                 Assert.Equal(new[] { true, false, false }, Arrows(weaponSlot, "damageStatImages"));

@@ -172,6 +172,8 @@ namespace Game.Tests
                 GameController.gameInvites = invites;
                 try
                 {
+                    // A room of one's own is never offered, nor does it hold up the next one.
+                    PhotonServer.AddRoom("MyRoom", 12, 1, Props(0, PhotonNetwork.playerName));
                     PhotonServer.AddRoom("RexRoom", 12, 3, Props(0, "Rex"));
                     game.Run("wait 1");
                 }

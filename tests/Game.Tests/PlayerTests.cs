@@ -92,6 +92,12 @@ namespace Game.Tests
                 game.Run("touch 1 1400 500", "release 1", "wait 0.5");
                 Assert.True(Vector3.Angle(me.fireEffect.transform.forward, Vector3.left) < 1f);
                 Assert.True(target.health < target.maxHealth);
+
+                // A finger lifted while the scoreboard hides the sticks stops the walk.
+                game.Run("touch 0 400 500", "drag 0 400 700", "wait 0.5", "press ScoresButton", "release 0", "press ScoresButton", "wait 0.5");
+                Vector3 stopped = me.transform.position;
+                game.Run("wait 1");
+                Assert.True(Vector3.Distance(stopped, me.transform.position) < 0.1f);
             }
         }
 
