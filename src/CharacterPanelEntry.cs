@@ -100,7 +100,7 @@ public class CharacterPanelEntry : MonoBehaviour {
 			MenuCharacter.Instance ().CheckDoTutorial ();
 
 			// change all instances of head panels
-			var headPanels = characterPanel.GetComponentsInChildren (typeof(CharacterPanelEntry));
+			var headPanels = characterPanel.GetComponentsInChildren (typeof(CharacterPanelEntry), true);
 			foreach (CharacterPanelEntry g in headPanels) {
 				g.Deselect ();
 			}

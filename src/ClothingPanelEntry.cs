@@ -117,6 +117,11 @@ public class ClothingPanelEntry : MonoBehaviour {
             return;
         }
 
+        // A rebuild replaces the display model made by the previous Populate.
+        foreach(Transform oldModel in this.clothingParentTransform) {
+            Destroy(oldModel.gameObject);
+        }
+
         // The world model is cloned, so the pooled clothing can be returned at the end of Populate
         // while the display copy stays.
         var displayModel = Instantiate(clothing.worldModel);
@@ -304,7 +309,7 @@ public class ClothingPanelEntry : MonoBehaviour {
 
     /// <summary>
     /// The id is unlocked first, then the entry is rebuilt so the lock overlay and colours show the
-    /// new state; each rebuild instantiates another display model.
+    /// new state; each rebuild replaces the display model with a new one.
     /// </summary>
     public void Unlock() {
         Clothing.UnlockId(this.id);

@@ -94,10 +94,10 @@ public class HeadPanelEntry : MonoBehaviour {
             SoldierStand.Instance().Repopulate();
             SoundManager.PlaySound2D(GameSound.PerkSelect_Other);
             
-            // Panel is disabled before the loop; OnDisable has destroyed entries by then.
+            // Panel is disabled before the loop, so the loop takes inactive entries too.
             headPanel.gameObject.SetActive(false);
             // deselect all the others
-            foreach(HeadPanelEntry entry in headPanel.GetComponentsInChildren<HeadPanelEntry>()) {
+            foreach(HeadPanelEntry entry in headPanel.GetComponentsInChildren<HeadPanelEntry>(true)) {
                 entry.Deselect();
             }
             this.Select();

@@ -94,7 +94,7 @@ public class MenusManager : MonoBehaviour
     {
         // Despite its name, the parameter is true when the app gains focus; the dialog is retried
         // only then.
-        if (!paused)
+        if (paused)
         {
             if (!PlayerPrefs.HasKey("agreedToTOS"))
             {

@@ -30,25 +30,30 @@ public class PickupIndicator : MonoBehaviour
             float t = timeShown / showTime;
 
             // Bars 0 and 4 each take an eighth of the time, and bars 1 to 3 a quarter each. With
-            // showTime 2, bar 1 empties between 0.25 and 0.75 seconds.
+            // showTime 2, bar 1 empties between 0.25 and 0.75 seconds. Each bar also empties the one
+            // before, which a frame may have stepped past before it reached zero.
             if (t <= 1.0f / 8.0f)
             {
                 progressBars[0].Scale(1.0f - (t / 0.125f));
             }
             else if (t <= 3.0f / 8.0f)
             {
+                progressBars[0].Scale(0f);
                 progressBars[1].Scale(1.0f - (t - 0.125f) / 0.25f);
             }
             else if (t <= 5.0f / 8.0f)
             {
+                progressBars[1].Scale(0f);
                 progressBars[2].Scale(1.0f - (t - 0.375f) / 0.25f);
             }
             else if (t <= 7.0f / 8.0f)
             {
+                progressBars[2].Scale(0f);
                 progressBars[3].Scale(1.0f - (t - 0.625f) / 0.25f);
             }
             else if (t <= 1.0f)
             {
+                progressBars[3].Scale(0f);
                 progressBars[4].Scale(1.0f - (t - 0.875f) / 0.125f);
             }
 

@@ -59,6 +59,7 @@ public class SocialPrize : MonoBehaviour
                 // Saved right away so the unlock persists even if the app closes next.
                 GameController.Save();
                 SoundManager.PlaySound2D(GameSound.Menu_Coin_ChaChing, 1.0f);
+                instaWindow.SetActive(false);
                 leftApp = true;
             }
         }
@@ -77,7 +78,7 @@ public class SocialPrize : MonoBehaviour
                 GameController.Save();
                 SoundManager.PlaySound2D(GameSound.Menu_Coin_ChaChing, 1.0f);
 
-                // Only the focus path closes the Instagram window; after a resume it stays open.
+                // Either path closes the Instagram window, whichever grants the prize.
                 instaWindow.SetActive(false);
 
                 leftApp = true;

@@ -374,7 +374,7 @@ namespace Game.Tests
                 Assert.Equal("https://instagram.example/sample_studio/", Application.OpenedURLs.Last());
                 Assert.Equal(1, PlayerPrefs.GetInt("insta_head"));
                 Assert.Equal("Prize Unlocked!", Text("Message"));
-                Assert.True(Shown("InstagramPrize"));
+                Assert.False(Shown("InstagramPrize"));
             }
         }
     }
