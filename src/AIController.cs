@@ -177,7 +177,7 @@ public class AIController : SimpleFSM
                 if (numHitsWithinTime >= 4)
                 {
                     if (aiPlayer.NeedsGun()) state = fleeState;
-                    else if (aiPlayer.health > 0.4f)
+                    else if (aiPlayer.health > 0.4f * aiPlayer.maxHealth)
                     {
                         if (state != attackState) state = attackState;
                     }
@@ -305,7 +305,7 @@ public class AIController : SimpleFSM
                 {
                     if (Time.time < nextFlee)
                     {
-                        if (aiPlayer != null && aiPlayer.health < 0.4f)
+                        if (aiPlayer != null && aiPlayer.health < 0.4f * aiPlayer.maxHealth)
                             state = retreatState;
                     }
                     else state = fleeState;
@@ -462,6 +462,8 @@ public class AIController : SimpleFSM
             }
             else
             {
+                // A pickup cut short when the state last changed left the flag set.
+                pickingUp = false;
                 state.AddJob(new Job(Loot(), true));
                 state.AddJob(new Job(WatchForTargets(() =>
                 {

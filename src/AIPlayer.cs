@@ -316,7 +316,8 @@ public class AIPlayer : NetworkedPlayer {
 
     private NetworkedPlayer realPerson;
 
-    private float realPeopleSqrDist;
+    // A real player within 20 units (about what a player's screen shows) counts as near.
+    private float realPeopleSqrDist = 20f * 20f;
 
     private float nextMoveTime;
     private bool isStopped = false;
@@ -418,8 +419,8 @@ public class AIPlayer : NetworkedPlayer {
             if (photonView == null || photonView.isMine == false) {
                 yield return Util.WaitForSeconds(5f, 0.1f);
                 continue;
-            } else if (matchHasStarted == false && MatchManager.Instance() != null) {
-                matchHasStarted = MatchManager.Instance().MatchStarted();
+            } else if (matchHasStarted == false) {
+                matchHasStarted = MatchManager.Instance() != null && MatchManager.Instance().MatchStarted();
                 yield return Util.WaitForSeconds(5f, 0.1f);
             } else if (matchHasStarted == true) {
                 if (!hasSpawned && !isDead) {

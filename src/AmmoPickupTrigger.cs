@@ -34,9 +34,13 @@ public class AmmoPickupTrigger : WorldPickupTrigger {
         NetworkedPlayer np;
         if (ColliderDictionaryManager.Instance.TryGet<NetworkedPlayer>(other, out np)) {
             if (np != null && np.photonView.isMine) {
-                // Removes the entry outright rather than decrementing, so the next enter grants
-                // ammo again.
-                playerContacts.Remove(np);
+                // Each exit takes one contact off; the last one removes the entry, so the next
+                // enter grants ammo again.
+                if (playerContacts.ContainsKey(np) && playerContacts[np] > 1) {
+                    playerContacts[np] = playerContacts[np]-1;
+                } else {
+                    playerContacts.Remove(np);
+                }
             }
         }
     }

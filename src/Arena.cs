@@ -647,14 +647,21 @@ public partial class Arena : Photon.PunBehaviour {
 	}
 
 	[PunRPC]
-	protected void GiveBonusGun(string descriptorJson, int recipientId) {
-		if (!PhotonNetwork.isMasterClient) {
+	protected void GiveBonusGun(string descriptorJson, int recipientId, PhotonMessageInfo info) {
+		// Only the client that owns the recipient may ask for its bonus gun.
+		PhotonView recipientView = PhotonView.Find(recipientId);
+		if (!PhotonNetwork.isMasterClient || recipientView == null || recipientView.ownerId != info.sender.ID) {
 			return;
 		}
 
 		Weapon.WeaponDescriptor weaponDesc = JsonUtility.FromJson<Weapon.WeaponDescriptor>(descriptorJson);
 
 		if (weaponDesc != null) {
+			// Only the gun's id is taken from the message; its values come from the master's own prefab.
+			Weapon prefabGun = PrefabFactory.Instance.CreateWeaponPrefab(weaponDesc.baseId).GetComponent<Weapon>();
+			prefabGun.Generate();
+			prefabGun.Recycle();
+			weaponDesc = prefabGun.descriptor;
 			weaponDesc.isReward = true;
 
 			Vector2 point;

@@ -50,8 +50,8 @@ public class BunnyEffect : MonoBehaviour {
 			float totalDist = Vector3.Distance (startPos, endPos);
 			float curDist = Vector3.Distance (startPos, curPos);
 			// The curve is sampled by distance covered, 0 to 1, scaled to 6 units above a 0.5
-			// base. If start and end coincide, totalDist is zero and the ratio is not a number.
-			heightOffset = (arc.Evaluate(curDist / totalDist) * 6f + 0.5f) * Vector3.up;
+			// base. If start and end coincide, totalDist is zero and the flight time t is used.
+			heightOffset = (arc.Evaluate(totalDist > 0f ? curDist / totalDist : t) * 6f + 0.5f) * Vector3.up;
 			proj.transform.position = curPos + heightOffset;
 		}
 

@@ -613,6 +613,7 @@ public partial class MatchManager : Photon.PunBehaviour {
 
       default:
         Util.LogErrorFormat("NO GAMETYPE?");
+        teams = new TeamDefinition[PhotonNetwork.room.MaxPlayers];
       break;
     }
 

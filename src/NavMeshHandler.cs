@@ -84,6 +84,8 @@ public class NavMeshHandler : MonoBehaviour
 
     public static bool SamplePosition(Vector3 pt, out NavMeshHit hit, float maxDistance, E_NAV_GROUP navGroup = E_NAV_GROUP.SMALL)
     {
+        // Only a call with infinite distance falls back to an unlimited search.
+        retryWithInfinity = false;
         if(maxDistance == float.PositiveInfinity)
         {
             maxDistance = 20.0f;

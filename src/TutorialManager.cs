@@ -561,13 +561,12 @@ public class TutorialManager : MatchManager {
 						NavMeshHit ammoHit;
 						for (int j = 0; j < numAmmos; j++) {
 							Vector3 ammoTarget = weaponPickup.transform.position + Quaternion.Euler(0, Random.Range(0f, 360f), 0) * Vector3.forward * Random.Range(0.7f, 1.5f);
-							AmmoPickup dropAmmo = AmmoPickup.Create(weaponPickup.GetGunType(), false);
 							// If the NavMesh ray from the weapon to the ammo spot is blocked, that
-							// ammo is skipped. It has already been created, though, and is never
-							// dropped.
+							// ammo is skipped before it is created.
 							if (NavMesh.Raycast(weaponPickup.transform.position, ammoTarget, out ammoHit, -1)) {
 								continue;
 							}
+							AmmoPickup dropAmmo = AmmoPickup.Create(weaponPickup.GetGunType(), false);
 							dropAmmo.Drop(ammoTarget + Vector3.up * 0.25f, Quaternion.Euler(Vector3.up * Random.Range(0f, 360f)), false);
 						}
 					}

@@ -194,6 +194,7 @@ public class Weapon : MonoBehaviour
 
     private int defaultLayer;
     private GunAttachment[] defaultAttachments;
+    private GunAttachment[] prefabAttachments;
 
     // we can cache these,
     // since they'll all be inside the weapon root
@@ -489,6 +490,8 @@ public class Weapon : MonoBehaviour
         defaultLayer = gameObject.layer;
         // Only active attachments are recorded as defaults, since inactive ones are not included.
         defaultAttachments = GetComponentsInChildren<GunAttachment>();
+        // Every attachment the prefab holds, inactive ones too, stays with it when it is recycled.
+        prefabAttachments = GetComponentsInChildren<GunAttachment>(true);
     }
 
 
@@ -641,7 +644,7 @@ public class Weapon : MonoBehaviour
         foreach (GunAttachment attachment in attachments) {
             bool default_attachment = false;
 
-            foreach (GunAttachment defaultAttachment in defaultAttachments) {
+            foreach (GunAttachment defaultAttachment in prefabAttachments) {
                 if (attachment == defaultAttachment) {
                     default_attachment = true;
                     break;

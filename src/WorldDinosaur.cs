@@ -372,8 +372,8 @@ public class WorldDinosaur : Photon.PunBehaviour, IWorldPickup {
 	}
 
 	public void ForcePlacement(Vector3 position, Quaternion orientation) {
-		// Keeps the current height and only takes x and z from the given position.
-		this.transform.position = syncedPosition = new Vector3(position.x, this.transform.position.y, position.z);
+		// Takes the given position whole, height included.
+		this.transform.position = syncedPosition = position;
 		this.transform.rotation = syncedRotation = orientation;
 	}
 

@@ -172,7 +172,7 @@ namespace Game.Tests
                 GameController.gameInvites = invites;
                 try
                 {
-                    PhotonServer.AddRoom("RexRoom", 12, 3, Props(0, "Rex"));
+                    PhotonServer.AddRoom("RexRoom", 12, 3, Props((int)GameType.Classic, "Rex"));
                     game.Run("wait 1");
                 }
                 finally
@@ -185,6 +185,9 @@ namespace Game.Tests
                 {
                     game.Run("press StartPrompt/JoinButton", "wait 0.1");
                     Assert.Equal("RexRoom", PhotonNetwork.room.Name);
+                    // Its game type (Classic) has no teams of its own: the match still starts, every player alone.
+                    game.Run("wait 33");
+                    Assert.True(NetworkedPlayer.myPlayer.IsAlive());
                 }
             }
         }

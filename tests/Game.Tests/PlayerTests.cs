@@ -121,6 +121,20 @@ namespace Game.Tests
                 Assert.True(bots.Count(b => Vector3.Distance(b.transform.position, spawns[Array.IndexOf(bots, b)]) > 1f) >= bots.Length / 2);
                 Assert.DoesNotContain(bots, b => Field<string>(b, "state") == "idle" || Field<string>(b, "state") == "dead");
 
+                // An armed bot that has been near the player and then sees them attacks instead of retreating.
+                AIPlayer near = bots[3];
+                Place(near, NetworkedPlayer.myPlayer.transform.position + new Vector3(12f, 0f, 0f));
+                Arm(near, Weapon.Type.LIGHT);
+                game.Run("wait 2");
+                Place(near, NetworkedPlayer.myPlayer.transform.position + new Vector3(5f, 0f, 0f));
+                bool attacking = false;
+                for (int i = 0; i < 20 && !attacking; i++)
+                {
+                    game.Run("wait 0.5");
+                    attacking = Field<string>(near, "state") == "attacking";
+                }
+                Assert.True(attacking);
+
                 // Two armed bots meeting far from the rest shoot each other.
                 AIPlayer a = bots[0], b2 = bots[1];
                 foreach (AIPlayer bot in bots.Skip(2))
