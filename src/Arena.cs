@@ -657,11 +657,6 @@ public partial class Arena : Photon.PunBehaviour {
 		Weapon.WeaponDescriptor weaponDesc = JsonUtility.FromJson<Weapon.WeaponDescriptor>(descriptorJson);
 
 		if (weaponDesc != null) {
-			// Only the gun's id is taken from the message; its values come from the master's own prefab.
-			Weapon prefabGun = PrefabFactory.Instance.CreateWeaponPrefab(weaponDesc.baseId).GetComponent<Weapon>();
-			prefabGun.Generate();
-			prefabGun.Recycle();
-			weaponDesc = prefabGun.descriptor;
 			weaponDesc.isReward = true;
 
 			Vector2 point;
