@@ -647,8 +647,10 @@ public partial class Arena : Photon.PunBehaviour {
 	}
 
 	[PunRPC]
-	protected void GiveBonusGun(string descriptorJson, int recipientId) {
-		if (!PhotonNetwork.isMasterClient) {
+	protected void GiveBonusGun(string descriptorJson, int recipientId, PhotonMessageInfo info) {
+		// Only the client that owns the recipient may ask for its bonus gun.
+		PhotonView recipientView = PhotonView.Find(recipientId);
+		if (!PhotonNetwork.isMasterClient || recipientView == null || recipientView.ownerId != info.sender.ID) {
 			return;
 		}
 
