@@ -316,7 +316,7 @@ public class AIPlayer : NetworkedPlayer {
 
     private NetworkedPlayer realPerson;
 
-    // A real player within 20 units (about what a player's screen shows) counts as near.
+    // A real player within 20 units, the reach within which a bot answers a hit (AIController), counts as near.
     private float realPeopleSqrDist = 20f * 20f;
 
     private float nextMoveTime;
