@@ -7,14 +7,14 @@ using System.Collections.Generic;
 /// </summary>
 public class CratePickup : WorldPickup {
 	// flag for what ammo drops we will create if a player requests it
+	/// <summary>
+	/// Each flag gives its amount once; RequestAmmo clears the flag after handing it out.
+	/// </summary>
 	[HideInInspector]
 	public bool lightAmmo = false, mediumAmmo = false, heavyAmmo = false;
 
 	// numbers for how much ammo each type gives
 	public const int lightAmmoDrop = 18;
-	/// <summary>
-	/// Each flag gives its amount once; RequestAmmo clears the flag after handing it out.
-	/// </summary>
 	public const int mediumAmmoDrop = 8;
 	public const int heavyAmmoDrop = 5;
 
