@@ -69,8 +69,8 @@ public class CratePickup : WorldPickup {
 		if(photonView.isMine) {
 			// Late joiners never got the earlier AddPickup calls, so the owner replays one per
 			// content item to just that player.
-			foreach(WorldPickup r in contents) {
-				photonView.RPC("AddPickup", newPlayer, r.photonView.viewID);
+			foreach(WorldPickup pickup in contents) {
+				photonView.RPC("AddPickup", newPlayer, pickup.photonView.viewID);
 			}
 		}
 	}
@@ -99,8 +99,8 @@ public class CratePickup : WorldPickup {
 			return;
 		}
 
-		PhotonView player = PhotonView.Find(recipientId);
-		if(player == null) {
+		PhotonView recipientView = PhotonView.Find(recipientId);
+		if(recipientView == null) {
 			return;
 		}
 
@@ -110,7 +110,7 @@ public class CratePickup : WorldPickup {
 				// Handing out ammo clears that type's flag on every client, so each type drops at
 				// most once per crate.
 				if(lightAmmo) {	// give them ammo
-					player.RPC("GiveAmmo", PhotonTargets.All, (int)ammoType, lightAmmoDrop, transform.position, -1);
+					recipientView.RPC("GiveAmmo", PhotonTargets.All, (int)ammoType, lightAmmoDrop, transform.position, -1);
 					// no more light ammo will drop from here on
 					photonView.RPC("SetAmmo", PhotonTargets.All, false, mediumAmmo, heavyAmmo);
 				}
@@ -118,7 +118,7 @@ public class CratePickup : WorldPickup {
 
 			case Weapon.Type.MEDIUM:
 				if(mediumAmmo){	// give the player the ammo
-					player.RPC("GiveAmmo", PhotonTargets.All, (int)ammoType, mediumAmmoDrop, transform.position, -1);
+					recipientView.RPC("GiveAmmo", PhotonTargets.All, (int)ammoType, mediumAmmoDrop, transform.position, -1);
 					// no more medium ammo here on
 					photonView.RPC("SetAmmo", PhotonTargets.All, lightAmmo, false, heavyAmmo);
 				}
@@ -126,7 +126,7 @@ public class CratePickup : WorldPickup {
 
 			case Weapon.Type.HEAVY:
 				if(heavyAmmo) { // give the player the ammo
-					player.RPC("GiveAmmo", PhotonTargets.All, (int)ammoType, heavyAmmoDrop, transform.position, -1);
+					recipientView.RPC("GiveAmmo", PhotonTargets.All, (int)ammoType, heavyAmmoDrop, transform.position, -1);
 					// no more heavy ammo here on
 					photonView.RPC("SetAmmo", PhotonTargets.All, lightAmmo, mediumAmmo, false);
 				}
@@ -142,10 +142,10 @@ public class CratePickup : WorldPickup {
 	public void AddPickup(int photonViewId) {
 		PhotonView view = PhotonView.Find(photonViewId);
 		if(view != null) {
-			WorldPickup theViewsComponent = view.GetComponent<WorldPickup>();
-			if(theViewsComponent != null && !contents.Contains(theViewsComponent)) {	// we could have gotten this message twice
-				contents.Add(theViewsComponent);
-				theViewsComponent.crateId = photonView.viewID;
+			WorldPickup pickup = view.GetComponent<WorldPickup>();
+			if(pickup != null && !contents.Contains(pickup)) {	// we could have gotten this message twice
+				contents.Add(pickup);
+				pickup.crateId = photonView.viewID;
 			}
 		}
 	}
@@ -158,10 +158,10 @@ public class CratePickup : WorldPickup {
 	public void RemovePickup(int photonViewId) {
 		PhotonView view = PhotonView.Find(photonViewId);
 		if(view != null) {
-			WorldPickup theViewsComponent = view.GetComponent<WorldPickup>();
-			if(theViewsComponent != null && contents.Contains(theViewsComponent)) {	// we could have gotten this message twice
-				theViewsComponent.DeregisterWithPlayer(NetworkedPlayer.myPlayer);
-				contents.Remove(theViewsComponent);
+			WorldPickup pickup = view.GetComponent<WorldPickup>();
+			if(pickup != null && contents.Contains(pickup)) {	// we could have gotten this message twice
+				pickup.DeregisterWithPlayer(NetworkedPlayer.myPlayer);
+				contents.Remove(pickup);
 			}
 		}
 	}
@@ -177,12 +177,12 @@ public class CratePickup : WorldPickup {
 			player.TryGetAmmo(this);
 
 			// register my contents
-			foreach(WorldPickup r in contents) {
+			foreach(WorldPickup pickup in contents) {
 				// skip ammo - handle later
-				if(r is AmmoPickup) {
+				if(pickup is AmmoPickup) {
 					continue;
 				}
-				r.RegisterWithPlayer(player);
+				pickup.RegisterWithPlayer(player);
 			}
 		}
 	}
@@ -192,12 +192,12 @@ public class CratePickup : WorldPickup {
 	/// </summary>
 	public override void DeregisterWithPlayer(NetworkedPlayer player) {
 		if(player != null && player == NetworkedPlayer.myPlayer) {
-			foreach(WorldPickup r in contents) {
+			foreach(WorldPickup pickup in contents) {
 				// don't do this to ammo
-				if(r is AmmoPickup) {
+				if(pickup is AmmoPickup) {
 					continue;
 				}
-				r.DeregisterWithPlayer(player);
+				pickup.DeregisterWithPlayer(player);
 			}
 		}
 	}
