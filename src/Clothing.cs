@@ -10,11 +10,7 @@ public class Clothing : MonoBehaviour
     {
         LOOTBOX, FACEBOOK_LIKE, TWITTER_FOLLOW, YOUTUBE_SUBSCRIBE, SHARE_SOCIAL, RATE_US, NONE, IN_GAME
     }
-    
-    
-    
-    
-    
+
     /// <summary>
     /// Only a stored value of exactly 1 counts as unlocked; a missing key reads as 0, so unknown
     /// ids are locked.
@@ -470,11 +466,6 @@ public class Clothing : MonoBehaviour
         comboDescriptor.clothingParts = parts.ToArray();
         comboDescriptor._actualArmor = ActualArmor(comboDescriptor.armorStat);
         comboDescriptor._actualSpeed = ActualSpeed(comboDescriptor.speedStat);
-
-        string descriptorJson = JsonUtility.ToJson(comboDescriptor, true);
-        if(!string.IsNullOrEmpty(descriptorJson))
-        {
-        }
     }
 
     /// <summary>
