@@ -359,11 +359,11 @@ public class Clothing : MonoBehaviour
         {
             // The world model is instantiated separately, so it survives the Recycle of the prefab
             // that supplied it.
-            GameObject bodyPart = (GameObject)Object.Instantiate(root.worldModel);
-            bodyPart.transform.SetParent(worldModel.transform); // Parent the object.
-            bodyPart.transform.localScale = Vector3.one;
-            bodyPart.transform.localRotation = Quaternion.identity;
-            bodyPart.transform.localPosition = Vector3.zero;
+            GameObject partModel = Object.Instantiate(root.worldModel);
+            partModel.transform.SetParent(worldModel.transform); // Parent the object.
+            partModel.transform.localScale = Vector3.one;
+            partModel.transform.localRotation = Quaternion.identity;
+            partModel.transform.localPosition = Vector3.zero;
         }
         
         root.Recycle();
@@ -374,11 +374,11 @@ public class Clothing : MonoBehaviour
             Clothing part = PrefabFactory.Instance.CreateClothingPrefab(descriptor.clothingParts[i].id).GetComponent<Clothing>();
             if (part.worldModel != null)
             {
-                GameObject bodyPart = (GameObject)Object.Instantiate(part.worldModel);
-                bodyPart.transform.SetParent(worldModel.transform); // Parent the object.
-                bodyPart.transform.localScale = Vector3.one;
-                bodyPart.transform.localRotation = Quaternion.identity;
-                bodyPart.transform.localPosition = Vector3.zero;
+                GameObject partModel = Object.Instantiate(part.worldModel);
+                partModel.transform.SetParent(worldModel.transform); // Parent the object.
+                partModel.transform.localScale = Vector3.one;
+                partModel.transform.localRotation = Quaternion.identity;
+                partModel.transform.localPosition = Vector3.zero;
             }
             part.Recycle();
         }
@@ -476,9 +476,9 @@ public class Clothing : MonoBehaviour
     public void Rig(Transform headParent, Transform headParent_A, Transform headParent_B, Transform bodyParent, Transform rightArmParent, Transform leftArmParent, Transform rightLegParent, Transform leftLegParent, bool male, bool purgeExistingItems, bool verticalOffset = false)
     {
         MeshRenderer[] childRenderers = GetComponentsInChildren<MeshRenderer>();
-        foreach(var r in childRenderers)
+        foreach(var childRenderer in childRenderers)
         {
-            r.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            childRenderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
         }
         
         if(purgeExistingItems)
