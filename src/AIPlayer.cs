@@ -281,7 +281,7 @@ public class AIPlayer : NetworkedPlayer {
         while (true) {
             yield return Util.WaitForSeconds(fireDelay + UnityEngine.Random.Range(0.5f, 2f), 0.5f);
             easyPause = true;
-            yield return Util.WaitForSeconds((UnityEngine.Random.Range(0f, 2f)), 1f);
+            yield return Util.WaitForSeconds(UnityEngine.Random.Range(0f, 2f), 1f);
             easyPause = false;
         }
     }
@@ -766,14 +766,14 @@ public class AIPlayer : NetworkedPlayer {
     }
     
     protected override void PosePlayer() {
-        Vector3 u = transform.position - lastPos;
-        u.y = 0f;
+        Vector3 step = transform.position - lastPos;
+        step.y = 0f;
         
-        if (u.magnitude < 0.01f) {
-            u = Vector3.zero;
+        if (step.magnitude < 0.01f) {
+            step = Vector3.zero;
         }
 
-        moveDirection = Vector3.Lerp(moveDirection, u, 0.2f);
+        moveDirection = Vector3.Lerp(moveDirection, step, 0.2f);
 
         if (_mounting) {
             AnimTransition(AnimationState.IDLE, false);
@@ -792,7 +792,7 @@ public class AIPlayer : NetworkedPlayer {
             return;
         }
 
-        if (u != Vector3.zero) {
+        if (step != Vector3.zero) {
             if (body != null && body.bodyPivot != null) {
                 targetLegDirection = ComputeLegDirection(moveDirection, body.bodyPivot.forward);
             }
