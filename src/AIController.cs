@@ -313,7 +313,7 @@ public class AIController : SimpleFSM
                 else if ((aiPlayer != null && aiPlayer.health >= 0.4f * aiPlayer.maxHealth) || !doesRetreat) state = attackState;
                 else state = retreatState;
             }), true));
-            state.AddJob(new Job(LookForPickups((aiPlayer != null && aiPlayer.NeedsGun())), true));
+            state.AddJob(new Job(LookForPickups(aiPlayer != null && aiPlayer.NeedsGun()), true));
             state.AddJob(new Job(KeepInPlayZone(), true));
             state.AddJob(new Job(HealIfNecessary(), true));
             state.AddJob(new Job(TeamSeparation(), true));
@@ -1296,7 +1296,7 @@ public class AIController : SimpleFSM
         if (aiPlayer == null) yield break;
 
         // The direction around the loop is picked once each time wandering starts.
-        bool direction = UnityEngine.Random.Range(0, 2) == 0;
+        bool forwards = UnityEngine.Random.Range(0, 2) == 0;
 
         //get the wander loop
         AIWanderLoop wl = Arena.Current().AiWanderLoop();
@@ -1316,7 +1316,7 @@ public class AIController : SimpleFSM
             if (wanderTarget != null && (wanderTarget.position - transform.position).sqrMagnitude <= 100f && aiPlayer.navAgent != null && !aiPlayer.navAgent.isOnOffMeshLink)
             {
 
-                if (direction)
+                if (forwards)
                 {
                     wanderTarget = wl.NextNode(wanderTarget, conservativeZonePlayer);
                 }
