@@ -78,7 +78,7 @@ public class AIWanderLoop : MonoBehaviour {
 		for(int i = 0; i < nodes.Length-1; i++) {
 			NavMesh.CalculatePath(nodes[i].position, nodes[i+1].position, NavMesh.AllAreas, path);
 			for(int p = 0; p < path.corners.Length-1; p++) {
-				Gizmos.color = Color.Lerp(Color.yellow, Color.red, (float)i/(float)nodes.Length);
+				Gizmos.color = Color.Lerp(Color.yellow, Color.red, (float)i/nodes.Length);
 				Gizmos.DrawLine(path.corners[p], path.corners[p+1]);
 			}
 		}
