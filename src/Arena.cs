@@ -152,7 +152,7 @@ public partial class Arena : Photon.PunBehaviour {
 		float x = Vector3.Project(fromOrigin, originToRight).magnitude / width;
 		float z = Vector3.Project(fromOrigin, originToForward).magnitude / depth;
 
-		return new Vector3(x, z);
+		return new Vector2(x, z);
 	}
 
 	public bool SpawnAreaLoot(int index) {
