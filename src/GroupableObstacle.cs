@@ -24,7 +24,6 @@ public class GroupableObstacle : MonoBehaviour {
 
             // to use Physics.OverlapBox, boundaries need to align with axial rows with 0 rotation, so we
             // need to zero out any rotation from the collider
-            Vector3 position = childCollider.transform.position;
             Quaternion originalRot = childCollider.transform.rotation;
             // Bounds read with identity rotation give the unrotated size; rotation is restored
             // straight after so the scene is unchanged.
