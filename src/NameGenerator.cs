@@ -57,15 +57,15 @@ public static class NameGenerator {
     public static string RandomName(out string mainWord, out string descriptor) {
         Initialize();
         string name = string.Empty;
-        float whichProb = 4.0f; // weight of a name without descriptor
-        float whatProb = 1.0f; // weight of adding a number
-        float whenProb = 1.0f; // weight of no number
+        float noDescriptorWeight = 4.0f; // weight of a name without descriptor
+        float numberWeight = 1.0f; // weight of adding a number
+        float noNumberWeight = 1.0f; // weight of no number
         // Descriptor added with weight 1 against 4, i.e. 20% of names.
-        bool which = Util.WeightedChoice<bool>(new float[]{whichProb, 1.0f}, new bool[]{false, true}); // add a descriptor
-        bool when = false;
-        if (!which){
+        bool addDescriptor = Util.WeightedChoice<bool>(new float[]{noDescriptorWeight, 1.0f}, new bool[]{false, true}); // add a descriptor
+        bool addNumber = false;
+        if (!addDescriptor){
             // Numbers are only considered for names without a descriptor, half of those.
-            when = Util.WeightedChoice<bool>(new float[]{whatProb, whenProb}, new bool[]{true, false}); // add a number
+            addNumber = Util.WeightedChoice<bool>(new float[]{numberWeight, noNumberWeight}, new bool[]{true, false}); // add a number
         }
 
         // Words are drawn without repetition until a pool empties, then drawn from the full list
@@ -78,7 +78,7 @@ public static class NameGenerator {
         }
         descriptor = string.Empty;
         name += mainWord;
-        if (which){
+        if (addDescriptor){
             if(availableDescriptors.Count == 0){
                 descriptor = descriptors[UnityEngine.Random.Range(0, descriptors.Length)];
             }else{
@@ -93,7 +93,7 @@ public static class NameGenerator {
             }
         }
 
-        if (when){
+        if (addNumber){
             name = string.Format("{0} {1}", name,
                 Util.WeightedChoice<int>(new float[]{ 2f, 10f, 4f }, new int[]{ 
                             Random.Range(0, 10), 
@@ -120,12 +120,12 @@ public static class NameGenerator {
         }
 
         bool book = false;
-        if (!which){
+        if (!addDescriptor){
             book = Util.WeightedChoice<bool>(new float[]{ 1f, 6f }, new bool[]{ true, false });
         }
         // This overrides the earlier 1-in-7 roll, so bare single-word names get book ends half the
         // time.
-        if (!which && !when){ // single word names get book ends half of the time
+        if (!addDescriptor && !addNumber){ // single word names get book ends half of the time
             book = Random.Range(0, 2) == 0;
         }
         if(book){
