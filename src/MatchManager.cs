@@ -651,22 +651,22 @@ public partial class MatchManager : Photon.PunBehaviour {
 
     if (this.joinLeavePanel != null && joinLeaveEntry) {
       PhotonPlayer pp;
-      Text b_joinLeaveEntry;
+      Text newEntry;
       for (int i = 0; i < PhotonNetwork.playerList.Length; i++) {
         pp = PhotonNetwork.playerList[i];
         if (pp != null) {
-          b_joinLeaveEntry = Instantiate(joinLeaveEntry, joinLeavePanel) as Text;
+          newEntry = Instantiate(joinLeaveEntry, joinLeavePanel);
           if (pp == PhotonNetwork.player) {
-            b_joinLeaveEntry.text = Localizer.String("gr_76", false, new string[]{string.Format("<color=#CCFFFF>{0}</color>", pp.NickName)});
+            newEntry.text = Localizer.String("gr_76", false, new string[]{string.Format("<color=#CCFFFF>{0}</color>", pp.NickName)});
           }
           else {
-            b_joinLeaveEntry.text = Localizer.String("gr_76", false, new string[]{pp.NickName});
+            newEntry.text = Localizer.String("gr_76", false, new string[]{pp.NickName});
           }
-          b_joinLeaveEntry.color = joinColor;
-          b_joinLeaveEntry.gameObject.SetActive(true);
+          newEntry.color = joinColor;
+          newEntry.gameObject.SetActive(true);
 
           // Each one is removed after 3 to 4 seconds.
-          Destroy(b_joinLeaveEntry.gameObject, 4 - Mathf.InverseLerp(0, PhotonNetwork.playerList.Length, i));
+          Destroy(newEntry.gameObject, 4 - Mathf.InverseLerp(0, PhotonNetwork.playerList.Length, i));
         }
       }
     }
@@ -1586,17 +1586,17 @@ public partial class MatchManager : Photon.PunBehaviour {
 
   public void ShowPlayerJoin(string playerName, bool isMe = false) {
     if (this.joinLeavePanel != null && joinLeaveEntry) {
-      Text b_joinLeaveEntry = Instantiate(joinLeaveEntry, joinLeavePanel) as Text;
+      Text newEntry = Instantiate(joinLeaveEntry, joinLeavePanel);
       if (isMe) {
-        b_joinLeaveEntry.text = Localizer.String("gr_76", false, new string[]{string.Format("<color=#CCFFFF>{0}</color>", playerName)});
+        newEntry.text = Localizer.String("gr_76", false, new string[]{string.Format("<color=#CCFFFF>{0}</color>", playerName)});
       }
       else {
-        b_joinLeaveEntry.text = Localizer.String("gr_76", false, new string[]{playerName});
+        newEntry.text = Localizer.String("gr_76", false, new string[]{playerName});
       }
-      b_joinLeaveEntry.color = joinColor;
-      b_joinLeaveEntry.gameObject.SetActive(true);
+      newEntry.color = joinColor;
+      newEntry.gameObject.SetActive(true);
 
-      Destroy(b_joinLeaveEntry.gameObject, 4);
+      Destroy(newEntry.gameObject, 4);
     }
   }
 
