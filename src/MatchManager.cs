@@ -1336,11 +1336,11 @@ public partial class MatchManager : Photon.PunBehaviour {
     }
 
     // Add a death to the player's score
-    ScoreboardEntry killerScoreEntry = new ScoreboardEntry();
+    ScoreboardEntry playerScoreEntry = new ScoreboardEntry();
     bool foundEntry = false;
     foreach (ScoreboardEntry se in scoreboardEntries) {
       if (se.player == player && se.aiPhotonViewId == aiPhotonViewId) {
-        killerScoreEntry = se;
+        playerScoreEntry = se;
         foundEntry = true;
         break;
       }
@@ -1348,7 +1348,7 @@ public partial class MatchManager : Photon.PunBehaviour {
 
     if (foundEntry) {
       photonView.RPC("UpdateMatchScoreboard", PhotonTargets.All, (int) ScoreboardOp.UpdateScores, 
-        player, aiPhotonViewId, killerScoreEntry.team, killerScoreEntry.kills, killerScoreEntry.deaths + 1);
+        player, aiPhotonViewId, playerScoreEntry.team, playerScoreEntry.kills, playerScoreEntry.deaths + 1);
       PhotonNetwork.SendOutgoingCommands();
     }
   }
@@ -1459,7 +1459,7 @@ public partial class MatchManager : Photon.PunBehaviour {
 
   [PunRPC]
   protected void ReportBoundsDeath(PhotonPlayer player, int aiPhotonViewId) {
-    string killerName = string.Empty;
+    string playerName = string.Empty;
 
     bool foundKillee = false;
     foreach (ScoreboardEntry se in deadPlayers) {
@@ -1485,20 +1485,20 @@ public partial class MatchManager : Photon.PunBehaviour {
     }
 
     // Find the player's name and report the death to clients
-    ScoreboardEntry killerScoreEntry = new ScoreboardEntry();
-    bool foundKillerEntry = false;
+    ScoreboardEntry playerScoreEntry = new ScoreboardEntry();
+    bool foundPlayerEntry = false;
     foreach (ScoreboardEntry se in scoreboardEntries) {
       if (se.player == player && se.aiPhotonViewId == aiPhotonViewId) {
-        killerScoreEntry = se;
-        foundKillerEntry = true;
-        killerName = killerScoreEntry.name;
+        playerScoreEntry = se;
+        foundPlayerEntry = true;
+        playerName = playerScoreEntry.name;
         break;
       }
     }
 
-    if (player != null && !string.IsNullOrEmpty(killerName)) {
+    if (player != null && !string.IsNullOrEmpty(playerName)) {
       UIManager um = UIManager.Instance();
-      um.photonView.RPC("ReportBoundsDeath", PhotonTargets.All, killerName);
+      um.photonView.RPC("ReportBoundsDeath", PhotonTargets.All, playerName);
     }
 
     PhotonNetwork.SendOutgoingCommands();
