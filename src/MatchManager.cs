@@ -1450,8 +1450,7 @@ public partial class MatchManager : Photon.PunBehaviour {
 
 
     if (killer != null && !string.IsNullOrEmpty(killerName) && !string.IsNullOrEmpty(killeeName)) {
-      UIManager um = UIManager.Instance();
-      um.photonView.RPC("ReportKill", PhotonTargets.All, killerName, killeeName);
+      UIManager.Instance().photonView.RPC("ReportKill", PhotonTargets.All, killerName, killeeName);
     }
 
     PhotonNetwork.SendOutgoingCommands();
@@ -1497,8 +1496,7 @@ public partial class MatchManager : Photon.PunBehaviour {
     }
 
     if (player != null && !string.IsNullOrEmpty(playerName)) {
-      UIManager um = UIManager.Instance();
-      um.photonView.RPC("ReportBoundsDeath", PhotonTargets.All, playerName);
+      UIManager.Instance().photonView.RPC("ReportBoundsDeath", PhotonTargets.All, playerName);
     }
 
     PhotonNetwork.SendOutgoingCommands();
