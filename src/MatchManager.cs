@@ -567,7 +567,7 @@ public partial class MatchManager : Photon.PunBehaviour {
     GameController.SetShadowDistance(false);
     GameController.ClearNameConstraints();
 
-    Screen.sleepTimeout = -1;
+    Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
     this.mapId = (int) PhotonNetwork.room.CustomProperties["map"];
     FootstepZone.level = (Level) mapId;
