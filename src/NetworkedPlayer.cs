@@ -481,15 +481,15 @@ public class NetworkedPlayer : Photon.PunBehaviour
 
     protected virtual void PosePlayer()
     {
-        Vector3 u = transform.position - lastPos;
-        u.y = 0f;
-        moveDirection = Vector3.Lerp(moveDirection, u, 0.2f);
+        Vector3 moved = transform.position - lastPos;
+        moved.y = 0f;
+        moveDirection = Vector3.Lerp(moveDirection, moved, 0.2f);
         if (body != null && body.bodyPivot != null)
         {
             body.bodyPivot.rotation = bodyRotation;
         }
         bool shooting = fireEffect.IsPlaying() || fireEffect.DoingAttack();
-        if (_mounting || u.magnitude < 0.001f)
+        if (_mounting || moved.magnitude < 0.001f)
         {
             AnimTransition(shooting && !_mounting ? AnimationState.IDLE_SHOOT : AnimationState.IDLE, false);
             targetLegDirection = bodyRotation * Vector3.forward;
@@ -590,10 +590,10 @@ public class NetworkedPlayer : Photon.PunBehaviour
     /// Maps hold no footstep zones of their own, so steps are on the map's default surface;
     /// walking into water splashes.
     /// </summary>
-    protected void UpdateFootstepSurface(bool b)
+    protected void UpdateFootstepSurface(bool playSplash)
     {
         SurfaceType surface = FootstepZone.defaultSurface;
-        if (b && surface == SurfaceType.WATER && footSurface != SurfaceType.WATER)
+        if (playSplash && surface == SurfaceType.WATER && footSurface != SurfaceType.WATER)
         {
             SoundManager.PlaySoundAt(GameSound.Gameplay_Water_Splash, transform.position);
         }
@@ -1519,8 +1519,8 @@ public class NetworkedPlayer : Photon.PunBehaviour
             }
             else
             {
-                NetworkedPlayer k = killer != null ? killer : this;
-                mm.photonView.RPC("ReportKill", PhotonTargets.All, k.ScorePlayer(), k.AiPhotonViewId(), ScorePlayer(), AiPhotonViewId(), (int)killType);
+                NetworkedPlayer creditedKiller = killer != null ? killer : this;
+                mm.photonView.RPC("ReportKill", PhotonTargets.All, creditedKiller.ScorePlayer(), creditedKiller.AiPhotonViewId(), ScorePlayer(), AiPhotonViewId(), (int)killType);
             }
             mm.photonView.RPC("ReportDeath", PhotonTargets.All, ScorePlayer(), AiPhotonViewId());
         }
