@@ -335,7 +335,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
         if (wp is ClothingPickup)
         {
             Clothing.ClothingComboDescriptor d = ((ClothingPickup)wp).descriptor;
-            int slot = d != null ? ClothingSlot(d.type) : -1;
+            int slot = d != null ? ClothingSlotIndex(d.type) : -1;
             return slot >= 0 && (clothing[slot] == null || clothing[slot].rarity < d.rarity);
         }
         return wp is CratePickup && lootiness > 0.3f;
@@ -1058,7 +1058,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
     {
         PhotonView view = PhotonView.Find(pickupViewId);
         ClothingPickup pickup = view != null ? view.GetComponent<ClothingPickup>() : null;
-        int slot = pickup != null && pickup.descriptor != null ? ClothingSlot(pickup.descriptor.type) : -1;
+        int slot = pickup != null && pickup.descriptor != null ? ClothingSlotIndex(pickup.descriptor.type) : -1;
         if (slot < 0)
         {
             return;
@@ -1096,7 +1096,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
     }
 
     // Armour slot of a combo type: head, body, legs, feet; −1 for other types.
-    private static int ClothingSlot(Clothing.Type type)
+    private static int ClothingSlotIndex(Clothing.Type type)
     {
         switch (type)
         {
