@@ -104,7 +104,7 @@ public class LootArea : MonoBehaviour
 								// Skips the pile when the nav mesh path from the weapon is
 								// blocked. This writes into navMeshHit, so the next pile starts
 								// from where that cast stopped.
-								if (NavMesh.Raycast(navMeshHit.position, destination, out navMeshHit, -1))
+								if (NavMesh.Raycast(navMeshHit.position, destination, out navMeshHit, NavMesh.AllAreas))
 								{
 									continue;
 								}
@@ -139,7 +139,7 @@ public class LootArea : MonoBehaviour
 								AmmoPickup ammoPickup = AmmoPickup.Create(weaponType, false);
 								if (ammoPickup != null)
 								{
-									if (NavMesh.Raycast(navMeshHit.position, destination, out navMeshHit, -1))
+									if (NavMesh.Raycast(navMeshHit.position, destination, out navMeshHit, NavMesh.AllAreas))
 									{
 										continue;
 									}
