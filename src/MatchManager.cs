@@ -567,7 +567,7 @@ public partial class MatchManager : Photon.PunBehaviour {
     GameController.SetShadowDistance(false);
     GameController.ClearNameConstraints();
 
-    Screen.sleepTimeout = -1;
+    Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
     this.mapId = (int) PhotonNetwork.room.CustomProperties["map"];
     FootstepZone.level = (Level) mapId;
@@ -651,22 +651,22 @@ public partial class MatchManager : Photon.PunBehaviour {
 
     if (this.joinLeavePanel != null && joinLeaveEntry) {
       PhotonPlayer pp;
-      Text b_joinLeaveEntry;
+      Text newEntry;
       for (int i = 0; i < PhotonNetwork.playerList.Length; i++) {
         pp = PhotonNetwork.playerList[i];
         if (pp != null) {
-          b_joinLeaveEntry = Instantiate(joinLeaveEntry, joinLeavePanel) as Text;
+          newEntry = Instantiate(joinLeaveEntry, joinLeavePanel);
           if (pp == PhotonNetwork.player) {
-            b_joinLeaveEntry.text = Localizer.String("gr_76", false, new string[]{string.Format("<color=#CCFFFF>{0}</color>", pp.NickName)});
+            newEntry.text = Localizer.String("gr_76", false, new string[]{string.Format("<color=#CCFFFF>{0}</color>", pp.NickName)});
           }
           else {
-            b_joinLeaveEntry.text = Localizer.String("gr_76", false, new string[]{pp.NickName});
+            newEntry.text = Localizer.String("gr_76", false, new string[]{pp.NickName});
           }
-          b_joinLeaveEntry.color = joinColor;
-          b_joinLeaveEntry.gameObject.SetActive(true);
+          newEntry.color = joinColor;
+          newEntry.gameObject.SetActive(true);
 
           // Each one is removed after 3 to 4 seconds.
-          Destroy(b_joinLeaveEntry.gameObject, 4 - Mathf.InverseLerp(0, PhotonNetwork.playerList.Length, i));
+          Destroy(newEntry.gameObject, 4 - Mathf.InverseLerp(0, PhotonNetwork.playerList.Length, i));
         }
       }
     }
@@ -1336,11 +1336,11 @@ public partial class MatchManager : Photon.PunBehaviour {
     }
 
     // Add a death to the player's score
-    ScoreboardEntry killerScoreEntry = new ScoreboardEntry();
+    ScoreboardEntry playerScoreEntry = new ScoreboardEntry();
     bool foundEntry = false;
     foreach (ScoreboardEntry se in scoreboardEntries) {
       if (se.player == player && se.aiPhotonViewId == aiPhotonViewId) {
-        killerScoreEntry = se;
+        playerScoreEntry = se;
         foundEntry = true;
         break;
       }
@@ -1348,7 +1348,7 @@ public partial class MatchManager : Photon.PunBehaviour {
 
     if (foundEntry) {
       photonView.RPC("UpdateMatchScoreboard", PhotonTargets.All, (int) ScoreboardOp.UpdateScores, 
-        player, aiPhotonViewId, killerScoreEntry.team, killerScoreEntry.kills, killerScoreEntry.deaths + 1);
+        player, aiPhotonViewId, playerScoreEntry.team, playerScoreEntry.kills, playerScoreEntry.deaths + 1);
       PhotonNetwork.SendOutgoingCommands();
     }
   }
@@ -1450,8 +1450,7 @@ public partial class MatchManager : Photon.PunBehaviour {
 
 
     if (killer != null && !string.IsNullOrEmpty(killerName) && !string.IsNullOrEmpty(killeeName)) {
-      UIManager um = UIManager.Instance();
-      um.photonView.RPC("ReportKill", PhotonTargets.All, killerName, killeeName);
+      UIManager.Instance().photonView.RPC("ReportKill", PhotonTargets.All, killerName, killeeName);
     }
 
     PhotonNetwork.SendOutgoingCommands();
@@ -1459,7 +1458,7 @@ public partial class MatchManager : Photon.PunBehaviour {
 
   [PunRPC]
   protected void ReportBoundsDeath(PhotonPlayer player, int aiPhotonViewId) {
-    string killerName = string.Empty;
+    string playerName = string.Empty;
 
     bool foundKillee = false;
     foreach (ScoreboardEntry se in deadPlayers) {
@@ -1485,20 +1484,19 @@ public partial class MatchManager : Photon.PunBehaviour {
     }
 
     // Find the player's name and report the death to clients
-    ScoreboardEntry killerScoreEntry = new ScoreboardEntry();
-    bool foundKillerEntry = false;
+    ScoreboardEntry playerScoreEntry = new ScoreboardEntry();
+    bool foundPlayerEntry = false;
     foreach (ScoreboardEntry se in scoreboardEntries) {
       if (se.player == player && se.aiPhotonViewId == aiPhotonViewId) {
-        killerScoreEntry = se;
-        foundKillerEntry = true;
-        killerName = killerScoreEntry.name;
+        playerScoreEntry = se;
+        foundPlayerEntry = true;
+        playerName = playerScoreEntry.name;
         break;
       }
     }
 
-    if (player != null && !string.IsNullOrEmpty(killerName)) {
-      UIManager um = UIManager.Instance();
-      um.photonView.RPC("ReportBoundsDeath", PhotonTargets.All, killerName);
+    if (player != null && !string.IsNullOrEmpty(playerName)) {
+      UIManager.Instance().photonView.RPC("ReportBoundsDeath", PhotonTargets.All, playerName);
     }
 
     PhotonNetwork.SendOutgoingCommands();
@@ -1586,17 +1584,17 @@ public partial class MatchManager : Photon.PunBehaviour {
 
   public void ShowPlayerJoin(string playerName, bool isMe = false) {
     if (this.joinLeavePanel != null && joinLeaveEntry) {
-      Text b_joinLeaveEntry = Instantiate(joinLeaveEntry, joinLeavePanel) as Text;
+      Text newEntry = Instantiate(joinLeaveEntry, joinLeavePanel);
       if (isMe) {
-        b_joinLeaveEntry.text = Localizer.String("gr_76", false, new string[]{string.Format("<color=#CCFFFF>{0}</color>", playerName)});
+        newEntry.text = Localizer.String("gr_76", false, new string[]{string.Format("<color=#CCFFFF>{0}</color>", playerName)});
       }
       else {
-        b_joinLeaveEntry.text = Localizer.String("gr_76", false, new string[]{playerName});
+        newEntry.text = Localizer.String("gr_76", false, new string[]{playerName});
       }
-      b_joinLeaveEntry.color = joinColor;
-      b_joinLeaveEntry.gameObject.SetActive(true);
+      newEntry.color = joinColor;
+      newEntry.gameObject.SetActive(true);
 
-      Destroy(b_joinLeaveEntry.gameObject, 4);
+      Destroy(newEntry.gameObject, 4);
     }
   }
 

@@ -335,7 +335,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
         if (wp is ClothingPickup)
         {
             Clothing.ClothingComboDescriptor d = ((ClothingPickup)wp).descriptor;
-            int slot = d != null ? ClothingSlot(d.type) : -1;
+            int slot = d != null ? ClothingSlotIndex(d.type) : -1;
             return slot >= 0 && (clothing[slot] == null || clothing[slot].rarity < d.rarity);
         }
         return wp is CratePickup && lootiness > 0.3f;
@@ -481,15 +481,15 @@ public class NetworkedPlayer : Photon.PunBehaviour
 
     protected virtual void PosePlayer()
     {
-        Vector3 u = transform.position - lastPos;
-        u.y = 0f;
-        moveDirection = Vector3.Lerp(moveDirection, u, 0.2f);
+        Vector3 moved = transform.position - lastPos;
+        moved.y = 0f;
+        moveDirection = Vector3.Lerp(moveDirection, moved, 0.2f);
         if (body != null && body.bodyPivot != null)
         {
             body.bodyPivot.rotation = bodyRotation;
         }
         bool shooting = fireEffect.IsPlaying() || fireEffect.DoingAttack();
-        if (_mounting || u.magnitude < 0.001f)
+        if (_mounting || moved.magnitude < 0.001f)
         {
             AnimTransition(shooting && !_mounting ? AnimationState.IDLE_SHOOT : AnimationState.IDLE, false);
             targetLegDirection = bodyRotation * Vector3.forward;
@@ -590,10 +590,10 @@ public class NetworkedPlayer : Photon.PunBehaviour
     /// Maps hold no footstep zones of their own, so steps are on the map's default surface;
     /// walking into water splashes.
     /// </summary>
-    protected void UpdateFootstepSurface(bool b)
+    protected void UpdateFootstepSurface(bool playSplash)
     {
         SurfaceType surface = FootstepZone.defaultSurface;
-        if (b && surface == SurfaceType.WATER && footSurface != SurfaceType.WATER)
+        if (playSplash && surface == SurfaceType.WATER && footSurface != SurfaceType.WATER)
         {
             SoundManager.PlaySoundAt(GameSound.Gameplay_Water_Splash, transform.position);
         }
@@ -1058,7 +1058,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
     {
         PhotonView view = PhotonView.Find(pickupViewId);
         ClothingPickup pickup = view != null ? view.GetComponent<ClothingPickup>() : null;
-        int slot = pickup != null && pickup.descriptor != null ? ClothingSlot(pickup.descriptor.type) : -1;
+        int slot = pickup != null && pickup.descriptor != null ? ClothingSlotIndex(pickup.descriptor.type) : -1;
         if (slot < 0)
         {
             return;
@@ -1096,7 +1096,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
     }
 
     // Armour slot of a combo type: head, body, legs, feet; −1 for other types.
-    private static int ClothingSlot(Clothing.Type type)
+    private static int ClothingSlotIndex(Clothing.Type type)
     {
         switch (type)
         {
@@ -1519,8 +1519,8 @@ public class NetworkedPlayer : Photon.PunBehaviour
             }
             else
             {
-                NetworkedPlayer k = killer != null ? killer : this;
-                mm.photonView.RPC("ReportKill", PhotonTargets.All, k.ScorePlayer(), k.AiPhotonViewId(), ScorePlayer(), AiPhotonViewId(), (int)killType);
+                NetworkedPlayer creditedKiller = killer != null ? killer : this;
+                mm.photonView.RPC("ReportKill", PhotonTargets.All, creditedKiller.ScorePlayer(), creditedKiller.AiPhotonViewId(), ScorePlayer(), AiPhotonViewId(), (int)killType);
             }
             mm.photonView.RPC("ReportDeath", PhotonTargets.All, ScorePlayer(), AiPhotonViewId());
         }
