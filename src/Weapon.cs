@@ -353,7 +353,7 @@ public class Weapon : MonoBehaviour
 
         switch (forType)
         {
-            case Type.HEAVY: burstDamage = Mathf.Lerp(minHeavyDamage, 0.5f, Mathf.InverseLerp(0f, 10f, damageStat));
+            case Type.HEAVY: burstDamage = Mathf.Lerp(minHeavyDamage, maxHeavyDamage, Mathf.InverseLerp(0f, 10f, damageStat));
                 break;
             case Type.MEDIUM: burstDamage = Mathf.Lerp(minMediumDamage, maxMediumDamage, Mathf.InverseLerp(0f, 10f, damageStat));
                 break;
@@ -406,8 +406,8 @@ public class Weapon : MonoBehaviour
         switch (forType)
         {
             case Weapon.Type.HEAVY: return Mathf.Lerp(maxHeavyPeriod, minHeavyPeriod, Mathf.InverseLerp(0f, 10f, rateOfFireStat));
-            case Weapon.Type.MEDIUM: return Mathf.Lerp(0.8f, minMediumPeriod, Mathf.InverseLerp(0f, 10f, rateOfFireStat));
-            case Weapon.Type.LIGHT: return Mathf.Lerp(0.8f, minLightPeriod, Mathf.InverseLerp(0f, 10f, rateOfFireStat));
+            case Weapon.Type.MEDIUM: return Mathf.Lerp(maxMediumPeriod, minMediumPeriod, Mathf.InverseLerp(0f, 10f, rateOfFireStat));
+            case Weapon.Type.LIGHT: return Mathf.Lerp(maxLightPeriod, minLightPeriod, Mathf.InverseLerp(0f, 10f, rateOfFireStat));
         }
         return Mathf.Lerp(maxMeleePeriod, minMeleePeriod, Mathf.InverseLerp(0f, 10f, rateOfFireStat));
     }
