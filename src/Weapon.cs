@@ -286,7 +286,7 @@ public class Weapon : MonoBehaviour
     {
         // Uses the base stats on this component, not the descriptor, so a restored or generated
         // descriptor does not change the result.
-        float burstPeriod = ActualPeriod(baseRateOfFireStat, type);
+        float basePeriod = ActualPeriod(baseRateOfFireStat, type);
         float actualDamage = ActualDamage(baseDamageStat, type, bursts);
 
         // The medium type's per-shot damage is multiplied by five here only; the descriptor's
@@ -303,8 +303,7 @@ public class Weapon : MonoBehaviour
         while (elapsedSeconds < 10f)
         {
             damageDone += actualDamage;
-            float burstShotPeriod = BurstPeriod(burstPeriod, type, bursts, shotNum);
-            elapsedSeconds += burstShotPeriod;
+            elapsedSeconds += BurstPeriod(basePeriod, type, bursts, shotNum);
             shotNum++;
             shotNum %= bursts;
         }
