@@ -641,16 +641,16 @@ public class Weapon : MonoBehaviour
         // Anything not recorded in Awake is treated as added later and returned to the pool on its
         // own.
         foreach (GunAttachment attachment in attachments) {
-            bool default_attachment = false;
+            bool isPrefabAttachment = false;
 
-            foreach (GunAttachment defaultAttachment in prefabAttachments) {
-                if (attachment == defaultAttachment) {
-                    default_attachment = true;
+            foreach (GunAttachment prefabAttachment in prefabAttachments) {
+                if (attachment == prefabAttachment) {
+                    isPrefabAttachment = true;
                     break;
                 }
             }
 
-            if (!default_attachment) {
+            if (!isPrefabAttachment) {
                 ObjectPoolManager.DestroyPooled(attachment.gameObject);
             }
         }
