@@ -23,7 +23,7 @@ public class ObjectPool : MonoBehaviour
         GameObject result;
         if (pool.Count < 1)
         {
-            result = (GameObject)GameObject.Instantiate(prefab, position, rotation);
+            result = GameObject.Instantiate(prefab, position, rotation);
         }
         else
         {
