@@ -17,8 +17,7 @@ public class NetworkedProjectile: Photon.MonoBehaviour {
 			Quaternion.identity,
 			0);
 
-		NetworkedProjectile projectile = projectileGO.GetComponent<NetworkedProjectile>();
-		return projectile;
+		return projectileGO.GetComponent<NetworkedProjectile>();
 	}
 
 	public void Fire(Vector3 position, Quaternion rotation, double fireTime) {
