@@ -252,8 +252,7 @@ public class PrefabFactory : MonoBehaviour
 
     public string RandomLightPrefabId()
     {
-        int i = Random.Range(0, organizedEntries.lightIds.Length);
-        return organizedEntries.lightIds[i];
+        return organizedEntries.lightIds[Random.Range(0, organizedEntries.lightIds.Length)];
     }
 
     public GameObject CreateWeaponPrefab(Rarity rarity)
