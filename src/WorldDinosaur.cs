@@ -100,13 +100,13 @@ public class WorldDinosaur : Photon.PunBehaviour, IWorldPickup {
 			break;
 		}
 		// Spawned at y = -10 until Drop or ForcePlacement gives it a real pose.
-		WorldDinosaur sm = PhotonNetwork.InstantiateSceneObject(path, Vector3.down * 10.0f, Quaternion.identity, 0, new object[]{ }).GetComponent<WorldDinosaur>();
+		WorldDinosaur dinosaur = PhotonNetwork.InstantiateSceneObject(path, Vector3.down * 10.0f, Quaternion.identity, 0, new object[]{ }).GetComponent<WorldDinosaur>();
 
-		if (sm != null) {
-			sm.isHidden = false;
-			sm.currentHealth = sm.basePrefab.startingHealth;
+		if (dinosaur != null) {
+			dinosaur.isHidden = false;
+			dinosaur.currentHealth = dinosaur.basePrefab.startingHealth;
 		}
-		return sm;
+		return dinosaur;
 	}
 
 	private Animator _animator;
@@ -221,10 +221,10 @@ public class WorldDinosaur : Photon.PunBehaviour, IWorldPickup {
 				if (riderId < 0) {
 					SetRider(null);
 				} else { 
-					PhotonView riderDino = PhotonView.Find(riderId);
-					if (riderDino != null) {
+					PhotonView riderView = PhotonView.Find(riderId);
+					if (riderView != null) {
 						NetworkedPlayer np = null;
-						NetworkedPlayer.TryGetFromPhotonView(riderDino, out np);
+						NetworkedPlayer.TryGetFromPhotonView(riderView, out np);
 						if (np != null) {
 							SetRider(np);
 						}
