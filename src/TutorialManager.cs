@@ -553,9 +553,9 @@ public class TutorialManager : MatchManager {
 				new LootArea.LootType[3] { LootArea.LootType.WEAPONS, LootArea.LootType.CLOTHING, LootArea.LootType.CONSUMABLES })) {
 
 				case LootArea.LootType.WEAPONS:
-					Vector2 dropCorrection = Vector3.zero;
+					Vector2 weaponDropCorrection = Vector3.zero;
 					WeaponPickup weaponPickup = WeaponPickup.CreateRandom(dropRarity);
-					weaponPickup.Drop(NormalizedPositionToWalkablePosition(new Vector2(Random.Range(0, 1f), Random.Range(0, 1f)), out dropCorrection, false) + Vector3.up * 0.5f, (Random.Range(0, 2) == 0 ? Quaternion.Euler(Vector3.forward * 180) : Quaternion.identity) * Quaternion.Euler(Vector3.up * Random.Range(0f, 360f)), false);
+					weaponPickup.Drop(NormalizedPositionToWalkablePosition(new Vector2(Random.Range(0, 1f), Random.Range(0, 1f)), out weaponDropCorrection, false) + Vector3.up * 0.5f, (Random.Range(0, 2) == 0 ? Quaternion.Euler(Vector3.forward * 180) : Quaternion.identity) * Quaternion.Euler(Vector3.up * Random.Range(0f, 360f)), false);
 					// Heroic weapons get no ammo.
 					if (weaponPickup.GetGunType() != Weapon.Type.HEROIC) {
 						NavMeshHit ammoHit;
@@ -573,14 +573,14 @@ public class TutorialManager : MatchManager {
 					break;
 
 				case LootArea.LootType.CLOTHING:
-					Vector2 dropCorrection1 = Vector3.zero;
+					Vector2 clothingDropCorrection = Vector3.zero;
 					ClothingPickup clothingPickup = ClothingPickup.CreateRandom(dropRarity, Clothing.Type.COUNT);
-					clothingPickup.Drop(NormalizedPositionToWalkablePosition(new Vector2(Random.Range(0, 1f), Random.Range(0, 1f)), out dropCorrection1, false) + Vector3.up * 0.5f, Quaternion.Euler(Vector3.up * Random.Range(0f, 360f)), false);
+					clothingPickup.Drop(NormalizedPositionToWalkablePosition(new Vector2(Random.Range(0, 1f), Random.Range(0, 1f)), out clothingDropCorrection, false) + Vector3.up * 0.5f, Quaternion.Euler(Vector3.up * Random.Range(0f, 360f)), false);
 
 					break;
 
 				case LootArea.LootType.CONSUMABLES:
-					Vector2 dropCorrection2 = Vector3.zero;
+					Vector2 consumableDropCorrection = Vector3.zero;
 					switch (Util.WeightedChoice<int>(
 						new float[2] { ServerSideSettings.CurrentSettings().ammoDropRate, ServerSideSettings.CurrentSettings().healthDropRate },
 						new int[2] { 0, 1 })) {
@@ -589,13 +589,13 @@ public class TutorialManager : MatchManager {
 							Weapon.Type ammoType = Util.WeightedChoice<Weapon.Type>(
 								new float[3] { ServerSideSettings.CurrentSettings().smgDropRate, ServerSideSettings.CurrentSettings().shotgunDropRate, ServerSideSettings.CurrentSettings().rifleDropRate },
 								new Weapon.Type[3] { Weapon.Type.LIGHT, Weapon.Type.MEDIUM, Weapon.Type.HEAVY });
-							AmmoPickup ap = AmmoPickup.Create(ammoType, false);
-							ap.Drop(NormalizedPositionToWalkablePosition(new Vector2(Random.Range(0, 1f), Random.Range(0, 1f)), out dropCorrection2, false) + Vector3.up * 0.5f, Quaternion.Euler(Vector3.up * Random.Range(0f, 360f)), false);
+							AmmoPickup ammoPickup = AmmoPickup.Create(ammoType, false);
+							ammoPickup.Drop(NormalizedPositionToWalkablePosition(new Vector2(Random.Range(0, 1f), Random.Range(0, 1f)), out consumableDropCorrection, false) + Vector3.up * 0.5f, Quaternion.Euler(Vector3.up * Random.Range(0f, 360f)), false);
 							break;
 
 						case 1:
-							HealthPickup hp = HealthPickup.Create();
-							hp.Drop(NormalizedPositionToWalkablePosition(new Vector2(Random.Range(0, 1f), Random.Range(0, 1f)), out dropCorrection2, false) + Vector3.up * 0.5f, Quaternion.Euler(Vector3.up * Random.Range(0f, 360f)), false);
+							HealthPickup healthPickup = HealthPickup.Create();
+							healthPickup.Drop(NormalizedPositionToWalkablePosition(new Vector2(Random.Range(0, 1f), Random.Range(0, 1f)), out consumableDropCorrection, false) + Vector3.up * 0.5f, Quaternion.Euler(Vector3.up * Random.Range(0f, 360f)), false);
 							break;
 					}
 					break;
