@@ -501,7 +501,6 @@ public class TutorialManager : MatchManager {
     protected override IEnumerator StartMatch(float waitTime, float totalTime) {
         NetworkedPlayer.SetMySpawnPosition(startPosition.position);
 
-        float startWait = Time.time;
         float endWait = Time.time + 3.5f;
         while (Time.time < endWait) {
 			//set the timer
