@@ -240,14 +240,14 @@ public class Timeline<T> {
 	}
 	
 	// Print the latest added items in the timeline
-	public void PrintLast (int num) {
+	public void PrintLast (int count) {
 		// Clamped so a request larger than the timeline prints every entry.
-		if (num > timeline.Count) {
-			num = timeline.Count;
+		if (count > timeline.Count) {
+			count = timeline.Count;
 		}
 		
-		Util.Log("///// Last "+num+" known values for timeline:");
-		for (int i = timeline.Count-num; i < timeline.Count; i++) {
+		Util.Log("///// Last "+count+" known values for timeline:");
+		for (int i = timeline.Count-count; i < timeline.Count; i++) {
 			Util.Log("\t(" + RelativeTime(timeline[i].t) + ", " + timeline[i].v+")");
 		}
 		Util.Log("\\\\\\\\\\");
