@@ -249,8 +249,8 @@ public class TutorialManager : MatchManager {
 			case 7: {
 					// Hides every weapon pickup still showing before the armour starts. This stops
 					// leftover SMGs from filling the armour step.
-					WeaponPickup[] lightPickups = GameObject.FindObjectsOfType<WeaponPickup>();
-					foreach (WeaponPickup p in lightPickups) {
+					WeaponPickup[] weaponPickups = GameObject.FindObjectsOfType<WeaponPickup>();
+					foreach (WeaponPickup p in weaponPickups) {
 						if (!p.IsHidden()) {
 							p.DeregisterWithPlayer(NetworkedPlayer.myPlayer);
 							p.gameObject.SetActive(false);
