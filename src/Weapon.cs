@@ -286,7 +286,7 @@ public class Weapon : MonoBehaviour
     {
         // Uses the base stats on this component, not the descriptor, so a restored or generated
         // descriptor does not change the result.
-        float burstPeriod = ActualPeriod(baseRateOfFireStat, type);
+        float basePeriod = ActualPeriod(baseRateOfFireStat, type);
         float actualDamage = ActualDamage(baseDamageStat, type, bursts);
 
         // The medium type's per-shot damage is multiplied by five here only; the descriptor's
@@ -303,8 +303,7 @@ public class Weapon : MonoBehaviour
         while (elapsedSeconds < 10f)
         {
             damageDone += actualDamage;
-            float burstShotPeriod = BurstPeriod(burstPeriod, type, bursts, shotNum);
-            elapsedSeconds += burstShotPeriod;
+            elapsedSeconds += BurstPeriod(basePeriod, type, bursts, shotNum);
             shotNum++;
             shotNum %= bursts;
         }
@@ -353,7 +352,7 @@ public class Weapon : MonoBehaviour
 
         switch (forType)
         {
-            case Type.HEAVY: burstDamage = Mathf.Lerp(minHeavyDamage, 0.5f, Mathf.InverseLerp(0f, 10f, damageStat));
+            case Type.HEAVY: burstDamage = Mathf.Lerp(minHeavyDamage, maxHeavyDamage, Mathf.InverseLerp(0f, 10f, damageStat));
                 break;
             case Type.MEDIUM: burstDamage = Mathf.Lerp(minMediumDamage, maxMediumDamage, Mathf.InverseLerp(0f, 10f, damageStat));
                 break;
@@ -406,8 +405,8 @@ public class Weapon : MonoBehaviour
         switch (forType)
         {
             case Weapon.Type.HEAVY: return Mathf.Lerp(maxHeavyPeriod, minHeavyPeriod, Mathf.InverseLerp(0f, 10f, rateOfFireStat));
-            case Weapon.Type.MEDIUM: return Mathf.Lerp(0.8f, minMediumPeriod, Mathf.InverseLerp(0f, 10f, rateOfFireStat));
-            case Weapon.Type.LIGHT: return Mathf.Lerp(0.8f, minLightPeriod, Mathf.InverseLerp(0f, 10f, rateOfFireStat));
+            case Weapon.Type.MEDIUM: return Mathf.Lerp(maxMediumPeriod, minMediumPeriod, Mathf.InverseLerp(0f, 10f, rateOfFireStat));
+            case Weapon.Type.LIGHT: return Mathf.Lerp(maxLightPeriod, minLightPeriod, Mathf.InverseLerp(0f, 10f, rateOfFireStat));
         }
         return Mathf.Lerp(maxMeleePeriod, minMeleePeriod, Mathf.InverseLerp(0f, 10f, rateOfFireStat));
     }
@@ -642,16 +641,16 @@ public class Weapon : MonoBehaviour
         // Anything not recorded in Awake is treated as added later and returned to the pool on its
         // own.
         foreach (GunAttachment attachment in attachments) {
-            bool default_attachment = false;
+            bool isPrefabAttachment = false;
 
-            foreach (GunAttachment defaultAttachment in prefabAttachments) {
-                if (attachment == defaultAttachment) {
-                    default_attachment = true;
+            foreach (GunAttachment prefabAttachment in prefabAttachments) {
+                if (attachment == prefabAttachment) {
+                    isPrefabAttachment = true;
                     break;
                 }
             }
 
-            if (!default_attachment) {
+            if (!isPrefabAttachment) {
                 ObjectPoolManager.DestroyPooled(attachment.gameObject);
             }
         }
