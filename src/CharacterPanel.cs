@@ -56,7 +56,7 @@ public class CharacterPanel : MonoBehaviour {
 			}
 
 			// With a single entry this divides by zero and the fill becomes not a number.
-			loadingBar.fillAmount = (float)i / (float)(allEntries.Length - 1);
+			loadingBar.fillAmount = (float)i / (allEntries.Length - 1);
 
 			// Yielding every second entry spreads the cost of building the models over several
 			// frames.

@@ -62,7 +62,7 @@ public class HeadPanel : MonoBehaviour {
             }
 
             // With one entry this divides by zero; with five, i = 2 gives 0.5.
-            loadingBar.fillAmount = (float)i / (float)(headEntries.Length - 1);
+            loadingBar.fillAmount = (float)i / (headEntries.Length - 1);
 
             // Yields every second entry to spread instantiation over frames.
             if(i % 2 == 0) {
@@ -86,7 +86,7 @@ public class HeadPanel : MonoBehaviour {
         } else if(index >= totalIndices - 2) {
             scrollRect.horizontalNormalizedPosition = 1f;
         } else {
-            scrollRect.horizontalNormalizedPosition = Mathf.Lerp(0f, 1f, Mathf.InverseLerp(2f, (float)(totalIndices - 3), (float)index));
+            scrollRect.horizontalNormalizedPosition = Mathf.Lerp(0f, 1f, Mathf.InverseLerp(2f, totalIndices - 3, index));
         }
         // Stops leftover scroll inertia from moving away from the target.
         scrollRect.velocity = Vector2.zero;
