@@ -184,7 +184,7 @@ public class MenuMatchOverMP : Menu {
 			killCountValueText.text = string.Format ("{0}", kills.ToString());
 			// The totalPoints check avoids dividing by zero when there are no descriptors, so the
 			// display reads 0%.
-			gearValueText.text = string.Format ("{0}%", totalPoints > 0 ? Mathf.CeilToInt ((float)myTotalPoints / (float)totalPoints * 100f) : 0);
+			gearValueText.text = string.Format ("{0}%", totalPoints > 0 ? Mathf.CeilToInt ((float)myTotalPoints / totalPoints * 100f) : 0);
 		}
 		// Set here so later calls skip all scoring, stats and coin awards; PlayAgain and
 		// ClearDonePopulate clear it.
@@ -211,9 +211,9 @@ public class MenuMatchOverMP : Menu {
 		// Rank gives 100 for first down to 0 for last, kills give killPointsPercent at outOf-1
 		// kills, and gear gives up to 50. First of 4 online with 3 kills and gear 40/90 gives
 		// 100+100+22.2, rounded to 222. In a one-player match the rank and kill terms are 0.
-		int highScore = Mathf.RoundToInt (100f * Mathf.InverseLerp (outOf, 1f, (float) rank) +
-			killPointsPercent * Mathf.InverseLerp (0f, (float) outOf - 1f, (float) kills) +
-			50f * Mathf.InverseLerp (0f, (float) totalPoints, (float) myTotalPoints));
+		int highScore = Mathf.RoundToInt (100f * Mathf.InverseLerp (outOf, 1f, rank) +
+			killPointsPercent * Mathf.InverseLerp (0f, outOf - 1f, kills) +
+			50f * Mathf.InverseLerp (0f, totalPoints, myTotalPoints));
 		// Offline scores are halved before the 5..250 clamp, and a player who did not finish gets
 		// 0.
 		if (NetworkManagerTorrinex.IsInOfflineMode())
