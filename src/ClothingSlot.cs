@@ -62,13 +62,13 @@ public class ClothingSlot : MonoBehaviour {
     private Animator radialAnimator;
     private Clothing.ClothingComboDescriptor currentDescriptor;
 
-    private Animator[] animator;
+    private Animator[] animators;
 
     /// <summary>
     /// All child animators are cached once, so SetComparison toggles each of them together.
     /// </summary>
     private void Awake() {
-        this.animator = this.GetComponentsInChildren<Animator>();
+        this.animators = this.GetComponentsInChildren<Animator>();
     }
 
     public void Populate(Clothing.ClothingComboDescriptor withDescriptor) {
@@ -127,7 +127,7 @@ public class ClothingSlot : MonoBehaviour {
     public void SetComparison(ClothingPickup forPickup) {
         if(forPickup == null) {
             if(this.currentComparisonPickup != null) {
-                foreach(Animator a in this.animator) {
+                foreach(Animator a in this.animators) {
                     a.SetBool("Active", false);
                 }
             }
@@ -140,7 +140,7 @@ public class ClothingSlot : MonoBehaviour {
             }
 
             if(this.currentComparisonPickup == null) {
-                foreach(Animator a in this.animator) {
+                foreach(Animator a in this.animators) {
                     a.SetBool("Active", true);
                 }
             }

@@ -8,7 +8,7 @@ public class GrenadeSlot : MonoBehaviour {
     private Animator radialAnimator;
     [SerializeField]
     private Animator cooldownAnimator;
-    private Animator[] animator;
+    private Animator[] animators;
     private int lastCount;
 
     [HideInInspector]
@@ -17,7 +17,7 @@ public class GrenadeSlot : MonoBehaviour {
     private void Awake() {
         // Cached once; includes every Animator in children, so SetComparison toggles them all
         // together.
-        animator = GetComponentsInChildren<Animator>();
+        animators = GetComponentsInChildren<Animator>();
     }
 
     public void Populate(int count) {
@@ -38,12 +38,12 @@ public class GrenadeSlot : MonoBehaviour {
             // Only clears the animators when a comparison was showing, so repeated nulls do
             // nothing.
             if(currentComparisonPickup != null) {
-                foreach(Animator animator in this.animator) {
+                foreach(Animator animator in this.animators) {
                     animator.SetBool("Active", false);
                 }
             }
         } else {
-            foreach(Animator animator in this.animator) {
+            foreach(Animator animator in this.animators) {
                 if(!animator.GetBool("Active")) {
                     animator.SetBool("Active", true);
                 }
