@@ -47,16 +47,16 @@ public class HeadPanelEntry : MonoBehaviour {
     public void Populate(string headId, int index) {
         this.index = index;
 
-        Head headGO = Head.Create(headId);
-        if(headGO == null) {
+        Head head = Head.Create(headId);
+        if(head == null) {
             // Unknown ids remove the entry, leaving a gap in the index sequence.
             Destroy(this.gameObject);
             return;
         }
-        headGO.transform.SetParent(headModelParent);
-        headGO.transform.localPosition = Vector3.zero;
-        headGO.transform.localRotation = Quaternion.Euler(0f, 15f, 0f);
-        headGO.transform.localScale = Vector3.one;
+        head.transform.SetParent(headModelParent);
+        head.transform.localPosition = Vector3.zero;
+        head.transform.localRotation = Quaternion.Euler(0f, 15f, 0f);
+        head.transform.localScale = Vector3.one;
 
         MeshRenderer[] renderers = this.GetComponentsInChildren<MeshRenderer>();
         foreach(var renderer in renderers) {
@@ -65,8 +65,8 @@ public class HeadPanelEntry : MonoBehaviour {
         }
 
         // UI layer so the model renders with the menu.
-        Util.SetLayerRecursively(headGO.gameObject, LayerMask.NameToLayer("UI"));
-        if(headGO.IsUnlocked()) {
+        Util.SetLayerRecursively(head.gameObject, LayerMask.NameToLayer("UI"));
+        if(head.IsUnlocked()) {
             lockObject.SetActive(false);
             locked = false;
         } else {
