@@ -31,16 +31,16 @@ public class MatchInfoEntry : MonoBehaviour
 	/// </summary>
 	public MatchInfoEntry MakeCopy(ScoreboardEntry se)
 	{
-		MatchInfoEntry matchInfoEntry = Instantiate(gameObject).GetComponent<MatchInfoEntry>();
-		matchInfoEntry.transform.SetParent(transform.parent);
-		matchInfoEntry.transform.localPosition = transform.localPosition;
-		matchInfoEntry.transform.localScale = transform.localScale;
+		MatchInfoEntry copy = Instantiate(gameObject).GetComponent<MatchInfoEntry>();
+		copy.transform.SetParent(transform.parent);
+		copy.transform.localPosition = transform.localPosition;
+		copy.transform.localScale = transform.localScale;
 		// The template row may be inactive, so the copy is switched on explicitly.
-		matchInfoEntry.gameObject.SetActive(true);
-		matchInfoEntry.player = se.player;
-		matchInfoEntry.aiPhotonViewId = se.aiPhotonViewId;
-		matchInfoEntry.RefreshVisuals();
-		return matchInfoEntry;
+		copy.gameObject.SetActive(true);
+		copy.player = se.player;
+		copy.aiPhotonViewId = se.aiPhotonViewId;
+		copy.RefreshVisuals();
+		return copy;
 	}
 
 	/// <summary>
@@ -69,12 +69,12 @@ public class MatchInfoEntry : MonoBehaviour
 			return;
 		}
 		obj.layer = newLayer;
-		foreach (Transform item in obj.transform)
+		foreach (Transform child in obj.transform)
 		{
 			// Unity's == also treats a destroyed child as null, so such children are skipped.
-			if (!(null == item))
+			if (!(null == child))
 			{
-				SetLayerRecursively(item.gameObject, newLayer);
+				SetLayerRecursively(child.gameObject, newLayer);
 			}
 		}
 	}
