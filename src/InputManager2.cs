@@ -109,12 +109,12 @@ public class InputManager2 : MonoBehaviour {
 
         if(g.fingerIndex == moveIndex) {
             curMove = touchPosition;
-            float curThreshold = Vector2.Distance(moveStart, curMove);
-            if(curThreshold > moveThreshold) {
+            float dragDistance = Vector2.Distance(moveStart, curMove);
+            if(dragDistance > moveThreshold) {
                 Vector2 diff = curMove - moveStart;
                 // Scales the offset down to the radius, e.g. a 0.176 drag becomes 0.088 in the
                 // same direction.
-                diff *= moveThreshold / curThreshold;
+                diff *= moveThreshold / dragDistance;
                 curMove = moveStart + diff;
             }            
             leftThumbImage.transform.position = uiCanvas.worldCamera.ScreenToWorldPoint(new Vector3(curMove.x * uiCanvas.pixelRect.width, curMove.y * uiCanvas.pixelRect.height, leftThumbImage.transform.position.z));
@@ -123,10 +123,10 @@ public class InputManager2 : MonoBehaviour {
             curAttack = touchPosition;
             // This branch clamps the move stick, not the attack stick, so curAttack is never
             // clamped.
-            float curThreshold = Vector2.Distance(moveStart, curMove);
-            if(curThreshold > moveThreshold) {
+            float dragDistance = Vector2.Distance(moveStart, curMove);
+            if(dragDistance > moveThreshold) {
                 Vector2 diff = curMove - moveStart;
-                diff *= moveThreshold / curThreshold;
+                diff *= moveThreshold / dragDistance;
                 curMove = moveStart + diff;
             }
             rightThumbImage.transform.position = uiCanvas.worldCamera.ScreenToWorldPoint(new Vector3(curAttack.x * uiCanvas.pixelRect.width, curAttack.y * uiCanvas.pixelRect.height, leftThumbImage.transform.position.z));
