@@ -3,7 +3,6 @@ using UnityEngine;
 public class DragThreshholdSetter : MonoBehaviour {
 	void Start() {
 		var evSys = GetComponent<UnityEngine.EventSystems.EventSystem>();
-		var originalThreshhold = evSys.pixelDragThreshold;
 		// scale the "jitter" threshold by the screen's pixels per inch, so it covers
 		// roughly the same physical distance on every device
 		evSys.pixelDragThreshold = Mathf.FloorToInt( 0.015723271f * Screen.dpi );
