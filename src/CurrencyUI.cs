@@ -71,7 +71,6 @@ public class CurrencyUI : MonoBehaviour {
 		if(delay > 0) {
 			yield return new WaitForSeconds(delay);
 		}
-		Canvas canvas = GetComponentInChildren<Canvas>();
 
 		int currencyShown = amount;
 		if(currencyShown > 40) {
