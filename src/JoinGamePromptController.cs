@@ -87,8 +87,7 @@ public class JoinGamePromptController : PunBehaviour {
                     yield break;
                 }
             }
-            // Util.WaitForSeconds is called with 1 and 0.1; how the second value is used is not
-            // shown here.
+            // Polls once a second, plus up to 0.1 s of random jitter.
             yield return Util.WaitForSeconds(1f, 0.1f);
         }
     }
