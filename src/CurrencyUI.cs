@@ -106,10 +106,10 @@ public class CurrencyUI : MonoBehaviour {
 		// Saves after the loop, while the animated units may still be in flight and land later.
 		if(currencyGiven < amount) {
 			if(premium) {
-				GameController.GetGems((amount - currencyGiven));
+				GameController.GetGems(amount - currencyGiven);
 			}
 			else {
-				GameController.GetCoins((amount - currencyGiven));
+				GameController.GetCoins(amount - currencyGiven);
 			}
 			UpdateUI();
 		}
