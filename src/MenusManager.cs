@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.UI;
 using VoxelBusters.NativePlugins;
@@ -11,7 +10,7 @@ public class MenusManager : MonoBehaviour
     private UnityEngine.Camera menuCamera;
 
     private static MenusManager instance;
-    public Menu[] menus = new Menu[7];
+    public Menu[] menus = new Menu[(int)MenuType.COUNT];
     private MenuType curMenu = MenuType.COUNT;
     private MenuType transitionMenuType = MenuType.CHARACTER;
     public GameObject menuLight;
@@ -90,11 +89,10 @@ public class MenusManager : MonoBehaviour
         showingTOS = false;
     }
 
-    private void OnApplicationFocus(bool paused)
+    private void OnApplicationFocus(bool hasFocus)
     {
-        // Despite its name, the parameter is true when the app gains focus; the dialog is retried
-        // only then.
-        if (paused)
+        // The dialog is retried only when the app gains focus.
+        if (hasFocus)
         {
             if (!PlayerPrefs.HasKey("agreedToTOS"))
             {
