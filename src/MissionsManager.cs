@@ -374,12 +374,12 @@ public class MissionsManager : MonoBehaviour {
         return missionsManager;
     }
 
-    public Mission GetActiveMission(int num){
-        if(num < 0 || num >= activeMissions.Length){
+    public Mission GetActiveMission(int slot){
+        if(slot < 0 || slot >= activeMissions.Length){
             return null;
         }
 
-        return activeMissions[num];
+        return activeMissions[slot];
     }
 
     private void OnApplicationPause(bool pausing){
@@ -415,12 +415,12 @@ public class MissionsManager : MonoBehaviour {
                 continue;
             }
 
-            string str = activeMissions[i].Marshal();
-            if(string.IsNullOrEmpty(str)){
+            string json = activeMissions[i].Marshal();
+            if(string.IsNullOrEmpty(json)){
                 continue;
             }
 
-            PlayerPrefs.SetString("activeMission" + i.ToString(), str);
+            PlayerPrefs.SetString("activeMission" + i.ToString(), json);
         }
 
         GameController.Save();
@@ -569,10 +569,9 @@ public class MissionsManager : MonoBehaviour {
 
         string last = string.Format("lastMissionEndTime{0}", slot);
         if (PlayerPrefs.HasKey(last)){
-            long longTime;
-            if(Int64.TryParse(PlayerPrefs.GetString(last), out longTime)){
-                System.DateTime time = System.DateTime.FromFileTime(longTime);
-                retTime = time;
+            long fileTime;
+            if(Int64.TryParse(PlayerPrefs.GetString(last), out fileTime)){
+                retTime = System.DateTime.FromFileTime(fileTime);
             }
         }
         
@@ -652,19 +651,19 @@ public class MissionsManager : MonoBehaviour {
         // mission available soon
         if(activeMissions != null){
             System.DateTime now = UnbiasedTime.Instance.Now();
-            System.DateTime latestEnd = now;
+            System.DateTime soonestEnd = now;
             foreach(Mission mission in activeMissions){
                 if(mission._endDate > now){
-                    // Finds the soonest future end time; latestEnd still equal to now means none
+                    // Finds the soonest future end time; soonestEnd still equal to now means none
                     // was found.
-                    if (latestEnd == now || mission._endDate < latestEnd){
-                        latestEnd = mission._endDate;
+                    if (soonestEnd == now || mission._endDate < soonestEnd){
+                        soonestEnd = mission._endDate;
                     }
                 }
             }
-            if(latestEnd != now){
+            if(soonestEnd != now){
                 // Delay is in whole minutes, truncated.
-                Notifications.SetLocalNotification("You have a new mission available!", (int)latestEnd.Subtract(now).TotalMinutes, true);
+                Notifications.SetLocalNotification("You have a new mission available!", (int)soonestEnd.Subtract(now).TotalMinutes, true);
             }
         }
     }
