@@ -130,7 +130,7 @@ public class WeaponSlot : MonoBehaviour
 	[HideInInspector]
 	public WeaponPickup currentComparisonPickup;
 
-	private Animator[] animator;
+	private Animator[] animators;
 
 	private Job dryFireJob;
 
@@ -138,7 +138,7 @@ public class WeaponSlot : MonoBehaviour
 	{
 		// Cached once here, so animators added under this object later never receive the "Active"
 		// flag.
-		this.animator = base.GetComponentsInChildren<Animator>();
+		this.animators = base.GetComponentsInChildren<Animator>();
 		if (this.ammoStripMaskObj != null)
 		{
 			this.ammoStripMaskObj.SetActive(false);
@@ -171,18 +171,15 @@ public class WeaponSlot : MonoBehaviour
 			}
 			// Recycles any weapon already parented under the slot so an old model never stays next
 			// to the new thumbnail.
-			Weapon[] componentsInChildren = this.weaponParentTransform.GetComponentsInChildren<Weapon>();
-			foreach (Weapon weapon2 in componentsInChildren)
+			foreach (Weapon oldWeapon in this.weaponParentTransform.GetComponentsInChildren<Weapon>())
 			{
-				weapon2.Recycle();
+				oldWeapon.Recycle();
 			}
-			LaserPointer[] componentsInChildren2 = weapon.GetComponentsInChildren<LaserPointer>();
-			foreach (LaserPointer laserPointer in componentsInChildren2)
+			foreach (LaserPointer laserPointer in weapon.GetComponentsInChildren<LaserPointer>())
 			{
 				laserPointer.Hide();
 			}
-			ParticleSystem[] componentsInChildren3 = weapon.GetComponentsInChildren<ParticleSystem>();
-			foreach (ParticleSystem particleSystem in componentsInChildren3)
+			foreach (ParticleSystem particleSystem in weapon.GetComponentsInChildren<ParticleSystem>())
 			{
 				particleSystem.Stop();
 			}
@@ -220,20 +217,17 @@ public class WeaponSlot : MonoBehaviour
 			// retrigger the animators.
 			if (this.currentComparisonPickup == null)
 			{
-				Animator[] array = this.animator;
-				foreach (Animator animator in array)
+				foreach (Animator animator in this.animators)
 				{
 					animator.SetBool("Active", true);
 				}
 			}
 			this.PurgeComparisonContents();
-			LaserPointer[] componentsInChildren = weapon.GetComponentsInChildren<LaserPointer>();
-			foreach (LaserPointer laserPointer in componentsInChildren)
+			foreach (LaserPointer laserPointer in weapon.GetComponentsInChildren<LaserPointer>())
 			{
 				laserPointer.Hide();
 			}
-			ParticleSystem[] componentsInChildren2 = weapon.GetComponentsInChildren<ParticleSystem>();
-			foreach (ParticleSystem particleSystem in componentsInChildren2)
+			foreach (ParticleSystem particleSystem in weapon.GetComponentsInChildren<ParticleSystem>())
 			{
 				particleSystem.Stop();
 			}
@@ -251,10 +245,9 @@ public class WeaponSlot : MonoBehaviour
 		}
 		else
 		{
-			Animator[] array2 = this.animator;
-			foreach (Animator animator2 in array2)
+			foreach (Animator animator in this.animators)
 			{
-				animator2.SetBool("Active", false);
+				animator.SetBool("Active", false);
 			}
 		}
 		this.currentComparisonPickup = (weapon != null) ? forPickup : null;
@@ -262,8 +255,7 @@ public class WeaponSlot : MonoBehaviour
 
 	public void PurgeComparisonContents()
 	{
-		Weapon[] componentsInChildren = this.comparisonGunParentTransform.GetComponentsInChildren<Weapon>();
-		foreach (Weapon weapon in componentsInChildren)
+		foreach (Weapon weapon in this.comparisonGunParentTransform.GetComponentsInChildren<Weapon>())
 		{
 			weapon.Recycle();
 		}
@@ -341,16 +333,13 @@ public class WeaponSlot : MonoBehaviour
 			this.ammoText_plus.gameObject.SetActive(false);
 		}
 		this.ammoText.text = string.Format("{0}", ammo);
-		float value = ammo;
-		float num = capacity;
-		float num2 = bonusCapacity;
 		if (this.currentAmmo != null)
 		{
-			this.currentAmmo.fillAmount = Mathf.InverseLerp(0f, num + num2, value);
+			this.currentAmmo.fillAmount = Mathf.InverseLerp(0f, (float)capacity + bonusCapacity, ammo);
 		}
 		if (this.currentComparisonPickup != null)
 		{
-			float num3 = this.currentComparisonPickup.gunDescriptor.capacity;
+			float comparisonCapacity = this.currentComparisonPickup.gunDescriptor.capacity;
 		}
 	}
 
@@ -402,6 +391,5 @@ public class WeaponSlot : MonoBehaviour
 		{
 			maskObj.SetActive(false);
 		}
-		yield break;
 	}
 }
