@@ -17,7 +17,7 @@ public class RewardBox : MonoBehaviour {
     /// <summary>
     /// Coin amount rolled in OpenBox and paid out by GiveCoins.
     /// </summary>
-    private int num;
+    private int prizeCoins;
     private bool startMenu;
     /// <summary>
     /// Count of boxes opened, persisted; it picks the cooldown tier, which caps at the fourth.
@@ -47,19 +47,19 @@ public class RewardBox : MonoBehaviour {
         {
             // Fill runs from 0 to 1 as the timer counts down; for example, 210 s left of 7 minutes
             // gives 1 - 210/420 = 0.5.
-            fillTimer.fillAmount = Mathf.Clamp01(1f - ((float)TorrinexTimer.Instance().GetTimeLeft() / (box1Minutes * 60f)));
+            fillTimer.fillAmount = Mathf.Clamp01(1f - (TorrinexTimer.Instance().GetTimeLeft() / (box1Minutes * 60f)));
         }
         else if (prizeNum == 2)
         {
-            fillTimer.fillAmount = Mathf.Clamp01(1f - ((float)TorrinexTimer.Instance().GetTimeLeft() / (box2Minutes * 60f)));
+            fillTimer.fillAmount = Mathf.Clamp01(1f - (TorrinexTimer.Instance().GetTimeLeft() / (box2Minutes * 60f)));
         }
         else if (prizeNum == 3)
         {
-            fillTimer.fillAmount = Mathf.Clamp01(1f - ((float)TorrinexTimer.Instance().GetTimeLeft() / (box3Minutes * 60f)));
+            fillTimer.fillAmount = Mathf.Clamp01(1f - (TorrinexTimer.Instance().GetTimeLeft() / (box3Minutes * 60f)));
         }
         else if (prizeNum >= 4)
         {
-            fillTimer.fillAmount = Mathf.Clamp01(1f - ((float)TorrinexTimer.Instance().GetTimeLeft() / (box4Minutes * 60f)));
+            fillTimer.fillAmount = Mathf.Clamp01(1f - (TorrinexTimer.Instance().GetTimeLeft() / (box4Minutes * 60f)));
         }
 
         if (startMenu)
@@ -113,8 +113,8 @@ public class RewardBox : MonoBehaviour {
         coinAmount.SetTrigger("Open");
         SoundManager.PlaySound2D(GameSound.Menu_DailyPrize, 1f);
         // The int overload's upper bound is exclusive, so the reward is 20 to 32 coins.
-        num = Random.Range(20, 33);
-        coinPrizeText.text = "+" + num;
+        prizeCoins = Random.Range(20, 33);
+        coinPrizeText.text = "+" + prizeCoins;
         opening = true;
         StartCoroutine(GiveCoins());
     }
@@ -123,7 +123,7 @@ public class RewardBox : MonoBehaviour {
     {
         // The delay lets the open animation play before the coins are credited.
         yield return new WaitForSeconds(1.75f);
-        GameController.GetCoins(num);
+        GameController.GetCoins(prizeCoins);
         // Counted and saved before the new timer is set, so the cooldown uses the tier just
         // reached: the first open starts 7 minutes.
         prizeNum++;
