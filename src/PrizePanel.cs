@@ -73,7 +73,7 @@ public class PrizePanel : MonoBehaviour
         SoundManager.PlaySound2D(GameSound.Menu_gunLoad, 1.0f);
 
         // Coins are deducted and saved before the crate opens.
-        GameController.GetCoins(0 - boxCost);
+        GameController.GetCoins(-boxCost);
         GameController.Save();
 
         CurrencyUI.Instance().UpdateUI();
@@ -107,7 +107,7 @@ public class PrizePanel : MonoBehaviour
         {
             alert.SetActive(true);
             // Shows how many whole crates the balance can buy. For example, 250 coins shows 2.
-            alertNum.text = (GameController.numCoins / 100).ToString();
+            alertNum.text = (GameController.numCoins / boxCost).ToString();
 
             lootboxImage.sprite = lootReady;
             anim.Play();
@@ -123,10 +123,10 @@ public class PrizePanel : MonoBehaviour
             godRays.SetTrigger("Reset");
         }
 
-        // Shows progress toward the next 100 coins. For example, 250 coins gives a fill of 0.5,
+        // Shows progress toward the next crate. For example, 250 coins gives a fill of 0.5,
         // and the coin marker sits at the middle of the bar.
-        fill.fillAmount = (GameController.numCoins % 100) / 100f;
+        fill.fillAmount = (GameController.numCoins % boxCost) / (float)boxCost;
         sliderCoin.transform.localPosition = new Vector3(fill.fillAmount * fill.rectTransform.rect.width - fill.rectTransform.rect.width / 2, 0, 0);
-        coinNum.text = (GameController.numCoins % 100).ToString();
+        coinNum.text = (GameController.numCoins % boxCost).ToString();
     }
 }
