@@ -9,14 +9,12 @@ public class SinColor : MonoBehaviour
     [SerializeField] float speed;
 
     void Update() {
-        Text[] tq = GetComponents<Text>();
-        foreach (Text t in tq) {
+        foreach (Text t in GetComponents<Text>()) {
             // Sine maps to 0..1, so color swings between colorA and colorB with period 2π/speed
             // seconds; speed 0 holds colorA and colorB evenly mixed.
             t.color = Color.Lerp(colorA, colorB, (Mathf.Sin(speed * Time.time) + 1.0f) / 2.0f);
         }
-        Image[] imqs = GetComponents<Image>();
-        foreach (Image img in imqs) {
+        foreach (Image img in GetComponents<Image>()) {
             img.color = Color.Lerp(colorA, colorB, (Mathf.Sin(speed * Time.time) + 1.0f) / 2.0f);
         }
     }

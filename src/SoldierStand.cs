@@ -42,11 +42,11 @@ public class SoldierStand : MonoBehaviour
 
         // Direct children only; destruction happens at frame end, so the old body is still present
         // during this method.
-        foreach (Transform t in bodyParent)
+        foreach (Transform child in bodyParent)
         {
-            if (t != bodyParent)
+            if (child != bodyParent)
             {
-                Destroy(t.gameObject);
+                Destroy(child.gameObject);
             }
         }
 
@@ -73,12 +73,12 @@ public class SoldierStand : MonoBehaviour
         StartCoroutine(WaitThenChangeLayer(body));
     }
 
-    IEnumerator WaitThenChangeLayer(Body b)
+    IEnumerator WaitThenChangeLayer(Body body)
     {
         // Layer change waits one frame, so objects added while rigging are included.
         yield return null;
 
-        Util.SetLayerRecursively(b.gameObject, LayerMask.NameToLayer("UI_World"));
+        Util.SetLayerRecursively(body.gameObject, LayerMask.NameToLayer("UI_World"));
     }
 
     void Update()

@@ -71,9 +71,9 @@ public class UIManager : Photon.MonoBehaviour
             }
         }
         scoreboardRows.Clear();
-        foreach (ScoreboardEntry se in entries)
+        foreach (ScoreboardEntry entry in entries)
         {
-            scoreboardRows.Add(scoreboardEntry.MakeCopy(se));
+            scoreboardRows.Add(scoreboardEntry.MakeCopy(entry));
         }
         playersLeftText.text = entries.Count.ToString();
     }
