@@ -66,13 +66,13 @@ public class PickupIndicator : MonoBehaviour
     }
 
     /// <summary>
-    /// t is the duration in seconds. With t of zero or less the indicator stays shown, because
+    /// duration is in seconds. With a duration of zero or less the indicator stays shown, because
     /// Update never reaches Hide.
     /// </summary>
-    public void Show(float t)
+    public void Show(float duration)
     {
         timeShown = 0.0f;
-        showTime = t;
+        showTime = duration;
         foreach (var r in GetComponentsInChildren<Renderer>())
         {
             r.enabled = true;

@@ -30,13 +30,12 @@ public class TutorialScreen : MonoBehaviour
 
     void Update()
     {
-        bool pressed = false;
-        pressed = leftButton.isPressed && rightButton.isPressed;
+        bool pressed = leftButton.isPressed && rightButton.isPressed;
         if (pressed)
         {
-            int initial = (int)timeToHold;
+            int secondsBefore = (int)timeToHold;
             timeToHold -= Time.deltaTime;
-            int now = (int)timeToHold;
+            int secondsAfter = (int)timeToHold;
 
             if (timeToHold <= 1)
             {
@@ -48,7 +47,7 @@ public class TutorialScreen : MonoBehaviour
             {
                 // A short beep sounds each time the whole-second value drops. For example, going
                 // from 3.02 to 2.98 changes 3 to 2.
-                if (now != initial)
+                if (secondsAfter != secondsBefore)
                 {
                     SoundManager.PlaySound2D(GameSound.Tutorial_ShortBeep);
                 }
