@@ -168,14 +168,14 @@ public class FireEffect : MonoBehaviour
 		// shots reuse instances.
 		for (int i = 0; i < 10; i++)
 		{
-			GameObject gameObject = ObjectPoolManager.CreatePooled(tracer_standard.gameObject, Vector3.zero + Vector3.down * 100f, Quaternion.identity);
-			BulletTracer component = gameObject.GetComponent<BulletTracer>();
-			component.shooter = shooter;
-			component.damage = 0f;
-			component.silenced = false;
-			component.gunDescriptor = gunDescriptor;
-			component.Init();
-			component.Cast(isAuthority, raycastHitsArray, raycastHitsSorted, null);
+			GameObject tracerObject = ObjectPoolManager.CreatePooled(tracer_standard.gameObject, Vector3.zero + Vector3.down * 100f, Quaternion.identity);
+			BulletTracer tracer = tracerObject.GetComponent<BulletTracer>();
+			tracer.shooter = shooter;
+			tracer.damage = 0f;
+			tracer.silenced = false;
+			tracer.gunDescriptor = gunDescriptor;
+			tracer.Init();
+			tracer.Cast(isAuthority, raycastHitsArray, raycastHitsSorted, null);
 		}
 	}
 
@@ -588,18 +588,18 @@ public class FireEffect : MonoBehaviour
 		// distance.
 		if (obstacleTerminationPts.Count > 0)
 		{
-			Vector3 vector = obstacleTerminationPts[0];
-			float num = Vector3.SqrMagnitude(obstacleTerminationPts[0] - attackOrigin.position);
+			Vector3 nearestImpactPoint = obstacleTerminationPts[0];
+			float nearestSqrDistance = Vector3.SqrMagnitude(obstacleTerminationPts[0] - attackOrigin.position);
 			for (int k = 1; k < obstacleTerminationPts.Count; k++)
 			{
-				float num2 = Vector3.SqrMagnitude(obstacleTerminationPts[k] - attackOrigin.position);
-				if (num2 < num)
+				float sqrDistance = Vector3.SqrMagnitude(obstacleTerminationPts[k] - attackOrigin.position);
+				if (sqrDistance < nearestSqrDistance)
 				{
-					vector = obstacleTerminationPts[k];
-					num = num2;
+					nearestImpactPoint = obstacleTerminationPts[k];
+					nearestSqrDistance = sqrDistance;
 				}
 			}
-			Singleton<EffectsManager>.Instance.CreateEffect((dino != null) ? dino.attackImpactEffect : gunDescriptor.meleeImpactEffect, vector, Quaternion.identity);
+			Singleton<EffectsManager>.Instance.CreateEffect((dino != null) ? dino.attackImpactEffect : gunDescriptor.meleeImpactEffect, nearestImpactPoint, Quaternion.identity);
 		}
 		if (isAuthority && meleeHits.Count > 0)
 		{
@@ -656,59 +656,59 @@ public class FireEffect : MonoBehaviour
 		{
 			for (int i = 0; i < descriptor.bursts; i++)
 			{
-				BulletTracer tracer;
+				BulletTracer tracerPrefab;
 				switch (descriptor.projectileType)
 				{
 				case E_EFFECTTYPE.NONE:
 				{
-					tracer = tracer_standard;
+					tracerPrefab = tracer_standard;
 					// With several bursts the shots fan evenly across ±_actualAngle, e.g. bursts 3
 					// and angle 10 give -10°, 0°, +10°. A single shot is random within a cone that
 					// widens over the first 2 s of holding fire: angle 10 held 1 s gives ±5°.
-					GameObject gameObject2 = ObjectPoolManager.CreatePooled(tracer.gameObject, startPosition, (descriptor.bursts > 1) ? (startRotation * Quaternion.Euler(0f, ((float)i / (float)(descriptor.bursts - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f)) : (startRotation * Quaternion.Euler(0f, UnityEngine.Random.Range(-1f, 1f) * (descriptor._actualAngle * Mathf.Clamp01(Mathf.InverseLerp(0f, 2f, Time.time - shootStartTime))), 0f)));
-					BulletTracer component = gameObject2.GetComponent<BulletTracer>();
-					if (component != null)
+					GameObject tracerObject = ObjectPoolManager.CreatePooled(tracerPrefab.gameObject, startPosition, (descriptor.bursts > 1) ? (startRotation * Quaternion.Euler(0f, ((float)i / (float)(descriptor.bursts - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f)) : (startRotation * Quaternion.Euler(0f, UnityEngine.Random.Range(-1f, 1f) * (descriptor._actualAngle * Mathf.Clamp01(Mathf.InverseLerp(0f, 2f, Time.time - shootStartTime))), 0f)));
+					BulletTracer tracer = tracerObject.GetComponent<BulletTracer>();
+					if (tracer != null)
 					{
-						component.shooter = shooter;
+						tracer.shooter = shooter;
 						// Tracers carry the type-multiplied damage from SetGunDescriptor;
 						// projectiles below get the unscaled _actualDamage.
-						component.damage = damage;
-						component.silenced = descriptor.silenced;
-						component.gunDescriptor = descriptor;
-						component.Init();
-						component.Cast(isAuthority, raycastHitsArray, raycastHitsSorted);
+						tracer.damage = damage;
+						tracer.silenced = descriptor.silenced;
+						tracer.gunDescriptor = descriptor;
+						tracer.Init();
+						tracer.Cast(isAuthority, raycastHitsArray, raycastHitsSorted);
 					}
 					break;
 				}
 				case E_EFFECTTYPE.BULLET_LONG:
 				{
-					tracer = tracer_long;
-					GameObject gameObject = ObjectPoolManager.CreatePooled(tracer.gameObject, startPosition, (descriptor.bursts > 1) ? (startRotation * Quaternion.Euler(0f, ((float)i / (float)(descriptor.bursts - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f)) : (startRotation * Quaternion.Euler(0f, UnityEngine.Random.Range(-1f, 1f) * (descriptor._actualAngle * Mathf.Clamp01(Mathf.InverseLerp(0f, 2f, Time.time - shootStartTime))), 0f)));
-					BulletTracer component = gameObject.GetComponent<BulletTracer>();
-					if (component != null)
+					tracerPrefab = tracer_long;
+					GameObject tracerObject = ObjectPoolManager.CreatePooled(tracerPrefab.gameObject, startPosition, (descriptor.bursts > 1) ? (startRotation * Quaternion.Euler(0f, ((float)i / (float)(descriptor.bursts - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f)) : (startRotation * Quaternion.Euler(0f, UnityEngine.Random.Range(-1f, 1f) * (descriptor._actualAngle * Mathf.Clamp01(Mathf.InverseLerp(0f, 2f, Time.time - shootStartTime))), 0f)));
+					BulletTracer tracer = tracerObject.GetComponent<BulletTracer>();
+					if (tracer != null)
 					{
-						component.shooter = shooter;
-						component.damage = damage;
-						component.silenced = descriptor.silenced;
-						component.gunDescriptor = descriptor;
-						component.Init();
-						component.Cast(isAuthority, raycastHitsArray, raycastHitsSorted);
+						tracer.shooter = shooter;
+						tracer.damage = damage;
+						tracer.silenced = descriptor.silenced;
+						tracer.gunDescriptor = descriptor;
+						tracer.Init();
+						tracer.Cast(isAuthority, raycastHitsArray, raycastHitsSorted);
 					}
 					break;
 				}
 				case E_EFFECTTYPE.BULLET_SHORT:
 				{
-					tracer = tracer_short;
-					GameObject gameObject3 = ObjectPoolManager.CreatePooled(tracer.gameObject, startPosition, (descriptor.bursts > 1) ? (startRotation * Quaternion.Euler(0f, ((float)i / (float)(descriptor.bursts - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f)) : (startRotation * Quaternion.Euler(0f, UnityEngine.Random.Range(-1f, 1f) * (descriptor._actualAngle * Mathf.Clamp01(Mathf.InverseLerp(0f, 2f, Time.time - shootStartTime))), 0f)));
-					BulletTracer component = gameObject3.GetComponent<BulletTracer>();
-					if (component != null)
+					tracerPrefab = tracer_short;
+					GameObject tracerObject = ObjectPoolManager.CreatePooled(tracerPrefab.gameObject, startPosition, (descriptor.bursts > 1) ? (startRotation * Quaternion.Euler(0f, ((float)i / (float)(descriptor.bursts - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f)) : (startRotation * Quaternion.Euler(0f, UnityEngine.Random.Range(-1f, 1f) * (descriptor._actualAngle * Mathf.Clamp01(Mathf.InverseLerp(0f, 2f, Time.time - shootStartTime))), 0f)));
+					BulletTracer tracer = tracerObject.GetComponent<BulletTracer>();
+					if (tracer != null)
 					{
-						component.shooter = shooter;
-						component.damage = damage;
-						component.silenced = descriptor.silenced;
-						component.gunDescriptor = descriptor;
-						component.Init();
-						component.Cast(isAuthority, raycastHitsArray, raycastHitsSorted);
+						tracer.shooter = shooter;
+						tracer.damage = damage;
+						tracer.silenced = descriptor.silenced;
+						tracer.gunDescriptor = descriptor;
+						tracer.Init();
+						tracer.Cast(isAuthority, raycastHitsArray, raycastHitsSorted);
 					}
 					break;
 				}
@@ -733,54 +733,54 @@ public class FireEffect : MonoBehaviour
 			// Example: 5 shots and angle 15 give -15, -7.5, 0, 7.5, 15.
 			for (int i = 0; i < descriptor.spreadShots; i++)
 			{
-				BulletTracer bulletTracer;
+				BulletTracer tracerPrefab;
 				switch (descriptor.projectileType)
 				{
 				case E_EFFECTTYPE.NONE:
 				{
-					bulletTracer = tracer_standard;
-					GameObject gameObject2 = ObjectPoolManager.CreatePooled(bulletTracer.gameObject, startPosition, startRotation * Quaternion.Euler(0f, ((float)i / (float)(descriptor.spreadShots - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f));
-					BulletTracer component = gameObject2.GetComponent<BulletTracer>();
-					if (component != null)
+					tracerPrefab = tracer_standard;
+					GameObject tracerObject = ObjectPoolManager.CreatePooled(tracerPrefab.gameObject, startPosition, startRotation * Quaternion.Euler(0f, ((float)i / (float)(descriptor.spreadShots - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f));
+					BulletTracer tracer = tracerObject.GetComponent<BulletTracer>();
+					if (tracer != null)
 					{
-						component.shooter = shooter;
-						component.damage = damage;
-						component.silenced = descriptor.silenced;
-						component.gunDescriptor = descriptor;
-						component.Init();
-						component.Cast(isAuthority, raycastHitsArray, raycastHitsSorted);
+						tracer.shooter = shooter;
+						tracer.damage = damage;
+						tracer.silenced = descriptor.silenced;
+						tracer.gunDescriptor = descriptor;
+						tracer.Init();
+						tracer.Cast(isAuthority, raycastHitsArray, raycastHitsSorted);
 					}
 					break;
 				}
 				case E_EFFECTTYPE.BULLET_LONG:
 				{
-					bulletTracer = tracer_long;
-					GameObject gameObject = ObjectPoolManager.CreatePooled(bulletTracer.gameObject, startPosition, startRotation * Quaternion.Euler(0f, ((float)i / (float)(descriptor.spreadShots - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f));
-					BulletTracer component2 = gameObject.GetComponent<BulletTracer>();
-					if (component2 != null)
+					tracerPrefab = tracer_long;
+					GameObject tracerObject = ObjectPoolManager.CreatePooled(tracerPrefab.gameObject, startPosition, startRotation * Quaternion.Euler(0f, ((float)i / (float)(descriptor.spreadShots - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f));
+					BulletTracer tracer = tracerObject.GetComponent<BulletTracer>();
+					if (tracer != null)
 					{
-						component2.shooter = shooter;
-						component2.damage = damage;
-						component2.silenced = descriptor.silenced;
-						component2.gunDescriptor = descriptor;
-						component2.Init();
-						component2.Cast(isAuthority, raycastHitsArray, raycastHitsSorted);
+						tracer.shooter = shooter;
+						tracer.damage = damage;
+						tracer.silenced = descriptor.silenced;
+						tracer.gunDescriptor = descriptor;
+						tracer.Init();
+						tracer.Cast(isAuthority, raycastHitsArray, raycastHitsSorted);
 					}
 					break;
 				}
 				case E_EFFECTTYPE.BULLET_SHORT:
 				{
-					bulletTracer = tracer_short;
-					GameObject gameObject3 = ObjectPoolManager.CreatePooled(bulletTracer.gameObject, startPosition, startRotation * Quaternion.Euler(0f, ((float)i / (float)(descriptor.spreadShots - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f));
-					BulletTracer component3 = gameObject3.GetComponent<BulletTracer>();
-					if (component3 != null)
+					tracerPrefab = tracer_short;
+					GameObject tracerObject = ObjectPoolManager.CreatePooled(tracerPrefab.gameObject, startPosition, startRotation * Quaternion.Euler(0f, ((float)i / (float)(descriptor.spreadShots - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f));
+					BulletTracer tracer = tracerObject.GetComponent<BulletTracer>();
+					if (tracer != null)
 					{
-						component3.shooter = shooter;
-						component3.damage = damage;
-						component3.silenced = descriptor.silenced;
-						component3.gunDescriptor = descriptor;
-						component3.Init();
-						component3.Cast(isAuthority, raycastHitsArray, raycastHitsSorted);
+						tracer.shooter = shooter;
+						tracer.damage = damage;
+						tracer.silenced = descriptor.silenced;
+						tracer.gunDescriptor = descriptor;
+						tracer.Init();
+						tracer.Cast(isAuthority, raycastHitsArray, raycastHitsSorted);
 					}
 					break;
 				}
@@ -813,23 +813,23 @@ public class FireEffect : MonoBehaviour
 		if (gunDescriptor != null)
 		{
 			// Types not listed keep a multiplier of 1; a null descriptor leaves damage unchanged.
-			float num = 1f;
+			float damageMultiplier = 1f;
 			switch (gunDescriptor.type)
 			{
 			case Weapon.Type.MELEE:
-				num = ServerSideSettings.CurrentSettings().pistolDamageMultiplier;
+				damageMultiplier = ServerSideSettings.CurrentSettings().pistolDamageMultiplier;
 				break;
 			case Weapon.Type.LIGHT:
-				num = ServerSideSettings.CurrentSettings().smgDamageMultiplier;
+				damageMultiplier = ServerSideSettings.CurrentSettings().smgDamageMultiplier;
 				break;
 			case Weapon.Type.MEDIUM:
-				num = ServerSideSettings.CurrentSettings().shotgunDamageMultiplier;
+				damageMultiplier = ServerSideSettings.CurrentSettings().shotgunDamageMultiplier;
 				break;
 			case Weapon.Type.HEAVY:
-				num = ServerSideSettings.CurrentSettings().rifleDamageMultiplier;
+				damageMultiplier = ServerSideSettings.CurrentSettings().rifleDamageMultiplier;
 				break;
 			}
-			damage = gunDescriptor._actualDamage * num;
+			damage = gunDescriptor._actualDamage * damageMultiplier;
 		}
 		// Resetting here keeps a dry fire right after a weapon change from switching again within
 		// 2 s.
