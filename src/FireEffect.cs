@@ -390,7 +390,7 @@ public class FireEffect : MonoBehaviour
 	public void DoOneOffAttack(int numBursts)
 	{
 		// The cooldown covers every burst of the one-off attack.
-		nextAttack = Time.time + AttackPeriod() * (float)numBursts;
+		nextAttack = Time.time + AttackPeriod() * numBursts;
 		StartCoroutine(_doOneOffAttack(numBursts));
 	}
 
@@ -398,7 +398,7 @@ public class FireEffect : MonoBehaviour
 	{
 		doingAttack = true;
 		doingOneOffAttack = true;
-		nextAttack = (float)(numBursts + 1) * AttackPeriod();
+		nextAttack = (numBursts + 1) * AttackPeriod();
 		for (int i = 0; i < numBursts; i++)
 		{
 			if ((gunDescriptor != null && gunDescriptor.type == Weapon.Type.MELEE) || dino != null)
@@ -665,7 +665,7 @@ public class FireEffect : MonoBehaviour
 					// With several bursts the shots fan evenly across ±_actualAngle, e.g. bursts 3
 					// and angle 10 give -10°, 0°, +10°. A single shot is random within a cone that
 					// widens over the first 2 s of holding fire: angle 10 held 1 s gives ±5°.
-					GameObject tracerObject = ObjectPoolManager.CreatePooled(tracerPrefab.gameObject, startPosition, (descriptor.bursts > 1) ? (startRotation * Quaternion.Euler(0f, ((float)i / (float)(descriptor.bursts - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f)) : (startRotation * Quaternion.Euler(0f, UnityEngine.Random.Range(-1f, 1f) * (descriptor._actualAngle * Mathf.Clamp01(Mathf.InverseLerp(0f, 2f, Time.time - shootStartTime))), 0f)));
+					GameObject tracerObject = ObjectPoolManager.CreatePooled(tracerPrefab.gameObject, startPosition, (descriptor.bursts > 1) ? (startRotation * Quaternion.Euler(0f, ((float)i / (descriptor.bursts - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f)) : (startRotation * Quaternion.Euler(0f, UnityEngine.Random.Range(-1f, 1f) * (descriptor._actualAngle * Mathf.Clamp01(Mathf.InverseLerp(0f, 2f, Time.time - shootStartTime))), 0f)));
 					BulletTracer tracer = tracerObject.GetComponent<BulletTracer>();
 					if (tracer != null)
 					{
@@ -683,7 +683,7 @@ public class FireEffect : MonoBehaviour
 				case E_EFFECTTYPE.BULLET_LONG:
 				{
 					tracerPrefab = tracer_long;
-					GameObject tracerObject = ObjectPoolManager.CreatePooled(tracerPrefab.gameObject, startPosition, (descriptor.bursts > 1) ? (startRotation * Quaternion.Euler(0f, ((float)i / (float)(descriptor.bursts - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f)) : (startRotation * Quaternion.Euler(0f, UnityEngine.Random.Range(-1f, 1f) * (descriptor._actualAngle * Mathf.Clamp01(Mathf.InverseLerp(0f, 2f, Time.time - shootStartTime))), 0f)));
+					GameObject tracerObject = ObjectPoolManager.CreatePooled(tracerPrefab.gameObject, startPosition, (descriptor.bursts > 1) ? (startRotation * Quaternion.Euler(0f, ((float)i / (descriptor.bursts - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f)) : (startRotation * Quaternion.Euler(0f, UnityEngine.Random.Range(-1f, 1f) * (descriptor._actualAngle * Mathf.Clamp01(Mathf.InverseLerp(0f, 2f, Time.time - shootStartTime))), 0f)));
 					BulletTracer tracer = tracerObject.GetComponent<BulletTracer>();
 					if (tracer != null)
 					{
@@ -699,7 +699,7 @@ public class FireEffect : MonoBehaviour
 				case E_EFFECTTYPE.BULLET_SHORT:
 				{
 					tracerPrefab = tracer_short;
-					GameObject tracerObject = ObjectPoolManager.CreatePooled(tracerPrefab.gameObject, startPosition, (descriptor.bursts > 1) ? (startRotation * Quaternion.Euler(0f, ((float)i / (float)(descriptor.bursts - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f)) : (startRotation * Quaternion.Euler(0f, UnityEngine.Random.Range(-1f, 1f) * (descriptor._actualAngle * Mathf.Clamp01(Mathf.InverseLerp(0f, 2f, Time.time - shootStartTime))), 0f)));
+					GameObject tracerObject = ObjectPoolManager.CreatePooled(tracerPrefab.gameObject, startPosition, (descriptor.bursts > 1) ? (startRotation * Quaternion.Euler(0f, ((float)i / (descriptor.bursts - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f)) : (startRotation * Quaternion.Euler(0f, UnityEngine.Random.Range(-1f, 1f) * (descriptor._actualAngle * Mathf.Clamp01(Mathf.InverseLerp(0f, 2f, Time.time - shootStartTime))), 0f)));
 					BulletTracer tracer = tracerObject.GetComponent<BulletTracer>();
 					if (tracer != null)
 					{
@@ -717,7 +717,7 @@ public class FireEffect : MonoBehaviour
 					Singleton<EffectsManager>.Instance.CreateProjectile(descriptor.projectileType, startPosition, (descriptor.bursts > 1) ? (startRotation * Quaternion.Euler(0f, 0f, 0f)) : (startRotation * Quaternion.Euler(0f, UnityEngine.Random.Range(-1f, 1f) * (descriptor._actualAngle * Mathf.Clamp01(Mathf.InverseLerp(0f, 2f, Time.time - shootStartTime))), 0f)), isAuthority, shooter, descriptor._actualDamage, playerColliders);
 					break;
 				default:
-					Singleton<EffectsManager>.Instance.CreateProjectile(descriptor.projectileType, startPosition, (descriptor.bursts > 1) ? (startRotation * Quaternion.Euler(0f, ((float)i / (float)(descriptor.bursts - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f)) : (startRotation * Quaternion.Euler(0f, UnityEngine.Random.Range(-1f, 1f) * (descriptor._actualAngle * Mathf.Clamp01(Mathf.InverseLerp(0f, 2f, Time.time - shootStartTime))), 0f)), isAuthority, shooter, descriptor._actualDamage, playerColliders);
+					Singleton<EffectsManager>.Instance.CreateProjectile(descriptor.projectileType, startPosition, (descriptor.bursts > 1) ? (startRotation * Quaternion.Euler(0f, ((float)i / (descriptor.bursts - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f)) : (startRotation * Quaternion.Euler(0f, UnityEngine.Random.Range(-1f, 1f) * (descriptor._actualAngle * Mathf.Clamp01(Mathf.InverseLerp(0f, 2f, Time.time - shootStartTime))), 0f)), isAuthority, shooter, descriptor._actualDamage, playerColliders);
 					break;
 				}
 				if (descriptor.bursts > 1)
@@ -739,7 +739,7 @@ public class FireEffect : MonoBehaviour
 				case E_EFFECTTYPE.NONE:
 				{
 					tracerPrefab = tracer_standard;
-					GameObject tracerObject = ObjectPoolManager.CreatePooled(tracerPrefab.gameObject, startPosition, startRotation * Quaternion.Euler(0f, ((float)i / (float)(descriptor.spreadShots - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f));
+					GameObject tracerObject = ObjectPoolManager.CreatePooled(tracerPrefab.gameObject, startPosition, startRotation * Quaternion.Euler(0f, ((float)i / (descriptor.spreadShots - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f));
 					BulletTracer tracer = tracerObject.GetComponent<BulletTracer>();
 					if (tracer != null)
 					{
@@ -755,7 +755,7 @@ public class FireEffect : MonoBehaviour
 				case E_EFFECTTYPE.BULLET_LONG:
 				{
 					tracerPrefab = tracer_long;
-					GameObject tracerObject = ObjectPoolManager.CreatePooled(tracerPrefab.gameObject, startPosition, startRotation * Quaternion.Euler(0f, ((float)i / (float)(descriptor.spreadShots - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f));
+					GameObject tracerObject = ObjectPoolManager.CreatePooled(tracerPrefab.gameObject, startPosition, startRotation * Quaternion.Euler(0f, ((float)i / (descriptor.spreadShots - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f));
 					BulletTracer tracer = tracerObject.GetComponent<BulletTracer>();
 					if (tracer != null)
 					{
@@ -771,7 +771,7 @@ public class FireEffect : MonoBehaviour
 				case E_EFFECTTYPE.BULLET_SHORT:
 				{
 					tracerPrefab = tracer_short;
-					GameObject tracerObject = ObjectPoolManager.CreatePooled(tracerPrefab.gameObject, startPosition, startRotation * Quaternion.Euler(0f, ((float)i / (float)(descriptor.spreadShots - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f));
+					GameObject tracerObject = ObjectPoolManager.CreatePooled(tracerPrefab.gameObject, startPosition, startRotation * Quaternion.Euler(0f, ((float)i / (descriptor.spreadShots - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f));
 					BulletTracer tracer = tracerObject.GetComponent<BulletTracer>();
 					if (tracer != null)
 					{
@@ -785,7 +785,7 @@ public class FireEffect : MonoBehaviour
 					break;
 				}
 				default:
-					Singleton<EffectsManager>.Instance.CreateProjectile(descriptor.projectileType, startPosition, startRotation * Quaternion.Euler(0f, ((float)i / (float)(descriptor.spreadShots - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f), isAuthority, shooter, descriptor._actualDamage, playerColliders);
+					Singleton<EffectsManager>.Instance.CreateProjectile(descriptor.projectileType, startPosition, startRotation * Quaternion.Euler(0f, ((float)i / (descriptor.spreadShots - 1) - 0.5f) * descriptor._actualAngle * 2f, 0f), isAuthority, shooter, descriptor._actualDamage, playerColliders);
 					break;
 				}
 			}
