@@ -407,7 +407,7 @@ public class FireEffect : MonoBehaviour
 				{
 					SoundManager.PlaySoundAt(gunDescriptor.shotSound, base.transform.position, gunDescriptor.shotVolume);
 				}
-				StartCoroutine(DoMelee(gunDescriptor, 0.1f));
+				StartCoroutine(DoMelee(gunDescriptor, oneOffDelay));
 			}
 			else if (gunDescriptor != null)
 			{
@@ -420,7 +420,7 @@ public class FireEffect : MonoBehaviour
 				{
 					iOSHapticFeedback.Instance.Trigger(iOSHapticFeedback.iOSFeedbackType.SelectionChange);
 				}
-				StartCoroutine(CastProjectiles(gunDescriptor, 0.1f, deferDoingAttack: true));
+				StartCoroutine(CastProjectiles(gunDescriptor, oneOffDelay, deferDoingAttack: true));
 			}
 			if (Time.time >= nextVisFlash)
 			{
