@@ -127,7 +127,7 @@ public class EventManager : MonoBehaviour
     EventInfo GenerateEvent(int forEventId)
     {
         // figure out day of week
-        DateTime forDate = startReferenceUTC + new TimeSpan((6 * forEventId) + 3, 0, 0);
+        DateTime forDate = startReferenceUTC + new TimeSpan((hoursPerEvent * forEventId) + 3, 0, 0);
         // The date is taken three hours into the slot, its midpoint, so slot 0 is judged by 08:00
         // UTC on the start day when deciding weekend.
         DayOfWeek thisDay = forDate.DayOfWeek;
