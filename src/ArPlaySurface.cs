@@ -87,7 +87,7 @@ public class ArPlaySurface : Arena
         Hide(true);
         hidden = true;
         // Random quarter-turn of the layouts, 0, 90, 180 or 270 degrees.
-        layouts.Rotate(Vector3.up * (float)Random.Range(0, 4) * 90f);
+        layouts.Rotate(Vector3.up * Random.Range(0, 4) * 90f);
     }
 
     // Update is called once per frame
