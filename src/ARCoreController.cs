@@ -38,8 +38,8 @@ public class ARCoreController : MonoBehaviour {
 
         for(int i = 0; i < m_NewPlanes.Count; i++) {
             GameObject planeObject = Instantiate(TrackedPlanePrefab, Vector3.zero, Quaternion.identity, this.transform);
-            DetectedPlaneVisualizer s = planeObject.GetComponent<DetectedPlaneVisualizer>();
-            s.Initialize(m_NewPlanes[i]);
+            DetectedPlaneVisualizer visualizer = planeObject.GetComponent<DetectedPlaneVisualizer>();
+            visualizer.Initialize(m_NewPlanes[i]);
         }
     }
 
