@@ -69,10 +69,10 @@ public class ARCalibrationGuide : MonoBehaviour {
 			// Scale according to angle
 			point.y = 0.0f;
 
-			float currentSpacing = 2.0f * Mathf.PI * point.magnitude;
+			float ringCircumference = 2.0f * Mathf.PI * point.magnitude;
 			// Rings near the pole have a small radius; countZ can reach zero there, making the
 			// step infinite.
-			int countZ = Mathf.FloorToInt(currentSpacing / minSpacing);
+			int countZ = Mathf.FloorToInt(ringCircumference / minSpacing);
 			float spacingZ = 180.0f / countZ;
 
 			for(float angleZ = 0.0f; angleZ < 360.0f; angleZ += spacingZ) {
