@@ -14,23 +14,23 @@ public class TorrinexToolsObj : MonoBehaviour
 	/// </summary>
 	public void SetUnlocalizedTexts(List<GameObject> texts)
 	{
-		List<TorrinexToolsObj.UnlocalizedTextEntry> list = new List<TorrinexToolsObj.UnlocalizedTextEntry>();
-		foreach (GameObject gameObject in texts)
+		List<TorrinexToolsObj.UnlocalizedTextEntry> entries = new List<TorrinexToolsObj.UnlocalizedTextEntry>();
+		foreach (GameObject textObject in texts)
 		{
-			TorrinexToolsObj.UnlocalizedTextEntry unlocalizedTextEntry = new TorrinexToolsObj.UnlocalizedTextEntry(gameObject);
-			Text component = gameObject.GetComponent<Text>();
-			TMP_Text component2 = gameObject.GetComponent<TMP_Text>();
-			if (component != null)
+			TorrinexToolsObj.UnlocalizedTextEntry unlocalizedTextEntry = new TorrinexToolsObj.UnlocalizedTextEntry(textObject);
+			Text uiText = textObject.GetComponent<Text>();
+			TMP_Text tmpText = textObject.GetComponent<TMP_Text>();
+			if (uiText != null)
 			{
-				unlocalizedTextEntry.textValue = component.text;
+				unlocalizedTextEntry.textValue = uiText.text;
 			}
-			else if (component2 != null)
+			else if (tmpText != null)
 			{
-				unlocalizedTextEntry.textValue = component2.text;
+				unlocalizedTextEntry.textValue = tmpText.text;
 			}
-			list.Add(unlocalizedTextEntry);
+			entries.Add(unlocalizedTextEntry);
 		}
-		this.unlocalizedTexts = list.ToArray();
+		this.unlocalizedTexts = entries.ToArray();
 	}
 
 	[Serializable]
