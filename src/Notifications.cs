@@ -12,7 +12,7 @@ public class Notifications : MonoBehaviour
     public static void SetLocalNotification(string text, int minutes, bool withBadge = true)
     {
 #if UNITY_ANDROID
-        var idSmallIcon = NotificationManager.SendWithAppIcon(TimeSpan.FromMinutes(minutes), text, text, Color.white, Assets.SimpleAndroidNotifications.Enums.NotificationIcon.Bell);
+        NotificationManager.SendWithAppIcon(TimeSpan.FromMinutes(minutes), text, text, Color.white, Assets.SimpleAndroidNotifications.Enums.NotificationIcon.Bell);
 #endif
     }
 

@@ -11,7 +11,7 @@ public class ParticleTester : MonoBehaviour
 		while (true) 
 		{
 			yield return new WaitForSeconds(Random.Range(0.0f, 0.3f));
-			GameObject go = Singleton<EffectsManager>.Instance.CreateEffect(E_EFFECTTYPE.MELEE_IMP_BLUNT, Vector3.up + Arena.Current().NormalizedPositionToWorldPosition(new Vector2(Random.value, Random.value)), Quaternion.identity);
+			Singleton<EffectsManager>.Instance.CreateEffect(E_EFFECTTYPE.MELEE_IMP_BLUNT, Vector3.up + Arena.Current().NormalizedPositionToWorldPosition(new Vector2(Random.value, Random.value)), Quaternion.identity);
 		}
 
 	}
