@@ -492,7 +492,7 @@ public class NetworkedARManager : Photon.PunBehaviour
             this.chunkSize = chunkSize;
             this.target = target;
 
-            int chunkCount = Mathf.CeilToInt((float)totalBytes / (float)chunkSize);
+            int chunkCount = Mathf.CeilToInt((float)totalBytes / chunkSize);
             chunkArray = new byte[chunkCount][];
 
             for(int i = 0; i < chunkArray.Length; ++i)
@@ -526,7 +526,7 @@ public class NetworkedARManager : Photon.PunBehaviour
             this.totalBytes = numBytes;
             this.chunkSize = chunkSize;
 
-            int chunkCount = Mathf.CeilToInt((float)totalBytes / (float)chunkSize);
+            int chunkCount = Mathf.CeilToInt((float)totalBytes / chunkSize);
             chunkArray = new byte[chunkCount][];
 
             for (int i = 0; i < chunkArray.Length; ++i)
