@@ -8,7 +8,7 @@ using UnityEngine.UI;
 public class ShareSnapshot : Snapshot
 {
     // Shares that unlock the SHARE_SOCIAL items; SharesCount shows the count against this.
-    private const int SHARES_TO_UNLOCK = 5;
+    public const int SHARES_TO_UNLOCK = 5;
 
     private static ShareSnapshot _instance;
 

@@ -21,8 +21,8 @@ public class SharesCount : MonoBehaviour {
     }
 
     public void UpdateText() {
-        // Shows the stored share count against a fixed target of five; a missing value reads as
+        // Shows the stored share count against the shares that unlock the prize; a missing value reads as
         // zero.
-        text.text = $"{Localizer.String ("gr_391")} {PlayerPrefs.GetInt("numShares", 0)}/5";
+        text.text = $"{Localizer.String ("gr_391")} {PlayerPrefs.GetInt("numShares", 0)}/{ShareSnapshot.SHARES_TO_UNLOCK}";
     }
 }
